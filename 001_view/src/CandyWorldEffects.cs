@@ -1,0 +1,33 @@
+using DG.Tweening;
+using System;
+using Match3Engine.Data;
+using services;
+using utils;
+
+public class CandyWorldEffects : BaseSlotEffects
+{
+    public CandyWorldEffects(SlotView slotView) : base(slotView)
+    {
+    }
+
+    public override void SetSprite()
+    {
+        switch (slotView.Slot.value)
+        {
+            case SlotValueType.JellyBean:
+                InstantiateSpriteObject(GameColors.GetPrefabType(slotView.Slot, true));
+                slotView.image.sprite = GemsSpriteMap.GetSpriteByID("JellyBean", null);
+                break;
+
+            default:
+                base.SetSprite();
+                break;
+        }
+    }
+
+    public override Sequence Explode(view.DestroyViewModel destroyModel, Action afterEffectAction)
+    {
+        Sequence seq = base.Explode(destroyModel, afterEffectAction);
+        return seq;
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace services
+{
+    public enum VideoRewardType
+    {
+        SkipDailyBoosterWait,
+        Coins,
+        ReshuffleBoosters,
+        FreeBoosterTimeDecrease
+    }
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace services
+{
+    public enum eNotificationMessageType
+    {
+        CHALLENGE,
+        INFO
+    }
+}

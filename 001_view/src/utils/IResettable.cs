@@ -1,0 +1,7 @@
+namespace utils
+{
+    public interface IResettable
+    {
+        void ResetPrefab();
+    }
+}

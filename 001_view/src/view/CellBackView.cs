@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using DG.Tweening;
+using Match3Engine.Data;
+using UnityEngine;
+
+namespace view
+{
+    public class CellBackView : MonoBehaviour
+    {
+        private const float FADE_DURATION = 0.2f;
+        private static readonly Dictionary<SurfaceType, Color> colorMap = new Dictionary<SurfaceType, Color>
+        {
+            { SurfaceType.SLOT, Color.black },
+            { SurfaceType.FERRIS_WHEEL, new Color(1f, 0.7f, 0.7f) },
+            { SurfaceType.BATTLESHIP, new Color(0.7f, 0.7f, 1f) },
+            { SurfaceType.EXPLOSION, new Color(1f, 1f, 0.7f) },
+            { SurfaceType.NONE, Color.black },
+        };
+        
+        private SpriteRenderer sRenderer;
+        
+
+        private void Awake()
+        {
+            sRenderer = GetComponent<SpriteRenderer>();
+        }
+
+        private void Update()
+        {
+        }
+
+        public void Occupy(SurfaceType backgroundType)
+        {
+            sRenderer.DOColor(colorMap[backgroundType], FADE_DURATION);
+            if (backgroundType == SurfaceType.SLOT)
+            {
+                sRenderer.sortingOrder = 100;
+            }
+        }
+    }
+}

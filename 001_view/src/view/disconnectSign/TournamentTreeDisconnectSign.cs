@@ -1,0 +1,10 @@
+namespace view.disconnectSign
+{
+	using loader;
+	using services;
+	using UnityEngine;
+
+	public class TournamentTreeDisconnectSign :  DisconnectSign
+	{
+	}
+}

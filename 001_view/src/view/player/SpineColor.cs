@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace view.player
+
+{
+    [ExecuteInEditMode]
+    public class SpineColor : MonoBehaviour
+    {
+        public Color color;
+    }
+}

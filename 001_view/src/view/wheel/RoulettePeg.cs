@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace view.wheel
+{
+    public class RoulettePeg : MonoBehaviour
+    {
+    }
+}

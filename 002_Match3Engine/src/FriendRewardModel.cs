@@ -1,0 +1,11 @@
+using Match3Engine.Data;
+
+namespace Match3Engine
+{
+	public class FriendRewardModel
+	{
+		public int trophies;
+
+		public PrizeData prizeData;
+	}
+}

@@ -1,0 +1,15 @@
+using Match3Engine.Data;
+namespace Match3Engine.Models
+{
+ public enum ChestSource
+ {
+  None,
+  Free,
+		Paid,
+  Star,
+  MasterLeague,
+		Team,
+		Tournament,
+  Refill
+ }
+}

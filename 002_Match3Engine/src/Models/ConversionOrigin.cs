@@ -1,0 +1,11 @@
+namespace Match3Engine.Models
+{
+    public enum ConversionOrigin
+    {
+        AbilityActivated,
+        AbilityRemoved,
+        ModelOnly,
+        ScoreOnly,
+        AbilityFillPosition
+    }
+}

@@ -1,0 +1,8 @@
+namespace Match3Engine.Models
+{
+    public enum CupSource
+    {
+        Tournament,
+        MastersLeague
+    }
+}

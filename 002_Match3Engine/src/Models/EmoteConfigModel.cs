@@ -1,0 +1,9 @@
+namespace Match3Engine.Models
+{
+ public class EmoteConfigModel
+ {
+  public string emoteId;
+  public string buttonText;
+  public string messageText;
+ }
+}

@@ -1,0 +1,9 @@
+namespace Match3Engine.Models
+{
+    public enum GiftSource
+    {
+        FriendSent,
+        FriendJoined,
+        General
+    }
+}

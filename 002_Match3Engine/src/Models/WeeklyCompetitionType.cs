@@ -1,0 +1,9 @@
+namespace Match3Engine.Models
+{
+    public enum WeeklyCompetitionType
+    {
+        League,
+        Country,
+        Global
+    }
+}

@@ -1,0 +1,10 @@
+namespace Match3Engine
+{
+	public class PlayerMoveStartResponse
+	{
+		public PlayerControl player;		
+		
+		public PlayerMoveStartResponse()
+		{}
+	}
+}

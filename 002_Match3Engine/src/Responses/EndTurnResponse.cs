@@ -1,0 +1,10 @@
+using System;
+
+namespace Match3Engine.Responses
+{
+    public struct EndTurnResponse
+    {
+        public bool isTieBreaker;
+        public Action onDoneCallback;
+    }
+}

@@ -1,0 +1,12 @@
+namespace Match3Engine
+{
+	public class SlotSpecialPosition
+	{
+		public Data.Point position;
+		public Data.SlotValueType type;
+		
+		public SlotSpecialPosition ()
+		{
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using Match3Engine.Data;
+using Match3Engine.Extensions;
+
+namespace Match3Engine.SpecialAbilities
+{
+    [System.Serializable]
+    public class Shake : SpecialAbility
+    {
+        public Shake(PlayerControl player) : base(player, 1)
+        {
+        }
+
+        public override void Use(GameLogic logic)
+        {
+            base.Use(logic);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using Match3Engine.Data;
+using Match3Engine.Extensions;
+
+namespace Match3Engine.SpecialAbilities
+{
+    [System.Serializable]
+    public class SpecialDelivery : SpecialAbility
+    {
+        public SpecialDelivery(PlayerControl player) : base(player, 0)
+        {
+        }
+
+        public override void Use(GameLogic logic)
+        {
+            base.Use(logic);
+
+            var x = logic.Random.Range(1, logic.Board.Columns - 1);
+            var y = logic.Random.Range(1, logic.Board.Rows - 1);
+            var positions = logic.Board.GetBomb(new Point(x, y), true, true);
+            logic.DestroyMatches(new Models.ComboModel(ComboType.Ability, positions, new Point(x, y),
+                SpecialAbilityType.SpecialDelivery));
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Match3Engine
+{
+	public class SpecialOfferMatchEnd
+	{
+		public string id;
+
+		public int coinValue;
+
+		public int offerIndex;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Match3Engine
+{
+	public class StatisticsPlayerModel
+	{
+		public int score;
+
+		public bool isWinner;
+	}
+}

@@ -1,0 +1,8 @@
+public enum UserStateScope
+{
+ Full,
+ MasterServer,
+ GameServer,
+ MatchEnd,
+ Public
+}

@@ -1,4 +1,3 @@
-using core.meta_game.delegates;
 using DG.Tweening;
 using Match3Engine.Models;
 using network;

@@ -1,5 +1,4 @@
 using System;
-using core.meta_game.delegates;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,8 +6,8 @@ using services;
 using Match3Engine.Models;
 using TMPro;
 using System;
-using GameUI;
-using utils.PrefabTypes;
+using static GameUI;
+using static utils.PrefabTypes;
 using UnityEngine.UI;
 
 /// <summary>

@@ -3,7 +3,7 @@ using System;
 using Match3Engine.Data;
 using Match3Engine.Models;
 using utils;
-using utils.PrefabTypes;
+using static utils.PrefabTypes;
 using System.Linq;
 using UnityEngine;
 using services;

@@ -2,7 +2,7 @@ using DG.Tweening;
 using System;
 using Match3Engine.Data;
 using utils;
-using utils.PrefabTypes;
+using static utils.PrefabTypes;
 using UnityEngine;
 using Match3Engine.Models;
 using services;

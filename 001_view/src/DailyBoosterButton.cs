@@ -92,7 +92,7 @@ public class DailyBoosterButton : MonoBehaviour
         foreach (var coinOption in userState.dailyCoinsOptions) 
         { 
             CardInfo ci = new CardInfo();
-            ci.prizeType = PrizeType.Coin;
+            ci.prizeType = PrizeType.Coins;
             ci.cardColor = CardColor.Blue;
             ci.coinsAmount = coinOption;
             cards.Add(ci);

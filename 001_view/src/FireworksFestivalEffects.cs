@@ -37,7 +37,7 @@ public class FireworksFestivalEffects : BaseSlotEffects
         }
     }
 
-    public override Sequence Explode(DestroyViewModel destroyModel, Action afterEffectAction)
+    public override Sequence Explode(view.DestroyViewModel destroyModel, Action afterEffectAction)
     {
         Sequence featureSeq = DOTween.Sequence();
 

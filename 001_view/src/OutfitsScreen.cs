@@ -1,15 +1,10 @@
 using controls;
 using DG.Tweening;
 using Facebook.Unity;
-using jigs;
 using Match3Engine.Data;
-using Match3Engine.Integration;
 using Match3Engine.Models;
-using Match3Engine.Services;
 using services;
-using Stores;
 using TMPro;
-using ui.popups;
 using ui.profile;
 using ui.screens;
 using UnityEngine;

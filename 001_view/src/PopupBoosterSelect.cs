@@ -39,7 +39,7 @@ public class PopupBoosterSelect : PopupItem
     private ScrollRect scrollRect;
     private DiamondBoosterSpecialOfferButton diamondOfferButton;
     private int shownDiamonds = 0;
-    private SpecialAbilityType highestAvailable = SpecialAbilityType.NONE;
+    private SpecialAbilityType highestAvailable = SpecialAbilityType.None;
 
     private TMP_Text boosterSaleCountdownText;
 
@@ -114,17 +114,17 @@ public class PopupBoosterSelect : PopupItem
         }
         
         UserState userSate = MainUser.Instance.GetUserState();
-        coinBalanceView.UpdateAmount(playAnimationAndSound: false, userSate.coinBalance);
+        coinBalanceView.UpdateAmount(false, userSate.coinBalance);
 
         SpecialAbilityType currentLastSelected = GetLastSelected();
 
-        if (currentLastSelected != SpecialAbilityType.NONE)
+        if (currentLastSelected != SpecialAbilityType.None)
         {
             var augmentedModel = Configurations.logic.specialAbilities.GetConfig(currentLastSelected);
             
             if (augmentedModel != null)
             {
-                var isDiamond = augmentedModel.rarity == (int) RarityTier.diamond && !augmentedModel.isSuspended;
+                var isDiamond = augmentedModel.rarity == (int) RarityTier.Diamond && !augmentedModel.isSuspended;
                 var haveNoChargeRemaining = userSate.abilityCharges.ContainsKey(currentLastSelected) && userSate.abilityCharges[currentLastSelected] == 0;
                 if (isDiamond && haveNoChargeRemaining)
                 {
@@ -139,7 +139,7 @@ public class PopupBoosterSelect : PopupItem
         
         boosterCardContainers = new Dictionary<RarityTier, Transform>();
         
-        var orderedAbilityTiers = new List<RarityTier>(){RarityTier.bronze, RarityTier.silver, RarityTier.gold, RarityTier.diamond};
+        var orderedAbilityTiers = new List<RarityTier>(){RarityTier.Bronze, RarityTier.Silver, RarityTier.Gold, RarityTier.Diamond};
         
         foreach (RarityTier rarity in orderedAbilityTiers)
         {
@@ -157,7 +157,7 @@ public class PopupBoosterSelect : PopupItem
                 var aType = ability.ToType();
 
                 // Don't show the hidden boosters 
-                if (rarity == RarityTier.diamond && !IsDiamondPurchaseAllowed(aType))
+                if (rarity == RarityTier.Diamond && !IsDiamondPurchaseAllowed(aType))
                 {
                     if (!userSate.abilityCharges.ContainsKey(aType) || userSate.abilityCharges[aType] == 0)
                     {
@@ -186,7 +186,7 @@ public class PopupBoosterSelect : PopupItem
                 card.transform.SetParent(boosterCardContainers[rarity].Find("Place" + index));
                 card.indexInContainer = index;
                 
-                if (rarity == RarityTier.diamond)
+                if (rarity == RarityTier.Diamond)
                 {
                     card.transform.localScale = Vector3.one * 1.15f;
                     card.cardContainer.localScale = Vector3.one * 1.3f;
@@ -199,11 +199,11 @@ public class PopupBoosterSelect : PopupItem
                 card.transform.localPosition = Vector3.zero;
                 card.Deselect();
 
-                if (rarity == RarityTier.bronze)
+                if (rarity == RarityTier.Bronze)
                 {
                     canAffordBronzeBooster = canAffordBronzeBooster && !card.IsInRefillCooldown();
                 }
-                else if (rarity == RarityTier.diamond)
+                else if (rarity == RarityTier.Diamond)
                 {
                     shownDiamonds += 1; //to show diamond boosters
                 }
@@ -216,7 +216,7 @@ public class PopupBoosterSelect : PopupItem
                         selectedAbilityCard.BouncePlayButton();
                 }
 
-                if (rarity == RarityTier.silver && userSate.abilityCharges.ContainsKey(aType))
+                if (rarity == RarityTier.Silver && userSate.abilityCharges.ContainsKey(aType))
                 {
                     unlockedSilvers.Add(aType);
                 }
@@ -231,9 +231,9 @@ public class PopupBoosterSelect : PopupItem
         }
 
         // fall back to the highest available booster or an unlocked silver if the last selected bronze could not be selected.
-        if (selectedAbilityCard == null && currentLastSelected != SpecialAbilityType.NONE && Configurations.logic.specialAbilities.GetConfig(currentLastSelected).rarity == 0)
+        if (selectedAbilityCard == null && currentLastSelected != SpecialAbilityType.None && Configurations.logic.specialAbilities.GetConfig(currentLastSelected).rarity == 0)
         {
-            if (highestAvailable != SpecialAbilityType.NONE)
+            if (highestAvailable != SpecialAbilityType.None)
             {
                 SelectBoosterCard(highestAvailable);
             }
@@ -250,7 +250,7 @@ public class PopupBoosterSelect : PopupItem
         coinBalanceView.transform.localPosition = new Vector3(diamondOfferButton.gameObject.activeSelf ? -140 : 0, coinBalanceView.transform.localPosition.y, 0);
         
         // Hide diamond if none allowed
-        boosterCardContainers[RarityTier.diamond].gameObject.SetActive(shownDiamonds > 0);
+        boosterCardContainers[RarityTier.Diamond].gameObject.SetActive(shownDiamonds > 0);
         if (shownDiamonds > 0)
         {
             // scroll down to show diamond card
@@ -258,10 +258,10 @@ public class PopupBoosterSelect : PopupItem
 
             for (var i = 0; i <= 8; i++)
             {
-                boosterCardContainers[RarityTier.diamond].Find("Place" + i).gameObject.SetActive(i < shownDiamonds);
+                boosterCardContainers[RarityTier.Diamond].Find("Place" + i).gameObject.SetActive(i < shownDiamonds);
             }
 
-            var orb = boosterCardContainers[RarityTier.diamond].Find("Backgroudn/OrbContainer");
+            var orb = boosterCardContainers[RarityTier.Diamond].Find("Backgroudn/OrbContainer");
             if (!DOTween.IsTweening("orb_sequence") )
             {
                 var orbSequence = DOTween.Sequence();
@@ -447,7 +447,7 @@ public class PopupBoosterSelect : PopupItem
         Debug.Log("SetToBoosterChallengeMode "+text);
         
         challengeContainer.gameObject.SetActive(true);
-        boosterCardContainers[RarityTier.bronze].Find("RefillExplainText").gameObject.SetActive(false);
+        boosterCardContainers[RarityTier.Bronze].Find("RefillExplainText").gameObject.SetActive(false);
         scrollViewContainer.GetComponent<VerticalLayoutGroup>().spacing = -40;
         challengeContainer.Find("Text").GetComponent<TMP_Text>().text = text;
         content.Find("ScrollView").GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
@@ -498,7 +498,7 @@ public class PopupBoosterSelect : PopupItem
 
     public override Tween Exit()
     {
-        var canvasOverrides = boosterCardContainers[RarityTier.diamond].GetComponentsInChildren<Canvas>(true);
+        var canvasOverrides = boosterCardContainers[RarityTier.Diamond].GetComponentsInChildren<Canvas>(true);
         foreach (var canvasOverride in canvasOverrides)
         {
             canvasOverride.overrideSorting = false;
@@ -521,7 +521,7 @@ public class PopupBoosterSelect : PopupItem
             }
         }
         
-        var canvasOverrides = boosterCardContainers[RarityTier.diamond].GetComponentsInChildren<Canvas>(true);
+        var canvasOverrides = boosterCardContainers[RarityTier.Diamond].GetComponentsInChildren<Canvas>(true);
         foreach (var canvasOverride in canvasOverrides)
         {
             canvasOverride.overrideSorting = false;
@@ -545,9 +545,9 @@ public class PopupBoosterSelect : PopupItem
             hiddenParticleSystems.Clear();
         }
         
-        coinBalanceView.UpdateAmount(playAnimationAndSound: true, MainUser.Instance.GetUserState().coinBalance);
+        coinBalanceView.UpdateAmount(true, MainUser.Instance.GetUserState().coinBalance);
         
-        var canvasOverrides = boosterCardContainers[RarityTier.diamond].GetComponentsInChildren<Canvas>(true);
+        var canvasOverrides = boosterCardContainers[RarityTier.Diamond].GetComponentsInChildren<Canvas>(true);
         foreach (var canvasOverride in canvasOverrides)
         {
             canvasOverride.overrideSorting = true;
@@ -668,7 +668,7 @@ public class PopupBoosterSelect : PopupItem
                     var boosterType = offerData.products[0].boosterType;
                     var booster = Configurations.logic.specialAbilities.GetConfig(boosterType);
 
-                    if (booster.rarity == (int) RarityTier.diamond)
+                    if (booster.rarity == (int) RarityTier.Diamond)
                     {
                         messageHandled = true;
 

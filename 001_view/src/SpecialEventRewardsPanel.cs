@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Match3Engine.Models;
+using Match3Engine.Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using controls;
 using services;
 using Match3Engine.Data;
 using Match3Engine.Models;
-using refactored.controls.analytics;
 using network;
 using ui.screens;
 using view.tournaments;
@@ -191,7 +190,7 @@ public class TournamentScreen : MenuItem
             }
         }
         else if (tournamentTree != null &&
-                 PhotonNetworkManager.Instance.TournamentClientStatus != TournamentClientStatus.NONE &&
+                 PhotonNetworkManager.Instance.TournamentClientStatus != TournamentClientStatus.None &&
                  PhotonNetworkManager.Instance.TournamentClientStatus != TournamentClientStatus.SYNCING)
         {
             Debug.LogWarning("Closing expired tournament. Tournament client state " + 
@@ -272,7 +271,7 @@ public class TournamentScreen : MenuItem
     }
 
     private void OpenTournamentTree(TournamentEventModel tournamentEvent, bool isRejoin = false,
-        SpecialAbilityType boosterType = SpecialAbilityType.NONE)
+        SpecialAbilityType boosterType = SpecialAbilityType.None)
     {
         Debug.Log("OpenTournamentTree " + isRejoin);
         

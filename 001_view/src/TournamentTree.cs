@@ -113,7 +113,7 @@ public class TournamentTree : MonoBehaviour
         addBotButton.gameObject.SetActive(false);
     }
 
-    public void Init(TournamentEventModel tournamentModel, bool isRejoin, SpecialAbilityType boosterType = SpecialAbilityType.NONE)
+    public void Init(TournamentEventModel tournamentModel, bool isRejoin, SpecialAbilityType boosterType = SpecialAbilityType.None)
     {
         this.tournamentConfig = tournamentModel;
         specialRulesText = tournamentModel.showRulesInTree
@@ -253,10 +253,10 @@ public class TournamentTree : MonoBehaviour
     {
         switch (opType)
         {
-            case TournamentOperationType.ENROLL:
+            case TournamentOperationType.Enroll:
                 SetTreeState(TournamentTree.TreeState.TreeView);
                 break;
-            case TournamentOperationType.RETIRE:
+            case TournamentOperationType.Retire:
                 break;
         }
     }
@@ -280,7 +280,7 @@ public class TournamentTree : MonoBehaviour
         {
             Debug.Log(this.realState.Status);
         }
-        if (this.realState != null && (int) this.realState.Status <= (int) TournamentStatus.ENROLLING)
+        if (this.realState != null && (int) this.realState.Status <= (int) TournamentStatus.Enrolling)
         {
             this.OnBackClicked("Quit tournament?\n<size=38>You will not be charged</size>");
         }
@@ -433,7 +433,7 @@ public class TournamentTree : MonoBehaviour
         bool allowRoomControls = false;
         string mainUserId = controls.MainUser.Instance.GetUserState().userId;
         // finding the current match of this mainUser
-        var mainUserMatchModel = tournamentState.Matches.Find(match => match.UserIds.Contains(mainUserId) && match.Status != TournamentMatchStatus.FINISHED);
+        var mainUserMatchModel = tournamentState.Matches.Find(match => match.UserIds.Contains(mainUserId) && match.Status != TournamentMatchStatus.Finished);
 
         if (mainUserMatchModel != null)
         {
@@ -453,7 +453,7 @@ public class TournamentTree : MonoBehaviour
                         SetTreeState(TreeState.InfoGameStarting);
                         SetTip(mainUserMatchModel.Id);
                         Debug.Log("JoinRoom called from tournament tree");
-                        network.PhotonNetworkManager.Instance.JoinRoom(mainUserMatchModel.GameId, MatchType.TOURNAMENT, 
+                        network.PhotonNetworkManager.Instance.JoinRoom(mainUserMatchModel.GameId, MatchType.Tournament, 
                             null, TypedLobby.TournamentsLobby,
                             matchPlayer1.UserId == mainUserId ? matchPlayer1.AbilityType : matchPlayer2.AbilityType);
                     }
@@ -660,7 +660,7 @@ public class TournamentTree : MonoBehaviour
         }
 
         // Update Status Text
-        if (this.realState != null && (int) this.realState.Status <= (int) TournamentStatus.ENROLLING)
+        if (this.realState != null && (int) this.realState.Status <= (int) TournamentStatus.Enrolling)
         {
             this.UpdateStatusWhenEnrolling();
         }
@@ -707,7 +707,7 @@ public class TournamentTree : MonoBehaviour
         {
             statusText.text = String.Empty;
         }
-        else if ((int) state.Status <= (int) TournamentStatus.ENROLLING)
+        else if ((int) state.Status <= (int) TournamentStatus.Enrolling)
         {
             int newMissingPlayers = tournamentConfig.size - state.Players.Count;
             if (newMissingPlayers != missingPlayers)

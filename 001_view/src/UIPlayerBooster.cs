@@ -5,7 +5,7 @@ using controls;
 using services;
 using UnityEngine.UI;
 using utils;
-using utils.movesTargeting;
+// using utils.movesTargeting;
 using PrefabTypes = utils.PrefabTypes;
 using DG.Tweening;
 using Match3Engine;

@@ -13,7 +13,7 @@ public class VegasViewsEffects: BaseSlotEffects
     {
     }
 
-    public override Sequence Convert(Match3Engine.Models.SlotModel newState)
+    public override Sequence Convert(Match3Engine.Models.SlotModel newState, SlotConversionAnimationType a)
     {
         Sequence sequence = DOTween.Sequence();
 

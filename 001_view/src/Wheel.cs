@@ -220,13 +220,13 @@ public class Wheel : MonoBehaviour
         switch (state)
         {
             case SpinState.Off:
-                targetBoosterType = SpecialAbilityType.NONE;
+                targetBoosterType = SpecialAbilityType.None;
                 DOTween.Kill(IDLE_TWEEN_ID);
                 DOTween.Kill(SPIN_LOOP_TWEEN_ID);
                 LightsOff();
                 break;
             case SpinState.Idle:
-                targetBoosterType = SpecialAbilityType.NONE;
+                targetBoosterType = SpecialAbilityType.None;
                 DOTween.Kill(IDLE_TWEEN_ID);
                 StartIdleLights();
                 break;
@@ -381,7 +381,7 @@ public class Wheel : MonoBehaviour
         seq.InsertCallback(1f, () => slots[targetSlot].ShowPrize(targetBoosterType));
         seq.InsertCallback(1f, () => services.SoundsManager.PlaySound(services.SFX.SFX_SPIN_END, 0f, 0.9f));
 
-        bool isBooster = targetBoosterType != SpecialAbilityType.NONE;
+        bool isBooster = targetBoosterType != SpecialAbilityType.None;
         if (isBooster)
         {
             prizeOverlay.gameObject.SetActive(true);

@@ -5,7 +5,7 @@ using UnityEngine;
 using TMPro;
 using DG.Tweening;
 using utils;
-using utils.PrefabTypes;
+using static utils.PrefabTypes;
 using services;
 using network;
 using UnityEngine.Events;

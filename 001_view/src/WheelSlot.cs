@@ -8,7 +8,7 @@ using ui.screens;
 using UnityEngine;
 using UnityEngine.UI;
 using utils;
-using utils.PrefabTypes;
+using static utils.PrefabTypes;
 
 public class WheelSlot : MonoBehaviour
 {
@@ -84,7 +84,7 @@ public class WheelSlot : MonoBehaviour
                 boosterCardInfo = new CardInfo
                 {
                     prizeType = PrizeType.Booster,
-                    cardColor = tier,
+                    cardColor = (CardColor)(tier - 1),
                     rarity = ((int)tier)
                 };
                 break;

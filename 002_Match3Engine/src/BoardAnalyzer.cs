@@ -178,7 +178,7 @@ namespace Match3Engine
 			} else if (values[0] == SlotValueType.Bomb &&
 				values [1] == SlotValueType.Bomb) {
 				// BombBomb
-				return SlotValueType.BombBomb;
+				return SlotValueType.Star;
 			} else if ( values[0] == SlotValueType.Fireworks &&
 				values [1] == SlotValueType.Fireworks) {
 				// 4th of July
@@ -224,7 +224,7 @@ namespace Match3Engine
 			List<ComboModel> combos = new List<ComboModel> ();
 			List<Point> nextSymbolsToDestroyStandard = positionsToDestroy.Where ((position) => board [position].IsSpecial && board [position].IsExplodeOnHit).ToList ();
 			List<Point> nextSymbolsToDestroyBoardSpecials = positionsToDestroy.Where ((position) => board [position].value == SlotValueType.BoardSpecial && board [position].IsExplodeOnHit).ToList ();
-			List<Point> nextSymbolsToDestroyCells = positionsToDestroy.Where ((position) => board.GetCell (position).cellType != CellType.None).ToList ();
+			List<Point> nextSymbolsToDestroyCells = positionsToDestroy.Where ((position) => board.GetCell (position).cellType != CellType.Normal).ToList ();
 			List<Point> specialCellsTested = new List<Point> ();
 
 			while (nextSymbolsToDestroyStandard.Count > 0 || nextSymbolsToDestroyBoardSpecials.Count > 0 || nextSymbolsToDestroyCells.Count > 0) {
@@ -334,7 +334,7 @@ namespace Match3Engine
 				nextSymbolsToDestroyStandard = positionsToDestroy.Where ((position) => board [position].IsSpecial && board [position].IsExplodeOnHit).ToList ();
 				nextSymbolsToDestroyBoardSpecials = positionsToDestroy.Where ((position) => board [position].value == SlotValueType.BoardSpecial && board [position].IsExplodeOnHit).ToList ();
 				specialCellsTested.AddRange (nextSymbolsToDestroyCells);
-				nextSymbolsToDestroyCells = positionsToDestroy.Where ((position) => board.GetCell (position).cellType != CellType.None && !specialCellsTested.Contains(position)).ToList ();
+				nextSymbolsToDestroyCells = positionsToDestroy.Where ((position) => board.GetCell (position).cellType != CellType.Normal && !specialCellsTested.Contains(position)).ToList ();
 			}
 
 			return combos;

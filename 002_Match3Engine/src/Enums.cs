@@ -7,7 +7,12 @@ namespace Match3Engine
   Normal,
   OnBoarding,
   BadPlay,
-  Hint
+  Hint,
+  Null,
+  Control,
+  Advanced,
+  MCTS,
+  Ranked
  }
 
  public enum PlayerActionType
@@ -28,7 +33,10 @@ namespace Match3Engine.Data
   None,
   Hammer,
   Shuffler,
-  Teleport
+  Teleport,
+  Wind_Boosters,
+  OutsideShuffle,
+  SameTier
  }
 
  public enum BoardModelName
@@ -60,7 +68,9 @@ namespace Match3Engine.Data
  public enum BoxContentType
  {
   Boosters,
-  Outfits
+  Outfits,
+  Cards,
+  Default
  }
 
  public enum CellType
@@ -80,14 +90,16 @@ namespace Match3Engine.Data
  {
   NotAvailable,
   Declined,
-  ClientObsolete
+  ClientObsolete,
+  INVALID_VERSION
  } 
 
  public enum ChallengeState
  {
   Challenged,
   Accepted,
-  Rejected
+  Rejected,
+  SENT
  }
 
  public enum CheckAxis
@@ -130,7 +142,13 @@ namespace Match3Engine.Data
   Team5,
   Team6,
   BigGoldDiamondMix,
-  SmallGoldDiamondMix
+  SmallGoldDiamondMix,
+  Basic,
+  Epic,
+  GOLD,
+  Magic,
+  Royal,
+  SILVER
  }
 
  public enum ComboType
@@ -145,7 +163,8 @@ namespace Match3Engine.Data
   FourColumn = 7,
   SpecialSwap = 8,
   Ability = 9,
-  Manual = 10
+  Manual = 10,
+  ComboColorRow
  }
 
  [Flags]
@@ -243,6 +262,8 @@ namespace Match3Engine.Data
   Player2TechnicalWin = 5,
   Player1ConcedeWin = 6,
   Player2ConcedeWin = 7,
+  PLAYER_GIVE_UP,
+  OPPONENT_GIVE_UP
  } 
 
  public enum Gravity
@@ -264,7 +285,11 @@ namespace Match3Engine.Data
 	ClassicMode = 2,
 	Challenge = 3,
 	Tournament = 4,
-	DailyMode = 5
+	DailyMode = 5,
+	Pve,
+	Practice,
+	RANDOM,
+	Training
  }
 
  public enum MoveDirection
@@ -333,7 +358,14 @@ namespace Match3Engine.Data
   Ticket,
   Chest,
   Spin,
-		OnFireTime
+		OnFireTime,
+		Ability,
+		Box,
+		Currency,
+		SkinPart,
+		SpecialAbility,
+		TournamentTicket,
+		Trophies
  }
 
  public enum RangeSearchType
@@ -363,6 +395,8 @@ namespace Match3Engine.Data
   Orange = 6, /*!< Represents orange slot. */
   Purple = 7, /*!< Represents purple slot. */
   White = 8, /*!< Represents white slot. */
+  Pink,
+  Brown,
   All = 12 /*!< Represents slot made of all colors. */
  }
 
@@ -396,7 +430,10 @@ namespace Match3Engine.Data
 		Plus = 15,
 		Barrel,
   Freeze,
-  Dice
+  Dice,
+  Cactus,
+  Full,
+  Horseshoe
  }
 
  public enum SpecialAbilityType
@@ -432,7 +469,47 @@ namespace Match3Engine.Data
 		CrazyClovers,
 		RainbowExplosion,
 		ReplayExplosions,
-		JeevesBot
+		JeevesBot,
+		DIG,
+		VWAP,
+		Bulldozer,
+		ASplashOfColor,
+		BucketBomb,
+		ManualBooster,
+		ShuffleBoosterTypeB,
+		CrossInEachRow,
+		Detonator,
+		MoveBonusToEnd,
+		ManualBoosterRefill,
+		PerfectWand,
+		Fountain,
+		DelayedSpecialAbility,
+		TurnOnWater,
+		ExplodingPyramids,
+		HalfUfo,
+		Balloons,
+		Dragon,
+		DiscoInferno,
+		Mitosis,
+		HighVoltage,
+		BOX,
+		SPECIAL_DELETE,
+		WAND,
+		FIRECRACKER3,
+		MAGIC_HAT,
+		BUCKET,
+		AWL,
+		DUCK,
+		EGG,
+		UFO,
+		BOMB_CHOCOLATE,
+		BALLOON,
+		LIGHTNING_ROLL,
+		BACTERIA,
+		ROCKET,
+		LUCK_BOARD,
+		FROG,
+		ROBOT
  }
 
  public enum SpecialOfferSlot
@@ -440,7 +517,10 @@ namespace Match3Engine.Data
   Popup,
   Store,
   BoosterSelect,
-  None
+  None,
+  HomePopup,
+  MainOffer,
+  mail
  }
 
  public enum SurfaceType
@@ -465,7 +545,8 @@ namespace Match3Engine.Data
   Locked,   /*!< Teams feature is locked */
   Open,     /*!< Teams feature is open */
   OnboardingShown, /*< Teams onboarding popup was shown */
-  GotJoinGift
+  GotJoinGift,
+  Eligible
  }
 
  public enum TournamentClientStatus
@@ -474,13 +555,16 @@ namespace Match3Engine.Data
   WaitingToJoin,          //!< Client is about to join tournament
   Joined,                 //!< Client is joined into tournament
   WaitingToEnroll,        //!< Client is about to enroll into tournament
-  Enrolled                //!< Client is enrolled into tournament
+  Enrolled,                //!< Client is enrolled into tournament
+  SYNCING
  }
 
  public enum TournamentEventType
  {
 	Update = 1,
-	Kick = 2
+	Kick = 2,
+	UPDATE_TOURNAMENT_STATE,
+	TOURNAMENT_MANUALLY_RETIRED
  }
 
  public enum TournamentMatchStatus
@@ -491,7 +575,17 @@ namespace Match3Engine.Data
   TryingToGameStart,              //!< Match is trying to start
   GameStartingOnGameServer,       //!< Match is starting on the game server
   GameStartedOnGameServer,        //!< Match has started on the game server
-  GameEnded                       //!< Match has ended
+  GameEnded,                       //!< Match has ended
+  WaitingForFinalists,
+  Finished,
+  Playing,
+  PreMatchFirstPlayerReady,
+  PreMatchSecondPlayerReady,
+  WaitingForSystemToCloseMatch,
+  STARTING,
+  IN_PROGRESS,
+  WAITING_OPPONENT1,
+  WAITING_OPPONENT2
  }
 
  public enum TournamentOperationType
@@ -510,7 +604,11 @@ namespace Match3Engine.Data
   ReadyToStart,             //!< Tournament is ready to start
   InPlay,                   //!< Tournament is in playing state
   Concluded,                //!< Tournament has finished
-  Closed                    //!< Tournament has been closed
+  Closed,                    //!< Tournament has been closed
+  STARTING,
+  IN_PROGRESS,
+  FINISHED,
+  LIMBO
  }
 
  public enum ViewMode
@@ -530,7 +628,8 @@ namespace Match3Engine.Data
   Country,  
   Global,
 		Teams,
-		DailyTournament
+		DailyTournament,
+		Local
  }
 }
 
@@ -547,7 +646,10 @@ namespace Match3Engine.Match3Engine.Data
  {
   NoSync,
   SoftSync,
-  HardSync
+  HardSync,
+  TOURNAMENT,
+  RestartMatchmaking,
+  MoveSync
  }
 
  public enum ShuffleReason

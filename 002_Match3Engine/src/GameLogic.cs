@@ -127,7 +127,7 @@ namespace Match3Engine
 		                                   && (!CurrentPlayer.IsAbilityUsedThisTurn || !configData.limitBoosterCollectEnergyAfterUse));
 
 		public SpecialAbility SpecialAbilityInPlay => CurrentPlayer.ActiveSpecialAbility != SpecialAbilityType.None ? CurrentPlayer.ability : null;
-		public BoardAbility BoardAbilityInPlay => CurrentPlayer.ActiveBoardAbility != SpecialAbilityType.None ? CurrentPlayer.GetBoardAbility(CurrentPlayer.ActiveBoardAbility) : null;
+		public BoardAbility BoardAbilityInPlay => CurrentPlayer.ActiveBoardAbility != BoardAbilityType.None ? CurrentPlayer.GetBoardAbility(CurrentPlayer.ActiveBoardAbility) : null;
 		public float LastMoveTimeEstimation { get; private set; }
 		public GameState CurrentGameState { get => currentGameState; private set => currentGameState = value; }
 		public RandomWrapper Random { get; private set; }

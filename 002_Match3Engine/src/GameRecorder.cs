@@ -75,7 +75,7 @@ namespace Match3Engine
 			for (int i = 0; i < obj.specialsDestroyed.Count; i++)
 			{
 				Data.SlotValueType slotValueType = obj.specialsDestroyed[i];
-				if (slotValueType >= Data.SlotValueType.NormalBlue)
+				if (slotValueType >= Data.SlotValueType.Cross)
 				{
 					Data.SlotValueType slotValueType2 = Data.SlotValueType.Bomb;
 					Data.SlotValueType slotValueType3 = Data.SlotValueType.Bomb;

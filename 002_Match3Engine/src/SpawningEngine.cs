@@ -39,7 +39,7 @@ namespace Match3Engine
             SlotColor.Green,
             SlotColor.Red,
             SlotColor.Yellow,
-            SlotColor.Aqua,
+            SlotColor.Purple,
             SlotColor.Orange,
             SlotColor.White
         });
@@ -100,7 +100,7 @@ namespace Match3Engine
                 {SlotColor.Green, weights.Green},
                 {SlotColor.Red, weights.Red},
                 {SlotColor.Yellow, weights.Yellow},
-                {SlotColor.Aqua, weights.Purple},
+                {SlotColor.Purple, weights.Purple},
                 {SlotColor.White, weights.White},
             };
             return colorWeights;

@@ -53,6 +53,9 @@ namespace Match3Engine
 		public SpecialAbility():base()
 		{}
 
+		public SpecialAbility(PlayerControl player):this(player, 0)
+		{}
+
 		public SpecialAbility(PlayerControl player, int requiredPositions):this(player, requiredPositions, 0)
 		{}
 

@@ -1,7 +1,6 @@
 using Boomlagoon.JSON;
 using controls;
 using Facebook.Unity;
-using ga;
 using network;
 using UnityEngine;
 namespace GalreTro

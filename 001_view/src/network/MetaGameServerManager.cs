@@ -28,7 +28,7 @@ namespace network
 
 		private const string PROD_ADDRESS = "https://mm2.metagame.example/";
 		private const string DEV_ADDRESS = "https://mmdev.metagame.example/";
-		private static string serverAddress = PROD_ADDRESS;
+		private static string serverAddress => PlayerPrefs.GetString("serverAddress", PROD_ADDRESS);
 
 		private static readonly HashSet<string> sensitiveFields = new HashSet<string> { "userToken", "password", "fbAuthToken", "fbAccessToken", "receipt", "signedRequest" };
 
@@ -226,7 +226,7 @@ namespace network
 			var requestInfo = this.CreateRequest(MetaGameNetworkAPIEndpoints.CLAIM_PROGRESS_CHEST_PRIZE, callback);
 			requestInfo.AddField("prizeType", cardInfo.prizeType.ToString());
 
-			if (cardInfo.prizeType != PrizeType.COINS)
+			if (cardInfo.prizeType != PrizeType.Coins)
 			{
 				requestInfo.AddField("rarityTier", ((int)cardInfo.cardColor).ToString());
 			}
@@ -812,7 +812,7 @@ namespace network
 			{
 				// Set User State
 				UserState userState = null;
-				if (networkResponse.userStateScope != UserStateScope.FULL)
+				if (networkResponse.userStateScope != UserStateScope.Full)
 				{
 					Type userStateType = typeof(UserState);
 					userState = MainUser.Instance.GetUserState();

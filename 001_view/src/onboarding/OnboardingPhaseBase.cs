@@ -6,7 +6,7 @@ using Match3Engine.Responses;
 using System.Reflection;
 using Match3Engine.Models;
 using Match3Engine;
-using network.api;
+// using network.api;
 using ui;
 using ui.screens;
 using view;
@@ -18,10 +18,10 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using network.api.calls;
-using controls.serverevent;
-using controls.serverevent.models;
-using network.api.profile;
+// using network.api.calls;
+// using controls.serverevent;
+// using controls.serverevent.models;
+// using network.api.profile;
 using UnityEngine;
 
 namespace onboarding

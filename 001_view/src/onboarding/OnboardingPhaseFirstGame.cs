@@ -6,7 +6,7 @@ using Match3Engine.Data;
 using Match3Engine.Models;
 using Match3Engine.Responses;
 using controls;
-using controls.serverevent;
+// using controls.serverevent;
 using services;
 using ui;
 using ui.screens;

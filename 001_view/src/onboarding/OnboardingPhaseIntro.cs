@@ -10,7 +10,7 @@ using utils;
 using Match3Engine;
 using Match3Engine.Models;
 using view;
-using view.core;
+// using view.core;
 using view.effects;
 
 namespace onboarding

@@ -2,7 +2,7 @@ using System;
 using controls;
 using UnityEngine;
 using ui;
-using store;
+// using store;
 
 namespace onboarding
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
+using audio;
 
 namespace services
 {
@@ -47,10 +48,10 @@ namespace services
             UpdateCurrentMusicSettings();
         }
 
-        public static PlaySoundResult PlaySound(SFX soundName, float delay = 0, float volume = SFX_VOLUME)
+        public static PlaySoundResult PlaySound(SFX soundName, float delay = 0, float volume = SFX_VOLUME, float? pitch = null)
         {
             string nameString = soundName.GetString();
-            PlaySoundResult result = MasterAudio.PlaySound(nameString, volume, null, delay);
+            PlaySoundResult result = MasterAudio.PlaySound(nameString, volume, pitch, delay);
 
             if (soundName == SFX.SFX_POSITIVE_CROWD)
             {

@@ -7,7 +7,8 @@ namespace services
         SkipDailyBoosterWait,
         Coins,
         ReshuffleBoosters,
-        FreeBoosterTimeDecrease
+        FreeBoosterTimeDecrease,
+        DropSkip
     }
 
 }

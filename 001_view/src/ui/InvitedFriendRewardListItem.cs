@@ -110,10 +110,10 @@ namespace ui
                 {
                     EmitCoins();
                 }
-                else if (nextReward.prizeData.prizeType == PrizeType.Box && claimedFriendRewardModel.prizeData.boosterType != SpecialAbilityType.NONE)
+                else if (nextReward.prizeData.prizeType == PrizeType.Box && claimedFriendRewardModel.prizeData.boosterType != SpecialAbilityType.None)
                 {
                     PopupCardRaffle popup = AppManager.Flow.GoToPlace(AppPlace.PopupCardRaffle).GetComponent<PopupCardRaffle>();
-                    popup.Init(new List<CardInfo>() { new CardInfo(claimedFriendRewardModel.prizeData) }, 0);
+                    popup.Init(new List<CardInfo>() { new CardInfo(claimedFriendRewardModel.prizeData) }, 0, "");
                     popup.onClaim = (CardInfo boosterCardInfo) =>
                     {
                         popup.Close();

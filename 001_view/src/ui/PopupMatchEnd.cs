@@ -241,11 +241,11 @@ namespace ui
             cancelButton.transform.Find("Rematch").gameObject.SetActive(model.isRematchEnabled);
 
             Debug.Log("match type is " + model.matchType);
-            if (model.matchType == MatchType.TOURNAMENT)
+            if (model.matchType == MatchType.Tournament)
             {
                 PlayTournamentAnimation();
             }
-            else if (model.matchType == MatchType.CHALLENGE)
+            else if (model.matchType == MatchType.Challenge)
             {
                 PlayChallengeAnimation();
             }
@@ -261,7 +261,7 @@ namespace ui
                 }
             }
 
-            starsContainer.gameObject.SetActive(model.matchType != MatchType.CHALLENGE);
+            starsContainer.gameObject.SetActive(model.matchType != MatchType.Challenge);
         }
 
         private Sequence PlayLoseAnimation()
@@ -283,7 +283,7 @@ namespace ui
             trophiesEarnedContainer.gameObject.SetActive(model.gameResultModel.trophiesEarned < 0);
 
             Transform boosterLostContainer = container.transform.Find("BoosterLost");
-            if (model.abilityUsed == SpecialAbilityType.NONE || !model.gameResultModel.lostBooster)
+            if (model.abilityUsed == SpecialAbilityType.None || !model.gameResultModel.lostBooster)
             {
                 boosterLostContainer.gameObject.SetActive(false);
                 trophiesEarnedContainer.localPosition = new Vector3(0f, trophiesEarnedContainer.localPosition.y, trophiesEarnedContainer.localPosition.z);
@@ -675,10 +675,10 @@ namespace ui
             float animationStartTime = enterTweenSequence.Duration(true);
             animationStartTime += 0.3f;
 
-            if (model.abilityUsed == SpecialAbilityType.NONE)
+            if (model.abilityUsed == SpecialAbilityType.None)
                 Debug.Log("No boosters used in this match, skipping card animtions");
 
-            if (Configurations.general.boosterChallengeEnabled && model.abilityUsed != SpecialAbilityType.NONE && model.gameResultModel.winnerGetBoosters)
+            if (Configurations.general.boosterChallengeEnabled && model.abilityUsed != SpecialAbilityType.None && model.gameResultModel.winnerGetBoosters)
             {
                 Sequence earnCardSequence = EarnCardAnimation();
                 mainSequence.Insert(animationStartTime, earnCardSequence);

@@ -441,6 +441,10 @@ namespace utils
 		    TournamentMatchFinal,
 		    PopupRefillTournament,
 		    PopupWeekendTournamentInfo,
+		    GrabFirstTournamentTrophyPS,
+		    GrabTournamentTrophyPS,
+		    TrophyTournament_Match_Final,
+		    TrophyTournament_Match
 	    }
 
 	    public enum Wheel
@@ -450,6 +454,9 @@ namespace utils
 		    CoinsPSSmall,
 		    CoinsPSMedium,
 		    CoinsPSLarge,
+		    WofCoin01,
+		    WofCoin02,
+		    WofCoin03
 	    }
     }
 }

@@ -3,13 +3,13 @@ using System.Collections;
 using Match3Engine.Data;
 using Match3Engine.Models;
 using UnityEngine;
-using view.gameengine;
-using view.gameflow;
+// using view.gameengine;
+// using view.gameflow;
 using view.gameStandards;
 using controls;
 using utils;
 using services;
-using view.gameboard;
+// using view.gameboard;
 using ui.screens;
 
 namespace view

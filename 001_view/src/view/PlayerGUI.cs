@@ -8,13 +8,13 @@ using Match3Engine.Data;
 using services;
 using controls;
 using utils;
-using popups;
+// using popups;
 using ui.profile;
 using view.player;
 using view.effects;
 using network;
 using System.Collections.Generic;
-using model;
+// using model;
 
 namespace view
 {

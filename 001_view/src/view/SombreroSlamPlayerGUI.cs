@@ -35,7 +35,7 @@ namespace view
             inUseForCurrentFiestaAnimation = new List<SlotColor>();
         }
 
-        public override void Init(PlayerClientControl control)
+        public override void Init(controls.PlayerClientControl control)
         {
             base.Init(control);
             board = (SombreroSlamBoard)Control.Logic.Board;

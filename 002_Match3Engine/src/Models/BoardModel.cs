@@ -477,9 +477,9 @@ namespace Match3Engine.Models
         {
             List<SlotMove> slotMoves = new List<SlotMove>();
 
-            int rowStep = (Gravity == Gravity.Top ? Rows - 1 : 0);
-            int rowDir = Gravity == Gravity.Top ? -1 : 1;
-            int rowEnd = (Gravity == Gravity.Top ? 0 : Rows - 1);
+            int rowStep = (Gravity == Gravity.Up ? Rows - 1 : 0);
+            int rowDir = Gravity == Gravity.Up ? -1 : 1;
+            int rowEnd = (Gravity == Gravity.Up ? 0 : Rows - 1);
 
             for (int x = 0; x < Columns; x++)
             {

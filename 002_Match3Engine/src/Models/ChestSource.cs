@@ -10,6 +10,10 @@ namespace Match3Engine.Models
   MasterLeague,
 		Team,
 		Tournament,
-  Refill
+  Refill,
+  RealAdWatch,
+  PaidAdWatch,
+  V3VideoAdReward,
+  V3DailyBonusVideoReward
  }
 }

@@ -11,7 +11,7 @@ namespace Match3Engine.Models
         public Point position;
         public ConvertType type;
 
-        public ConvertSlotModel(SlotModel target, Point position, ConvertType type)
+        public ConvertSlotModel(SlotModel target, Point position, ConvertType type = ConvertType.Both)
         {
             this.target = target;
             this.position = position;
@@ -30,7 +30,7 @@ namespace Match3Engine.Models
         public BoardAbility boardAbility;
         public Action doneCallback;
 
-        public ConversionModel(List<ConvertSlotModel> conversions, ConversionOrigin origin, SpecialAbilityType abilityType, Action doneCallback = null, SpecialAbility ability = null) 
+        public ConversionModel(List<ConvertSlotModel> conversions, ConversionOrigin origin, SpecialAbilityType abilityType = SpecialAbilityType.None, Action doneCallback = null, SpecialAbility ability = null) 
         {
             this.conversions = conversions;
             this.origin = origin;

@@ -3,6 +3,8 @@ namespace Match3Engine.Models
     public enum CupSource
     {
         Tournament,
-        MastersLeague
+        MastersLeague,
+        SpecialEvent,
+        Core
     }
 }

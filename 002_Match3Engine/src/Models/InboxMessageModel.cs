@@ -1,4 +1,3 @@
-using Match3Engine.Utils.MiniJSON;
 using Match3Engine.Data;
 
 namespace Match3Engine.Models

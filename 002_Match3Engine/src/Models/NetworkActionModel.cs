@@ -1,5 +1,4 @@
 using Match3Engine.Data;
-using Match3Engine.Utils.MiniJSON;
 using System;
 using System.Collections.Generic;
 

@@ -11,5 +11,12 @@ namespace Match3Engine.Models
         Silver,
         Gold,
         Diamond,
+        Platinum,
+        BLUE,
+        GREEN,
+        ORANGE,
+        RED,
+        Epic,
+        Hosting
     }
 }

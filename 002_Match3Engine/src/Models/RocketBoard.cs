@@ -101,7 +101,7 @@ namespace Match3Engine.Models
             return avaiablePositions;
         }
 
-        public override List<Point> GetAreaOfBoardSpecialEffet(RandomWrapper random, Point position, List<Point> positionsToDestroy)
+        public override List<Point> GetAreaOfBoardSpecialEffect(GameLogic logic, Point position, List<Point> positionsToDestroy)
         {
             Point direction = new Point(0, -1);
 

@@ -47,6 +47,13 @@ namespace Match3Engine.Models
     [Serializable]
     public class SpecialAbilityModel
     {
+        public static class Rarity
+        {
+            public const int Rare = 1;
+            public const int Epic = 2;
+            public const int Legendary = 3;
+        }
+
         public string type;
         public string name;
         public int cost;

@@ -10,6 +10,9 @@ namespace Match3Engine.Models
         Chest,
         OnFireGames,
         OnFireTime,
-        Spins
+        Spins,
+        SpecialAbility,
+        SkinParts,
+        TournamentTicket
     }
 }

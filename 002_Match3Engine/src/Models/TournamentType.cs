@@ -7,6 +7,7 @@ namespace Match3Engine.Models
         Silver,
         Gold,
         Weekend,
-        Diamond
+        Diamond,
+        Epic
     }
 }

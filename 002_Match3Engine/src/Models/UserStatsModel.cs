@@ -18,5 +18,6 @@ namespace Match3Engine.Models
         public int? outOfBoosters;
         public int dailyBoosterSkipCount;
         public int starPrizesClaimed;
+        public int? spins;
     }
 }

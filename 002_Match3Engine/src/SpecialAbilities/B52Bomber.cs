@@ -4,7 +4,6 @@ using Match3Engine.Data;
 using Match3Engine.Models;
 using Match3Engine.Responses;
 using Match3Engine.Utils;
-using UnityEngine;
 
 
 namespace Match3Engine.SpecialAbilities

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Match3Engine.Data;
-using Match3Engine.Extensions;
 
 namespace Match3Engine.SpecialAbilities
 {

@@ -16,20 +16,20 @@ namespace Match3Engine.SpecialAbilities
 			get
 			{
 				return new List<List<SlotColor>>{
-					new List<SlotColor>{ SlotColor.PURPLE, SlotColor.GREEN, SlotColor.ORANGE, SlotColor.RED },
-					new List<SlotColor>{ SlotColor.PURPLE, SlotColor.ORANGE, SlotColor.GREEN, SlotColor.RED },
-					new List<SlotColor>{ SlotColor.PURPLE, SlotColor.RED, SlotColor.ORANGE, SlotColor.GREEN },
-					new List<SlotColor>{ SlotColor.PURPLE, SlotColor.ORANGE, SlotColor.RED, SlotColor.GREEN },
-					new List<SlotColor>{ SlotColor.GREEN, SlotColor.ORANGE, SlotColor.RED, SlotColor.PURPLE },
-					new List<SlotColor>{ SlotColor.GREEN, SlotColor.PURPLE, SlotColor.ORANGE, SlotColor.RED },
-					new List<SlotColor>{ SlotColor.GREEN, SlotColor.RED, SlotColor.PURPLE, SlotColor.ORANGE },
-					new List<SlotColor>{ SlotColor.GREEN, SlotColor.ORANGE, SlotColor.PURPLE, SlotColor.RED },
-					new List<SlotColor>{ SlotColor.RED, SlotColor.PURPLE, SlotColor.ORANGE, SlotColor.GREEN },
-					new List<SlotColor>{ SlotColor.RED, SlotColor.ORANGE, SlotColor.PURPLE, SlotColor.GREEN },
-					new List<SlotColor>{ SlotColor.RED, SlotColor.GREEN, SlotColor.ORANGE, SlotColor.PURPLE },
-					new List<SlotColor>{ SlotColor.RED, SlotColor.PURPLE, SlotColor.GREEN, SlotColor.ORANGE },
-					new List<SlotColor>{ SlotColor.ORANGE, SlotColor.PURPLE, SlotColor.GREEN, SlotColor.RED },
-					new List<SlotColor>{ SlotColor.ORANGE, SlotColor.RED, SlotColor.GREEN, SlotColor.PURPLE }
+					new List<SlotColor>{ SlotColor.Purple, SlotColor.Green, SlotColor.Orange, SlotColor.Red },
+					new List<SlotColor>{ SlotColor.Purple, SlotColor.Orange, SlotColor.Green, SlotColor.Red },
+					new List<SlotColor>{ SlotColor.Purple, SlotColor.Red, SlotColor.Orange, SlotColor.Green },
+					new List<SlotColor>{ SlotColor.Purple, SlotColor.Orange, SlotColor.Red, SlotColor.Green },
+					new List<SlotColor>{ SlotColor.Green, SlotColor.Orange, SlotColor.Red, SlotColor.Purple },
+					new List<SlotColor>{ SlotColor.Green, SlotColor.Purple, SlotColor.Orange, SlotColor.Red },
+					new List<SlotColor>{ SlotColor.Green, SlotColor.Red, SlotColor.Purple, SlotColor.Orange },
+					new List<SlotColor>{ SlotColor.Green, SlotColor.Orange, SlotColor.Purple, SlotColor.Red },
+					new List<SlotColor>{ SlotColor.Red, SlotColor.Purple, SlotColor.Orange, SlotColor.Green },
+					new List<SlotColor>{ SlotColor.Red, SlotColor.Orange, SlotColor.Purple, SlotColor.Green },
+					new List<SlotColor>{ SlotColor.Red, SlotColor.Green, SlotColor.Orange, SlotColor.Purple },
+					new List<SlotColor>{ SlotColor.Red, SlotColor.Purple, SlotColor.Green, SlotColor.Orange },
+					new List<SlotColor>{ SlotColor.Orange, SlotColor.Purple, SlotColor.Green, SlotColor.Red },
+					new List<SlotColor>{ SlotColor.Orange, SlotColor.Red, SlotColor.Green, SlotColor.Purple }
 				};
 			}
 		}
@@ -39,20 +39,20 @@ namespace Match3Engine.SpecialAbilities
 			get
 			{
 				return new List<List<SlotColor>>{
-					new List<SlotColor>{ SlotColor.PURPLE, SlotColor.GREEN, SlotColor.ORANGE },
-					new List<SlotColor>{ SlotColor.PURPLE, SlotColor.ORANGE, SlotColor.GREEN },
-					new List<SlotColor>{ SlotColor.PURPLE, SlotColor.RED, SlotColor.ORANGE },
-					new List<SlotColor>{ SlotColor.PURPLE, SlotColor.ORANGE, SlotColor.RED },
-					new List<SlotColor>{ SlotColor.GREEN, SlotColor.ORANGE, SlotColor.RED },
-					new List<SlotColor>{ SlotColor.GREEN, SlotColor.PURPLE, SlotColor.ORANGE },
-					new List<SlotColor>{ SlotColor.GREEN, SlotColor.RED, SlotColor.PURPLE },
-					new List<SlotColor>{ SlotColor.GREEN, SlotColor.ORANGE, SlotColor.PURPLE },
-					new List<SlotColor>{ SlotColor.RED, SlotColor.PURPLE, SlotColor.ORANGE },
-					new List<SlotColor>{ SlotColor.RED, SlotColor.ORANGE, SlotColor.PURPLE },
-					new List<SlotColor>{ SlotColor.RED, SlotColor.GREEN, SlotColor.ORANGE },
-					new List<SlotColor>{ SlotColor.RED, SlotColor.PURPLE, SlotColor.GREEN },
-					new List<SlotColor>{ SlotColor.ORANGE, SlotColor.PURPLE, SlotColor.GREEN },
-					new List<SlotColor>{ SlotColor.ORANGE, SlotColor.RED, SlotColor.GREEN }
+					new List<SlotColor>{ SlotColor.Purple, SlotColor.Green, SlotColor.Orange },
+					new List<SlotColor>{ SlotColor.Purple, SlotColor.Orange, SlotColor.Green },
+					new List<SlotColor>{ SlotColor.Purple, SlotColor.Red, SlotColor.Orange },
+					new List<SlotColor>{ SlotColor.Purple, SlotColor.Orange, SlotColor.Red },
+					new List<SlotColor>{ SlotColor.Green, SlotColor.Orange, SlotColor.Red },
+					new List<SlotColor>{ SlotColor.Green, SlotColor.Purple, SlotColor.Orange },
+					new List<SlotColor>{ SlotColor.Green, SlotColor.Red, SlotColor.Purple },
+					new List<SlotColor>{ SlotColor.Green, SlotColor.Orange, SlotColor.Purple },
+					new List<SlotColor>{ SlotColor.Red, SlotColor.Purple, SlotColor.Orange },
+					new List<SlotColor>{ SlotColor.Red, SlotColor.Orange, SlotColor.Purple },
+					new List<SlotColor>{ SlotColor.Red, SlotColor.Green, SlotColor.Orange },
+					new List<SlotColor>{ SlotColor.Red, SlotColor.Purple, SlotColor.Green },
+					new List<SlotColor>{ SlotColor.Orange, SlotColor.Purple, SlotColor.Green },
+					new List<SlotColor>{ SlotColor.Orange, SlotColor.Red, SlotColor.Green }
 				};
 			}
 		}
@@ -72,7 +72,7 @@ namespace Match3Engine.SpecialAbilities
 		private int scoreDistanceIncrease;
 		private int scoreDistanceIncreaseAttempts;
 
-		public DoctorColor(PlayerControl player) : base(player, PowerUpType.Bomb) {
+		public DoctorColor(PlayerControl player) : base(player) {
 			maxScore = 99;
 			minScore = 15;
 			pickBehavior = "random";

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Match3Engine.Data;
-using Match3Engine.Extensions;
 
 namespace Match3Engine.SpecialAbilities
 {

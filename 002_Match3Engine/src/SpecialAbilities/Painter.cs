@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Match3Engine.Data;
-using Match3Engine.Extensions;
 using Match3Engine.Models;
 using Match3Engine.Utils;
 
@@ -27,10 +26,10 @@ namespace Match3Engine.SpecialAbilities
 
             var possibleBonusColors = new List<SlotColor>
             {
-                SlotColor.TDBlue,
-                SlotColor.TDRed,
-                SlotColor.TDYellow,
-                SlotColor.TDGreen
+                SlotColor.Blue,
+                SlotColor.Red,
+                SlotColor.Yellow,
+                SlotColor.Green
             };
             var paintColor = SlotColor.Green;
             var maxCount = 0;

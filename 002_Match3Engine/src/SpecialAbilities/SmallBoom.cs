@@ -1,5 +1,4 @@
 using Match3Engine.Data;
-using Match3Engine.Extensions;
 
 namespace Match3Engine.SpecialAbilities
 {

@@ -28,6 +28,7 @@ namespace services.flow
         public Action<AppPlace, AppPlace> PlaceChanged;
         public TopUIBar topBar;
         public NavigationUIBar navigationBar;
+        public BottomBar bottomBar;
         public ScrollRect panelsScrollRect;
         public static AppPlace NextSection = AppPlace.Undefined;
         public static AppPlace NextPopup = AppPlace.Undefined;

@@ -120,7 +120,7 @@ namespace services.flow
             {
                 HandleRoomReadyByRematch(gameData);
             }
-            else if (flow.CurrentPlace == AppPlace.Events && PhotonNetworkManager.Instance.TournamentClientStatus == TournamentClientStatus.Joining)
+            else if (flow.CurrentPlace == AppPlace.Events && PhotonNetworkManager.Instance.TournamentClientStatus == TournamentClientStatus.WaitingToJoin)
             {
                 HandleRoomReadyByTournament(gameData);
             }
@@ -204,7 +204,7 @@ namespace services.flow
 
                 switch (challenge.state)
                 {
-                    case ChallengeState.Received:
+                    case ChallengeState.Challenged:
                         flow.ShowChallengePopup(challenge);
                         break;
                     case ChallengeState.Rejected:
@@ -362,9 +362,9 @@ namespace services.flow
 
         public void CheckMusicChanges(AppPlace newPlace, AppPlace oldPlace)
         {
-            if (!newPlace.IsInGame() && newPlace.IsSection() && audio.SoundsManager.GetMusicPlaying() != audio.Music.MUSIC_MAIN_MENU)
+            if (!newPlace.IsInGame() && newPlace.IsSection() && SoundsManager.GetMusicPlaying() != audio.Music.MUSIC_MAIN_MENU)
             {
-                audio.SoundsManager.PlayMusic(audio.Music.MUSIC_MAIN_MENU, 0.0f, 0.5f);
+                SoundsManager.PlayMusic(audio.Music.MUSIC_MAIN_MENU, 0.0f, 0.5f);
             }
         }
 

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using ui.screens;
 using Match3Engine;
 using Match3Engine.Data;
-using ui.effects.shader;
 using view.effects;
 using controls;
 using network;

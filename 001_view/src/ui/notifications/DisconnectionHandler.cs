@@ -455,7 +455,7 @@ namespace ui.notifications
 				}
 				else if (AppManager.Flow.CurrentPlace == AppPlace.Home)
 				{
-					rejoinSettings.rejoinType = RejoinType.HardResync;
+					rejoinSettings.rejoinType = RejoinType.HardSync;
                     rejoinSettings.timestamp = Time.realtimeSinceStartup;
 				}
 
@@ -469,7 +469,7 @@ namespace ui.notifications
 
 				if (forceHardResync)
 				{
-					rejoinSettings.rejoinType = RejoinType.HardResync;
+					rejoinSettings.rejoinType = RejoinType.HardSync;
                     rejoinSettings.timestamp = Time.realtimeSinceStartup;
 					forceHardResync = false;
 				}

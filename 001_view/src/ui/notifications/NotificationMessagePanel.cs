@@ -90,16 +90,16 @@ namespace ui.notifications
                         messageText = MESSAGE_CHALLENGED_RECEIVED;
                         break;
                    
-                    case ChallengeState.ACCEPTED:
+                    case ChallengeState.Accepted:
                         messageText = MESSAGE_ACCEPTED_YOUR_CHALLENGE; 
                         break;
                     
-                    case ChallengeState.REJECTED:
-                        if(challengeDetails.rejectionReason == ChallengeRejectionReason.DECLINED)
+                    case ChallengeState.Rejected:
+                        if(challengeDetails.rejectionReason == ChallengeRejectionReason.Declined)
                         {
                             messageText = MESSAGE_REJECT_DECLINE;
                         }
-                        else if(challengeDetails.rejectionReason == ChallengeRejectionReason.NOT_AVAILABLE)
+                        else if(challengeDetails.rejectionReason == ChallengeRejectionReason.NotAvailable)
                         {
                             messageText = MESSAGE_REJECT_NOT_AVAILABLE;
                         }

@@ -3,7 +3,6 @@ namespace ui.screens
 	using controls;
 	using DG.Tweening;
 	using Match3Engine.Data;
-	using system;
 	using services;
 	using System;
 	using TMPro;

@@ -1,6 +1,5 @@
 namespace ui.screens
 {
-	using common.dialog;
 	using controls;
 	using Match3Engine;
 	using Match3Engine.Data;
@@ -8,7 +7,6 @@ namespace ui.screens
 	using network;
 	using ui.notifications;
 	using ui.profile;
-	using system;
 	using services;
 	using view.store;
 	using UnityEngine;

@@ -232,7 +232,7 @@ namespace ui.screens
         {
             Init(false, controls.Configurations.general.trophiesForArena.FirstOrDefault(i => i.arenaId == "academy-room"),
                 MatchType.Training, null);
-            ArenaSettingsOverrides currentArenaOverrides = Configurations.GetCurrentArenaMatchRulesOverride();
+            Match3Engine.Match3Engine.Data.ArenaSettingsOverrides currentArenaOverrides = Configurations.GetCurrentArenaMatchRulesOverride();
 
             if (currentArenaOverrides == null)
             {

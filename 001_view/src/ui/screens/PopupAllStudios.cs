@@ -188,7 +188,7 @@ namespace ui.screens
                         if (!unlockedTools.Contains(ability))
                         {
                             unlockedTools.Add(ability);
-                            var toolItem = ability == BoardAbilityType.Shuffle ? shuffleUnlock : hammerUnlock;
+                            var toolItem = ability == BoardAbilityType.Shuffler ? shuffleUnlock : hammerUnlock;
                             Debug.Log("unlcok " + ability + ", " + arenaId);
                             toolItem.SetParent(item);
                             toolItem.SetAsFirstSibling();

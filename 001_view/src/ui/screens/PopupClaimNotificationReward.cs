@@ -54,12 +54,12 @@ namespace ui.screens
 				coinsIndicator.gameObject.SetActive(true);
 				coinsIndicator.GetComponentInChildren<TMPro.TMP_Text>().text = string.Format("<sprite name=coins> {0}", message.amount);
 			}
-			else if (message.prizeType == PrizeType.Spins)
+			else if (message.prizeType == PrizeType.Spin)
 			{
 				spinsIndicator.gameObject.SetActive(true);
 				spinsIndicator.GetComponentInChildren<TMPro.TMP_Text>().text = message.amount.ToString();
 			}
-			else if (message.prizeType == PrizeType.OnFire)
+			else if (message.prizeType == PrizeType.OnFireTime)
 			{
 				onFireIndicator.gameObject.SetActive(true);
 

@@ -13,7 +13,6 @@ using network;
 
 using Newtonsoft.Json.Linq;
 
-using pools;
 
 using services;
 

@@ -104,7 +104,7 @@ namespace ui.screens
 
             ButtonTeams.onClick.AddListener(() =>
             {
-                OnTabClicked(WeeklyLeaderboardTab.Team);
+                OnTabClicked(WeeklyLeaderboardTab.Teams);
             });
 
             ButtonFriends.onClick.AddListener(() =>
@@ -130,7 +130,7 @@ namespace ui.screens
                 UpdateUsersList();
                 UpdateActiveButtons();
 
-                content.Find("Background/Title/TitleText").GetComponent<TMP_Text>().text = tabType == WeeklyLeaderboardTab.Team ? "Top Teams" : "Top Players";
+                content.Find("Background/Title/TitleText").GetComponent<TMP_Text>().text = tabType == WeeklyLeaderboardTab.Teams ? "Top Teams" : "Top Players";
             }
         }
 
@@ -213,8 +213,8 @@ namespace ui.screens
                         leaderboardEntriesList.prefabType = PrefabTypes.UI.LeaderBoardUserItem;
                         MetaGameServerManager.Instance.GetLeaderboardData(WeeklyLeaderboardTab.Friends, lastResponseTime,  OnLeaderboardDataReceived);
                         break;
-                    case WeeklyLeaderboardTab.Team:
-                        MetaGameServerManager.Instance.GetLeaderboardData(WeeklyLeaderboardTab.Team, lastResponseTime, OnLeaderboardDataReceived);
+                    case WeeklyLeaderboardTab.Teams:
+                        MetaGameServerManager.Instance.GetLeaderboardData(WeeklyLeaderboardTab.Teams, lastResponseTime, OnLeaderboardDataReceived);
                         break;
                 }
             }
@@ -284,7 +284,7 @@ namespace ui.screens
                     }
                 }
 
-                if (currentTab == WeeklyLeaderboardTab.Team)
+                if (currentTab == WeeklyLeaderboardTab.Teams)
                 {
                     entriesCache[currentTab] =
                         response.responseData["leaderboardData"].ToObject<List<TeamModel>>();
@@ -305,7 +305,7 @@ namespace ui.screens
             typeToButtonDictionary = new Dictionary<WeeklyLeaderboardTab, Button>();
             typeToButtonDictionary.Add(WeeklyLeaderboardTab.Local, ButtonCountry);
             typeToButtonDictionary.Add(WeeklyLeaderboardTab.Global, ButtonGlobal);
-            typeToButtonDictionary.Add(WeeklyLeaderboardTab.Team, ButtonTeams);
+            typeToButtonDictionary.Add(WeeklyLeaderboardTab.Teams, ButtonTeams);
             typeToButtonDictionary.Add(WeeklyLeaderboardTab.Friends, ButtonFriends);
         }
     }

@@ -9,12 +9,10 @@ using Match3Engine.Models;
 using Match3Engine.Data;
 using network;
 using services;
-using services.analytics;
 using ui;
 using ui.notifications;
 using UnityEngine.UI;
 using utils;
-using view.currency;
 using view.chests;
 using UnityEngine.Assertions;
 using System.Linq;
@@ -29,7 +27,7 @@ namespace ui.screens
         SpecialOfferData offerData;
         public SpecialOfferCustomTemplate specialOfferItem;
 
-        private Product product;
+        private UnityEngine.Purchasing.Product product;
 
         private static Dictionary<string, GameObject> templatesFromBundles = new Dictionary<string, GameObject>();
         private GameObject templateResource;

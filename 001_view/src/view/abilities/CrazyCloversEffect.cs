@@ -4,7 +4,7 @@ using DG.Tweening;
 using System.Collections.Generic;
 using view.effects;
 using utils;
-using view.abilities.rainbowEffect;
+// using view.abilities.rainbowEffect;
 
 namespace view.abilities
 {

@@ -3,10 +3,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using DG.Tweening;
 using System.Linq;
-using view.abilities.rainbowEffect;
+// using view.abilities.rainbowEffect;
 using view.effects;
 using utils;
-using view.quickEffects;
+// using view.quickEffects;
 
 namespace view.abilities
 {

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening.Plugins.Options;
 using DG.Tweening;
-using log;
+// using log;
 using Match3Engine.Data;
-using model.abilities;
+// using model.abilities;
 using UnityEngine;
 using services;
 using UnityEngine.Assertions;
-using Util;
-using view.utils;
+// using Util;
+// using view.utils;
 using utils;
 
 namespace view.abilities

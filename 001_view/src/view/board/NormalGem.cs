@@ -2,10 +2,10 @@ using Match3Engine.Data;
 using UnityEngine;
 using DG.Tweening;
 using services;
-using services.Sound;
+// using services.Sound;
 using utils;
 using models;
-using core.models.vo;
+// using core.models.vo;
 
 namespace view.board
 {

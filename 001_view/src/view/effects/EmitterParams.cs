@@ -18,6 +18,8 @@ namespace view.effects {
     public float maxDuration = .9f;
     public float minStartSize = 1;
     public float maxStartSize = 1;
+    public float minMidSize = 1;
+    public float maxMidSize = 1;
     public float maxHoverDelay = .1f;
     public float minEndSize = 1;
     public float maxEndSize = 1;

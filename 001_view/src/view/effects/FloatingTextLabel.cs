@@ -8,10 +8,10 @@ using UnityEngine.UI;
 using utils;
 using services;
 using TMPro;
-using core.models.vo;
-using core.signal;
-using game.models;
-using signals;
+// using core.models.vo;
+// using core.signal;
+// using game.models;
+// using signals;
 
 namespace view.effects
 {

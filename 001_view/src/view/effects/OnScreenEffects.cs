@@ -11,7 +11,7 @@ using System.Linq;
 
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
-using GameBuilder = ui.GameBuilder;
+using GameBuilder = view.GameBuilder;
 
 
 namespace view.effects

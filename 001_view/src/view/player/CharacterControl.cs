@@ -1,4 +1,4 @@
-using utils.PrefabTypes;
+using static utils.PrefabTypes;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Match3Engine.Models;

@@ -4,7 +4,6 @@ using DG.Tweening;
 using Match3Engine;
 using Match3Engine.Models;
 using TMPro;
-using UI.UILibrary.uis;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityToolbag;

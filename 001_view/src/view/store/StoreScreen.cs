@@ -6,14 +6,12 @@ using Match3Engine.Data;
 using Match3Engine.Models;
 using services;
 using TMPro;
-using UI.UILibrary.uis;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using utils.facebook;
 using view.chests;
-using view.icons;
 using VoxelBusters.EssentialKit;
 
 namespace view.store

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using dataObjects;
 using DG.Tweening;
 using Match3Engine.Data;
 using network;

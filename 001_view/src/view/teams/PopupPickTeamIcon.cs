@@ -2,7 +2,6 @@ using ui.screens;
 using UnityEngine;
 using utils;
 using services;
-using ui.widgets;
 using System;
 using System.Collections.Generic;
 using System.Linq;

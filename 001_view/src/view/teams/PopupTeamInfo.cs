@@ -1,4 +1,3 @@
-using controls.configs;
 using network;
 using services;
 using ui.screens;

@@ -1,10 +1,5 @@
 using services;
-using Shared;
-using system;
-using ui.controls;
 using ui.notifications;
-using ui.teams;
-using ui.teams.states;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -154,7 +154,7 @@ namespace view.tournaments
 
         private void OnCountdownUpdate(int timeLeft, string text)
         {
-            countdownText.text = $"Opens in {Helpers.SecondsToTimerString4(timeLeft)}";
+            countdownText.text = $"Opens in {utils.Helpers.SecondsToTimerString4(timeLeft)}";
         }
 
         private void OnCountdownComplete()

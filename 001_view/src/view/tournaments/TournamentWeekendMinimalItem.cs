@@ -69,7 +69,7 @@ namespace view.tournaments
 
         private void OnGetInfoClicked()
         {
-            AppManager.Flow.GoToPopup(AppPlace.PopupWeekendTournamentInfo);
+            AppManager.Flow.GoToPopup(services.AppPlace.PopupWeekendTournamentInfo);
         }
     }
 }

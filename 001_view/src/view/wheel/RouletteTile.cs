@@ -43,8 +43,8 @@ namespace view.wheel
 
         public void Init(WheelDataModel basePrize, int prize)
         {
-            gemIcon.SetActive(basePrize.prizeType == CurrencyType.GEM);
-            coinIcon.SetActive(basePrize.prizeType == CurrencyType.COIN);
+            gemIcon.SetActive(basePrize.prizeType == CurrencyType.Gems);
+            coinIcon.SetActive(basePrize.prizeType == CurrencyType.Coins);
 
             prizeText.text = Helpers.ShortenNumberToString(prize, 10000, false);
             Debug.LogFormat("RouletTile Pos {0} with text: {1}..... {2}", Position, prizeText.text, gameObject.activeInHierarchy);

@@ -18,9 +18,10 @@ namespace view.wheel
         {
             foreach (var tile in engine.Tiles)
             {
-                WheelDataModel basePrize = Configurations.general.wheelPrizes[tile.Position];
+                WheelSlotModel slot = Configurations.general.wheelPrizes[tile.Position];
+                WheelDataModel basePrize = new WheelDataModel { index = slot.index, prize = slot.prizeData.coinAmount, prizeType = CurrencyType.Coins };
                 int            prize     = basePrize.prize;
-                if (basePrize.prizeType == CurrencyType.COIN)
+                if (basePrize.prizeType == CurrencyType.Coins)
                 {
                     prize = Mathf.RoundToInt(prize * multiplier);
                 }

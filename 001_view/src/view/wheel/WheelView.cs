@@ -248,7 +248,7 @@ namespace view.wheel
 			// Killswitch: prevent empty response from server blocking the game
 			Tween killSwitch = DOVirtual.DelayedCall(7.0f, () => OnSpinFailed("Timeout")).SetTarget(transform);
 
-			network.MetaGameServerManager.Instance.SpinWheel(spinsCount, (response) =>
+			network.MetaGameServerManager.Instance.SpinWheel((response) =>
 			{
 				killSwitch.Kill();
 
@@ -285,7 +285,7 @@ namespace view.wheel
 		{
 			Debug.Log("OnSpinComplete");
 			lights.PlayOff();
-			lights.Loops();
+			lights.Loops(true);
 			foreach (var tile in engine.Tiles)
 			{
 				if (tile != targetTile) 

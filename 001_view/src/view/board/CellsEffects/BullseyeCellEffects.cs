@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine;
 using utils;
 using view.effects;
-using Logic = controls.GameClientSide.CurrentGame.Logic;
+using static controls.GameClientSide;
 
 namespace view.board.CellsEffects
 {
@@ -126,7 +126,7 @@ namespace view.board.CellsEffects
 
         private int BoardSpecialScore(int x, int y)
         {
-            return ((BullseyeBoard) Logic.Board).BoardSpecialScore(new Point(x, y));
+            return ((BullseyeBoard) CurrentGame.Logic.Board).BoardSpecialScore(new Point(x, y));
         }
     }
 }

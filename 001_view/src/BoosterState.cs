@@ -1,0 +1,10 @@
+public enum BoosterState
+{
+    Locked,
+    BeforeBoosterReveal,
+    EnergyBar,
+    ActivateButtonEnabled,
+    ActivateButtonPressed,
+    ActivateButtonDisabled,
+    ActivateButtonDisabledCooldown
+}

@@ -1,0 +1,7 @@
+public enum CreateSpecialVariant
+{
+    Normal,
+    Onboarding,
+    Long,
+    Short
+}

@@ -1,0 +1,5 @@
+public enum DailyOutfitItemState
+{
+    Filling,
+    Full
+}

@@ -1,0 +1,10 @@
+public enum ExtraMoveVariant
+{
+    Normal,
+    First,
+    Onboarding,
+    Long,
+    Medium,
+    Short,
+    Tiny
+}

@@ -1,0 +1,28 @@
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// Text label of the menus (sets the text of the TextMeshPro component on the same object)
+/// </summary>
+public class MMText : MonoBehaviour
+{
+    private TextMeshProUGUI label;
+
+    public string text
+    {
+        get { return Label.text; }
+        set { Label.text = value; }
+    }
+
+    private TextMeshProUGUI Label
+    {
+        get
+        {
+            if (label == null)
+            {
+                label = GetComponent<TextMeshProUGUI>();
+            }
+            return label;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+public enum SlotEffects
+{
+    ColorGlow,
+    WhiteGlow,
+    MagicHatSpecial,
+    AutoMatcherCombo,
+    ExtraMove,
+    JeevesBot
+}

@@ -1,0 +1,12 @@
+public enum TournamentPlayerState
+{
+    None,
+    Unknown,
+    Waiting,
+    Playing,
+    Connected,
+    WaitingAfterDisconnection,
+    Disconnected,
+    Winner,
+    Loser
+}

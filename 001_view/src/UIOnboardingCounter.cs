@@ -1,0 +1,10 @@
+public enum UIOnboardingCounter
+{
+    ComboCreated,
+    BlueComboCreated,
+    RedComboCreated,
+    SpecialCreatedRow,
+    SpecialCreatedColumn,
+    SpecialCreatedBomb,
+    SpecialCreatedFireworks
+}

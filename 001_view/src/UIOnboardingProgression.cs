@@ -1,0 +1,8 @@
+public enum UIOnboardingProgression
+{
+    FirstGame,
+    NoBooster,
+    FirstBooster,
+    EarlyBoosters,
+    Done
+}

@@ -1,0 +1,9 @@
+public enum WheelState
+{
+    Idle,
+    Spinning,
+    OutOfSpins,
+    Purchasing,
+    Error,
+    PurchaseCooldown
+}

@@ -1,0 +1,9 @@
+namespace network
+{
+    /// <summary>Whether the game server connection is up, as the client last saw it.</summary>
+    public enum ConnectivityStatus
+    {
+        Connected,
+        Disconnected,
+    }
+}

@@ -1,0 +1,8 @@
+namespace ui
+{
+    public enum OnFireState
+    {
+        Inactive,
+        Active
+    }
+}

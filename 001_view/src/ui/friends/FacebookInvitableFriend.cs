@@ -1,0 +1,8 @@
+namespace ui.friends
+{
+    public class FacebookInvitableFriend
+    {
+        public string Name;
+        public string PicUrl;
+    }
+}

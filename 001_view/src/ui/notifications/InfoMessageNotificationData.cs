@@ -1,0 +1,8 @@
+namespace ui.notifications
+{
+    public class InfoMessageNotificationData
+    {
+        public string messageTitle;
+        public string messageText;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Match3Engine.Data
+{
+	public enum SlotConversionAnimationType
+	{
+		None,
+		Spin,
+		Flip,
+		Scale
+	}
+}

@@ -1,0 +1,6 @@
+namespace Match3Engine
+{
+	public static class Logger
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Match3Engine.Models
+{
+	[Serializable]
+	public class BonusMissionConfig
+	{
+	}
+}

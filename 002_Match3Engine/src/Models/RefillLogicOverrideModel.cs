@@ -1,0 +1,11 @@
+using System;
+
+namespace Match3Engine.Models
+{
+	[Serializable]
+	public class RefillLogicOverrideModel
+	{
+		public int preventMatchChance;
+		public int preventComboChance;
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Match3Engine.Responses
+{
+    public struct AbilityActivateResponse
+    {
+        public PlayerControl player;
+        public Ability ability;
+        public Action onDoneCallback;
+    }
+}

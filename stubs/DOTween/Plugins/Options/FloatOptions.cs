@@ -1,0 +1,7 @@
+// Stand-in for DOTween's DG.Tweening.Plugins.Options.FloatOptions: names the kind of value a TweenerCore animates.
+namespace DG.Tweening.Plugins.Options
+{
+	public struct FloatOptions
+	{
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the namespace UnityToolbag (UnityToolbag library): the client only names it in a `using` line and uses no member,
+// so it holds one placeholder type (a namespace from a referenced assembly needs a type to be importable).
+namespace UnityToolbag
+{
+	public static class Placeholder
+	{
+	}
+}

@@ -1,0 +1,21 @@
+// Stand-in for UnityEngine.Purchasing.ProductMetadata (Unity IAP): a product's price and texts as the store gives them.
+namespace UnityEngine.Purchasing
+{
+	public class ProductMetadata
+	{
+		public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+		{
+			localizedPriceString = priceString;
+			localizedTitle = title;
+			localizedDescription = description;
+			isoCurrencyCode = currencyCode;
+			this.localizedPrice = localizedPrice;
+		}
+
+		public string localizedPriceString { get; private set; }
+		public string localizedTitle { get; private set; }
+		public string localizedDescription { get; private set; }
+		public string isoCurrencyCode { get; private set; }
+		public decimal localizedPrice { get; private set; }
+	}
+}

@@ -1,0 +1,62 @@
+// Stand-in for UnityEngine.Camera: a view onto the world; Camera.main is the active camera tagged MainCamera
+// (a blank one is made when the scene would hold it). Screen/world mapping is orthographic around the camera.
+using System.Linq;
+
+namespace UnityEngine
+{
+	public sealed class Camera : Behaviour
+	{
+		public RenderTexture targetTexture { get; set; }
+		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+		public float fieldOfView { get; set; } = 60f;
+		public bool orthographic { get; set; } = true;
+		public float orthographicSize { get; set; } = 5f;
+		public float nearClipPlane { get; set; } = 0.3f;
+		public float farClipPlane { get; set; } = 1000f;
+		public float depth { get; set; }
+		public int cullingMask { get; set; } = -1;
+		public Color backgroundColor { get; set; } = Color.black;
+		public CameraClearFlags clearFlags { get; set; }
+		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
+		public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
+		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
+
+		public static Camera main
+		{
+			get
+			{
+				GameObject go = PlayerLoop.SceneObjects().FirstOrDefault(g => g.tag == "MainCamera" && g.activeInHierarchy && g.components.Any(c => c is Camera cam && cam.enabled));
+				if (go != null)
+					return go.GetComponent<Camera>();
+				GameObject created = PlayerLoop.Placeholder("Main Camera");
+				created.tag = "MainCamera";
+				created.transform.position = new Vector3(0f, 0f, -10f);
+				return created.AddComponent<Camera>();
+			}
+		}
+		public static Camera current { get { return main; } }
+		public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>(); } }
+
+		public void Render() { }
+
+		float UnitsPerPixel { get { return orthographicSize * 2f / pixelHeight; } }
+		public Vector3 WorldToScreenPoint(Vector3 p)
+		{
+			Vector3 d = p - transform.position;
+			return new Vector3(d.x / UnitsPerPixel + pixelWidth / 2f, d.y / UnitsPerPixel + pixelHeight / 2f, d.z);
+		}
+		public Vector3 ScreenToWorldPoint(Vector3 p)
+		{
+			Vector3 c = transform.position;
+			return new Vector3(c.x + (p.x - pixelWidth / 2f) * UnitsPerPixel, c.y + (p.y - pixelHeight / 2f) * UnitsPerPixel, c.z + p.z);
+		}
+		public Vector3 WorldToViewportPoint(Vector3 p)
+		{
+			Vector3 s = WorldToScreenPoint(p);
+			return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
+		}
+		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z)); }
+		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z); }
+		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.DisallowMultipleComponent: one such component per object (not enforced here).
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DisallowMultipleComponent : Attribute
+	{
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.Screen: a fixed 1080x1920 portrait screen.
+namespace UnityEngine
+{
+	public static class Screen
+	{
+		public static int width { get; set; } = 1080;
+		public static int height { get; set; } = 1920;
+		public static float dpi { get; set; } = 320f;
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static bool fullScreen { get; set; } = true;
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+		public static Rect safeArea { get { return new Rect(0f, 0f, width, height); } }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.UI.BaseMeshEffect: base of effects that modify a Graphic's mesh.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public abstract class BaseMeshEffect : UIBehaviour
+	{
+		protected Graphic graphic { get { return GetComponent<Graphic>(); } }
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.UI.Outline: an outline around a Graphic.
+namespace UnityEngine.UI
+{
+	public class Outline : Shadow
+	{
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.WaitWhile: a coroutine waits while the predicate holds.
+using System;
+
+namespace UnityEngine
+{
+	public sealed class WaitWhile : CustomYieldInstruction
+	{
+		readonly Func<bool> predicate;
+
+		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
+		public override bool keepWaiting { get { return predicate(); } }
+	}
+}

@@ -6,7 +6,7 @@ using services;
 using Match3Engine.Models;
 using TMPro;
 using System;
-using static GameUI;
+// using GameUI;
 using static utils.PrefabTypes;
 using UnityEngine.UI;
 
@@ -100,7 +100,7 @@ public class BaseSlotEffects : ISlotEffects
                 seq.AppendInterval(FADE_DURATION);
                 delay = seq.Duration();
             }
-            if (slotView.Slot.value == SlotValueType.Hypercube)
+            if (slotView.Slot.value == SlotValueType.BoardSpecial)
             {
                 seq.Insert(0, slotView.Content.DOShakeScale(1f, .4f, 10, 90));
                 seq.Insert(0, slotView.Content.DOPunchRotation(Vector3.one * 360, .4f, 10, 1f));

@@ -12,7 +12,7 @@ public class BuriedTreasureEffects : BaseSlotEffects
         Sequence seq = DOTween.Sequence();
         var point = slotView.boardView.GetCellView(slotView.x, slotView.y);
         var cellType = point.cellModel.cellType;
-        if (cellType == CellType.Gate || cellType == CellType.GeyserTreasure)
+        if (cellType == CellType.BuriedTreasure || cellType == CellType.BuriedTreasureNoLuck)
         {
             slotView.preExplodeTime = 1.2f;
             seq.InsertCallback(0, () => { slotView.AddColorGlow(SlotColor.Yellow, 1); });

@@ -14,7 +14,7 @@ public class CandyWorldEffects : BaseSlotEffects
     {
         switch (slotView.Slot.value)
         {
-            case SlotValueType.JellyBean:
+            case SlotValueType.BoardSpecial:
                 InstantiateSpriteObject(GameColors.GetPrefabType(slotView.Slot, true));
                 slotView.image.sprite = GemsSpriteMap.GetSpriteByID("JellyBean", null);
                 break;

@@ -17,7 +17,7 @@ public class ColorBombEffect : BaseSlotEffects
 
     public override void SetSprite()
     {
-        if (slotView.Slot.value == SlotValueType.ColorBomb)
+        if (slotView.Slot.value == SlotValueType.BoardSpecial)
         {
 			InstantiateSpriteObject(Slots.ColorCrystal); 
 			slotView.image.sprite = GemsSpriteMap.GetSpriteByID(Slots.ColorCrystal.ToString(), "_" + slotView.Slot.color.ToString().ToLower());
@@ -37,7 +37,7 @@ public class ColorBombEffect : BaseSlotEffects
     {
         Sequence seq = DOTween.Sequence();
         var currentPoint = new Point(slotView.x, slotView.y);
-        var comboModel = destroyModel.positionToCombo.Values.FirstOrDefault(c => c.type == ComboType.DoctorEffect && c.origin == currentPoint);
+        var comboModel = destroyModel.positionToCombo.Values.FirstOrDefault(c => c.type == ComboType.Manual && c.origin == currentPoint);
         if (comboModel != null && comboModel.origin == currentPoint)
         {
             slotView.preExplodeTime = 1.3f;

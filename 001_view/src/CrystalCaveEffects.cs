@@ -21,7 +21,7 @@ public class CrystalCaveEffects : BaseSlotEffects
 	public override Sequence Convert(SlotModel newState, SlotConversionAnimationType animationType = SlotConversionAnimationType.Spin)
     {
         Sequence seq = DOTween.Sequence();
-        bool hasSpriteChenged = slotView.Slot.value != SlotValueType.Crystal && newState.value == SlotValueType.Crystal; 
+        bool hasSpriteChenged = slotView.Slot.value != SlotValueType.BoardSpecial && newState.value == SlotValueType.BoardSpecial; 
         slotView.Slot = newState;
 
         if(hasSpriteChenged) {
@@ -66,7 +66,7 @@ public class CrystalCaveEffects : BaseSlotEffects
 
     public override void SetSprite()
     {
-        if (slotView.Slot.value == SlotValueType.Crystal)
+        if (slotView.Slot.value == SlotValueType.BoardSpecial)
         {
             InstantiateSpriteObject(Slots.Purple_Crystal);
             crystalEffects = slotView.image.transform.Find("Effects");
@@ -85,7 +85,7 @@ public class CrystalCaveEffects : BaseSlotEffects
     {
         Sequence seq = base.Explode(destroyModel, afterEffectAction);
 
-        if (slotView.Slot.value == SlotValueType.Crystal) {
+        if (slotView.Slot.value == SlotValueType.BoardSpecial) {
             seq.InsertCallback(0, () => {
                 crystalEffects.gameObject.SetActive(false);
             });

@@ -179,27 +179,27 @@ public class DefaultUIController : UIController
             case UIOnboardingProgression.NoBooster:
                 roundStartVariant = isFirstRound
                     ? UIEffectRoundStart.Variant.TwoLinesLongParticles
-                    : UIEffectRoundStart.Variant.LastMove;
+                    : UIEffectRoundStart.Variant.TwoLinesLong;
                 break;
 
             case UIOnboardingProgression.FirstBooster:
                 roundStartVariant = isFirstRound
                     ? UIEffectRoundStart.Variant.TwoLinesLongParticles
-                    : UIEffectRoundStart.Variant.LastMove;
+                    : UIEffectRoundStart.Variant.TwoLinesLong;
                 isLastMove = false;
                 break;
 
             case UIOnboardingProgression.EarlyBoosters:
                 roundStartVariant = isFirstRound
                     ? UIEffectRoundStart.Variant.TwoLinesShort
-                    : UIEffectRoundStart.Variant.LastMove;
+                    : UIEffectRoundStart.Variant.TwoLinesLong;
                 isLastMove = false;
                 break;
 
             case UIOnboardingProgression.Done:
                 roundStartVariant = isFirstRound
                     ? UIEffectRoundStart.Variant.TwoLinesShort
-                    : UIEffectRoundStart.Variant.LastMove;
+                    : UIEffectRoundStart.Variant.TwoLinesLong;
                 isLastMove = true;
                 break;
 

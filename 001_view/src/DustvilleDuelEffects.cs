@@ -361,7 +361,7 @@ public class DustvilleDuelEffects : BaseSlotEffects
 
         // get the delay based on the slot position
         float delay = 0;
-        if (combo.type == ComboType.Area)
+        if (combo.type == ComboType.Manual)
         {
             List<Point> pointsAffectedByCombo = combo.positions.FindAll(
                             p => slotView.boardView.GetSlotView(p).Slot.value != SlotValueType.BoardSpecial

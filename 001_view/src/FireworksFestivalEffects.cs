@@ -48,7 +48,7 @@ public class FireworksFestivalEffects : BaseSlotEffects
             var color = slotView.Slot.color;
 
             Point currentPoint = new Point(slotView.x, slotView.y);
-            ComboModel combo = destroyModel.combosToDestroy.Find(c => c.type == ComboType.Area && c.origin == currentPoint);
+            ComboModel combo = destroyModel.combosToDestroy.Find(c => c.type == ComboType.Manual && c.origin == currentPoint);
             for(int i = 0; i < combo.positions.Count; i++)
             {
                 var effectedCell = slotView.boardView.GetCellView(combo.positions[i]);

@@ -17,7 +17,7 @@ public class FunkyTilesEffects : BaseSlotEffects
     {
         Sequence seq = DOTween.Sequence();
         var currentPoint = new Point(slotView.x, slotView.y);
-        bool isFunky = destroyModel.combosToDestroy.Exists(c => c.type == ComboType.FUNKY && c.positions.Contains(currentPoint));
+        bool isFunky = destroyModel.combosToDestroy.Exists(c => c.type == ComboType.Manual && c.positions.Contains(currentPoint));
         slotView.preExplodeTime = isFunky ? FUNKY_GLOW_TIME : 0;
 
         var particlesSequence = base.Explode(destroyModel, afterEffectAction);

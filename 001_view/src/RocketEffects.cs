@@ -18,22 +18,22 @@ public class RocketEffects : BaseSlotEffects
         slotView.image.color = Color.white;
         slotView.image.transform.localPosition = Vector3.zero;
         slotView.image.transform.localScale = Vector3.one * 0.95f;
-        if (slotView.Slot.value == SlotValueType.BOMB)
+        if (slotView.Slot.value == SlotValueType.Bomb)
         {
-            slotView.image.sprite = services.GemsSpriteMap.GetSprite(slotView.Slot.color, SlotValueType.NORMAL);
+            slotView.image.sprite = services.GemsSpriteMap.GetSprite(slotView.Slot.color, SlotValueType.Normal);
             slotView.AddEffect(SlotEffects.MagicHatSpecial);
             switch (slotView.Slot.status)
             {
-                case SlotStatusType.LEFT:
+                case SlotStatusType.Left:
                     slotView.image.transform.localEulerAngles = Vector3.zero;
                     break;
-                case SlotStatusType.DOWN:
+                case SlotStatusType.Down:
                     slotView.image.transform.localEulerAngles = new Vector3(0, 0, 270);
                     break;
-                case SlotStatusType.RIGHT:
+                case SlotStatusType.Right:
                     slotView.image.transform.localEulerAngles = new Vector3(0, 0, 180);
                     break;
-                case SlotStatusType.UP:
+                case SlotStatusType.Up:
                     slotView.image.transform.localEulerAngles = new Vector3(0, 0, 90);
                     break;
 

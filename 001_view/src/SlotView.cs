@@ -101,7 +101,7 @@ public class SlotView : MonoBehaviour
                 slotEffects = new FrozenFeudEffects(this);
                 break;
 
-            case BoardModelName.DustvilleBoard:
+            case BoardModelName.DustvilleDuelBoard:
                 slotEffects = new DustvilleDuelEffects(this);
                 break;
 
@@ -109,7 +109,7 @@ public class SlotView : MonoBehaviour
                 slotEffects = new JungleRumbleEffects(this);
                 break;
 
-            case BoardModelName.PirateBoard:
+            case BoardModelName.PlunderPiratesBoard:
                 slotEffects = new PlunderPiratesEffects(this);
                 break;
             
@@ -125,13 +125,13 @@ public class SlotView : MonoBehaviour
 				slotEffects = new SombreroSlamEffects(this);
 				break;
 
-			case BoardModelName.FireWorksBoard:
+			case BoardModelName.FireworksFestivalBoard:
 				slotEffects = new FireworksFestivalEffects(this);
 				break;
 			case BoardModelName.BullseyeBoard:
 				slotEffects = new BullseyeEffects(this);
 				break;
-			case BoardModelName.ColorBurstBoard:
+			case BoardModelName.ColorBombBoard:
 				slotEffects = new ColorBombEffect(this);
 				break;
 			default:

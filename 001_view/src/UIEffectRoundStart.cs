@@ -153,13 +153,13 @@ public class UIEffectRoundStart : MonoBehaviour
         {
             activeRoundText.text = string.Format("ROUND {0}", round + 1);
         }
-        SFX roundSFX = isTieBreaker ? SFX.VO_TIE_BREAKER : (isLastRound ? SFX.VO_FINAL_ROUND : (SFX) Enum.Parse(typeof(SFX), string.Format("VO_ROUND_{0}", round + 1)));
+        SFX roundSFX = isTieBreaker ? SFX.VO_TIE_BREAKER : (isLastRound ? SFX.VO_ROUND_FINAL : (SFX) Enum.Parse(typeof(SFX), string.Format("VO_ROUND_{0}", round + 1)));
 
         yourMoveText.gameObject.SetActive(leftStarts);
         opponentsMoveText.gameObject.SetActive(!leftStarts);
         Transform activeMoveText = leftStarts ? yourMoveText.transform : opponentsMoveText.transform;
 
-        utils.PrefabTypes.Effects roundStartPSType = leftStarts ? PrefabTypes.Effects.RoundStartParticlesPlayerLeft : PrefabTypes.Effects.RoundStartParticlesPlayerRight;
+        utils.PrefabTypes.Effects roundStartPSType = leftStarts ? PrefabTypes.Effects.RoundStartPSBlue : PrefabTypes.Effects.RoundStartPSRed;
         ParticleSystem roundStartPS = PrefabManager.InstantiatePrefab<ParticleSystem>(roundStartPSType);
         roundStartPS.transform.SetParent(moveRefillContainer, true);
 
@@ -183,7 +183,7 @@ public class UIEffectRoundStart : MonoBehaviour
         for (int i = 0; i < moveRefillPositions.Count; i++)
         {
             MoveRefill moveRefill = moveRefills[i];
-            moveRefill.Init(showMoveRefillMoveToPosition ? MoveRefill.Variant.Type3Or4 : MoveRefill.Variant.Type4);
+            moveRefill.Init(showMoveRefillMoveToPosition ? MoveRefill.Variant.RoundStartLong : MoveRefill.Variant.RoundStartShort);
             moveRefill.transform.SetParent(moveRefillContainer, true);
             if (showMoveRefillMoveToPosition)
             {
@@ -197,14 +197,14 @@ public class UIEffectRoundStart : MonoBehaviour
         var sequence = DG.Tweening.DOTween.Sequence().SetTarget(gameObject);
 
         TweenParams curTw = sequenceParams["back scale up half"]; if (curTw != null) sequence.Insert(curTw.start, back.transform.DOScaleY(curTw.floatValue, curTw.duration).SetEase(curTw.ease, curTw.easeParams.x, curTw.easeParams.y));
-        if (curTw != null) sequence.InsertCallback(curTw.start, () => { SoundsManager.PlaySound(isLastRound ? SFX.UI_MATCH_START_INFO_EXPANDS_LONG : SFX.UI_MATCH_START_INFO_EXPANDS_SHORT, 0, 0.9f); });
+        if (curTw != null) sequence.InsertCallback(curTw.start, () => { SoundsManager.PlaySound(isLastRound ? SFX.UI_ROUND_START_INFO_EXPANDS : SFX.UI_ROUND_START_INFO_EXPANDS, 0, 0.9f); });
         if (curTw != null) sequence.InsertCallback(curTw.start, () => { SoundsManager.PlaySound(roundSFX, 0, 0.9f); });
 
         curTw = sequenceParams["back scale up full"];   if (curTw != null) sequence.Insert(curTw.start, back.transform.DOScaleY(curTw.floatValue, curTw.duration).SetEase(curTw.ease, curTw.easeParams.x, curTw.easeParams.y));
         if (curTw != null && variant == Variant.TwoLinesShort) sequence.InsertCallback(curTw.start, () => { SoundsManager.PlaySound(SFX.UI_ROUND_START_INFO_EXPANDS, 0, 0.9f); });
         if (curTw != null)
         {
-            SFX playerTurnSFX = leftStarts ? SFX.UI_PLAYER_TURN_START_CHIMES_LIGHT : SFX.UI_PLAYER_TURN_START_CHIMES_HEAVY;
+            SFX playerTurnSFX = leftStarts ? SFX.UI_ROUND_START_CHIMES : SFX.UI_ROUND_START_CHIMES;
             if (variant == Variant.TwoLinesShort)
             {
                 sequence.InsertCallback(curTw.start, () => { SoundsManager.PlaySound(roundSFX, 0, 0.9f); });

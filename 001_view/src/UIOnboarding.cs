@@ -122,7 +122,7 @@ public class UIOnboarding
   {
     SetState(null);
 
-    if (AppManager.Instance.activeGame.gameData.MatchType > MatchType.Bot)
+    if (AppManager.Instance.activeGame.gameData.MatchType > MatchType.Local)
       return;
 
     if (IsDone) return;

@@ -136,7 +136,7 @@ public class UIPlayerBooster: MonoBehaviour
         var abilityInfo1 = new CardInfo
         {
             cardColor = (CardColor)abilityConfig.rarity,
-            prizeType = PrizeType.SP,
+            prizeType = PrizeType.SpecialAbility,
             abilityType = abilityConfig.ToType(),
             abilityName = abilityConfig.title,
             description = abilityConfig.description,

@@ -14,15 +14,15 @@ public class UIPlayerHelpers : MonoBehaviour {
     private List<BoardAbilityType> activeBadges = new List<BoardAbilityType>();
     
     private static BoardAbilityType[] supportedTypes = new [] {
-        BoardAbilityType.StrongV2,
-        BoardAbilityType.Sword,
-        BoardAbilityType.Pickaxe
+        BoardAbilityType.Shuffler,
+        BoardAbilityType.Teleport,
+        BoardAbilityType.Hammer
     };
     
     private void InitTest() {
         var unlockedHelpers = new Dictionary<BoardAbilityType, int> {
-            {BoardAbilityType.StrongV2, 1},
-            {BoardAbilityType.Sword, 1},
+            {BoardAbilityType.Shuffler, 1},
+            {BoardAbilityType.Teleport, 1},
         };
         
         Init(true, unlockedHelpers);

@@ -17,7 +17,7 @@ public class VegasViewsEffects: BaseSlotEffects
     {
         Sequence sequence = DOTween.Sequence();
 
-        bool shouldAnimateMagically = slotView.Slot.value != SlotValueType.MAGICALLY && newState.value == SlotValueType.MAGICALLY;
+        bool shouldAnimateMagically = slotView.Slot.value != SlotValueType.BoardSpecial && newState.value == SlotValueType.BoardSpecial;
 
         slotView.Slot = newState;
 
@@ -31,7 +31,7 @@ public class VegasViewsEffects: BaseSlotEffects
                     ps.gameObject.SetActive(true);
                     ps.Play();
                 }
-                SoundsManager.PlaySound(SFX.SFX_CRYSTAL_APPEARS, delayMin: 0f, delayMax: 0.9f);
+                SoundsManager.PlaySound(SFX.SFX_CRYSTAL_APPEARS, 0f, 0.9f);
             });
             sequence.Insert(0, AnimateScoreIncremenet());
             return sequence;
@@ -79,7 +79,7 @@ public class VegasViewsEffects: BaseSlotEffects
             PrefabManager.ReleasePrefab((slotView.imagePrefabType), slotView.image);
         }
 
-        if (slotView.Slot.value == SlotValueType.MAGICALLY)
+        if (slotView.Slot.value == SlotValueType.BoardSpecial)
         {
             slotView.imagePrefabType = PrefabTypes.Slots.Purple_Crystal;
             slotView.image = PrefabManager.GetPrefab<SpriteRenderer>(slotView.imagePrefabType);

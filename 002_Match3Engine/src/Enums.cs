@@ -62,7 +62,11 @@ namespace Match3Engine.Data
   ExtraMovesBoard,
   TetrisBoard,
   BuriedTreasureBoard,
-  ColorBombBoard
+  ColorBombBoard,
+  HalfDiamond,
+  Diamond,
+  RainbowTalk,
+  Trophy
  }
 
  public enum BoxContentType
@@ -164,7 +168,8 @@ namespace Match3Engine.Data
   SpecialSwap = 8,
   Ability = 9,
   Manual = 10,
-  ComboColorRow
+  ComboColorRow,
+  BoardClear
  }
 
  [Flags]
@@ -397,7 +402,8 @@ namespace Match3Engine.Data
   White = 8, /*!< Represents white slot. */
   Pink,
   Brown,
-  All = 12 /*!< Represents slot made of all colors. */
+  All = 12, /*!< Represents slot made of all colors. */
+  Extra
  }
 
  [Flags]
@@ -433,7 +439,11 @@ namespace Match3Engine.Data
   Dice,
   Cactus,
   Full,
-  Horseshoe
+  Horseshoe,
+  VerticalBomb,
+  Empty,
+  Weak,
+  Medium
  }
 
  public enum SpecialAbilityType
@@ -509,7 +519,20 @@ namespace Match3Engine.Data
 		ROCKET,
 		LUCK_BOARD,
 		FROG,
-		ROBOT
+		ROBOT,
+		ClearTile,
+		FreezeTimeForOpponent,
+		FreezeTimeForSelf,
+		MakeMove,
+		Hypercube,
+		BULLSEYE_ALWAYS,
+		BLAST_PURPLE_FORCE_BOMB,
+		CLEAR_GREEN,
+		CLEAR_YELLOW,
+		DETONATE_4_TILES_COLOR,
+		DETONATE_HYPERCUBES_BOMBS,
+		ColorFromBoard,
+		PanelExplosion
  }
 
  public enum SpecialOfferSlot

@@ -28,7 +28,6 @@ namespace Match3Engine
 			logic.onGameEnd += OnGameEnd;
 			logic.onDestroyed += OnSlotsDestroyed;
 
-			logic.onShuffleBoard += OnNoMoreMoves;
 			logic.onPostTimeup += OnTimeup;
 
 			logic.onPlayerMoveStart += OnPlayerMoveStart;

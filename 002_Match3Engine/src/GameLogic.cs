@@ -406,7 +406,7 @@ namespace Match3Engine
 		public void ShuffleBoard()
 		{
 			int tries = 0;
-			while (tries < MAX_SHUFFLE_TRIES)
+			while (tries++ < MAX_SHUFFLE_TRIES)
 			{
 				board.Shuffle(Random);
 				var combos = BoardAnalyzer.GetAllCombos(this);
@@ -425,7 +425,6 @@ namespace Match3Engine
 				{
 					break;
 				}
-				++tries;
 			}
 		}
 
@@ -1264,8 +1263,10 @@ namespace Match3Engine
 			var combosWithScvOrigin = combosToDestroy.Where(combo => combo.specialValueCreated.HasValue).ToList();
 			List<Point> positions = new List<Point>();
 			foreach(var combo in combosWithScvOrigin) {
-				if(board[combo.origin].hitPoints <= 1)
+				if(board[combo.origin].hitPoints <= 1) {
 					board[combo.origin] = new SlotModel(combo.specialValueCreated.Value) { relatedPlayerIndex = (byte)CurrentPlayer.Index };
+					positions.Add(combo.origin);
+				}
 			}
 
 			return positions;

@@ -58,7 +58,7 @@ namespace DG.Tweening
 				return;
 			if (complete)
 			{
-				Finish(true);
+				Finish(false);
 				if (!active)
 					return;
 			}
@@ -73,7 +73,8 @@ namespace DG.Tweening
 				Fire(onKill);
 		}
 
-		// Goes to the end (a tween looping forever ends its current loop), firing OnComplete.
+		// Goes to the end (a tween looping forever ends its current loop), firing OnComplete; the callbacks on the
+		// way (inside sequences, OnStart/OnUpdate) only with withCallbacks.
 		internal void Finish(bool withCallbacks)
 		{
 			if (!active || parent != null)
@@ -110,7 +111,8 @@ namespace DG.Tweening
 			}
 		}
 
-		// Moves to a position on the whole timeline (all loops); fire = false mutes every callback but a root's OnComplete.
+		// Moves to a position on the whole timeline (all loops); fire = false mutes every callback but a root's last
+		// OnStepComplete and OnComplete.
 		internal void Goto(float to, bool fire)
 		{
 			if (!active)
@@ -171,10 +173,12 @@ namespace DG.Tweening
 			if (loops >= 0 && loop == loops - 1 && position >= dur && !isComplete)
 			{
 				isComplete = true;
-				if (fire)
-					Fire(onStepComplete);
 				if (fire || parent == null)
-					Fire(onComplete);
+				{
+					Fire(onStepComplete);
+					if (active)
+						Fire(onComplete);
+				}
 			}
 		}
 

@@ -9,9 +9,6 @@ namespace UnityEngine
 		string current;
 
 		public bool isPlaying { get { return current != null; } }
-		public bool playAutomatically { get; set; } = true;
-		public AnimationClip clip { get; set; }
-		public WrapMode wrapMode { get; set; }
 
 		public AnimationState this[string name]
 		{
@@ -23,9 +20,8 @@ namespace UnityEngine
 			}
 		}
 
-		public bool Play() { current = clip != null ? clip.name : ""; return true; }
+		public bool Play() { current = ""; return true; }
 		public bool Play(string animation) { current = animation; return true; }
-		public bool Play(PlayMode mode) { return Play(); }
 		public void Stop() { current = null; }
 		public void Stop(string name) { if (current == name) current = null; }
 		public bool IsPlaying(string name) { return current == name; }

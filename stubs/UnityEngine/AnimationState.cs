@@ -10,6 +10,5 @@ namespace UnityEngine
 		public float length { get; set; }
 		public float weight { get; set; } = 1f;
 		public bool enabled { get; set; }
-		public WrapMode wrapMode { get; set; }
 	}
 }

@@ -10,9 +10,7 @@ namespace UnityEngine
 
 		public float speed { get; set; } = 1f;
 		public bool applyRootMotion { get; set; }
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public int currentStateHash { get; private set; }
-		public AnimatorCullingMode cullingMode { get; set; }
 
 		public static int StringToHash(string name) { return Shader.PropertyToID(name); }
 

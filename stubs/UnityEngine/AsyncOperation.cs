@@ -14,6 +14,8 @@ namespace UnityEngine
 
 		internal AsyncOperation() { running.Add(this); }
 
+		internal static void Clear() { running.Clear(); }
+
 		// Called each frame by the PlayerLoop stand-in so that operations complete without being polled.
 		internal static void PollAll()
 		{

@@ -8,7 +8,6 @@ namespace UnityEngine
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingLayerID { get; set; }
 		public int sortingOrder { get; set; }
-		public RenderMode renderMode { get; set; }
 		public float planeDistance { get; set; } = 100f;
 		public float scaleFactor { get; set; } = 1f;
 		public bool isRootCanvas { get { return rootCanvas == this; } }

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static bool isDebugBuild { get { return true; } }
-		public static ILogger unityLogger { get; } = new Logger();
 
 		internal static void Write(LogType type, string message, string stackTrace)
 		{

@@ -61,8 +61,6 @@ namespace UnityEngine
 				return p == null || p.gameObject.activeInHierarchy;
 			}
 		}
-		public bool isStatic { get; set; }
-		public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.GetActiveScene(); } }
 
 		public void SetActive(bool value)
 		{
@@ -71,7 +69,6 @@ namespace UnityEngine
 			Lifecycle.ChangeHierarchy(transformComponent, () => active = value);
 		}
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType)
@@ -101,17 +98,12 @@ namespace UnityEngine
 				if (type.IsInstanceOfType(c))
 					return c;
 			if (placeholder && !destroyed && Wiring.CanAdd(type))
-				return AddComponent(type);
+				return AddComponent(Wiring.Concrete(type));
 			return null;
 		}
-		public Component GetComponent(string type)
-		{
-			return components.FirstOrDefault(c => c.GetType().Name == type);
-		}
-		public bool TryGetComponent<T>(out T component) { component = (T)(object)components.FirstOrDefault(c => c is T); return component != null; }
+
 
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-		public Component[] GetComponents(Type type) { return components.Where(type.IsInstanceOfType).ToArray(); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
@@ -123,7 +115,7 @@ namespace UnityEngine
 					if (type.IsInstanceOfType(c))
 						return c;
 			if (placeholder && !destroyed && Wiring.CanAdd(type))
-				return AddComponent(type);
+				return AddComponent(Wiring.Concrete(type));
 			return null;
 		}
 
@@ -136,11 +128,6 @@ namespace UnityEngine
 		{
 			return Walk(includeInactive).SelectMany(go => go.components.Where(type.IsInstanceOfType)).ToArray();
 		}
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-		{
-			result.Clear();
-			result.AddRange(GetComponentsInChildren<T>(includeInactive));
-		}
 
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 		public Component GetComponentInParent(Type type)
@@ -150,16 +137,8 @@ namespace UnityEngine
 					if (type.IsInstanceOfType(c))
 						return c;
 			if (placeholder && !destroyed && Wiring.CanAdd(type))
-				return AddComponent(type);
+				return AddComponent(Wiring.Concrete(type));
 			return null;
-		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			for (Transform t = transformComponent; t != null; t = t.parentTransform)
-				if (includeInactive || t.gameObject.activeInHierarchy)
-					list.AddRange(t.gameObject.components.OfType<T>());
-			return list.ToArray();
 		}
 
 		// This object and its descendants, depth first; inactive ones only when asked.
@@ -173,9 +152,6 @@ namespace UnityEngine
 					yield return go;
 		}
 
-		public void SendMessage(string methodName) { foreach (Component c in components.ToArray()) Lifecycle.Send(c, methodName); }
-		public void SendMessage(string methodName, object value) { foreach (Component c in components.ToArray()) Lifecycle.Send(c, methodName, value); }
-		public void BroadcastMessage(string methodName) { foreach (GameObject go in Walk(false).ToArray()) go.SendMessage(methodName); }
 
 		public static GameObject Find(string name)
 		{
@@ -192,8 +168,5 @@ namespace UnityEngine
 			// The scene would hold the named object: stand in with a blank one.
 			return found ?? CreatePlaceholder(name, null);
 		}
-		public static GameObject FindWithTag(string tag) { return PlayerLoop.SceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return PlayerLoop.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 	}
 }

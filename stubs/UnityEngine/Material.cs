@@ -30,7 +30,6 @@ namespace UnityEngine
 		public void SetColor(int id, Color value) { values[id] = value; }
 		public Color GetColor(string name) { return values.TryGetValue(Shader.PropertyToID(name), out object v) ? (Color)v : Color.white; }
 		public Color GetColor(int id) { return values.TryGetValue(id, out object v) ? (Color)v : Color.white; }
-		public void SetVector(string name, Vector4 value) { values[Shader.PropertyToID(name)] = value; }
 		public void SetTexture(string name, Texture value) { values[Shader.PropertyToID(name)] = value; }
 		public bool HasProperty(string name) { return values.ContainsKey(Shader.PropertyToID(name)); }
 		public void EnableKeyword(string keyword) { }

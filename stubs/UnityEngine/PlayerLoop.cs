@@ -100,12 +100,13 @@ namespace UnityEngine
 			behaviours.Clear();
 			pendingDestroy.Clear();
 			Scheduler.Clear();
+			AsyncOperation.Clear();
+			Application.QuitRequested = false;
 			Resources.Clear();
 			PlayerPrefs.DeleteAll();
 			SceneManagement.SceneManager.Clear();
 			fixedAccumulator = 0f;
 			Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.fixedTime = 0f;
-			Time.levelLoadTime = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
 			Time.fixedDeltaTime = 0.02f;

@@ -7,11 +7,8 @@ namespace UnityEngine
 	public sealed class RectTransform : Transform
 	{
 		public enum Axis { Horizontal, Vertical }
-		public enum Edge { Left, Right, Top, Bottom }
 
 		public Vector2 sizeDelta = new Vector2(100f, 100f);
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
 		public Vector2 anchoredPosition
@@ -19,7 +16,6 @@ namespace UnityEngine
 			get { return new Vector2(localPos.x, localPos.y); }
 			set { localPos = new Vector3(value.x, value.y, localPos.z); }
 		}
-		public Vector3 anchoredPosition3D { get { return localPos; } set { localPos = value; } }
 		public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
 		public Vector2 offsetMin
 		{
@@ -44,10 +40,6 @@ namespace UnityEngine
 			else
 				sizeDelta = new Vector2(sizeDelta.x, size);
 		}
-		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-		{
-			SetSizeWithCurrentAnchors(edge == Edge.Left || edge == Edge.Right ? Axis.Horizontal : Axis.Vertical, size);
-		}
 		public void GetLocalCorners(Vector3[] corners)
 		{
 			Rect r = rect;
@@ -56,12 +48,5 @@ namespace UnityEngine
 			corners[2] = new Vector3(r.xMax, r.yMax);
 			corners[3] = new Vector3(r.xMax, r.yMin);
 		}
-		public void GetWorldCorners(Vector3[] corners)
-		{
-			GetLocalCorners(corners);
-			for (int i = 0; i < 4; i++)
-				corners[i] = TransformPoint(corners[i]);
-		}
-		public void ForceUpdateRectTransforms() { }
 	}
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
 			w = width;
 			h = height;
 		}
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
 
 		public bool Create() { return true; }
 		public void Release() { }

@@ -9,6 +9,5 @@ namespace UnityEngine
 		public bool flipY { get; set; }
 		public Vector2 size { get; set; } = Vector2.one;
 		public SpriteMaskInteraction maskInteraction { get; set; }
-		public SpriteDrawMode drawMode { get; set; }
 	}
 }

@@ -44,6 +44,8 @@ namespace Tests.Engine
 			FeedAbility(() => !events.Contains("abilityUse"));
 			if (!events.Contains("abilityUse"))
 				logic.TimeUp();
+			if (events.Contains("passive"))
+				PlayPossibleMove();
 
 			Assert.Contains("abilityUse", events);
 			Assert.True(moveStarts > starts || gameEnded || events.Contains("memoryGame"));

@@ -5,6 +5,7 @@ using System.Linq;
 using Match3Engine;
 using Match3Engine.Data;
 using Match3Engine.Models;
+using Match3Engine.Responses;
 using Newtonsoft.Json;
 
 namespace Tests.Engine
@@ -32,6 +33,7 @@ namespace Tests.Engine
 		protected bool gameEnded;
 		protected int moveStarts;
 		protected readonly List<string> events = new List<string>();
+		protected readonly List<DestructionResponse> destructions = new List<DestructionResponse>();
 
 		protected GameLogic Start(string arenaId = "classic", int seed = 7, SpecialAbilityType ability = SpecialAbilityType.SmallBoom, Action<MatchRulesModel> rules = null, Action<GameLogic> beforeStart = null)
 		{
@@ -48,7 +50,7 @@ namespace Tests.Engine
 			logic.onPlayerSwappedValid += r => { events.Add("valid"); r.afterSwapCallback(); };
 			logic.onPlayerSwappedInvalid += r => { events.Add("invalid"); r.postRollbackCallback(); };
 			logic.onPlayerClickedInvalid += r => events.Add("invalidClick");
-			logic.onDestroyed += r => { events.Add("destroyed"); r.onDoneCallback(); };
+			logic.onDestroyed += r => { events.Add("destroyed"); destructions.Add(r); r.onDoneCallback(); };
 			logic.onPlayerMoveEnd += r => { events.Add("moveEnd"); r.onDoneCallback(); };
 			logic.onTurnEnd += r => { events.Add("turnEnd"); r.onDoneCallback(); };
 			logic.onShuffleBoard += r => { events.Add("shuffle"); r.onDoneCallback(); };
@@ -60,7 +62,7 @@ namespace Tests.Engine
 			logic.onPlayerAbilityUse += r => { events.Add("abilityUse"); r.onDoneCallback(); };
 			logic.onPlayerBoardAbilityUse += r => { events.Add("boardAbilityUse"); r.onDoneCallback(); };
 			logic.onPlayerAbilityDeactivate += () => events.Add("abilityDeactivate");
-			logic.onAbilityPassive += r => { events.Add("passive"); r.onDoneCallback(); };
+			logic.onAbilityPassive += r => events.Add("passive");
 			logic.onAutoMatchPerformed += r => { events.Add("autoMatch"); r.onDoneCallback(); };
 			logic.onMemoryGameActivate += r => events.Add("memoryGame");
 			logic.onGameEnd += () => { events.Add("gameEnd"); gameEnded = true; };
@@ -69,6 +71,23 @@ namespace Tests.Engine
 		}
 
 		protected PlayerControl Current => logic.CurrentPlayer;
+
+		/// <summary>
+		/// Lays tiles on the board: rows[y][x] is B(lue), R(ed), G(reen), Y(ellow), P(urple), O(range), W(hite);
+		/// any other character keeps a filler of five colours that makes no match and no possible move with its neighbours.
+		/// </summary>
+		protected void SetBoard(params string[] rows)
+		{
+			var colors = new Dictionary<char, SlotColor> { { 'B', SlotColor.Blue }, { 'R', SlotColor.Red }, { 'G', SlotColor.Green },
+				{ 'Y', SlotColor.Yellow }, { 'P', SlotColor.Purple }, { 'O', SlotColor.Orange }, { 'W', SlotColor.White } };
+			SlotColor[] filler = { SlotColor.Green, SlotColor.Yellow, SlotColor.Purple, SlotColor.Orange, SlotColor.White };
+			for (int x = 0; x < logic.Board.Columns; x++)
+				for (int y = 0; y < logic.Board.Rows; y++)
+				{
+					char c = y < rows.Length && x < rows[y].Length ? rows[y][x] : '.';
+					logic.Board[x, y] = new SlotModel(colors.ContainsKey(c) ? colors[c] : filler[(x + 2 * y) % 5]);
+				}
+		}
 
 		/// <summary>Plays the first possible swap, as a player would.</summary>
 		protected void PlayPossibleMove()

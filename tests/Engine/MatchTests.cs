@@ -27,6 +27,8 @@ namespace Tests.Engine
 			PlayToEnd();
 			Assert.True(gameEnded);
 			Assert.Equal(0, logic.Turns);
+			Assert.Equal(logic.TurnsTotal, events.Count(e => e == "turnEnd"));
+			Assert.True(moveStarts >= logic.TurnsTotal * logic.gameRules.movesPerTurn);
 			GameState expected = players[0].Score > players[1].Score ? GameState.Player1Win : GameState.Player2Win;
 			Assert.Equal(expected, logic.CurrentGameState);
 			Assert.False(logic.IsActive);

@@ -73,9 +73,11 @@ namespace controls
 
         public view.BoardView boardView { get; private set; }
 
+        public view.player.TurnsView turnsView { get; private set; }
+
         public bool IsCurrentPlayerLocal
         {
-            get { return CurrentPlayer.Type == PlayerType.LocalHuman || CurrentPlayer.Type == PlayerType.Bot; }
+            get { return CurrentPlayer.Type == PlayerType.Local || CurrentPlayer.Type == PlayerType.AI; }
         }
 
         /// <summary>
@@ -98,7 +100,7 @@ namespace controls
 
         public PlayerClientControl LocalPlayer
         {
-            get { return players[0].Type == PlayerType.LocalHuman ? players[0] : players[1]; }
+            get { return players[0].Type == PlayerType.Local ? players[0] : players[1]; }
         }
 
         public PlayerClientControl RemotePlayer
@@ -239,7 +241,7 @@ namespace controls
                 MetaGameServerManager.Instance.ReportEvent("client_force_rebuild");
             }
             
-            var isOnboardingInstantTimeup = services.Onboarding.DisabledTimeup && IsCurrentPlayerLocal && RoomGameData.MatchType == MatchType.Bots;
+            var isOnboardingInstantTimeup = services.Onboarding.DisabledTimeup && IsCurrentPlayerLocal && RoomGameData.MatchType == MatchType.Local;
 
             if (isTimerActive && !isOnboardingInstantTimeup)
             {
@@ -250,7 +252,7 @@ namespace controls
                 GameUI.Elements.Timer.SetTimer(activeTimeInPercent, Logic.RemainingTime);
                 if (!isPaused && !IsProcessingBoard && Logic.RemainingTime == 0 && !services.Onboarding.DisabledTimeup)
                 {
-                    if (RoomGameData.MatchType == MatchType.Bots)
+                    if (RoomGameData.MatchType == MatchType.Local)
                     {
                         OnTimeUp(false, Logic.Turns);
                     }
@@ -282,7 +284,7 @@ namespace controls
         {
             if (isTimerActive 
                 && Logic.gameRules.hintsEnabled 
-                && CurrentPlayer.Type == PlayerType.LocalHuman
+                && CurrentPlayer.Type == PlayerType.Local
                 && Time.time > hintScheduledTime 
                 && !services.Onboarding.IS_BOARD_HIDDEN 
                 && !IsProcessingBoard
@@ -336,6 +338,7 @@ namespace controls
         {
             boardView = view.GameBuilder.GameBoard.Find("View").GetComponent<view.BoardView>();
             boardView.gameObject.SetActive(true);
+            turnsView = view.GameBuilder.GameBoard.Find("Turns").GetComponent<view.player.TurnsView>();
             leftPlayerView = GameUI.PlayerLeft;
             rightPlayerView = GameUI.PlayerRight;
             grayMaterial = Resources.Load<Material>("materials/core/GemMaterial");
@@ -392,14 +395,14 @@ namespace controls
 
             //NOTE: We are using the wrong "CurrentPlayer" from the logic. The current player there is the player that has to act.
             // In case of ability use, we play the ability that the other player can play or is in the middle of playing.
-            if (CurrentPlayer.Type == PlayerType.LocalHuman)
+            if (CurrentPlayer.Type == PlayerType.Local)
             {
                 //NOTE: thats the sign of am overlay i need to draw
                 switch (ability.Type)
                 {
                     //NOTE: Marked as target
                     case SpecialAbilityType.ClearTile:
-                    case SpecialAbilityType.ColorBlitz:
+                    case SpecialAbilityType.Painter:
                         view.effects.OnScreenEffects.ShowFlyingText("Pick a color");
                         break;
                     case SpecialAbilityType.FreezeTimeForOpponent:
@@ -407,7 +410,7 @@ namespace controls
                     case SpecialAbilityType.MakeMove:
                         view.effects.OnScreenEffects.ShowFlyingText("Pick a piece");
                         break;
-                    case SpecialAbilityType.Mastermind:
+                    case SpecialAbilityType.AutoMatcher:
                         {
                             view.effects.OnScreenEffects.ShowFlyingText("Make a move", 2, 0);
                             break;
@@ -441,17 +444,17 @@ namespace controls
 
             //NOTE: We are using the wrong "CurrentPlayer" from the logic. The current player there is the player that has to act.
             // In case of ability use, we play the ability that the other player can play or is in the middle of playing.
-            if (CurrentPlayer.Type == PlayerType.LocalHuman)
+            if (CurrentPlayer.Type == PlayerType.Local)
             {
                 //NOTE: thats the sign of am overlay i need to draw
                 Debug.LogFormat("SetBoardAbilityOverlay LOCAL {0}",ability.Type );
                 switch (ability.Type)
                 {
                     //NOTE: Marked as target
-                    case BoardAbilityType.FreezeTimeForSelf:
+                    case BoardAbilityType.Hammer:
                         view.effects.OnScreenEffects.ShowFlyingText("Pick a piece");
                         break;
-                    case BoardAbilityType.Swap2:
+                    case BoardAbilityType.Teleport:
                         view.effects.OnScreenEffects.ShowFlyingText("Pick two pieces to switch");
                         break;
                 }
@@ -491,7 +494,7 @@ namespace controls
             var playerOneAIlevel = -1f;
             var playerOneAIType = AnalyzerType.Control;
 
-            if (RoomGameData.MatchType == MatchType.Bots)
+            if (RoomGameData.MatchType == MatchType.Local)
             {
                 if (RoomGameData.IsTutorial)
                 {
@@ -510,7 +513,7 @@ namespace controls
             players.Add(MakePlayer(1, "Red", SlotColor.Red,
                 playerOneAIlevel, playerOneAIType, RoomGameData.Players[1].UserState.spawnBonus));
 
-            if (RoomGameData.MatchType != MatchType.Bots && RoomGameData.GetPlayer(0).UserState.userId != MainUser.Instance.GetUserState().userId)
+            if (RoomGameData.MatchType != MatchType.Local && RoomGameData.GetPlayer(0).UserState.userId != MainUser.Instance.GetUserState().userId)
             {
                 GameColors.Replace(players[0].SlotType, players[1].SlotType);
             }
@@ -592,7 +595,7 @@ namespace controls
             Logic.onGameEnd += OnLocalGameEnd;
             //NOTE: By passing the timup only when the player has complete the two turn sequence - we make sure the timeup is shared
             // between both players.
-            if (RoomGameData.MatchType != MatchType.Bots)
+            if (RoomGameData.MatchType != MatchType.Local)
             {
                 Logic.onPostTimeup += ShowTimeUpSequence;
             }
@@ -621,11 +624,11 @@ namespace controls
             Logic.onPlayerBoardAbilityUse -= OnPlayerBoardAbilityUse;
             Logic.onBoardEvent -= OnBoardEvent;
             
-            if (RoomGameData.MatchType == MatchType.Bots)
+            if (RoomGameData.MatchType == MatchType.Local)
             {
                 Logic.onGameEnd -= OnLocalGameEnd;
             }
-            if (RoomGameData.MatchType != MatchType.Bots)
+            if (RoomGameData.MatchType != MatchType.Local)
             {
                 Logic.onPostTimeup -= ShowTimeUpSequence;
             }
@@ -690,7 +693,7 @@ namespace controls
 
 			UpdateUI();
 
-		    if (Logic.CurrentGameState == GameState.Active)
+		    if (Logic.IsActive)
 		    {
 		        foreach (PlayerClientControl player in players)
                 {
@@ -749,7 +752,7 @@ namespace controls
 		    bool isLocal = isLeft;
 		    PlayerClientControl playerControl;
 
-		    var playerModel = new PlayerModel(index, defaultName, SurfaceType.Normal, slotType, SpecialAbilityType.MakeMove, null, spawnBonus);
+		    var playerModel = new PlayerModel(index, defaultName, SurfaceType.None, slotType, SpecialAbilityType.MakeMove, null, spawnBonus);
 		    var playerData = RoomGameData.GetPlayer(index);
 		    var userState = playerData.UserState;
 		    
@@ -757,7 +760,7 @@ namespace controls
 		    playerModel.specialAbilityType = playerData.AbilityType;
 		    playerModel.BoardAbilities = playerData.BoardAbilities;
 
-		    if (RoomGameData.MatchType != MatchType.Bots)
+		    if (RoomGameData.MatchType != MatchType.Local)
 		    {
 		        if (userState.userId != MainUser.Instance.GetUserState().userId)
 		        {
@@ -916,7 +919,7 @@ namespace controls
                 response.afterSwapCallback();
             };
 
-            boardView.setHandVisibility = CurrentPlayer.Type != PlayerType.LocalHuman;
+            boardView.setHandVisibility = CurrentPlayer.Type != PlayerType.Local;
 
             isLeftPlayerPlayedSwap = CurrentPlayer.View.isLeft && Logic.Moves == 1;
 
@@ -988,7 +991,7 @@ namespace controls
                     SoundsManager.PlaySound(SFX.SFX_MASTERMIND_EFFECT, pitch: 0.9f);
                     
                 });
-			sequence.Append(boardView.Swap(move.a, move.b, false, false, null, moveOutThenIn: true));
+			sequence.Append(boardView.Swap(move.a, move.b, false, false, null, forceHideOpponentHand: true));
 			sequence.AppendInterval(0.1f);
 			sequence.AppendCallback(() =>
 			{
@@ -1080,7 +1083,7 @@ namespace controls
 			        response.onDoneCallback();
 			    }
 			};
-			if (response.shuffleReason == Match3Engine.Data.ShuffleReason.NoMoreMoves)
+			if (response.shuffleReason == Match3Engine.Match3Engine.Data.ShuffleReason.NoMoreMoves)
 			{
 				view.effects.OnScreenEffects.ShowNoMoreMoves();
 			}
@@ -1206,7 +1209,7 @@ namespace controls
 			var convertedPoints = response.conversionModel.conversions.Select(convert => convert.position).ToList();
 			switch (response.conversionModel.abilityType)
 			{
-				case SpecialAbilityType.ChangeTile:
+				case SpecialAbilityType.CreateSpecials:
 					lastConversionTime = response.conversionModel.origin == ConversionOrigin.SelfChoice ? 2.5f : 0.3f;
 					if (response.conversionModel.origin == ConversionOrigin.OpponentsChoice)
 					{
@@ -1215,11 +1218,11 @@ namespace controls
 					conversionGapPerPoint = 0.2f;
 					convertedPoints.Sort((p1, p2) => p1.x - p2.x < 0 ? -1 : 1);
 					break;
-				case SpecialAbilityType.ColorBlitz:
+				case SpecialAbilityType.Painter:
 					lastConversionTime = 1.7f;
 					conversionGapPerPoint = 1.5f / response.conversionModel.conversions.Count;
 					break;
-				case SpecialAbilityType.Clovers:
+				case SpecialAbilityType.CrazyClovers:
 				    skipPerPointConversion = true;
 					var crazyClovers = (CrazyClovers)response.conversionModel.ability;
 					var time = 2.8f;
@@ -1235,7 +1238,7 @@ namespace controls
 						time += 0.5f;
 					}
 					break;
-				case SpecialAbilityType.DiscoParty:
+				case SpecialAbilityType.TapTime:
 				    skipPerPointConversion = true;
 					foreach (var point in convertedPoints)
 					{
@@ -1244,11 +1247,11 @@ namespace controls
 
 						conversionSequence.InsertCallback(0.05f, () =>
 						{
-							boardView.GetSlotView(point).AddColorGlow(time: 1);
+							boardView.GetSlotView(point).AddColorGlow(scale: 1);
 						});
 					}
 					break;
-                case SpecialAbilityType.Pulse:
+                case SpecialAbilityType.DoctorColor:
 			        skipPerPointConversion = true;
 					lastConversionTime = view.abilities.DoctorColorEffect.IsFirst? 1.5f : 0.3f;
 					conversionGapPerPoint = 0.1f;
@@ -1257,7 +1260,7 @@ namespace controls
 						var point = convertedPoints[i];
 						var time1 = lastConversionTime;
 						conversionSequence.InsertCallback(time1,
-							() => boardView.GetSlotView(point).AddColorGlow(time: 0.8f));
+							() => boardView.GetSlotView(point).AddColorGlow(scale: 0.8f));
 						time1 += view.abilities.DoctorColorEffect.IsFirst ? 2.3f : 1.3f;
 
 						conversionSequence.Insert(time1 + i * 0.4f * conversionGapPerPoint,
@@ -1265,7 +1268,7 @@ namespace controls
 
 						conversionSequence.InsertCallback(time1 + i * 0.4f * conversionGapPerPoint + 0.05f, () =>
 						{
-							boardView.GetSlotView(point).AddColorGlow(time: 0.8f);
+							boardView.GetSlotView(point).AddColorGlow(scale: 0.8f);
 							SoundsManager.PlaySound(SFX.SFX_DOCTOR_COLOR_TILE_CHANGE, pitch: 0.9f);
 						});
 
@@ -1308,7 +1311,7 @@ namespace controls
 					break;
 			}
 
-			if (response.conversionModel.boardAbilityType == BoardAbilityType.Swap2)
+			if (response.conversionModel.boardAbilityType == BoardAbilityType.Teleport)
 			{
 				if (response.conversionModel.origin == ConversionOrigin.OpponentFreeze)
 				{
@@ -1336,7 +1339,7 @@ namespace controls
 				}
 			}
 
-			if (response.conversionModel.origin == ConversionOrigin.ClearedToBlank)
+			if (response.conversionModel.origin == ConversionOrigin.ModelOnly)
 			{
 				for (int i = 0; i < convertedPoints.Count; i++)
 				{
@@ -1344,7 +1347,7 @@ namespace controls
 					boardView.GetSlotView(point).Slot = Logic.Board[point];
 				}
 			}
-			else if (response.conversionModel.origin == ConversionOrigin.RandomToScore)
+			else if (response.conversionModel.origin == ConversionOrigin.ScoreOnly)
 			{
 				for (int i = 0; i < convertedPoints.Count; i++)
 				{
@@ -1610,7 +1613,7 @@ namespace controls
 
         private void UpdateDisconnectionSigns(Match3GameData gameData)
         {
-            if (gameData.MatchType == MatchType.Bots)
+            if (gameData.MatchType == MatchType.Local)
             {
                 return;
             }
@@ -1667,13 +1670,13 @@ namespace controls
             Debug.LogFormat("OnLocalGameEnd {0}", State);
             CurrentPlayer.DisableInteractionWithBoard();
 
-            if (RoomGameData.MatchType == MatchType.Bots)
+            if (RoomGameData.MatchType == MatchType.Local)
             {
                 ShowGameEnd(Logic.CurrentGameState, () =>
                 {
                     //NOTE: Added fake info here since there is no such info coming from the engine when playing against the bot.
                     // need to provide otherwise will crash later after game end
-                    EndGame(new GameResultModel {coinsEarned = 500, trophiesEarned = 2, resultState = GameState.FirstTeamWon});
+                    EndGame(new GameResultModel {coinsEarned = 500, trophiesEarned = 2, resultState = GameState.Player1Win});
                     State = GameClientState.WaitingEndGame;
                 });
             }
@@ -1698,16 +1701,16 @@ namespace controls
             var winner = players[0];
             var loser = players[1];
 
-            if (state == GameState.FirstTeamWon
-                || state == GameState.FirstTeamCanceled
-                || state == GameState.FirstTeamConceded)
+            if (state == GameState.Player1Win
+                || state == GameState.Player1TechnicalWin
+                || state == GameState.Player1ConcedeWin)
             {
                 winner = players[0];
                 loser = players[1];
             }
-            else if (state == GameState.SecondTeamWon
-                     || state == GameState.SecondTeamCanceled
-                     || state == GameState.SecondTeamCoceded)
+            else if (state == GameState.Player2Win
+                     || state == GameState.Player2TechnicalWin
+                     || state == GameState.Player2ConcedeWin)
             {
                 winner = players[1];
                 loser = players[0];
@@ -1731,7 +1734,7 @@ namespace controls
 
 			if (winner == localPlayer)
 			{
-				if (state == GameState.SecondTeamCanceled || state == GameState.FirstTeamCanceled)
+				if (state == GameState.Player2TechnicalWin || state == GameState.Player1TechnicalWin)
 				{
 					sequence.Append(MainCameraController.Instance.ShowCanceledGame());
 					waitTime = 2.5f;
@@ -1740,7 +1743,7 @@ namespace controls
 
 			if (Logic.gameRules.winByRounds)
 			{
-				if (state == GameState.FirstTeamWon || state == GameState.SecondTeamWon)
+				if (state == GameState.Player1Win || state == GameState.Player2Win)
 				{
 					if (Logic.Turns > 0)
 					{
@@ -1811,7 +1814,7 @@ namespace controls
         {
             State = GameClientState.StartTurn;
 
-            if (RoomGameData.MatchType == MatchType.Bots)
+            if (RoomGameData.MatchType == MatchType.Local)
             {
                 DOVirtual.DelayedCall(0.4f, // start play when game display ready.
                     () => OnTurnReady(null), true);
@@ -1820,11 +1823,11 @@ namespace controls
             {
                 State = GameClientState.WaitingStartMove;
                 if (startTurnResponse.player as PlayerLocalControl != null
-                    && Logic.CurrentGameState == GameState.Active
+                    && Logic.IsActive
                     && startTurnResponse.player as PlayerLocalControl != null
-                    && Logic.CurrentGameState == GameState.Active)
+                    && Logic.IsActive)
                 {
-                    PhotonNetworkManager.Instance.BroadcastTurnClientReady(Logic.GetGameStateString());
+                    PhotonNetworkManager.Instance.BroadcastTurnClientReady(GameData.GetGameStateString(Logic));
                 }
             }
         }
@@ -1835,11 +1838,11 @@ namespace controls
 
             //NOTE: Making sure we are in sync with the server
 
-            if (RoomGameData.MatchType != MatchType.Bots && Logic.GetGameStateString() != gameStateHash)
+            if (RoomGameData.MatchType != MatchType.Local && GameData.GetGameStateString(Logic) != gameStateHash)
             {
                 try
                 {
-                    var localGameStateString = Logic.GetGameStateString();
+                    var localGameStateString = GameData.GetGameStateString(Logic);
                     Debug.LogError("Client requested sync due to state mismatch");
                     Debug.LogErrorFormat("Client state: {0}",localGameStateString);
                     Debug.LogErrorFormat("Server state: {0}",gameStateHash);
@@ -1948,7 +1951,7 @@ namespace controls
         {
             if (Logic.RemainingTime == 0 && IsCurrentPlayerLocal && !services.Onboarding.DisabledTimeup)
             {
-                if (RoomGameData.MatchType == MatchType.Bots)
+                if (RoomGameData.MatchType == MatchType.Local)
                 {
                     //If player has no moves - do nothing, opponent will shuffle or move on its own.
                     return;
@@ -1983,7 +1986,7 @@ namespace controls
 
 			SoundsManager.StopSound(SFX.SFX_TIME_RUNNING_OUT);
 
-			if (RoomGameData.MatchType == MatchType.Bots)
+			if (RoomGameData.MatchType == MatchType.Local)
             {
 				if (!IsCurrentPlayerLocal) // For remote player need also to call for timeup after simulated turn.
 					OnTimeUp(false,Logic.Turns);
@@ -2018,7 +2021,7 @@ namespace controls
             // Don't verify if current player processing, since board might be out of sync yet !
             // also if, user is the one that needs to act - don't bother verifying, since anyway he will act.
             if (engineState.currentGameState == Logic.CurrentGameState
-                && actionModel.gameStateHash == Logic.GetGameStateString() 
+                && actionModel.gameStateHash == GameData.GetGameStateString(Logic) 
                 || (IsCurrentPlayerLocal && State == GameClientState.WaitingPlayerInput))
             {
                 //NOTE: Game is in sync! 
@@ -2032,11 +2035,11 @@ namespace controls
                 Debug.LogFormat("Sync Verification success - timer updated with delta {0}", timeDelta);
                 if (State == GameClientState.WaitingStartMove
                         && startTurnResponse.player as PlayerLocalControl != null
-                        && Logic.CurrentGameState == GameState.Active
+                        && Logic.IsActive
                         && startTurnResponse.player as PlayerLocalControl != null
-                        && Logic.CurrentGameState == GameState.Active)
+                        && Logic.IsActive)
                 {
-                    PhotonNetworkManager.Instance.BroadcastTurnClientReady(Logic.GetGameStateString());
+                    PhotonNetworkManager.Instance.BroadcastTurnClientReady(GameData.GetGameStateString(Logic));
                 }
             }
             else 
@@ -2070,7 +2073,7 @@ namespace controls
             CurrentPlayer.DisableInteractionWithBoard();
             
             if (!isLocalTimeup
-                || RoomGameData.MatchType != MatchType.Bots)
+                || RoomGameData.MatchType != MatchType.Local)
             {
                 LocalTimeup();
             }
@@ -2172,7 +2175,7 @@ namespace controls
 				for (int c = 0; c < 7; c++)
 				{
 					if (r == 2 && c == 4)
-						rows[r].row[c] = SlotValueType.BlueToken.ToString();
+						rows[r].row[c] = SlotValueType.BoardSpecial.ToString();
 				}
 			}
 

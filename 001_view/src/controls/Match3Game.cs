@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Match3Engine;
 using Match3Engine.Data;
 using network;
+using services;
 using ui.screens;
 using UnityEngine;
 using view;

@@ -24,7 +24,7 @@ namespace controls
 		private int currTurns = -1;
 
         public PlayerLocalControl(PlayerModel player, UserState state, GameLogic logic)
-            : base(player, state, logic, PlayerType.Human)
+            : base(player, state, logic, PlayerType.Local)
         {
             if (logic.gameRules.hintsEnabled)
             {

@@ -14,7 +14,7 @@ namespace controls
     {
 
         public PlayerNetworkControl(PlayerModel player, UserState state, GameLogic logic)
-            : base(player, state, logic, PlayerType.Network)
+            : base(player, state, logic, PlayerType.Remote)
         {
         }
 

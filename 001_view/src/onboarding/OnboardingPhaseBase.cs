@@ -589,7 +589,7 @@ namespace onboarding
                     coinsEarned = (int)response.responseData["coinsEarned"],
                     trophiesEarned = (int)response.responseData["trophiesEarned"],
                     starsCollected = (int)response.responseData["starsCollected"],
-                    resultState = (game.localPlayer.Score > game.RemotePlayer.Score ? GameState.Win : GameState.Loss)
+                    resultState = (game.localPlayer.Score > game.RemotePlayer.Score ? GameState.Player1Win : GameState.Player2Win)
                 };
                 this.game.OnTutorialGameEnd(model);
             }

@@ -59,7 +59,7 @@ namespace onboarding
             game.TogglePause(true);
             LogicModel logicModel = Configurations.onboarding.logic;
             game.Logic.UpdateBoard(logicModel.slotControl, logicModel.boardControl);
-            board.PopulateBoard(game.Logic.Board, null);
+            board.PopulateBoard(game.Logic.Board, null, false);
 
             ToggleSlotDragsLock(true);
             host.Enter(true, true).OnComplete(() =>
@@ -135,7 +135,7 @@ namespace onboarding
                 SlotScoreEffect score = PrefabManager.GetPrefab<SlotScoreEffect>(PrefabTypes.Effects.SlotScoreEffect);
                 score.transform.SetParent(GameBuilder.Effects);
                 score.transform.localScale = Vector3.one;
-                score.Show("3 POINTS!", SlotColor.Random);
+                score.Show("3 POINTS!", SlotColor.None);
                 (score.transform as RectTransform).anchoredPosition = board.GetBoardCellWorldPosition(3, 0) + Vector3.up * 130f;
 
                 onboardingDarkOverlay.boardHighlight.Highlight(null);                           // Remove highlight on cell
@@ -455,7 +455,7 @@ namespace onboarding
             {
                 SpawnSpecialMatch();
 
-                board.PopulateBoard(game.Logic.Board, null);
+                board.PopulateBoard(game.Logic.Board, null, false);
                 ToggleSlotDragsLock(true);
 
                 onboardingDarkOverlay.Show(true, cellsHighlighted);                                
@@ -508,7 +508,7 @@ namespace onboarding
                         OldExtraMoveEffect olTurnsEffect = PrefabManager.GetPrefab<OldExtraMoveEffect>(PrefabTypes.Effects.OldExtraMoveEffect);
                         olTurnsEffect.transform.SetParent(GameBuilder.Effects);
                         olTurnsEffect.transform.localScale = Vector3.one;
-                        olTurnsEffect.AnimationBig(extraMovePosition, SlotColor.Random);
+                        olTurnsEffect.AnimationBig(extraMovePosition, SlotColor.None);
                         SoundsManager.PlaySound(SFX.SFX_SHORT_CROWD_CHEER, 0f, 0.9f);
 
                         game.turnsView.leftMovesPanel.manualMode = true;

@@ -54,13 +54,13 @@ namespace services
 
         };
         static Dictionary<SlotColor, string> normalTilesSpriteNames = new Dictionary<SlotColor, string>() {
-            {SlotColor.GreenValue,  "star"},
-            {SlotColor.RedValue,    "rhombus"},
-            {SlotColor.YellowValue, "triangle"},
-            {SlotColor.BlueValue,   "diamond"},
-            {SlotColor.PurpleValue, "hexagon"},
-            {SlotColor.OrangeValue, "circle"},
-            {SlotColor.MarblesValue, "hexagon_white"}
+            {SlotColor.Green,  "star"},
+            {SlotColor.Red,    "rhombus"},
+            {SlotColor.Yellow, "triangle"},
+            {SlotColor.Blue,   "diamond"},
+            {SlotColor.Purple, "hexagon"},
+            {SlotColor.Orange, "circle"},
+            {SlotColor.White, "hexagon_white"}
 
         };
 
@@ -79,10 +79,10 @@ namespace services
 
         public static Sprite GetSprite(SlotColor slotColor, SlotValueType slotType)
         {
-            if (slotColor == SlotColor.NoneValue || slotColor == SlotColor.BlockedValue) return null;
+            if (slotColor == SlotColor.None || slotColor == SlotColor.Empty) return null;
 
             string spriteName = string.Empty;
-            if (slotType == SlotValueType.NORMAL)
+            if (slotType == SlotValueType.Normal)
             {
                 spriteName = string.Format("gem_{0}", normalTilesSpriteNames[slotColor.GetSlotColor()]);
             }

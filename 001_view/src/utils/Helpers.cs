@@ -92,13 +92,13 @@ namespace utils
         }
 
         /// <summary>"1,234,567"</summary>
-        public static string AddCommasToNumber(int number)
+        public static string AddCommasToNumber(this int number)
         {
             return number.ToString("N0", CultureInfo.InvariantCulture);
         }
 
         /// <summary>Numbers above the threshold as "12K", "12.5K", "1.2M".</summary>
-        public static string ShortenNumberToString(int number, int threshold, bool withDecimal = true)
+        public static string ShortenNumberToString(this int number, int threshold, bool withDecimal = true)
         {
             if (number <= threshold || Math.Abs(number) < 1000)
             {

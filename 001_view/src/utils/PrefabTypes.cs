@@ -187,6 +187,8 @@ namespace utils
 		    MoveRefillBlue,
 		    MoveRefillRed,
 		    SlotEffectJeevesBot,
+		    ScoreParticlesIdle,
+		    ScoreParticlesIdleRight,
 	    }
 
 	    public enum Characters
@@ -259,6 +261,8 @@ namespace utils
 		    RainbowExplosionEffect,
 		    ReplayExplosionsEffect,
 		    JeevesBotEffect,
+		    BlazingBoardParticle3Start,
+		    BlazingBoardParticle3End,
 	    }
 
 	    public enum Chest

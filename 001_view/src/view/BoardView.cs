@@ -406,11 +406,11 @@ namespace view {
 
 				List<Point> searchList = randomPositions.Where(searchPosition =>
 					searchPosition != position &&
-					board[searchPosition] == slotView.Slot
+					board[searchPosition].Equals(slotView.Slot)
 				).ToList();
 
 				if (searchList.Count == 0) {
-					Debug.Log("stayed in same spot " + (board[position] == slotView.Slot).ToString());
+					Debug.Log("stayed in same spot " + board[position].Equals(slotView.Slot).ToString());
 					Debug.Log("random positions size is zero, removing point and continuing");
                     Debug.Log("view position: "+position+" - "+slotView.Slot);
                     foreach (var pos in randomPositions) {
@@ -571,7 +571,7 @@ namespace view {
 		    if (abilityCombo != null) {
                
                 Tween abilityEffect = null;
-                if (abilityCombo.specialAbilityType != SpecialAbilityType.Default) {
+                if (abilityCombo.specialAbilityType != SpecialAbilityType.None) {
                     abilityEffect = ShowOnDestroyAbilityEffect(abilityCombo,out animationTime);
                 }
                 if (abilityEffect != null && abilityEffect.Duration() > 0) {
@@ -706,10 +706,10 @@ namespace view {
 
                 sequence.InsertCallback(0f, () => {
                     if (combo.isExtraMove) {
-                        slot.AddColorGlow(isLeft ? SlotColor.ColorGreen: SlotColor.ColorBlue, isLeft ? 0.8f : 0.7f);
+                        slot.AddColorGlow(isLeft ? SlotColor.Green: SlotColor.Blue, isLeft ? 0.8f : 0.7f);
                     }
                     else if (GameUI.Onboarding.IsShortBlueOverlay()) {
-                        slot.AddColorGlow(SlotColor.ColorGreen , 0.8f);    
+                        slot.AddColorGlow(SlotColor.Green , 0.8f);    
                     }
                     else {
                         slot.AddColorGlow();
@@ -765,7 +765,7 @@ namespace view {
 					continue;
 				}
 
-				if (combo.isAbility && combo.specialAbilityType == SpecialAbilityType.DestroySpecials) {
+				if (combo.isAbility && combo.specialAbilityType == SpecialAbilityType.ExplodeSpecials) {
 					foreach (var value in combo.positions) {
 						slot = GetSlotView(value);
 						if (slot == null) {
@@ -788,7 +788,7 @@ namespace view {
 				originSlot.scoreMarkOnExplode += combo.positions.Sum(p => {
 							SlotView targetSlot = GetSlotView(p);
 							CellView cellView = GetCellView(p);
-							return (int)(targetSlot != null && cellView.cellModel.cellType != CellType.DoubleScore ? targetSlot.Slot.score : targetSlot.Slot.score*2);
+							return (int)(targetSlot != null && cellView.cellModel.cellType != CellType.Double ? targetSlot.Slot.score : targetSlot.Slot.score*2);
 					});
 
                 
@@ -798,7 +798,7 @@ namespace view {
                     slot = GetSlotView(p);
                     CellView cellView = GetCellView(p);
                     if (slot != null) {
-                        if (cellView.cellModel.cellType != CellType.DoubleScore) {
+                        if (cellView.cellModel.cellType != CellType.Double) {
                             slot.scoreOnExplode += slot.Slot.score;
                         }
                         else {
@@ -1006,7 +1006,7 @@ namespace view {
             if ((int)GameUI.Onboarding.Progression >= 2 && destroyModel.energyGivenPositions.Contains(position)) {
                 Debug.LogFormat("Collecting Energy. Player is {0}", destroyModel.player.Name);
                 SoundsManager.PlaySound(SFX.SFX_SPECIAL_ABILITY_FILLING_UP, 0.2f, 0.9f);
-                PrefabTypes.Effects energyEffect = destroyModel.player.isLeft ? PrefabTypes.Effects.EnergyParticles : PrefabTypes.Effects.EnergyParticlesRight;
+                PrefabTypes.Effects energyEffect = destroyModel.player.isLeft ? PrefabTypes.Effects.BlueStarParticle : PrefabTypes.Effects.RedStarParticle;
                 int energyAmount = AppManager.Instance.activeGame.game.Logic.gameRules.energyMult;
                 EmitterParams emitterParams = new EmitterParams {
                     amount = 1,
@@ -1077,7 +1077,7 @@ namespace view {
                 variant == ExtraMoveVariant.Long ? 0f :
 		        -0.3f;
 
-            MoveRefill moveRefilled = PrefabManager.GetPrefab<MoveRefill>(isLeft ? PrefabTypes.Effects.MoveRefillLeft : PrefabTypes.Effects.MoveRefillRight);
+            MoveRefill moveRefilled = PrefabManager.GetPrefab<MoveRefill>(isLeft ? PrefabTypes.Effects.MoveRefillBlue : PrefabTypes.Effects.MoveRefillRed);
             moveRefilled.transform.parent = this.transform;
             moveRefilled.transform.localScale = Vector3.zero;
 		    PlayerUI currPlayerUI = isLeft ? GameUI.PlayerLeft : GameUI.PlayerRight;
@@ -1184,7 +1184,7 @@ namespace view {
 		public Tween ConvertSlot(Point position, SlotModel slot, SlotConversionAnimationType animationType = SlotConversionAnimationType.Spin) {
 			var slotView = GetSlotView(position);
 
-            Debug.LogFormat("Scheduling convert Slot {0},{1} from {2} to {3}, original is temp special: {4}, new is temp special: {5}", position.x, position.y, slotView.Slot.value, slot.value, (slotView.Slot.status & SlotStatusType.Temporary) != SlotStatusType.Default, (slot.status & SlotStatusType.Temporary) != SlotStatusType.Default);
+            Debug.LogFormat("Scheduling convert Slot {0},{1} from {2} to {3}, original is temp special: {4}, new is temp special: {5}", position.x, position.y, slotView.Slot.value, slot.value, (slotView.Slot.status & SlotStatusType.AbilityTempSpecial) != SlotStatusType.None, (slot.status & SlotStatusType.AbilityTempSpecial) != SlotStatusType.None);
 			return slotView.Convert(slot, animationType);
 		}
 
@@ -1365,11 +1365,11 @@ namespace view {
                     ShakeCamera();
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.BombEffect);
                     break;
-                case SlotValueType.HorizontalLightning:
+                case SlotValueType.Row:
                     SoundsManager.PlaySound(SFX.SFX_ROW_PIECE_ACTIVATED);
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.RowEffect);
                     break;
-                case SlotValueType.VerticalLightning:
+                case SlotValueType.Column:
                     SoundsManager.PlaySound(SFX.SFX_ROW_PIECE_ACTIVATED);
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.ColumnEffect);
                     break;
@@ -1378,28 +1378,28 @@ namespace view {
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.RowEffect);
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.ColumnEffect);
                     break;
-                case SlotValueType.VerticalBombLightning:
+                case SlotValueType.BombColumn:
                     ShakeCamera();
                     SoundsManager.PlaySound(SFX.SFX_BOMB_PIECE_ACTIVATED);
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.BombEffect);
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.ColumnEffect);
                     break;
-                case SlotValueType.BombFireworks:
+                case SlotValueType.BombRow:
                     SoundsManager.PlaySound(SFX.SFX_BOMB_PIECE_ACTIVATED);
                     ShakeCamera();
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.BombEffect);
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.RowEffect);
                     break;
-                case SlotValueType.BombBomb:
+                case SlotValueType.FireworksBomb:
                     SoundsManager.PlaySound(SFX.SFX_BOMB_PIECE_ACTIVATED);
                     ShakeCamera();
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.BombEffect);
                     break;
-                case SlotValueType.VerticalLightningLightning:
+                case SlotValueType.FireworksColumn:
                     SoundsManager.PlaySound(SFX.SFX_ROW_PIECE_ACTIVATED);
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.ColumnEffect);
                     break;
-                case SlotValueType.HorizontalLightningLightning:
+                case SlotValueType.FireworksRow:
                     SoundsManager.PlaySound(SFX.SFX_ROW_PIECE_ACTIVATED);
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.RowEffect);
                     break;
@@ -1516,7 +1516,7 @@ namespace view {
 
 			}
 
-            if (ability.Type == SpecialAbilityType.Blazing) {
+            if (ability.Type == SpecialAbilityType.BlazingBoard) {
                 BlazingBoardEffect effect = PrefabManager.InstantiatePrefab<BlazingBoardEffect>(PrefabTypes.Abilities.BlazingBoardEffect);
                 abilityEffect = effect;
                 abilityEffect.transform.SetParent(transform);
@@ -1763,7 +1763,7 @@ namespace view {
 
 		private Tween DarkenBoard(PlayerUI player, SpecialAbility ability = null, Transform boardAbilityBtn = null) {
 		    float darkenMaskSize = 2f;
-			if (ability != null && ability.Type == SpecialAbilityType.DestroySpecials) {
+			if (ability != null && ability.Type == SpecialAbilityType.ExplodeSpecials) {
 				darkenMaskSize = 1.5f;
 			}
 		    
@@ -1789,10 +1789,10 @@ namespace view {
             AbilityDestructiveEffect destructiveEffect = GetAbilityDestructiveEffect(combo.specialAbilityType);
             if (destructiveEffect != null) {
 
-                if (combo.specialAbilityType == SpecialAbilityType.Wild) {
+                if (combo.specialAbilityType == SpecialAbilityType.Magic) {
                     destructiveEffect.GetComponent<MagicEffect>().slotColor = GetSlotView(combo.origin).Slot.color;
                 }
-                if (combo.specialAbilityType == SpecialAbilityType.UFO || combo.specialAbilityType == SpecialAbilityType.FreeForAll) {
+                if (combo.specialAbilityType == SpecialAbilityType.UFO || combo.specialAbilityType == SpecialAbilityType.BalloonBlast) {
                     List<SlotView> slots = new List<SlotView>();
 
                     foreach (Point point in combo.positions) {
@@ -1899,7 +1899,7 @@ namespace view {
                 Vector3[] positions = combo.positions.Select(point => GetBoardCellWorldPosition(point)).ToArray();
                 Sequence effect = destructiveEffect.GetEffect(positions, destroyModel.player.isLeft, out time);
                 
-                if (combo.specialAbilityType == SpecialAbilityType.Bullseye) {
+                if (combo.specialAbilityType == SpecialAbilityType.CrossAttack) {
                     effect.InsertCallback(time, () => { 
                         this.AddExplosion(new Point(combo.origin.x, 3), PrefabTypes.Effects.ColumnEffect);
                         this.AddExplosion(new Point(3, combo.origin.y), PrefabTypes.Effects.RowEffect);
@@ -1921,7 +1921,7 @@ namespace view {
                 return effect;
             }
 
-            if (combo.specialAbilityType == SpecialAbilityType.Blazing) {
+            if (combo.specialAbilityType == SpecialAbilityType.BlazingBoard) {
                 BlazingBoardEffect blazingBoardEffect = this.abilityEffect.GetComponent<BlazingBoardEffect>();
                 return blazingBoardEffect.GetEffect(this, combo, out time);
             }
@@ -2000,7 +2000,7 @@ namespace view {
 
         public Sequence Convert(ConversionModel conversionModel) {
             Sequence sequence = DOTween.Sequence();
-            if (conversionModel.origin == ConversionOrigin.Ability) {
+            if (conversionModel.origin == ConversionOrigin.AbilityActivated) {
                 sequence.Append(ShowOnConvertAbilityEffect(conversionModel));
             }
             return sequence;
@@ -2009,7 +2009,7 @@ namespace view {
         private float PreDestroySingleDelay(ComboModel combo, Point position) {
 	        float delay = 0f;
 
-            if (combo.type == ComboType.FivePieces) {
+            if (combo.type == ComboType.Five) {
 	            switch (boardConfig.GetBoardModelName()) {
                     case BoardModelName.HalfDiamond:
 	                    delay = 0.8f;
@@ -2042,7 +2042,7 @@ namespace view {
             AbilityDestructiveEffect abilityDestructiveEffect = null;
 
             switch (abilityType) {
-                case SpecialAbilityType.Bullseye:
+                case SpecialAbilityType.CrossAttack:
                     abilityDestructiveEffect = PrefabManager.InstantiatePrefab<CrossAttackEffect>(PrefabTypes.Abilities.CrossAttackEffect);
                     break;
 
@@ -2050,15 +2050,15 @@ namespace view {
                     abilityDestructiveEffect = PrefabManager.InstantiatePrefab<SpecialDeliveryEffect>(PrefabTypes.Abilities.SpecialDeliveryEffect);
                     break;
 
-                case SpecialAbilityType.Sticky:
+                case SpecialAbilityType.SmallBoom:
                     abilityDestructiveEffect = PrefabManager.InstantiatePrefab<SmallBoomEffect>(PrefabTypes.Abilities.SmallBoomEffect);
                     break;
 
-                case SpecialAbilityType.Wild:
+                case SpecialAbilityType.Magic:
                     abilityDestructiveEffect = PrefabManager.InstantiatePrefab<MagicEffect>(PrefabTypes.Abilities.MagicEffect);
                     break;
 
-                case SpecialAbilityType.DestroySpecials:
+                case SpecialAbilityType.ExplodeSpecials:
                     abilityDestructiveEffect = PrefabManager.InstantiatePrefab<DestroySpecialsEffect>(PrefabTypes.Abilities.DestroySpecialsEffect);
                     break;
 
@@ -2067,7 +2067,7 @@ namespace view {
                     abilityDestructiveEffect = PrefabManager.InstantiatePrefab<RubberDuckyEffect>(PrefabTypes.Abilities.RubberDuckyEffect);
                     break;
 
-                case SpecialAbilityType.Bomber:
+                case SpecialAbilityType.B52Bomber:
                     abilityDestructiveEffect = PrefabManager.InstantiatePrefab<B52BomberEffect>(PrefabTypes.Abilities.B52BomberEffect);
                     break;
 
@@ -2076,7 +2076,7 @@ namespace view {
                     break;
 
 
-                case SpecialAbilityType.FreeForAll:
+                case SpecialAbilityType.BalloonBlast:
                     abilityDestructiveEffect = PrefabManager.InstantiatePrefab<BalloonBlastEffect>(PrefabTypes.Abilities.BalloonBlastEffect);
                     break;
                 case SpecialAbilityType.Infection:

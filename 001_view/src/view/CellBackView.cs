@@ -10,11 +10,11 @@ namespace view
         private const float FADE_DURATION = 0.2f;
         private static readonly Dictionary<SurfaceType, Color> colorMap = new Dictionary<SurfaceType, Color>
         {
-            { SurfaceType.SLOT, Color.black },
-            { SurfaceType.FERRIS_WHEEL, new Color(1f, 0.7f, 0.7f) },
-            { SurfaceType.BATTLESHIP, new Color(0.7f, 0.7f, 1f) },
-            { SurfaceType.EXPLOSION, new Color(1f, 1f, 0.7f) },
-            { SurfaceType.NONE, Color.black },
+            { SurfaceType.Unoccupied, Color.black },
+            { SurfaceType.Red, new Color(1f, 0.7f, 0.7f) },
+            { SurfaceType.Blue, new Color(0.7f, 0.7f, 1f) },
+            { SurfaceType.Yellow, new Color(1f, 1f, 0.7f) },
+            { SurfaceType.None, Color.black },
         };
         
         private SpriteRenderer sRenderer;
@@ -32,7 +32,7 @@ namespace view
         public void Occupy(SurfaceType backgroundType)
         {
             sRenderer.DOColor(colorMap[backgroundType], FADE_DURATION);
-            if (backgroundType == SurfaceType.SLOT)
+            if (backgroundType == SurfaceType.Unoccupied)
             {
                 sRenderer.sortingOrder = 100;
             }

@@ -32,6 +32,10 @@ namespace view
 
         public static PopupInGameSettingsView SettingsPopup { get; private set; }
 
+        public static Transform PlayerLeft => GameUI.PlayerLeft.transform;
+
+        public static Transform PlayerRight => GameUI.PlayerRight.transform;
+
         public static float? buildStartTime = null;
 
         public static event Action built;

@@ -192,7 +192,7 @@ namespace view
         {
 
             // Init
-            Name = control.UserState.firstName;
+            Name = control.UserState.FirstName();
             textName.text = Name;
             Control = control;
 
@@ -204,14 +204,14 @@ namespace view
 
             btnTooltip.onClick.AddListener(onTooltipButtonClicked);
 
-            bool shuffleDisabled = !control.Model.BoardAbilities.ContainsKey(BoardAbilityType.ShuffleBoard) || control.Model.BoardAbilities[BoardAbilityType.ShuffleBoard] == 0;
-            shuffleButton.Init(BoardAbilityType.ShuffleBoard, isLeft, shuffleDisabled);
+            bool shuffleDisabled = !control.Model.BoardAbilities.ContainsKey(BoardAbilityType.Shuffler) || control.Model.BoardAbilities[BoardAbilityType.Shuffler] == 0;
+            shuffleButton.Init(BoardAbilityType.Shuffler, isLeft, shuffleDisabled);
             if (!shuffleDisabled && isLeft)
             {
                 shuffleButton.onClick.AddListener(onButtonShufflerClicked);
             }
-            bool hammerDisabled = !control.Model.BoardAbilities.ContainsKey(BoardAbilityType.BreakAPiece) || control.Model.BoardAbilities[BoardAbilityType.BreakAPiece] == 0;
-            hammerButton.Init(BoardAbilityType.BreakAPiece, isLeft, hammerDisabled);
+            bool hammerDisabled = !control.Model.BoardAbilities.ContainsKey(BoardAbilityType.Hammer) || control.Model.BoardAbilities[BoardAbilityType.Hammer] == 0;
+            hammerButton.Init(BoardAbilityType.Hammer, isLeft, hammerDisabled);
             if (!hammerDisabled && isLeft)
             {
                 hammerButton.onClick.AddListener(onButtonHammerClicked);
@@ -237,7 +237,7 @@ namespace view
 
             // Avatar 
             imageProfile = transform.Find("PlayerInfo/Avatar/Avatar").GetComponent<ImageLoader>();
-            string url = Control.UserState.pictureUrl;
+            string url = Control.UserState.picUrl;
             if (url != null)
             {
                 imageProfile.LoadImage(url, isLeft, (spriteLoaded) =>
@@ -416,11 +416,11 @@ namespace view
         public void SetBoardAbilityButtonState(BoardAbilityType type, bool pressed, int usesLeft, bool hide = false, bool animate = false)
         {
             Debug.LogFormat("helper clicked - type {0} pressed {1} usesLeft {2} animate {3}", type.ToString(), pressed, usesLeft, animate);
-            if (type == BoardAbilityType.BreakAPiece)
+            if (type == BoardAbilityType.Hammer)
             {
                 hammerButton.SetState(pressed, hide, animate, usesLeft);
             }
-            else if (type == BoardAbilityType.ShuffleBoard)
+            else if (type == BoardAbilityType.Shuffler)
             {
                 shuffleButton.SetState(pressed, hide, animate, usesLeft);
                 if (pressed && usesLeft == 0)
@@ -451,7 +451,7 @@ namespace view
 
         void onTooltipButtonClicked()
         {
-            if (AppManager.Instance.activeGame != null && AppManager.Instance.activeGame.game != null && AppManager.Instance.activeGame.game.State > GameState.Dealing)
+            if (AppManager.Instance.activeGame != null && AppManager.Instance.activeGame.game != null && AppManager.Instance.activeGame.game.State > GameClientState.StartGame)
             {
                 specialAbilityTooltip.Show(meter);
 
@@ -476,12 +476,12 @@ namespace view
 
         public void onButtonShufflerClicked()
         {
-            onBoardAbilityActivated.Invoke(BoardAbilityType.ShuffleBoard);
+            onBoardAbilityActivated.Invoke(BoardAbilityType.Shuffler);
         }
 
         public void onButtonHammerClicked()
         {
-            onBoardAbilityActivated.Invoke(BoardAbilityType.BreakAPiece);
+            onBoardAbilityActivated.Invoke(BoardAbilityType.Hammer);
         }
 
         public void ToggleMoves(bool show)
@@ -521,12 +521,12 @@ namespace view
             return seq;
         }
 
-        public void ShowEmote(EmoteType emoteType, bool isSound = true)
+        public void ShowEmote(string emoteType, bool isSound = true)
         {
             characterControl.ShowEmote(emoteType, isSound);
         }
 
-        public void OnEmoteSelected(EmoteType selectedEmote)
+        public void OnEmoteSelected(string selectedEmote)
         {
             ShowEmote(selectedEmote);
 

@@ -20,8 +20,8 @@ namespace view
             base.Start();
 
             // Capsicum gui elements
-            SombreroSlamGUITransform = PrefabManager.InstantiatePrefab(isLeft ? PrefabTypes.Composition.PlayerSombreroSlamGuiLeft : 
-                PrefabTypes.Composition.PlayerSombreroSlamGuiRight).transform;
+            SombreroSlamGUITransform = PrefabManager.InstantiatePrefab(isLeft ? PrefabTypes.Composition.SombreroSlamGUILeft : 
+                PrefabTypes.Composition.SombreroSlamGUIRight).transform;
             SombreroSlamGUITransform.transform.SetParent(transform);
             SombreroSlamGUITransform.transform.localPosition = Vector3.zero;
             SombreroSlamGUITransform.transform.localScale = Vector3.one;
@@ -78,7 +78,7 @@ namespace view
 
         public void FiestaAnimation(SlotView target) {
             Transform chili = null;
-            SlotColor chiliColor = SlotColor.BLUE;
+            SlotColor chiliColor = SlotColor.Blue;
 
             // Initialize 
             foreach (KeyValuePair<SlotColor, GameObject> entry in chilisMap) {

@@ -104,6 +104,10 @@ namespace Match3Engine.AI
 			return analyzerType == AnalyzerType.Null || analyzerType == AnalyzerType.BadPlay;
 		}
 
+		/// <summary>
+		/// The move by the analyzer type's rule (the older names play as: Normal = Control, OnBoarding = Ranked,
+		/// BadPlay = Null, Hint = Advanced).
+		/// </summary>
 		PossibleMoveModel ChooseMove(List<PossibleMoveModel> moves)
 		{
 			switch (analyzerType)

@@ -58,7 +58,7 @@ namespace Match3Engine.Data
 		public Dictionary<RarityTier, int> tournamentTickets;
 		public List<string> purchasedSkins;
 		public Dictionary<string, int> skinParts;
-		public List<ChestModel> chests;
+		public List<UnclaimedChestData> chests;
 
 		// timers and rewards
 		public int lastSpinTime;

@@ -6,6 +6,10 @@ namespace Match3Engine.Models
         AbilityRemoved,
         ModelOnly,
         ScoreOnly,
-        AbilityFillPosition
+        AbilityFillPosition,
+        SelfChoice,
+        OpponentsChoice,
+        OpponentFreeze,
+        SelfFreeze
     }
 }

@@ -3,10 +3,7 @@ namespace UnityEngine.EventSystems
 {
 	public class BaseEventData
 	{
-		public BaseEventData(EventSystem eventSystem) { }
-
 		public bool used { get; private set; }
-		public GameObject selectedObject { get; set; }
 		public void Use() { used = true; }
 	}
 }

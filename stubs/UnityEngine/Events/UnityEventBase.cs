@@ -15,6 +15,5 @@ namespace UnityEngine.Events
 
 		public void RemoveAllListeners() { listeners.Clear(); }
 		public int GetPersistentEventCount() { return 0; }
-		public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.SceneManagement.SceneManager: loading a scene (no scene content here) destroys every
-// object not kept with DontDestroyOnLoad and fires sceneLoaded.
+// object not kept with DontDestroyOnLoad and fires sceneLoaded, on the frame after the call.
 using System;
 using System.Linq;
 using UnityEngine.Events;
@@ -22,7 +22,8 @@ namespace UnityEngine.SceneManagement
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(int sceneBuildIndex) { LoadScene("Scene" + sceneBuildIndex, LoadSceneMode.Single); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { Load(sceneName, mode); }
+		// Like Unity, the load happens on the next frame, not inside the call.
+		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
 
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync("Scene" + sceneBuildIndex, LoadSceneMode.Single); }
@@ -42,7 +43,6 @@ namespace UnityEngine.SceneManagement
 					PlayerLoop.DestroyNow(go);
 				sceneUnloaded?.Invoke(old);
 				active = new Scene(sceneName, old.buildIndex + 1);
-				Time.levelLoadTime = Time.time;
 			}
 			Debug.Log("Scene loaded: " + sceneName);
 			sceneLoaded?.Invoke(active, mode);

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UI.Button: a clickable Selectable; a click (from the host or a pointer event)
-// invokes onClick when interactable.
+// Stand-in for UnityEngine.UI.Button: a clickable Selectable; a pointer click (the host's "click") invokes
+// onClick when the button is active and interactable.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -17,14 +17,10 @@ namespace UnityEngine.UI
 
 		public ButtonClickedEvent onClick { get { return clicked; } set { clicked = value; } }
 
-		void Press()
+		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (!IsActive() || !IsInteractable())
-				return;
-			clicked.Invoke();
+			if (IsActive() && IsInteractable())
+				clicked.Invoke();
 		}
-
-		public virtual void OnPointerClick(PointerEventData eventData) { Press(); }
-		public virtual void OnSubmit(BaseEventData eventData) { Press(); }
 	}
 }

@@ -5,13 +5,6 @@ namespace UnityEngine.UI
 {
 	public abstract class LayoutGroup : UIBehaviour
 	{
-		RectOffset pad = new RectOffset();
-
-		public RectOffset padding { get { return pad; } set { pad = value; } }
-		public TextAnchor childAlignment { get; set; }
-		public virtual void CalculateLayoutInputHorizontal() { }
-		public virtual void CalculateLayoutInputVertical() { }
-		public virtual void SetLayoutHorizontal() { }
-		public virtual void SetLayoutVertical() { }
+		public RectOffset padding { get; set; } = new RectOffset();
 	}
 }

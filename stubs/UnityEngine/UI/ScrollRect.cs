@@ -6,11 +6,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+	public class ScrollRect : UIBehaviour
 	{
-		public enum MovementType { Unrestricted, Elastic, Clamped }
-		public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
-
 		[Serializable]
 		public class ScrollRectEvent : UnityEvent<Vector2>
 		{
@@ -24,14 +21,8 @@ namespace UnityEngine.UI
 		public RectTransform viewport { get { return viewRect != null ? viewRect : transform as RectTransform; } set { viewRect = value; } }
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
-		public MovementType movementType { get; set; } = MovementType.Elastic;
 		public float elasticity { get; set; } = 0.1f;
-		public bool inertia { get; set; } = true;
-		public float decelerationRate { get; set; } = 0.135f;
-		public float scrollSensitivity { get; set; } = 1f;
 		public Vector2 velocity { get; set; }
-		public Scrollbar horizontalScrollbar { get; set; }
-		public Scrollbar verticalScrollbar { get; set; }
 		public ScrollRectEvent onValueChanged { get { return changed; } set { changed = value; } }
 
 		public Vector2 normalizedPosition
@@ -47,10 +38,5 @@ namespace UnityEngine.UI
 		}
 		public float horizontalNormalizedPosition { get { return normalized.x; } set { normalizedPosition = new Vector2(value, normalized.y); } }
 		public float verticalNormalizedPosition { get { return normalized.y; } set { normalizedPosition = new Vector2(normalized.x, value); } }
-
-		public void StopMovement() { velocity = Vector2.zero; }
-		public virtual void OnBeginDrag(PointerEventData eventData) { }
-		public virtual void OnDrag(PointerEventData eventData) { }
-		public virtual void OnEndDrag(PointerEventData eventData) { }
 	}
 }

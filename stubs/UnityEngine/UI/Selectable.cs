@@ -3,18 +3,13 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+	public class Selectable : UIBehaviour
 	{
 		public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
 		Graphic target;
-		bool isInteractable = true;
 
-		public bool interactable
-		{
-			get { return isInteractable; }
-			set { isInteractable = value; }
-		}
+		public bool interactable { get; set; } = true;
 		public Graphic targetGraphic
 		{
 			get
@@ -29,12 +24,11 @@ namespace UnityEngine.UI
 		public Transition transition { get; set; } = Transition.ColorTint;
 		public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
 		public SpriteState spriteState { get; set; }
-		public Navigation navigation { get; set; }
-		public Animator animator { get { return GetComponent<Animator>(); } }
 
+		// Interactable, and no enclosing CanvasGroup blocks interaction.
 		public virtual bool IsInteractable()
 		{
-			if (!isInteractable)
+			if (!interactable)
 				return false;
 			for (Transform t = transform; t != null; t = t.parent)
 				foreach (Component c in t.gameObject.components)
@@ -42,10 +36,5 @@ namespace UnityEngine.UI
 						return false;
 			return true;
 		}
-		public virtual void Select() { EventSystem.current?.SetSelectedGameObject(gameObject); }
-		public virtual void OnPointerDown(PointerEventData eventData) { }
-		public virtual void OnPointerUp(PointerEventData eventData) { }
-		public virtual void OnPointerEnter(PointerEventData eventData) { }
-		public virtual void OnPointerExit(PointerEventData eventData) { }
 	}
 }

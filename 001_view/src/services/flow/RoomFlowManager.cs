@@ -13,12 +13,10 @@ using ui;
 using ui.notifications;
 using ui.screens;
 using ui.arenaSelect;
-using ui.specialOffers;
 using UnityEngine;
 using UnityEngine.UI.Extensions;
 using UnityEngine.UI;
 using utils;
-using utils.assets;
 
 namespace services.flow
 {

@@ -8,7 +8,6 @@ using Match3Engine.Data;
 using TMPro;
 using MainUser = controls.MainUser;
 using DG.Tweening;
-using Screen = controls.Screen;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using cherrydev.BetterButton;

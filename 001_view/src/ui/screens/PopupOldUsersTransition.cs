@@ -10,7 +10,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using utils;
 using controls;
-using Screen = controls.Screen;
 
 namespace ui.screens
 {

@@ -69,7 +69,7 @@ namespace view.abilities
                     for (int i = 0; i < slotsInColumn.Count; i++)
                     {
                         SlotView slot = slotsInColumn[i];
-                        balloonSequence.InsertCallback(balloonAppearTime + i * 0.1f, () => {slot.AddColorGlow(SlotColor.BALLOON, 1f);});
+                        balloonSequence.InsertCallback(balloonAppearTime + i * 0.1f, () => {slot.AddColorGlow(SlotColor.White, 1f);});
                     }
                     shinySequence.Insert(0.8f + x * 0.1f, balloonSequence);
                 }

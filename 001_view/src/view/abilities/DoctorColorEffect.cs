@@ -26,10 +26,10 @@ namespace view.abilities
 
         private static SlotColor[] Colors = 
         { 
-            SlotColor.PURPLE,
-            SlotColor.YELLOW,
-            SlotColor.GREEN,
-            SlotColor.ORANGE
+            SlotColor.Purple,
+            SlotColor.Yellow,
+            SlotColor.Green,
+            SlotColor.Orange
         };
 
         public static bool IsFirst;
@@ -324,13 +324,13 @@ namespace view.abilities
                 var seq = DOTween.Sequence();
                 seq.InsertCallback(1, () =>
                 {
-                    Show(SlotColor.PURPLE);
+                    Show(SlotColor.Purple);
                 });
             }
             if (switchColor)
             {
                 switchColor = false;
-                SwitchColor(SlotColor.PURPLE, SlotColor.ORANGE);
+                SwitchColor(SlotColor.Purple, SlotColor.Orange);
             }
         }
     }

@@ -71,7 +71,7 @@ namespace view.abilities
 			//Spaceship arrive
 			sequence.Insert(scanDelay + spaceshipDelay, spaceship.DOLocalPath(spaceshipArrivePath, spaceshipArriveDuration, PathType.CatmullRom));
 			sequence.Insert(scanDelay + spaceshipDelay, spaceship.DOScale(.95f, spaceshipArriveDuration));
-			sequence.InsertCallback(scanDelay + spaceshipDelay, () => SoundsManager.PlaySound(SFX.SFX_UFO_ARRIVING, spatialBlend: .9f));
+			sequence.InsertCallback(scanDelay + spaceshipDelay, () => SoundsManager.PlaySound(SFX.SFX_UFO_ARRIVING, volume: .9f));
 			sequence.Insert(scanDelay + spaceshipDelay + spaceshipArriveDuration, spaceship.DOLocalMoveY(.2f, 1f).SetLoops(6, LoopType.Yoyo).SetRelative());
             
 			
@@ -83,7 +83,7 @@ namespace view.abilities
 
 			float beamShootTime = beamingTime + beamGlowDuration + shootDelay;
 			sequence.Insert(beamShootTime, beam.transform.DOScale(new Vector3(3.6f, 2.36f, 1), beamFireDuration).SetEase(Ease.OutBack, 3f));
-			sequence.InsertCallback(beamShootTime, () => SoundsManager.PlaySound(SFX.SFX_UFO_BEAMING, spatialBlend: .9f));
+			sequence.InsertCallback(beamShootTime, () => SoundsManager.PlaySound(SFX.SFX_UFO_BEAMING, volume: .9f));
 			sequence.Insert(beamShootTime + beamFireDuration, beam.transform.DOScaleX(3.3f, 1f).SetLoops(3, LoopType.Yoyo));
 		
 			//Beaming slots
@@ -148,7 +148,7 @@ namespace view.abilities
                     slot.transform.DOPath(new[] {midPoint, ufoPoint}, .35f, PathType.CatmullRom).SetEase(Ease.InCubic)); 
 				slotSequence.InsertCallback(beamTime, () =>
 				{
-					SoundsManager.PlaySound(SFX.SFX_UFO_PIECE_BEAMED, spatialBlend: .9f);
+					SoundsManager.PlaySound(SFX.SFX_UFO_PIECE_BEAMED, volume: .9f);
 				});
 
 				sequence.Insert(beamShootTime, slotSequence);
@@ -160,7 +160,7 @@ namespace view.abilities
 
 			sequence.Insert(beamShootTime + disappearDelay, spaceship.DOLocalPath(spaceshipLeavePath, spaceshipLeaveDuration, PathType.CatmullRom));
 			sequence.Insert(beamShootTime + disappearDelay, spaceship.DOScale(0f, spaceshipLeaveDuration));
-			sequence.InsertCallback(beamShootTime + disappearDelay, () => SoundsManager.PlaySound(SFX.SFX_UFO_LEAVING, spatialBlend: .9f));
+			sequence.InsertCallback(beamShootTime + disappearDelay, () => SoundsManager.PlaySound(SFX.SFX_UFO_LEAVING, volume: .9f));
 
 			sequence.AppendCallback(() =>
 			{

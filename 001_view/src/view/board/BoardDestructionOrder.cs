@@ -10,11 +10,11 @@ namespace view.board
 		public static List<List<Point>> GetOrder(ComboModel combo, SlotValueType originType,
 			List<ComboModel> specialCombos, SpecialAbilityType abilityType)
 		{
-			if (combo.type == ComboType.COLOR_ABILITY && abilityType == SpecialAbilityType.ColorFromBoard)
+			if (combo.type == ComboType.Ability && abilityType == SpecialAbilityType.ColorFromBoard)
 			{
 				return GetFromList(combo);
 			}
-			if (combo.type == ComboType.SPECIAL)
+			if (combo.type == ComboType.Special)
 			{
 				if (originType == SlotValueType.Weak || originType == SlotValueType.Medium)
 				{
@@ -22,7 +22,7 @@ namespace view.board
 				}
 			}
 
-			if (combo.type == ComboType.COLOR_ABILITY && abilityType == SpecialAbilityType.PanelExplosion)
+			if (combo.type == ComboType.Ability && abilityType == SpecialAbilityType.PanelExplosion)
 			{
 				return GetRowColumn(combo, false);
 

@@ -19,7 +19,7 @@ namespace view.board.CellsEffects
 
         public virtual void SetSprite(bool isShowCreation)
         {
-            if (cellView.cellModel.cellType == CellType.NORMAL)
+            if (cellView.cellModel.cellType == CellType.Normal)
             {
                 cellView.image.sprite = defaultSprite;
                 if (isShowCreation)

@@ -25,7 +25,7 @@ namespace view.board.CellsEffects
 
         public override void SetSprite(bool isShowCreation)
         {
-            if (cellView.cellModel.cellType == CellType.BULLSEYE)
+            if (cellView.cellModel.cellType == CellType.Bullseye)
             {
                 if (bullseyeCell == null)
                 {
@@ -44,7 +44,7 @@ namespace view.board.CellsEffects
             
             
 
-            if (!isExploding && cellView.cellModel.cellType == CellType.BULLSEYE)
+            if (!isExploding && cellView.cellModel.cellType == CellType.Bullseye)
             {
                 var newScore = BoardSpecialScore(cellView.x, cellView.y);
 
@@ -91,7 +91,7 @@ namespace view.board.CellsEffects
         public override Sequence Explode(DestroyViewModel destroyModel)
         {
             var currentPoint = new Point(cellView.x, cellView.y);
-            if (cellView.cellModel.cellType == CellType.BULLSEYE && cellView.boardView.GetSlotView(currentPoint).Slot.score > 1)
+            if (cellView.cellModel.cellType == CellType.Bullseye && cellView.boardView.GetSlotView(currentPoint).Slot.score > 1)
             {
                 var bullseyeCombo = destroyModel.combosToDestroy.Find(c => c.positions.Contains(currentPoint));
                 if(bullseyeCombo.specialAbilityType == SpecialAbilityType.BULLSEYE_ALWAYS)

@@ -28,7 +28,7 @@ namespace view.board.CellsEffects
 
             DOTween.Kill(cellView.transform);
 
-            if ((cellView.cellModel.cellType == CellType.BURIE_TREASURE) || (cellView.cellModel.cellType == CellType.BURIE_TREASURE_FAIL))
+            if ((cellView.cellModel.cellType == CellType.BuriedTreasure) || (cellView.cellModel.cellType == CellType.BuriedTreasureNoLuck))
             {
                 if (treasureCell == null)
                 {
@@ -56,7 +56,7 @@ namespace view.board.CellsEffects
 
         public override Sequence Explode(DestroyViewModel destroyModel)
         {
-            if ((cellView.cellModel.cellType == CellType.BURIE_TREASURE) || (cellView.cellModel.cellType == CellType.BURIE_TREASURE_FAIL))
+            if ((cellView.cellModel.cellType == CellType.BuriedTreasure) || (cellView.cellModel.cellType == CellType.BuriedTreasureNoLuck))
             {
                 var currentPoint = new Point(cellView.x, cellView.y);
                 var bullseyeCombo = destroyModel.combosToDestroy.Find(c => c.positions.Contains(currentPoint));
@@ -72,7 +72,7 @@ namespace view.board.CellsEffects
                     services.SoundsManager.PlaySound(services.SFX.SFX_BURIED_TREASURE_QUESTION_SHUFFLE);
                 });
                 
-                string labelName = cellView.cellModel.cellType == CellType.BURIE_TREASURE ? "BuriedTreasure" : "NoLuck";
+                string labelName = cellView.cellModel.cellType == CellType.BuriedTreasure ? "BuriedTreasure" : "NoLuck";
 
                 for (int i = 0; i < questionMarks.Length; i++)
                 {
@@ -91,13 +91,13 @@ namespace view.board.CellsEffects
                 });
                 seq.InsertCallback(1.2f, () =>
                 {
-                    services.SoundsManager.PlaySound(labelName == "NoLuck" ? services.SFX.SFX_NO_LUCK_APPEAR : services.SFX.SFX_BURIED_TREASURE_APPEAR);
+                    services.SoundsManager.PlaySound(labelName == "NoLuck" ? services.SFX.SFX_BURIED_TREASURE_NO_LUCK : services.SFX.SFX_BURIED_TREASURE_TREASURE_FOUND);
                     Vector3 pos =
                         (cellView.transform.position + Vector3.up * .8f);
                     OnScreenEffects.ShowFlyingSpriteLabel(
                         pos,
                         labelName,
-                        0.4f, false, 1.25f, colorTop: new Color(0, 0, 0, 0.2f));
+                        0.4f, false, 1.25f, glowColor: new Color(0, 0, 0, 0.2f));
                 });
                 seq.InsertCallback(1.5f, () =>
                 {

@@ -24,7 +24,7 @@ namespace view.board.CellsEffects
             }
 
             DOTween.Kill(cellView.transform);
-            if (cellView.cellModel.cellType == CellType.EXTRA_MOVE && cellView.image.sprite != xtraSprite)
+            if (cellView.cellModel.cellType == CellType.ExtraMove && cellView.image.sprite != xtraSprite)
             {
                 cellView.image.sprite = xtraSprite;
                 if (isShowCreation)
@@ -48,7 +48,7 @@ namespace view.board.CellsEffects
 
         public override Sequence Explode(DestroyViewModel destroyModel)
         {
-            if (cellView.cellModel.cellType == CellType.FUNKYCELL)
+            if (cellView.cellModel.cellType == CellType.Funky)
             {
                 isExploding = true;
                 

@@ -24,7 +24,7 @@ namespace view.board.CellsEffects
                 return;
             }
 
-            if (cellView.cellModel.cellType == CellType.FUNKYCELL && cellView.image.sprite != funkySprite)
+            if (cellView.cellModel.cellType == CellType.Funky && cellView.image.sprite != funkySprite)
             {
                 cellView.image.sprite = funkySprite;
                 if (isShowCreation)
@@ -48,7 +48,7 @@ namespace view.board.CellsEffects
 
         public override Sequence Explode(DestroyViewModel destroyModel)
         {
-            if (cellView.cellModel.cellType == CellType.FUNKYCELL)
+            if (cellView.cellModel.cellType == CellType.Funky)
             {
                 isExploding = true;
 
@@ -56,7 +56,7 @@ namespace view.board.CellsEffects
                 var currentPoint = new Point(cellView.x, cellView.y);
 
                 var funkyCombo = destroyModel.combosToDestroy.Find(
-                    c => c.type == ComboType.FUNKY && c.origin == currentPoint);
+                    c => c.type == ComboType.Manual && c.origin == currentPoint);
 
                 if (funkyCombo == null)
                 {
@@ -80,7 +80,7 @@ namespace view.board.CellsEffects
                     SlotView slotView = cellView.boardView.GetSlotView(point);
                     CellView cellView1 = cellView.boardView.GetCellView(point);
                     seq.Insert(0.2f + (pointIndex / 4) * 0.2f,
-                        cellView1.ShowCellGlow(slotView != null ? slotView.Slot.color : SlotColor.YELLOW));
+                        cellView1.ShowCellGlow(slotView != null ? slotView.Slot.color : SlotColor.Yellow));
                     seq.Insert(0.8f, cellView1.HideCellGlow());
                     pointIndex++;
                 }

@@ -18,13 +18,13 @@ namespace view.board.CellsEffects
 
         public override void SetSprite(bool isShowCreation)
         {
-            if (cellView.prevCellModel.cellType == CellType.ROCKET)
+            if (cellView.prevCellModel.cellType == CellType.RocketTarget)
             {
                 changeSpriteOnExplode = true;
                 return;
             }
 
-            if (cellView.cellModel.cellType == CellType.ROCKET && cellView.image.sprite != tileBG)
+            if (cellView.cellModel.cellType == CellType.RocketTarget && cellView.image.sprite != tileBG)
             {
                 cellView.image.sprite = tileBG;
                 if (isShowCreation)

@@ -21,10 +21,10 @@ namespace view.board.CellsEffects
 
         public override void SetSprite(bool isShowCreation)
         {
-            if (cellView.cellModel.cellColor == SlotColor.RANDOM ||
-                cellView.cellModel.cellColor == SlotColor.TETRIS ||
-                cellView.prevCellModel.cellColor == SlotColor.RANDOM ||
-                cellView.prevCellModel.cellColor == SlotColor.TETRIS)
+            if (cellView.cellModel.cellColor == SlotColor.Blue ||
+                cellView.cellModel.cellColor == SlotColor.Red ||
+                cellView.prevCellModel.cellColor == SlotColor.Blue ||
+                cellView.prevCellModel.cellColor == SlotColor.Red)
             {
                 if (!calledFromExplode)
                 {
@@ -33,7 +33,7 @@ namespace view.board.CellsEffects
 
                 calledFromExplode = false;
                 
-                cellView.image.sprite = GameColors.GetSlotColor(cellView.cellModel.cellColor) == SlotColor.RANDOM
+                cellView.image.sprite = GameColors.GetSlotColor(cellView.cellModel.cellColor) == SlotColor.Blue
                     ? blueSprite
                     : redSprite;
 

@@ -19,14 +19,14 @@ namespace view.board.CellsEffects
 
         public override void SetSprite(bool isShowCreation)
         {
-            if (cellView.prevCellModel.cellType == CellType.FLIPCELL)
+            if (cellView.prevCellModel.cellType == CellType.Vegas)
             {
                 changeSpriteOnExplode = true;
                 return;
             }
 
             DOTween.Kill(cellView.transform);
-            if (cellView.cellModel.cellType == CellType.FLIPCELL && cellView.image.sprite != vegasSprite)
+            if (cellView.cellModel.cellType == CellType.Vegas && cellView.image.sprite != vegasSprite)
             {
                 cellView.image.sprite = vegasSprite;
                 if (isShowCreation)
@@ -75,12 +75,12 @@ namespace view.board.CellsEffects
             var seq = DOTween.Sequence();
             seq.AppendCallback(() =>
             {
-                if (cellView.prevCellModel.cellType == CellType.FLIPCELL)
+                if (cellView.prevCellModel.cellType == CellType.Vegas)
                 {
                     var currentPoint = new Point(cellView.x, cellView.y);
                     var combo = destroyModel.combosToDestroy.Find(c => c.positions.Contains(currentPoint));
                     var origin = combo.positions.Find(p =>
-                        cellView.boardView.GetCellView(p).prevCellModel.cellType == CellType.FLIPCELL);
+                        cellView.boardView.GetCellView(p).prevCellModel.cellType == CellType.Vegas);
 
                     if (currentPoint == origin)
                     {

@@ -1,0 +1,490 @@
+// Part of the meta server stand-in (the game's meta-game server): the users, teams and configuration it keeps in
+// memory, and one small handler per endpoint of network/MetaGameNetworkAPIEndpoints. Calls that change nothing the
+// client reads answer with the user state. Billing and promo codes cannot be verified here, so they fail.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Match3Engine;
+using Match3Engine.Data;
+using Match3Engine.Models;
+using Newtonsoft.Json.Linq;
+
+namespace MetaServer
+{
+	public class MetaGame
+	{
+		private const int NewUserCoins = 500;
+
+		private readonly JObject gameConfig;
+		private readonly GeneralModel general;
+		private readonly Dictionary<string, Func<Dictionary<string, string>, UserState, JObject>> handlers;
+		private readonly Random random = new Random(1);
+		private int nextId = 1;
+
+		public readonly List<UserState> Users = new List<UserState>();
+		public readonly List<TeamModel> Teams = new List<TeamModel>();
+		private readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
+		private readonly Dictionary<string, string> devices = new Dictionary<string, string>();
+		private readonly Dictionary<string, string> teamPasswords = new Dictionary<string, string>();
+		private readonly Dictionary<string, string> inviteCodes = new Dictionary<string, string>();
+
+		public MetaGame(JObject gameConfig)
+		{
+			this.gameConfig = gameConfig;
+			general = gameConfig["general"].ToObject<GeneralModel>();
+
+			Func<Dictionary<string, string>, UserState, JObject> userState = (f, u) => Success(u);
+			handlers = new Dictionary<string, Func<Dictionary<string, string>, UserState, JObject>>
+			{
+				["user/authenticate"] = Authenticate,
+				["user/customize"] = Customize,
+				["user/get_public_state"] = (f, u) => Success(u, new JObject { ["public_user_state"] = JObject.FromObject(Users.First(x => x.userId == f["uid"])) }),
+				["user/claim_checkin_prize"] = (f, u) => { u.coinBalance += general.checkinPrizeCoinsReward; return Success(u); },
+				["user/finish_onboarding_phase"] = FinishOnboardingPhase,
+				["user/skip_onboarding"] = (f, u) => { u.onboardingPhase = 4; return Success(u); },
+				["user/inbox/claim"] = RemoveMessage,
+				["user/delete_pending_server_message"] = RemoveMessage,
+				["spin_wheel"] = SpinWheel,
+				["buy_chest"] = BuyChest,
+				["claim_chest"] = ClaimChest,
+				["claim_daily_coins"] = (f, u) => { u.coinBalance += int.Parse(f["amount"]); u.nextDailyCoinsTime = Now + 86400; return Success(u); },
+				["claim_weekly_booster"] = (f, u) => { AddCharges(u, Enum.Parse<SpecialAbilityType>(f["boosterType"]), 1); u.nextWeeklyGoldBoosterTime = Now + 7 * 86400; return Success(u); },
+				["claim_progress_chest_prize"] = ClaimProgressChestPrize,
+				["buy_ability_pack"] = BuyAbilityPack,
+				["buy_tournament_ticket"] = BuyTournamentTicket,
+				["sell_boosters"] = SellBoosters,
+				["buy_special_offer_for_coins"] = (f, u) => Success(u, new JObject { ["offerId"] = f["offerId"] }),
+				["facebook/claim_like_reward"] = (f, u) => { u.coinBalance += general.fbLikeCoinReward; u.likeState = 1; return Success(u); },
+				["tournament/toggle_weekend_notification"] = (f, u) => { u.notifyWeekendTournament = bool.Parse(f["shouldSend"]) ? 1 : 0; return Success(u); },
+				["leaderboard"] = Leaderboard,
+				["booster_challenge_data"] = (f, u) => Success(u, new JObject { ["favorites"] = new JArray(), ["recent"] = new JArray() }),
+				["purchased"] = (f, u) => Failure("purchase_not_verified"),
+				["facebook/consume_purchase"] = (f, u) => Failure("purchase_not_verified"),
+				["promocodes/consume"] = (f, u) => Failure("invalid_code"),
+				["claim_invited_friend_reward"] = (f, u) => Failure("no_reward"),
+				["user/fetch_restore_data"] = (f, u) => Failure("no_restore_data"),
+				["user/restore"] = (f, u) => Failure("no_restore_data"),
+				["teams/create"] = CreateTeam,
+				["teams/join"] = JoinTeam,
+				["teams/leave"] = (f, u) => { LeaveTeam(u); return Success(u); },
+				["teams/kick"] = (f, u) => { LeaveTeam(Users.First(x => x.teamEntry != null && x.teamEntry.teamEntryId == f["teamEntryId"])); return Success(u); },
+				["teams/alter_attrs"] = AlterTeamAttrs,
+				["teams/promote_member"] = (f, u) => { var entry = TeamEntry(u, f); entry.role++; return Success(u, new JObject { ["teamEntry"] = JObject.FromObject(entry) }); },
+				["teams/give_ownership"] = (f, u) => { TeamEntry(u, f).role = 2; u.teamEntry.role = 1; return Success(u); },
+				["teams/get_team_info"] = (f, u) => Success(u, new JObject { ["team"] = JObject.FromObject(Teams.First(t => t.teamId == f["teamId"])) }),
+				["teams/search"] = (f, u) => Success(u, new JObject { ["teams"] = JArray.FromObject(Teams.Where(t => t.name.Contains(f["teamName"], StringComparison.OrdinalIgnoreCase))) }),
+				["teams/generate_invite_code"] = (f, u) => { string code = NewId(); inviteCodes[code] = u.team.teamId; return Success(u, new JObject { ["inviteCode"] = code }); },
+				["teams/request"] = TeamRequest,
+				["teams/give_help"] = GiveHelp,
+				["teams/claim_request"] = ClaimTeamRequest,
+				["teams/user_message_sent"] = userState,
+				["user/refresh"] = userState,
+				["user/event"] = userState,
+				["user/ping"] = userState,
+				["user/reduce_stars"] = userState,
+				["rewarded_video_watched"] = userState,
+				["friends/send_gift"] = userState,
+				["friends/become"] = userState,
+				["facebook/connect"] = userState,
+				["facebook/update_friends"] = userState,
+				["facebook/invites_sent"] = userState,
+				["claim_mission"] = userState,
+				["claim_daily_booster"] = userState,
+				["claim_weekend_ticket_mission"] = userState,
+				["claim_daily_outfit"] = userState,
+				["buy_booster_refill_now"] = userState,
+				["start_unlock_counter"] = userState,
+				["stats/offer_impression"] = userState,
+				["stats/offer_conversion"] = userState,
+				["custom_log"] = userState,
+				["set_favorites"] = userState,
+			};
+		}
+
+		private static int Now => (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+		// The answer to a request, or null when the endpoint is unknown.
+		public JObject Handle(string endPoint, Dictionary<string, string> fields)
+		{
+			Func<Dictionary<string, string>, UserState, JObject> handler;
+			if (!handlers.TryGetValue(endPoint, out handler))
+			{
+				return null;
+			}
+			string userId, token;
+			fields.TryGetValue("userId", out userId);
+			fields.TryGetValue("userToken", out token);
+			UserState user = userId != null && token != null && tokens.GetValueOrDefault(userId) == token ? Users.First(u => u.userId == userId) : null;
+			if (user == null && endPoint != "user/authenticate")
+			{
+				return Failure("unknown_user");
+			}
+			return handler(fields, user);
+		}
+
+		public static JObject Failure(string reason)
+		{
+			return new JObject { ["success"] = false, ["reason"] = reason, ["serverTime"] = Now, ["data"] = new JObject() };
+		}
+
+		private static JObject Success(UserState user, JObject data = null)
+		{
+			return new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = data ?? new JObject(), ["userState"] = JObject.FromObject(user) };
+		}
+
+		private string NewId()
+		{
+			return (nextId++).ToString("x8") + random.Next().ToString("x8");
+		}
+
+		// The known user (by credentials, else by device), or a new one; the answer carries its token and the configuration.
+		private JObject Authenticate(Dictionary<string, string> fields, UserState user)
+		{
+			string deviceID = fields.GetValueOrDefault("deviceID");
+			if (user == null && deviceID != null && devices.ContainsKey(deviceID))
+			{
+				user = Users.First(u => u.userId == devices[deviceID]);
+			}
+			if (user == null)
+			{
+				user = NewUser();
+				Users.Add(user);
+				tokens[user.userId] = NewId();
+			}
+			if (deviceID != null)
+			{
+				devices[deviceID] = user.userId;
+			}
+			if (fields.GetValueOrDefault("isFB") == "true")
+			{
+				user.fbUserId = fields["fbUserId"];
+			}
+			user.sessionCount++;
+			return Success(user, new JObject { ["userToken"] = tokens[user.userId], ["gameConfig"] = gameConfig });
+		}
+
+		private UserState NewUser()
+		{
+			return new UserState
+			{
+				userId = NewId(),
+				userName = "Guest",
+				playerLevel = 1,
+				coinBalance = NewUserCoins,
+				spinBalance = 1,
+				progressChestTarget = general.progressChestTarget,
+				stats = new UserStatsModel(),
+				cups = new List<CupModel>(),
+				abilityCharges = new Dictionary<SpecialAbilityType, int>(),
+				unlockedSpecialAbilities = new List<SpecialAbilityType>(),
+				tournamentTickets = new Dictionary<RarityTier, int>(),
+				purchasedSkins = new List<string>(),
+				skinParts = new Dictionary<string, int>(),
+				chests = new List<UnclaimedChestData>(),
+				dailyCoinsOptions = new List<int>(),
+				progressChestPrizeItems = new List<PrizeData>(),
+				progressChestPrizeCumFreq = new List<List<float>>(),
+				freeBoosterTimes = new Dictionary<SpecialAbilityType, int>(),
+				freeTicketTimes = new Dictionary<RarityTier, int>(),
+				specialOffers = new List<SpecialOfferData>(),
+				pendingServerMessages = new List<PendingServerMessage>(),
+				friendsData = new List<FriendUserState>(),
+			};
+		}
+
+		private JObject Customize(Dictionary<string, string> fields, UserState user)
+		{
+			foreach (string name in new[] { "userName", "skinId", "specialAbility", "allowChallengesFromNonFriends", "notifyFriendsWhenPlaying", "useNewUI" })
+			{
+				if (fields.ContainsKey(name))
+				{
+					var field = typeof(UserState).GetField(name);
+					field.SetValue(user, new JValue(fields[name]).ToObject(field.FieldType));
+				}
+			}
+			user.userNameChanged |= fields.ContainsKey("userName");
+			return Success(user);
+		}
+
+		private JObject FinishOnboardingPhase(Dictionary<string, string> fields, UserState user)
+		{
+			user.onboardingPhase = Math.Min(user.onboardingPhase + 1, 4);
+			user.coinBalance += general.baseCoinsPerWin;
+			user.trophies += general.baseTrophiesPerWin;
+			return Success(user, new JObject { ["coinsEarned"] = general.baseCoinsPerWin, ["trophiesEarned"] = general.baseTrophiesPerWin, ["starsCollected"] = 0 });
+		}
+
+		private JObject RemoveMessage(Dictionary<string, string> fields, UserState user)
+		{
+			user.pendingServerMessages.RemoveAll(m => m.id == fields["messageId"]);
+			return Success(user);
+		}
+
+		private static void AddCharges(UserState user, SpecialAbilityType type, int amount)
+		{
+			user.abilityCharges[type] = user.abilityCharges.GetValueOrDefault(type) + amount;
+		}
+
+		private static void AddPrize(UserState user, PrizeData prize)
+		{
+			switch (prize.prizeType)
+			{
+				case PrizeType.Coins:
+					user.coinBalance += prize.coinAmount;
+					break;
+				case PrizeType.Booster:
+					AddCharges(user, prize.boosterType, 1);
+					break;
+				case PrizeType.Spin:
+					user.spinBalance++;
+					break;
+				case PrizeType.Ticket:
+					user.tournamentTickets[prize.rarityTier] = user.tournamentTickets.GetValueOrDefault(prize.rarityTier) + 1;
+					break;
+			}
+		}
+
+		// A wheel slot of the configuration's wheelPrizes, picked at random; its prize goes to the user.
+		private JObject SpinWheel(Dictionary<string, string> fields, UserState user)
+		{
+			WheelSlotModel slot = general.wheelPrizes[random.Next(general.wheelPrizes.Length)];
+			if (user.spinBalance > 0)
+			{
+				user.spinBalance--;
+			}
+			user.lastSpinTime = Now;
+			AddPrize(user, slot.prizeData);
+			return Success(user, new JObject { ["wheelSlotModel"] = JObject.FromObject(slot), ["prizeIndex"] = slot.index, ["multiplier"] = 1 });
+		}
+
+		// A chest of three prizes: coins and two boosters of the configuration's abilities.
+		private ChestModel NewChest(ChestTier tier)
+		{
+			var abilities = gameConfig["logic"]["specialAbilities"]["abilities"].Select(a => a["type"].ToObject<SpecialAbilityType>()).ToList();
+			var prizes = new List<PrizeData> { new PrizeData { prizeType = PrizeType.Coins, coinAmount = 10 * (1 + random.Next(10)) } };
+			for (int i = 0; i < 2; i++)
+			{
+				prizes.Add(new PrizeData { prizeType = PrizeType.Booster, boosterType = abilities[random.Next(abilities.Count)] });
+			}
+			return new ChestModel { id = NewId(), type = tier, prizes = prizes, coinValue = prizes[0].coinAmount, newUnlocks = new List<string>() };
+		}
+
+		private JObject BuyChest(Dictionary<string, string> fields, UserState user)
+		{
+			var tier = Enum.Parse<ChestTier>(fields["chestTier"]);
+			int price = general.chestTiers?.FirstOrDefault(t => t.tier == tier)?.coinPrice ?? 0;
+			if (user.coinBalance < price)
+			{
+				return Failure("not_enough_coins");
+			}
+			user.coinBalance -= price;
+			var chest = new UnclaimedChestData { id = NewId(), tier = tier, source = ChestSource.Paid };
+			user.chests.Add(chest);
+			return Success(user, new JObject { ["chestId"] = chest.id });
+		}
+
+		// Opens one of the user's chests, the progress chest ("progress_chest") or a new chest of the given tier.
+		private JObject ClaimChest(Dictionary<string, string> fields, UserState user)
+		{
+			string chestId = fields.GetValueOrDefault("chestId");
+			UnclaimedChestData unclaimed = user.chests.FirstOrDefault(c => c.id == chestId);
+			ChestModel chest;
+			if (unclaimed != null)
+			{
+				user.chests.Remove(unclaimed);
+				chest = NewChest(unclaimed.tier);
+			}
+			else if (chestId == "progress_chest")
+			{
+				chest = NewChest(ChestTier.Star);
+				user.currentProgressChestCounter = 0;
+			}
+			else
+			{
+				chest = NewChest(Enum.Parse<ChestTier>(fields["chestTier"]));
+				user.lastFreeChestClaimed = Now;
+			}
+			chest.prizes.ForEach(p => AddPrize(user, p));
+			return Success(user, new JObject { ["chestData"] = JObject.FromObject(chest) });
+		}
+
+		private JObject ClaimProgressChestPrize(Dictionary<string, string> fields, UserState user)
+		{
+			var prize = new PrizeData { prizeType = Enum.Parse<PrizeType>(fields["prizeType"]) };
+			if (fields.ContainsKey("boosterType"))
+			{
+				prize.boosterType = Enum.Parse<SpecialAbilityType>(fields["boosterType"]);
+			}
+			if (fields.ContainsKey("coinsAmount"))
+			{
+				prize.coinAmount = int.Parse(fields["coinsAmount"]);
+			}
+			AddPrize(user, prize);
+			return Success(user);
+		}
+
+		// The ability's cost (in the configuration's logic) buys a pack of "amount" charges.
+		private JObject BuyAbilityPack(Dictionary<string, string> fields, UserState user)
+		{
+			var type = Enum.Parse<SpecialAbilityType>(fields["abilityType"]);
+			int cost = gameConfig["logic"]["specialAbilities"]["abilities"].First(a => a["type"].ToObject<SpecialAbilityType>() == type).Value<int>("cost");
+			if (user.coinBalance < cost)
+			{
+				return Failure("not_enough_coins");
+			}
+			user.coinBalance -= cost;
+			AddCharges(user, type, int.Parse(fields["amount"]));
+			return Success(user);
+		}
+
+		private JObject BuyTournamentTicket(Dictionary<string, string> fields, UserState user)
+		{
+			var tier = Enum.Parse<RarityTier>(fields["ticketTier"]);
+			int price = general.ticketsCoinPrice?.GetValueOrDefault(tier) ?? 0;
+			if (user.coinBalance < price)
+			{
+				return Failure("not_enough_coins");
+			}
+			user.coinBalance -= price;
+			user.tournamentTickets[tier] = user.tournamentTickets.GetValueOrDefault(tier) + 1;
+			return Success(user);
+		}
+
+		// The user's charges of the ability are sold back at the first tier's sell-back price each.
+		private JObject SellBoosters(Dictionary<string, string> fields, UserState user)
+		{
+			var type = Enum.Parse<SpecialAbilityType>(fields["abilityType"]);
+			user.coinBalance += user.abilityCharges.GetValueOrDefault(type) * (general.boosterSellbackPriceByTier?.FirstOrDefault() ?? 0);
+			user.abilityCharges.Remove(type);
+			return Success(user);
+		}
+
+		// Users ranked by trophies (teams, for the Teams tab).
+		private JObject Leaderboard(Dictionary<string, string> fields, UserState user)
+		{
+			JArray entries;
+			if (Enum.Parse<WeeklyLeaderboardTab>(fields["leaderboardType"]) == WeeklyLeaderboardTab.Teams)
+			{
+				entries = JArray.FromObject(Teams.OrderByDescending(t => t.trophies));
+			}
+			else
+			{
+				entries = JArray.FromObject(Users.OrderByDescending(u => u.trophies).Select((u, i) => new LeaderboardEntryModel
+				{
+					entryId = u.userId, userId = u.userId, userName = u.userName, fbUserId = u.fbUserId, country = u.country,
+					picUrl = u.picUrl, trophiesEarned = u.trophies, teamName = u.team?.name, rank = i + 1
+				}));
+			}
+			return Success(user, new JObject { ["leaderboardData"] = entries });
+		}
+
+		private TeamEntryModel TeamEntry(UserState user, Dictionary<string, string> fields)
+		{
+			return user.team.teamEntries.First(e => e.teamEntryId == fields["teamEntryId"]);
+		}
+
+		private void EnterTeam(UserState user, TeamModel team, int role)
+		{
+			user.teamEntry = new TeamEntryModel { teamEntryId = NewId(), userId = user.userId, teamId = team.teamId, role = role, userName = user.userName, trophies = user.trophies, fbUserId = user.fbUserId, itemsToRequest = new List<PrizeData>() };
+			team.teamEntries.Add(user.teamEntry);
+			team.memberCount = team.teamEntries.Count;
+			team.trophies += user.trophies;
+			user.team = team;
+		}
+
+		private void LeaveTeam(UserState user)
+		{
+			user.team.teamEntries.Remove(user.teamEntry);
+			user.team.memberCount = user.team.teamEntries.Count;
+			user.team.trophies -= user.trophies;
+			user.team = null;
+			user.teamEntry = null;
+		}
+
+		private JObject CreateTeam(Dictionary<string, string> fields, UserState user)
+		{
+			if (user.coinBalance < general.createTeamPrice)
+			{
+				return Failure("not_enough_coins");
+			}
+			user.coinBalance -= general.createTeamPrice;
+			var team = new TeamModel { teamId = NewId(), teamEntries = new List<TeamEntryModel>(), chestStarsPerLevel = new List<int>() };
+			Teams.Add(team);
+			EnterTeam(user, team, 2);
+			return AlterTeamAttrs(fields, user);
+		}
+
+		private JObject AlterTeamAttrs(Dictionary<string, string> fields, UserState user)
+		{
+			TeamModel team = user.team;
+			team.name = fields["name"];
+			team.description = fields["description"];
+			team.icon = fields["icon"];
+			team.trophiesRequired = int.Parse(fields["trophiesRequired"]);
+			team.isOpen = bool.Parse(fields["isOpen"]);
+			if (fields.ContainsKey("password"))
+			{
+				teamPasswords[team.teamId] = fields["password"];
+			}
+			return Success(user);
+		}
+
+		// An open team, or a closed one with its password or an invite code it gave.
+		private JObject JoinTeam(Dictionary<string, string> fields, UserState user)
+		{
+			TeamModel team = Teams.First(t => t.teamId == fields["teamId"]);
+			bool invited = fields.ContainsKey("inviteCode") && inviteCodes.GetValueOrDefault(fields["inviteCode"]) == team.teamId;
+			if (!team.isOpen && !invited && teamPasswords.GetValueOrDefault(team.teamId) != fields.GetValueOrDefault("password"))
+			{
+				return Failure("wrong_password");
+			}
+			if (user.trophies < team.trophiesRequired)
+			{
+				return Failure("not_enough_trophies");
+			}
+			if (user.team != null)
+			{
+				LeaveTeam(user);
+			}
+			EnterTeam(user, team, 0);
+			user.coinBalance += general.teamJoinCoinReward;
+			return Success(user);
+		}
+
+		private JObject TeamRequest(Dictionary<string, string> fields, UserState user)
+		{
+			user.teamEntry.teamRequest = new TeamRequestModel
+			{
+				teamRequestId = NewId(), helpedTeamEntryIds = new List<string>(), target = general.maxHelpsPerDay,
+				itemType = Enum.Parse<PrizeType>(fields["itemType"]), itemName = fields["itemName"], requestedTime = Now
+			};
+			return Success(user);
+		}
+
+		// Counts the help on the teammate's request and pays the helper.
+		private JObject GiveHelp(Dictionary<string, string> fields, UserState user)
+		{
+			TeamRequestModel request = TeamEntry(user, fields).teamRequest;
+			request.current++;
+			request.helpedTeamEntryIds.Add(user.teamEntry.teamEntryId);
+			user.teamEntry.totalHelpsGiven++;
+			user.teamEntry.helpsGivenToday++;
+			user.coinBalance += general.coinsPerHelp;
+			return Success(user);
+		}
+
+		// The helps gathered on the user's request become that many boosters (or coins).
+		private JObject ClaimTeamRequest(Dictionary<string, string> fields, UserState user)
+		{
+			TeamRequestModel request = user.teamEntry.teamRequest;
+			for (int i = 0; i < request.current; i++)
+			{
+				AddPrize(user, request.itemType == PrizeType.Booster
+					? new PrizeData { prizeType = PrizeType.Booster, boosterType = Enum.Parse<SpecialAbilityType>(request.itemName) }
+					: new PrizeData { prizeType = request.itemType, coinAmount = general.coinsPerHelp });
+			}
+			request.claimed = true;
+			return Success(user);
+		}
+	}
+}

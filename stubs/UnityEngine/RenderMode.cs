@@ -1,5 +1,0 @@
-// Stand-in for UnityEngine.RenderMode: how a Canvas is drawn.
-namespace UnityEngine
-{
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-}

@@ -1,5 +1,0 @@
-// Stand-in for UnityEngine.WrapMode: how an animation behaves past its end.
-namespace UnityEngine
-{
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-}

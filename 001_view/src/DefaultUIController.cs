@@ -207,7 +207,7 @@ public class DefaultUIController : UIController
                 break;
         }
 
-        if (Configurations.ENABLED(DEVELOPMENT_FLAG.FORCE_SHORT_ROUND_START))
+        if (controls.Configurations.ENABLED(DEVELOPMENT_FLAG.FORCE_SHORT_ROUND_START))
         {
             roundStartVariant = UIEffectRoundStart.Variant.TwoLinesShort;
         }

@@ -532,7 +532,8 @@ namespace Match3Engine.Data
 		DETONATE_4_TILES_COLOR,
 		DETONATE_HYPERCUBES_BOMBS,
 		ColorFromBoard,
-		PanelExplosion
+		PanelExplosion,
+		JumpIn
  }
 
  public enum SpecialOfferSlot

@@ -150,6 +150,12 @@ namespace utils
             return points;
         }
 
+        /// <summary>A booster type by its name (any case).</summary>
+        public static SpecialAbilityType ParseSpecialAbilityType(this string type)
+        {
+            return (SpecialAbilityType)Enum.Parse(typeof(SpecialAbilityType), type, true);
+        }
+
         /// <summary>Text input filter (TMP_InputField.onValidateInput): letters, digits and spaces only.</summary>
         public static char InputValidator(string text, int charIndex, char addedChar)
         {

@@ -3,6 +3,7 @@ using Match3Engine.Data;
 using services;
 using UnityEngine;
 using UnityEngine.UI;
+using utils;
 
 namespace view
 {

@@ -14,6 +14,11 @@ public class MMText : MonoBehaviour
         set { Label.text = value; }
     }
 
+    public float preferredHeight
+    {
+        get { return Label.preferredHeight; }
+    }
+
     private TextMeshProUGUI Label
     {
         get

@@ -9,14 +9,8 @@ namespace UnityEngine
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public float fieldOfView { get; set; } = 60f;
-		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; } = Color.black;
-		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
 		public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
 		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
 
@@ -33,8 +27,6 @@ namespace UnityEngine
 				return created.AddComponent<Camera>();
 			}
 		}
-		public static Camera current { get { return main; } }
-		public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>(); } }
 
 		public void Render() { }
 
@@ -54,7 +46,5 @@ namespace UnityEngine
 			Vector3 s = WorldToScreenPoint(p);
 			return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
 		}
-		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z)); }
-		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z); }
 	}
 }

@@ -95,8 +95,8 @@ namespace UnityEngine
 		static Object New(Object o)
 		{
 			Type type = o.GetType();
-			Object copy = type.Assembly == engine ? (Object)RuntimeHelpers.GetUninitializedObject(type) : (Object)Activator.CreateInstance(type, true);
-			return copy;
+			bool construct = type.Assembly != engine && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null;
+			return construct ? (Object)Activator.CreateInstance(type, true) : (Object)RuntimeHelpers.GetUninitializedObject(type);
 		}
 
 		static Object Copy(Object o, Dictionary<object, object> map)
@@ -150,6 +150,11 @@ namespace UnityEngine
 					foreach (object item in list)
 						newList.Add(Remap(item, map));
 					return newList;
+				case IDictionary dict when value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(Dictionary<,>):
+					var newDict = (IDictionary)Activator.CreateInstance(value.GetType());
+					foreach (DictionaryEntry entry in dict)
+						newDict[Remap(entry.Key, map)] = Remap(entry.Value, map);
+					return newDict;
 				default:
 					return value;
 			}

@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal override string GetName() { return owner != null ? owner.name : base.GetName(); }
 		internal override void SetName(string value) { if (owner != null) owner.name = value; else base.SetName(value); }
 
-
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }

@@ -69,7 +69,6 @@ namespace UnityEngine
 			Lifecycle.ChangeHierarchy(transformComponent, () => active = value);
 		}
 
-
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType)
 		{
@@ -101,7 +100,6 @@ namespace UnityEngine
 				return AddComponent(Wiring.Concrete(type));
 			return null;
 		}
-
 
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 
@@ -151,7 +149,6 @@ namespace UnityEngine
 				foreach (GameObject go in child.gameObject.Walk(includeInactive))
 					yield return go;
 		}
-
 
 		public static GameObject Find(string name)
 		{

@@ -85,8 +85,5 @@ namespace UnityEngine
 				return Directory.GetFiles(dir).Select(f => (Object)new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
 			return new Object[0];
 		}
-
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Texture2D: an RGBA pixel buffer. There is no frame buffer to read, so pixels stay
-// blank; encoding writes a real (uncompressed-deflate) PNG, also for JPG requests.
+// blank; encoding writes a real PNG, also for JPG requests.
 using System.IO;
 using System.IO.Compression;
 

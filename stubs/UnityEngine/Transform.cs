@@ -66,7 +66,13 @@ namespace UnityEngine
 				p?.children.Add(this);
 				if (p != null && p.gameObject.asset != gameObject.asset)
 					foreach (GameObject go in gameObject.Walk(true))
+					{
 						go.asset = p.gameObject.asset;
+						if (go.asset)
+							PlayerLoop.Unregister(go);
+						else
+							PlayerLoop.Register(go);
+					}
 			});
 			if (worldPositionStays)
 			{

@@ -26,5 +26,16 @@ namespace Tests.Engine
 			// Tetris raises its event only on a full row of its colour; the painting shows as cell conversions.
 			Assert.Equal(hasEvents, events.Contains("boardEvent") || events.Contains("cellsConversion"));
 		}
+
+		[Fact]
+		public void BottomRowDisappearEndsTheLastMoveOnce()
+		{
+			Start("BottomRowDisappearBoard");
+			while (!events.Contains("turnEnd"))
+				PlayPossibleMove();
+			// The last move's two bottom-row passes end that move once, and the turn passes to the opponent.
+			Assert.Equal(events.Count(e => e == "valid"), events.Count(e => e == "moveEnd"));
+			Assert.Equal(1, Current.Index);
+		}
 	}
 }

@@ -120,7 +120,7 @@ namespace view {
 						Debug.LogFormat("position: ({0}, {1}), same = False view: null, engine: {2}", x, y, AppManager.Instance.activeGame.game.Logic.Board.GetSlot(x, y).ToStringDetailed());
 						continue;
 					}
-					if (slot.Slot != AppManager.Instance.activeGame.game.Logic.Board.GetSlot(x, y)) {
+					if (!slot.Slot.Equals(AppManager.Instance.activeGame.game.Logic.Board.GetSlot(x, y))) {
 						same = false;
 						Debug.LogFormat("position: ({0}, {1}), same = False view: {2}, engine: {3}", x, y, slot.Slot.ToStringDetailed(), AppManager.Instance.activeGame.game.Logic.Board.GetSlot(x, y).ToStringDetailed());	
 					}
@@ -137,7 +137,7 @@ namespace view {
 							Debug.LogFormat("position: ({0}, {1}) is null", x, y );
 							continue;
 						}
-						Debug.LogFormat("position: ({0}, {1}), same = {2}, view: {3}, engine: {4}", x, y, GetSlotView(x, y).Slot == AppManager.Instance.activeGame.game.Logic.Board.GetSlot(x, y), GetSlotView(x,y).Slot.ToStringDetailed(), AppManager.Instance.activeGame.game.Logic.Board.GetSlot(x, y).ToStringDetailed());	
+						Debug.LogFormat("position: ({0}, {1}), same = {2}, view: {3}, engine: {4}", x, y, GetSlotView(x, y).Slot.Equals(AppManager.Instance.activeGame.game.Logic.Board.GetSlot(x, y)), GetSlotView(x,y).Slot.ToStringDetailed(), AppManager.Instance.activeGame.game.Logic.Board.GetSlot(x, y).ToStringDetailed());	
 					}
 				}
 				Debug.LogFormat("Engine is different than view. all board printed");

@@ -17,23 +17,23 @@ namespace view
 
         public Dictionary<EmoteType, string> emoteToTextLabelDictionary = new Dictionary<EmoteType, string>
         {
-            {EmoteType.UP,        "Thumbs"},
-            {EmoteType.SAD,       "Sad"},
-            {EmoteType.ANGRY,     "Angry"},
-            {EmoteType.LAUGH,     "Laugh"},
+            {EmoteType.Thumbs,        "Thumbs"},
+            {EmoteType.Sad,       "Sad"},
+            {EmoteType.Angry,     "Angry"},
+            {EmoteType.Laugh,     "Laugh"},
             {EmoteType.LOL,       "LOL"},
-            {EmoteType.HI,        "Hi!"},
-            {EmoteType.THANKS,    "Thanks!"},
-            {EmoteType.SORRY,     "Sorry!"},
-            {EmoteType.WELL_PLAYED,"Well Played!"},
-            {EmoteType.WOW,       "Wow!"},
-            {EmoteType.OOPS,      "Oops..."},
-            {EmoteType.LUCKY,     "Lucky!"},
-            {EmoteType.GOOD_LUCK, "Good luck"},
-            {EmoteType.GOOD_GAME, "Good game"},
-            {EmoteType.BYE,       "Bye"},
-            {EmoteType.YEAH,       "Yeah"},
-            {EmoteType.NO,       "No"}
+            {EmoteType.Hi,        "Hi!"},
+            {EmoteType.Thanks,    "Thanks!"},
+            {EmoteType.Sorry,     "Sorry!"},
+            {EmoteType.WellPlayed,"Well Played!"},
+            {EmoteType.Wow,       "Wow!"},
+            {EmoteType.Oops,      "Oops..."},
+            {EmoteType.Lucky,     "Lucky!"},
+            {EmoteType.GoodLuck, "Good luck"},
+            {EmoteType.GoodGame, "Good game"},
+            {EmoteType.Bye,       "Bye"},
+            {EmoteType.Yeah,       "Yeah"},
+            {EmoteType.No,       "No"}
         };
 
         private Vector3 spineScale = Vector3.one * .25f;
@@ -76,10 +76,10 @@ namespace view
                 isShowing = true;
                 EmoteType emote = emotesStack.Dequeue();
 
-                if (emote == EmoteType.ANGRY ||
-                    emote == EmoteType.SAD ||
-                    emote == EmoteType.UP ||
-                    emote == EmoteType.LAUGH)
+                if (emote == EmoteType.Angry ||
+                    emote == EmoteType.Sad ||
+                    emote == EmoteType.Thumbs ||
+                    emote == EmoteType.Laugh)
                 {
                     PlaySpineAnimation(emote);
                 }
@@ -143,16 +143,16 @@ namespace view
         {
             DOVirtual.DelayedCall(10f, () =>
             {
-                ShowEmote(EmoteType.UP);
-                ShowEmote(EmoteType.SAD);
-                ShowEmote(EmoteType.ANGRY);
-                ShowEmote(EmoteType.LAUGH);
-                ShowEmote(EmoteType.GOOD_LUCK);
-                ShowEmote(EmoteType.THANKS);
-                ShowEmote(EmoteType.GOOD_GAME);
-                ShowEmote(EmoteType.WELL_PLAYED);
-                ShowEmote(EmoteType.WOW);
-                ShowEmote(EmoteType.OOPS);
+                ShowEmote(EmoteType.Thumbs);
+                ShowEmote(EmoteType.Sad);
+                ShowEmote(EmoteType.Angry);
+                ShowEmote(EmoteType.Laugh);
+                ShowEmote(EmoteType.GoodLuck);
+                ShowEmote(EmoteType.Thanks);
+                ShowEmote(EmoteType.GoodGame);
+                ShowEmote(EmoteType.WellPlayed);
+                ShowEmote(EmoteType.Wow);
+                ShowEmote(EmoteType.Oops);
             });
         }
     }

@@ -62,8 +62,8 @@ namespace view
                 view.effects.OldExtraMoveEffect effect = PrefabManager.GetPrefab<view.effects.OldExtraMoveEffect>(PrefabTypes.Effects.OldExtraMoveEffect);
                 effect.transform.SetParent(GameBuilder.Effects);
                 effect.transform.localScale = Vector3.one;
-                string text = abilityType == SpecialAbilityType.PURPLES ? "No Purples\nto blow up" : "No Specials\nto detonate";
-                effect.Animate(transform.position + new Vector3(0.2f, -1.7f, 0), SlotColor.RED, 1f, text);
+                string text = abilityType == SpecialAbilityType.BLAST_PURPLE_FORCE_BOMB ? "No Purples\nto blow up" : "No Specials\nto detonate";
+                effect.Animate(transform.position + new Vector3(0.2f, -1.7f, 0), SlotColor.Red, 1f, text);
             }
         }
 

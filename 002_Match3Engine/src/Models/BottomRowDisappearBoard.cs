@@ -38,7 +38,9 @@ namespace Match3Engine.Models
 				List<ConvertSlotModel> slots = new List<ConvertSlotModel>();
 
 				// Do it twice
-				for (int i = 1; i <= 2; i++)
+				int i = 1;
+				Action pass = null;
+				pass = () =>
 				{
 					List<Point> bottomRow = GetRow(new Point(0, Rows - 1));
 
@@ -48,9 +50,10 @@ namespace Match3Engine.Models
 						slots.Add(new ConvertSlotModel(this[point], point, ConvertType.Both));
 					}			
 					logic.ConvertSlots(new ConversionModel (slots, ConversionOrigin.ModelOnly, SpecialAbilityType.None, () => {
-						logic.DestroyMatches (new ComboModel (ComboType.ComboRow, bottomRow, bottomRow [0]), 0);
+						logic.DestroyMatches (new ComboModel (ComboType.ComboRow, bottomRow, bottomRow [0]), 0, i++ < 2 ? pass : null);
 					}));
-				}
+				};
+				pass();
 
 				return new BoardEventModel();
 			}

@@ -1,0 +1,127 @@
+// Stand-in for the Unity player (the engine's part of a game run): starts the meta server stand-in and points the
+// client at it (the "serverAddress" setting), creates the boot scene's object with the real controls.BootManager,
+// and runs the player loop. Typed lines take the place of the input devices:
+//   frames N      runs N frames (the network threads get a millisecond of real time per frame)
+//   click PATH    clicks the Button at a scene path, e.g. BootManager/BootUI/Connection/ProceedAsGuessButton
+//   tree [PATH]   prints the active objects under a path (or every root) with their components
+//   quit          ends the run
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using controls;
+using MetaServer;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityPlayer
+{
+	public static class Player
+	{
+		// Name of the boot scene's object that holds the BootManager.
+		public const string BootObjectName = "BootManager";
+
+		public static void Run(TextReader input, TextWriter output)
+		{
+			TextWriter console = Console.Out;
+			Console.SetOut(output);
+			var server = new MetaGameServer();
+			try
+			{
+				server.Start();
+				PlayerLoop.Reset();
+				PlayerPrefs.SetString("serverAddress", server.Address);
+				PlayerLoop.Placeholder(BootObjectName).AddComponent<BootManager>();
+
+				string line;
+				while ((line = input.ReadLine()) != null && line.Trim() != "quit")
+				{
+					string[] words = line.Trim().Split(' ', 2);
+					string argument = words.Length > 1 ? words[1].Trim() : null;
+					switch (words[0])
+					{
+						case "":
+							break;
+						case "frames":
+							for (int i = int.Parse(argument); i > 0; i--)
+							{
+								PlayerLoop.RunFrame();
+								Thread.Sleep(1);
+							}
+							break;
+						case "click":
+							Click(argument, output);
+							break;
+						case "tree":
+							if (argument == null)
+							{
+								foreach (Transform root in Roots())
+								{
+									Tree(root, "", output);
+								}
+							}
+							else if (Find(argument) != null)
+							{
+								Tree(Find(argument), "", output);
+							}
+							else
+							{
+								output.WriteLine("no active object at " + argument);
+							}
+							break;
+						default:
+							output.WriteLine("unknown command: " + line + " (frames N, click PATH, tree [PATH], quit)");
+							break;
+					}
+				}
+			}
+			finally
+			{
+				server.Stop();
+				Console.SetOut(console);
+			}
+		}
+
+		private static Transform[] Roots()
+		{
+			return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray();
+		}
+
+		// The active object at a path "root/child/...", looked up without creating anything.
+		private static Transform Find(string path)
+		{
+			string[] names = path.Trim('/').Split('/');
+			Transform found = Roots().FirstOrDefault(t => t.name == names[0]);
+			foreach (string name in names.Skip(1))
+			{
+				found = found?.Cast<Transform>().FirstOrDefault(t => t.name == name && t.gameObject.activeSelf);
+			}
+			return found;
+		}
+
+		private static void Click(string path, TextWriter output)
+		{
+			Button button = path == null ? null : Find(path)?.GetComponent<Button>();
+			if (button == null)
+			{
+				output.WriteLine("no active button at " + path);
+				return;
+			}
+			output.WriteLine("click " + path);
+			button.OnPointerClick(new PointerEventData());
+		}
+
+		private static void Tree(Transform transform, string indent, TextWriter output)
+		{
+			output.WriteLine(indent + transform.name + " [" + string.Join(", ", transform.GetComponents<Component>().Select(c => c.GetType().Name)) + "]");
+			foreach (Transform child in transform)
+			{
+				if (child.gameObject.activeSelf)
+				{
+					Tree(child, indent + "  ", output);
+				}
+			}
+		}
+	}
+}

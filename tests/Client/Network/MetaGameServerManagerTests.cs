@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using System.Threading;
+using controls;
+using MetaServer;
+using network;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Client.Network
+{
+	public class MetaGameServerManagerTests : IDisposable
+	{
+		private readonly MetaGameServer server = new MetaGameServer();
+
+		public MetaGameServerManagerTests()
+		{
+			PlayerLoop.Reset();
+			server.Start();
+			PlayerPrefs.SetString("serverAddress", server.Address);
+			MainUser.Instance.deviceID = "test-device";
+		}
+
+		public void Dispose()
+		{
+			server.Stop();
+		}
+
+		// Sends a request and runs frames (giving the network real time) until its callback has the answer.
+		private static MetaGameNetworkResponse Answer(Action<Action<MetaGameNetworkResponse>> send)
+		{
+			MetaGameNetworkResponse response = null;
+			send(r => response = r);
+			PlayerLoop.RunUntil(() => { Thread.Sleep(1); return response != null; }, 5000);
+			return response;
+		}
+
+		[Fact]
+		public void AnAuthenticatedUserIsRenamedThroughTheServer()
+		{
+			MetaGameNetworkResponse auth = Answer(callback => MetaGameServerManager.Instance.Authenticate(MainUser.Instance.deviceID, null, callback));
+			Assert.True(auth.isSuccessful);
+			Assert.NotNull(auth.responseData["gameConfig"]["logic"]);
+			string userId = MainUser.Instance.GetUserState().userId;
+			Assert.Equal(userId, RemoteUserCredentials.GetFromLocalStorage().userId);
+
+			MetaGameNetworkResponse renamed = Answer(callback => MetaGameServerManager.Instance.SetUserName("Bob", callback));
+			Assert.True(renamed.isSuccessful);
+			Assert.Equal(userId, MainUser.Instance.GetUserState().userId);
+			Assert.Equal("Bob", MainUser.Instance.GetUserState().userName);
+			Assert.Equal("Bob", server.Game.Users.Single().userName);
+		}
+
+		[Fact]
+		public void AServerErrorReachesTheCallbackAsAFailureAndKeepsTheUserState()
+		{
+			var before = MainUser.Instance.GetUserState();
+
+			MetaGameNetworkResponse response = Answer(callback => MetaGameServerManager.Instance.RefreshUserState(callback));
+
+			Assert.False(response.isSuccessful);
+			Assert.Equal("unknown_user", response.failureReason);
+			Assert.Same(before, MainUser.Instance.GetUserState());
+		}
+	}
+}

@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityPlayer;
+using Xunit;
+
+namespace Tests.Client.Start
+{
+	public class BootTests
+	{
+		// Feeds the host one line at a time, so that the next line can depend on the log so far.
+		private class LineSource : TextReader
+		{
+			private readonly IEnumerator<string> lines;
+
+			public LineSource(IEnumerable<string> lines)
+			{
+				this.lines = lines.GetEnumerator();
+			}
+
+			public override string ReadLine()
+			{
+				return lines.MoveNext() ? lines.Current : null;
+			}
+		}
+
+		private static IEnumerable<string> FramesUntil(StringWriter log, string text)
+		{
+			for (int i = 0; i < 300 && !log.ToString().Contains(text); i++)
+			{
+				yield return "frames 10";
+			}
+		}
+
+		private static IEnumerable<string> BootAsGuest(StringWriter log)
+		{
+			foreach (string line in FramesUntil(log, "-> FBConnection"))
+			{
+				yield return line;
+			}
+			yield return "click " + Player.BootObjectName + "/BootUI/Connection/ProceedAsGuessButton";
+			foreach (string line in FramesUntil(log, "Boot - Done"))
+			{
+				yield return line;
+			}
+			yield return "quit";
+		}
+
+		[Fact]
+		public void TheBootAuthenticatesWithTheMetaServerAndEndsAfterTheGuestChoice()
+		{
+			var log = new StringWriter();
+			Player.Run(new LineSource(BootAsGuest(log)), log);
+
+			string text = log.ToString();
+			Assert.Contains("Response received for user/authenticate", text);
+			Assert.Contains("click " + Player.BootObjectName + "/BootUI/Connection/ProceedAsGuessButton", text);
+			Assert.True(text.IndexOf("-> FBConnection") < text.IndexOf("click "));
+			Assert.Contains("Boot - Done", text);
+			Assert.DoesNotContain("no active button", text);
+			Assert.NotNull(controls.MainUser.Instance.GetUserState().userId);
+		}
+	}
+}

@@ -1,5 +1,6 @@
 using System;
 using DG.Tweening;
+using controls;
 using Match3Engine.Data;
 using Match3Engine.Models;
 using network;

@@ -56,7 +56,7 @@ public class PopupStarPrize : ui.screens.PopupItem
 	{
 		Debug.Log("Showing star prize popup");
 		var prize = chestData.prizes[0];
-		var cardInfo = new CardInfo{cardColor = (CardColor)(prize.rarityTier - 1), cardAmount = 1, prizeType = prize.prizeType};
+		var cardInfo = new CardInfo{cardColor = (CardColor)prize.rarityTier, cardAmount = 1, prizeType = prize.prizeType};
 
 		if(prize.prizeType == PrizeType.Booster)
 		{

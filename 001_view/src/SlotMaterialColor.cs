@@ -6,7 +6,7 @@ using Match3Engine.Data;
 public class SlotMaterialColor : MonoBehaviour
 {
     private SpriteRenderer spriteRenderer;
-    public SlotColor color = SlotColor.NONE;
+    public SlotColor color = SlotColor.None;
 
     void Awake()
     {

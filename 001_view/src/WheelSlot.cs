@@ -84,7 +84,7 @@ public class WheelSlot : MonoBehaviour
                 boosterCardInfo = new CardInfo
                 {
                     prizeType = PrizeType.Booster,
-                    cardColor = (CardColor)(tier - 1),
+                    cardColor = (CardColor)tier,
                     rarity = ((int)tier)
                 };
                 break;

@@ -44,11 +44,7 @@ namespace UnityPlayer
 						case "":
 							break;
 						case "frames":
-							for (int i = int.Parse(argument); i > 0; i--)
-							{
-								PlayerLoop.RunFrame();
-								Thread.Sleep(1);
-							}
+							RunFrames(int.Parse(argument));
 							break;
 						case "click":
 							Click(argument, output);
@@ -80,6 +76,16 @@ namespace UnityPlayer
 			{
 				server.Stop();
 				Console.SetOut(console);
+			}
+		}
+
+		// Runs frames, each followed by a millisecond of real time for the network threads (HTTP answers arrive in real time).
+		public static void RunFrames(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				PlayerLoop.RunFrame();
+				Thread.Sleep(1);
 			}
 		}
 

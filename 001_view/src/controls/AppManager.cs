@@ -20,7 +20,7 @@ namespace controls
         public static bool IsJustBack { get; private set; }
 
         public RoomFlowManager flow;
-        public Match3Game activeGame;
+        public Match3Game activeGame { get; private set; }
         public bool allowHardwareBackButton = true;
 
         private bool rebootScheduled;

@@ -24,7 +24,6 @@ using utils;
 using Ability = Match3Engine.Ability;
 using Configurations = controls.Configurations;
 using Debug = UnityEngine.Debug;
-using Gui = utils.Gui;
 using Logger = Match3Engine.Logger;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;

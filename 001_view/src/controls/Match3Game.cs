@@ -18,9 +18,9 @@ namespace controls
         // raised when a built game is ready to play
         public static event Action gameReady;
 
-        public GameClientSide game;
-        public Match3GameData gameData;
-        public Match3GameData lastRoomData;
+        public GameClientSide game { get; private set; }
+        public Match3GameData gameData { get; private set; }
+        public Match3GameData lastRoomData { get; private set; }
         public bool isRebuilding;
 
         private GameBuilder builder;

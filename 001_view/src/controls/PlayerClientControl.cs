@@ -12,7 +12,6 @@ namespace controls
     public abstract class PlayerClientControl : PlayerControl
     {
         private bool isInteracting;
-        private bool isBoardProcessing;
 
         public PlayerType Type { get; private set; }
         public UserState UserState { get; private set; }
@@ -27,11 +26,11 @@ namespace controls
         }
 
         /// <summary>
-        /// Whether the player may act now: its turn, the board waits for its input and is not processing
+        /// Whether the player may act now: its turn in an active game, with the board open to its input
         /// </summary>
         public bool IsCanPlay
         {
-            get { return IsMyTurn && isInteracting && !isBoardProcessing && Logic.IsActive; }
+            get { return IsMyTurn && isInteracting && Logic.IsActive; }
         }
 
         public bool IsCanSwap
@@ -106,12 +105,10 @@ namespace controls
 
         public virtual void BoardStartedProcessing()
         {
-            isBoardProcessing = true;
         }
 
         public virtual void BoardEndedProcessing()
         {
-            isBoardProcessing = false;
         }
 
         public override void TakeTurn()

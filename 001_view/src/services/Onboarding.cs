@@ -1,4 +1,5 @@
 using System;
+using controls;
 using Match3Engine.Data;
 using network;
 using onboarding;

@@ -14,7 +14,6 @@ namespace utils
     {
         private const string PREFABS_FOLDER = "Prefabs";
 
-        private static readonly Dictionary<object, GameObject> prefabs = new Dictionary<object, GameObject>();
         private static readonly Dictionary<object, Stack<GameObject>> pools = new Dictionary<object, Stack<GameObject>>();
         private static Transform poolRoot;
 
@@ -25,15 +24,10 @@ namespace utils
 
         private static GameObject LoadPrefab(object type)
         {
-            GameObject prefab;
-            if (!prefabs.TryGetValue(type, out prefab) || prefab == null)
+            var prefab = Resources.Load<GameObject>(GetPath(type));
+            if (prefab == null)
             {
-                prefab = Resources.Load<GameObject>(GetPath(type));
-                if (prefab == null)
-                {
-                    Debug.LogErrorFormat("PrefabManager: no prefab at {0}", GetPath(type));
-                }
-                prefabs[type] = prefab;
+                Debug.LogErrorFormat("PrefabManager: no prefab at {0}", GetPath(type));
             }
             return prefab;
         }
@@ -53,12 +47,13 @@ namespace utils
         {
             GameObject instance = null;
             Stack<GameObject> pool;
-            if (pools.TryGetValue(type, out pool))
+            if (!pools.TryGetValue(type, out pool))
             {
-                while (instance == null && pool.Count > 0)
-                {
-                    instance = pool.Pop();
-                }
+                pools[type] = pool = new Stack<GameObject>();
+            }
+            while (instance == null && pool.Count > 0)
+            {
+                instance = pool.Pop();
             }
             if (instance == null)
             {
@@ -123,7 +118,7 @@ namespace utils
                 return;
             }
             var managed = instance.GetComponent<PrefabManagerObject>();
-            if (managed != null && managed.type != null)
+            if (managed != null && managed.type != null && pools.ContainsKey(managed.type))
             {
                 managed.Release();
             }

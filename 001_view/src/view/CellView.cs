@@ -16,7 +16,7 @@ namespace view
 
         public int x;
         public int y;
-        public BoardView boardView;
+        public BoardView boardView { get; private set; }
         public Image image;
         public CellModel cellModel;
         public CellModel prevCellModel;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using controls;
+using core;
 using MetaServer;
 using network;
 using UnityEngine;

@@ -21,7 +21,7 @@ namespace Tests.Client.Screens
 			home.transform.Find("ButtonPlay").GetComponent<Button>().onClick.Invoke();
 			Assert.Equal(AppPlace.PopupBoosterSelect, AppManager.Flow.CurrentPlace);
 			var boosterSelect = AppManager.Flow.Popup.GetComponent<PopupBoosterSelect>();
-			boosterSelect.OnBoosterActionButtonClicked(Configurations.GetDefaultAbility());
+			boosterSelect.OnBoosterActionButtonClicked(SpecialAbilityType.Hammer);
 
 			Assert.Equal(AppPlace.PopupMatchMaking, AppManager.Flow.CurrentPlace);
 			Assert.True(UnityEngine.PlayerLoop.RunUntil(() => PhotonNetworkManager.Instance.State == ClientState.Joining || PhotonNetworkManager.Instance.State == ClientState.Joined, 120));

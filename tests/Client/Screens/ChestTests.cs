@@ -29,9 +29,9 @@ namespace Tests.Client.Screens
 				type = ChestTier.SmallBronze,
 				prizes = new List<PrizeData>
 				{
-					new PrizeData { prizeType = PrizeType.Booster, boosterType = SpecialAbilityType.Hammer, rarityTier = RarityTier.Silver },
+					new PrizeData { prizeType = PrizeType.Booster, boosterType = SpecialAbilityType.Magic, rarityTier = RarityTier.Silver },
 					new PrizeData { prizeType = PrizeType.Currency, coinAmount = 150, rarityTier = RarityTier.Bronze },
-					new PrizeData { prizeType = PrizeType.Booster, boosterType = SpecialAbilityType.Nuke, rarityTier = RarityTier.Gold },
+					new PrizeData { prizeType = PrizeType.Booster, boosterType = SpecialAbilityType.DoubleScore, rarityTier = RarityTier.Gold },
 				}
 			};
 
@@ -42,7 +42,7 @@ namespace Tests.Client.Screens
 			Assert.True(PlayerLoop.RunUntil(() => opened, 1000));
 
 			var cards = slots.Select(s => s.GetComponentsInChildren<ChestCard>(true).Single()).ToList();
-			Assert.Equal(new[] { SpecialAbilityType.Hammer, SpecialAbilityType.None, SpecialAbilityType.Nuke }, cards.Select(c => c.info.abilityType));
+			Assert.Equal(new[] { SpecialAbilityType.Magic, SpecialAbilityType.None, SpecialAbilityType.DoubleScore }, cards.Select(c => c.info.abilityType));
 			Assert.Equal(150, cards[1].info.coinsAmount);
 			Assert.Equal(CardColor.Silver, cards[0].info.cardColor);
 			Assert.All(cards, c => Assert.True(c.transform.Find("RotateContainer/Front").gameObject.activeSelf));

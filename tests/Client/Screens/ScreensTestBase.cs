@@ -27,6 +27,7 @@ namespace Tests.Client.Screens
 			PlayerLoop.Reset();
 			Configurations.logic = ShippedConfig.logic;
 			Configurations.general = new GeneralModel();
+			MainUser.Instance.ClearOnUserStateUpdated();
 			MainUser.Instance.SetUserState(new UserState { userId = "me", userName = "Me", coinBalance = 1000 });
 		}
 

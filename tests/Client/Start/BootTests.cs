@@ -42,6 +42,7 @@ namespace Tests.Client.Start
 			{
 				yield return line;
 			}
+			yield return "frames 60";
 			yield return "quit";
 		}
 

@@ -50,14 +50,6 @@ namespace services.flow
             ScreenWidth = (int)SuperThinHeightPatch.GetFullScreenSize().x;
             flow.appPlaceToExistingSection = new Dictionary<AppPlace, MenuItem>();
 
-            foreach (var place in RoomFlowManager.AppPlacesOrder)
-            {
-                if (place != AppPlace.Game)
-                {
-                    CreateSection(place);
-                }
-            }
-
             var cameraUI = MainCameraController.Instance.CameraUI;
             var popupsUI = MainCameraController.Instance.CameraPopupsUI;
 
@@ -78,6 +70,15 @@ namespace services.flow
             flow.tipScreen = PrefabManager.InstantiatePrefab<CanvasGroup>(PrefabTypes.UI.TipScreen);
             flow.tipScreen.transform.SetParent(popupsUI, false);
             flow.tipScreen.gameObject.SetActive(false);
+
+            // the sections come last: they use the bars as they wake up
+            foreach (var place in RoomFlowManager.AppPlacesOrder)
+            {
+                if (place != AppPlace.Game)
+                {
+                    CreateSection(place);
+                }
+            }
         }
 
         /// <summary>

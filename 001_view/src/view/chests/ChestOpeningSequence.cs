@@ -95,11 +95,10 @@ namespace view.chests
 
         private static CardInfo ToCardInfo(PrizeData prize)
         {
-            var cardInfo = new CardInfo { cardColor = (CardColor)(prize.rarityTier - 1), cardAmount = 1, prizeType = prize.prizeType, coinsAmount = prize.coinAmount };
+            var cardInfo = new CardInfo(prize) { cardAmount = 1 };
             if (prize.prizeType == PrizeType.Booster)
             {
                 var ability = controls.Configurations.logic.specialAbilities.GetConfig(prize.boosterType);
-                cardInfo.abilityType = prize.boosterType;
                 cardInfo.abilityName = ability.title;
                 cardInfo.description = ability.description;
                 cardInfo.rarity = ability.rarity;

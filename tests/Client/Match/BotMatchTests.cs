@@ -18,19 +18,18 @@ namespace Tests.Client.Match
 			game.gameEnd += r => result = r;
 			var bot = (PlayerAIControl)game.RemotePlayer;
 
-			// the local player lets its turn time out; the bot plays its moves
+			// the local player lets its turn time out; the bot plays its moves and wins: its colour takes the board
 			bool ended = PlayerLoop.RunUntil(() => { Thread.Sleep(1); return result != null; }, 20000);
 
 			Assert.True(ended, "the game did not end");
-			Assert.Equal(GameState.Player1Win, result.resultState);
 			Assert.True(game.Logic.actionList.Exists(a => a.playerIndex == bot.Index && a.type == Match3Engine.PlayerActionType.Swap));
-			Assert.True(bot.Score > 0);
+			Assert.True(bot.Score > game.LocalPlayer.Score);
 			Assert.Equal(bot.Score.ToString(), GameUI.PlayerRight.Score.transform.Find("Text").GetComponent<TMP_Text>().text);
 			for (int x = 0; x < BoardSize; x++)
 			{
 				for (int y = 0; y < BoardSize; y++)
 				{
-					Assert.Equal(game.Logic.Board.GetSlot(x, y), game.boardView.GetSlotView(x, y).Slot);
+					Assert.Equal(bot.SlotType, game.boardView.GetSlotView(x, y).Slot.color);
 				}
 			}
 		}

@@ -100,7 +100,7 @@ namespace Tests.Client.Match
 			}
 		}
 
-		// Builds the match as the game section does and runs it until built
+		// Starts the match as the app does (the game section builds it) and runs it until built
 		protected static GameClientSide BuildMatch(Match3GameData data)
 		{
 			PrepareBackgroundPrefab();
@@ -108,10 +108,10 @@ namespace Tests.Client.Match
 			LayOutBoardCells();
 			view.GameBuilder.targetTransform = PlayerLoop.Placeholder("GameSection").transform;
 			PlayerLoop.Placeholder("AppManager").AddComponent<AppManager>();
-			var match = PlayerLoop.Placeholder("Game").AddComponent<Match3Game>();
+			PlayerLoop.RunFrames(1);
 			GameClientSide game = null;
-			Match3Game.gameReady += () => game = match.game;
-			match.StartGame(data);
+			Match3Game.gameReady += () => game = AppManager.Instance.activeGame.game;
+			AppManager.Instance.StartGame(data);
 			Xunit.Assert.True(PlayerLoop.RunUntil(() => game != null, 600), "match was not built");
 			return game;
 		}

@@ -1,7 +1,6 @@
 namespace view.disconnectSign
 {
 	using DG.Tweening;
-	using loader;
 	using services;
 	using TMPro;
 	using UnityEngine;

@@ -1,6 +1,5 @@
 namespace view.disconnectSign
 {
-	using loader;
 	using services;
 	using UnityEngine;
 

@@ -288,7 +288,7 @@ namespace Match3Engine
 			}
 			SlotColor[,] boardSettings = LogicModel.GetMatrixFromJson<SlotColor>(slotsColor);
 			SlotValueType[,] valueSettings = LogicModel.GetMatrixFromJson<SlotValueType>(slotValue);
-			board = new BoardModel(boardSettings, valueSettings, null, null);
+			board = new BoardModel(boardSettings, valueSettings, board.arenaConfig, null);
 			onBoardExternalUpdate?.Invoke();
 		}
 
@@ -319,7 +319,7 @@ namespace Match3Engine
 
 		public void TimeUp()
 		{
-			if (CurrentPlayer.ability.IsActivated && (CurrentPlayer.ability.Type == SpecialAbilityType.MemoryGame || CurrentPlayer.ability.Type == SpecialAbilityType.TapTime)) OnPlayerAbilityClick(Point.MinValue);
+			if (CurrentPlayer.ability?.IsActivated == true && (CurrentPlayer.ability.Type == SpecialAbilityType.MemoryGame || CurrentPlayer.ability.Type == SpecialAbilityType.TapTime)) OnPlayerAbilityClick(Point.MinValue);
 
 			CurrentPlayer.DeactivateAbility();
 			CurrentPlayer.DisconnectEvents();
@@ -900,7 +900,7 @@ namespace Match3Engine
 			response.chainReaction = chainReaction;
 			response.specialsDestroyed = specialsDestroyed;
 
-			LastMoveTimeEstimation += TimeEstimation.DestroyTime(combosToDestroy, CurrentPlayer.ability.Type);
+			LastMoveTimeEstimation += TimeEstimation.DestroyTime(combosToDestroy, CurrentPlayer.ability?.Type ?? SpecialAbilityType.None);
 			onDestroyed(response);
 		}
 

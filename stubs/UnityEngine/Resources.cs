@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine.Resources: prefabs come back as blank placeholder GameObjects, text assets are read
-// from files under PlayerLoop.ResourcesRoot, sprites/materials/textures/clips are blank objects.
+// Stand-in for UnityEngine.Resources: prefabs come back as blank placeholder GameObjects holding the script named
+// like the prefab (if one exists), text assets are read from files under PlayerLoop.ResourcesRoot,
+// sprites/materials/textures/clips are blank objects. An atlas's sprites (LoadAll<Sprite>) are blank ones named
+// by the lines of "<atlas path>.sprites.txt" under PlayerLoop.ResourcesRoot.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -63,7 +65,20 @@ namespace UnityEngine
 				return (GameObject)o;
 			var go = new GameObject(name, true, true);
 			loaded[key] = go;
+			Type script = Script(name);
+			if (script != null)
+				go.AddComponent(script);
 			return go;
+		}
+
+		// The MonoBehaviour type named as the prefab, in the assemblies that use Unity.
+		static Type Script(string name)
+		{
+			string unity = typeof(Object).Assembly.GetName().Name;
+			return AppDomain.CurrentDomain.GetAssemblies()
+				.Where(a => a.GetReferencedAssemblies().Any(r => r.Name == unity))
+				.SelectMany(a => a.GetTypes())
+				.FirstOrDefault(t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t) && Wiring.CanAdd(t));
 		}
 
 		static TextAsset ReadText(string path)
@@ -83,6 +98,8 @@ namespace UnityEngine
 			string dir = Path.Combine(PlayerLoop.ResourcesRoot, path);
 			if (systemTypeInstance == typeof(TextAsset) && Directory.Exists(dir))
 				return Directory.GetFiles(dir).Select(f => (Object)new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
+			if (systemTypeInstance == typeof(Sprite) && File.Exists(dir + ".sprites.txt"))
+				return File.ReadAllLines(dir + ".sprites.txt").Where(n => n.Length > 0).Select(n => Blank(typeof(Sprite), n)).ToArray();
 			return new Object[0];
 		}
 	}

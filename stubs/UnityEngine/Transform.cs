@@ -50,6 +50,11 @@ namespace UnityEngine
 		{
 			if (p == null)
 				p = null;
+			if (ReferenceEquals(p, this))
+			{
+				Debug.LogError("Transform " + name + " cannot be its own parent.");
+				return;
+			}
 			if (ReferenceEquals(p, parentTransform))
 			{
 				if (p != null)

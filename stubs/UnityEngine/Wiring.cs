@@ -1,6 +1,6 @@
 // Part of the Unity stand-in (no Unity counterpart): stands in for Inspector wiring on placeholder objects.
 // A component added to a placeholder gets its null serialized fields filled as Unity's deserialisation would:
-// components and GameObjects with blank children named after the field, strings "", collections empty,
+// components and GameObjects with blank children named after the field, strings "", collections empty (multi-dimensional arrays stay null: Unity does not serialize them),
 // UnityEvents and [Serializable] classes new.
 using System;
 using System.Collections;
@@ -76,7 +76,7 @@ namespace UnityEngine
 			if (ft == typeof(string))
 				return "";
 			if (ft.IsArray)
-				return Array.CreateInstance(ft.GetElementType(), 0);
+				return ft.GetArrayRank() == 1 ? Array.CreateInstance(ft.GetElementType(), 0) : null;
 			if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 				return Activator.CreateInstance(ft);
 			if (ft == typeof(Sprite) || ft == typeof(Material) || ft == typeof(Texture2D) || ft == typeof(AudioClip))

@@ -5,6 +5,7 @@
 //   click PATH    clicks the Button at a scene path, e.g. BootManager/BootUI/Connection/ProceedAsGuessButton
 //   tree [PATH]   prints the active objects under a path (or every root) with their components
 //   quit          ends the run
+// Scenes are not shipped: when the boot loads the main scene, the objects it would hold are created blank.
 using System;
 using System.IO;
 using System.Linq;
@@ -13,6 +14,7 @@ using controls;
 using MetaServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace UnityPlayer
@@ -21,6 +23,22 @@ namespace UnityPlayer
 	{
 		// Name of the boot scene's object that holds the BootManager.
 		public const string BootObjectName = "BootManager";
+
+		static Player()
+		{
+			SceneManager.sceneLoaded += OnSceneLoaded;
+		}
+
+		// The main scene's objects: the scrolled menus and the root with the AppManager.
+		private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+		{
+			if (scene.name == "MainGame3d")
+			{
+				GameObject scaffold = PlayerLoop.Placeholder("Scaffold");
+				scaffold.GetComponentInChildren<ScrollRect>().content = (RectTransform)scaffold.transform.Find("Viewport/Content");
+				PlayerLoop.Placeholder("AppManager").AddComponent<AppManager>();
+			}
+		}
 
 		public static void Run(TextReader input, TextWriter output)
 		{
@@ -75,6 +93,8 @@ namespace UnityPlayer
 			finally
 			{
 				server.Stop();
+				// requests still on their way end (failed) inside this run
+				RunFrames(30);
 				Console.SetOut(console);
 			}
 		}

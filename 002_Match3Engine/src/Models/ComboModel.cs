@@ -20,7 +20,7 @@ namespace Match3Engine.Models
 		public bool isStolen;
 		public bool isChainReaction;
 		public bool isExtraMove;
-		public bool explodeImidiate;
+		public bool explodeImidiate = true;
 		List<Point> previousPositions;
 
 		public SpecialAbilityType specialAbilityType { get; private set; }

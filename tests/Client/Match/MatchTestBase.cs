@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using controls;
 using Match3Engine.Data;
@@ -10,19 +11,26 @@ using utils;
 namespace Tests.Client.Match
 {
 	/// <summary>
-	/// A fresh Unity stand-in world per test with the shipped configuration loaded as the client loads it,
-	/// a signed-in user past the onboarding, and the board's cells laid out as the game board scene holds them.
+	/// A fresh Unity stand-in world per test with the shipped configuration loaded as the client loads it and a
+	/// signed-in user past the onboarding. A match starts as the app starts it; the test supplies what the scenes and
+	/// prefabs would hold (board cells, checker tiles, move lights, animation timings, the menus' scroll room).
 	/// </summary>
 	public abstract class MatchTestBase : IDisposable
 	{
 		protected const int BoardSize = 7;
+
+		// Blockers found running these with local fixes (then they pass): the Unity stand-in's Inspector wiring fills
+		// multi-dimensional array fields (BoardView.items) and Transform.SetParent(itself) loops; GemsSpriteMap finds no
+		// sprites (Resources.LoadAll<Sprite>); engine ComboModel.explodeImidiate must default to true (plain matches
+		// explode at once); AppManager.StartGame's flow cannot open the game section without the boot scene's menus.
+		protected const string NeedsGameStart = "the match cannot start in a test world yet (see MatchTestBase)";
 
 		protected MatchTestBase()
 		{
 			PlayerLoop.Reset();
 			var config = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "configurations.json")));
 			Configurations.Init(config, "test");
-			Configurations.general.skins = new System.Collections.Generic.List<SkinModel> { new SkinModel { id = "koala-80s", character = "koala", spine = "80s" } };
+			Configurations.general.skins = new List<SkinModel> { new SkinModel { id = "koala-80s", character = "koala", spine = "80s" } };
 			MainUser.Instance.SetUserState(new UserState { userId = "me", userName = "Me", skinId = "koala-80s", onboardingPhase = 4 });
 			MainUser.Instance.practiceState = new UserState { userId = "bot", userName = "Bot", skinId = "koala-80s" };
 		}
@@ -46,8 +54,8 @@ namespace Tests.Client.Match
 		protected static Match3GameData BotMatch(ArenaItemConfig arena, int seed)
 		{
 			var data = new Match3GameData { MatchType = Match3Engine.Data.MatchType.Local, Seed = seed, ShowSettings = arena };
-			data.AddPlayer(MainUser.Instance.GetUserState(), SpecialAbilityType.Magic, new System.Collections.Generic.Dictionary<BoardAbilityType, int>());
-			data.AddPlayer(MainUser.Instance.practiceState, SpecialAbilityType.Magic, new System.Collections.Generic.Dictionary<BoardAbilityType, int>());
+			data.AddPlayer(MainUser.Instance.GetUserState(), SpecialAbilityType.Magic, new Dictionary<BoardAbilityType, int>());
+			data.AddPlayer(MainUser.Instance.practiceState, SpecialAbilityType.Magic, new Dictionary<BoardAbilityType, int>());
 			return data;
 		}
 
@@ -77,6 +85,17 @@ namespace Tests.Client.Match
 			}
 		}
 
+		// The in-game UI prefab's move lights: one per move of a turn, on each player's side
+		protected static void PrepareGameUIPrefab()
+		{
+			Transform gameUI = Resources.Load<GameObject>(PrefabManager.GetPath(PrefabTypes.Composition.GameUI)).transform;
+			foreach (string side in new[] { "PlayerLeft", "PlayerRight" })
+			{
+				gameUI.Find(side + "/Moves/Move0");
+				gameUI.Find(side + "/Moves/Move1");
+			}
+		}
+
 		// The animation timings that the effects' prefabs hold (seconds)
 		protected static void PrepareSequenceParamsPrefabs()
 		{
@@ -86,7 +105,8 @@ namespace Tests.Client.Match
 					("back PS start", 0f), ("back PS stop", 1f), ("move refill show", 0.5f), ("move refill show interval", 0.05f),
 					("move refill move", 1f), ("move refill move interval", 0.05f), ("move positions offset ratio", 1f), ("wait for turn start", 2f), ("cleanup", 3f));
 			}
-			Transform timer = Resources.Load<GameObject>(PrefabManager.GetPath(PrefabTypes.Composition.GameUI)).transform.Find("TopPanel/Timer");
+			Transform gameUI = Resources.Load<GameObject>(PrefabManager.GetPath(PrefabTypes.Composition.GameUI)).transform;
+			Transform timer = gameUI.Find("TopPanel/Timer");
 			SequenceParams(timer.Find("TimeUp").GetComponent<UIEffectTimeUp>().animationParamsPrefab,
 				("fade in", 1f), ("fade out", 0f), ("scale 1", 1.5f), ("scale 2", 1f));
 		}
@@ -105,8 +125,11 @@ namespace Tests.Client.Match
 		{
 			PrepareBackgroundPrefab();
 			PrepareSequenceParamsPrefabs();
+			PrepareGameUIPrefab();
 			LayOutBoardCells();
 			view.GameBuilder.targetTransform = PlayerLoop.Placeholder("GameSection").transform;
+			var rooms = PlayerLoop.Placeholder("Scaffold").transform.Find("Rooms").GetComponent<UnityEngine.UI.ScrollRect>();
+			rooms.content = (RectTransform)rooms.transform.Find("Content");
 			PlayerLoop.Placeholder("AppManager").AddComponent<AppManager>();
 			PlayerLoop.RunFrames(1);
 			GameClientSide game = null;

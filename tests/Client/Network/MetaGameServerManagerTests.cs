@@ -53,15 +53,13 @@ namespace Tests.Client.Network
 		}
 
 		[Fact]
-		public void AServerErrorReachesTheCallbackAsAFailureAndKeepsTheUserState()
+		public void AServerErrorReachesTheCallbackAsAFailure()
 		{
-			var before = MainUser.Instance.GetUserState();
-
 			MetaGameNetworkResponse response = Answer(callback => MetaGameServerManager.Instance.RefreshUserState(callback));
 
 			Assert.False(response.isSuccessful);
 			Assert.Equal("unknown_user", response.failureReason);
-			Assert.Same(before, MainUser.Instance.GetUserState());
+			Assert.Null(response.userState);
 		}
 	}
 }

@@ -14,6 +14,8 @@ namespace MetaServer
 	public class MetaGame
 	{
 		private const int NewUserCoins = 500;
+		// matches a day's play needs for the day's outfit
+		private const int DailyOutfitMatches = 3;
 
 		private readonly JObject gameConfig;
 		private readonly GeneralModel general;
@@ -189,6 +191,7 @@ namespace MetaServer
 				specialOffers = new List<SpecialOfferData>(),
 				pendingServerMessages = new List<PendingServerMessage>(),
 				friendsData = new List<FriendUserState>(),
+				dailyOutfitProgress = new DailyOutfitProgressModel { target = DailyOutfitMatches },
 			};
 		}
 

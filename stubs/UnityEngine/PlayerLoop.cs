@@ -13,6 +13,8 @@ namespace UnityEngine
 		public static float FrameTime = 1f / 60f;
 		// Folder that Resources.Load reads text assets from.
 		public static string ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
+		// Called with each prefab that Resources.Load makes (path, blank prefab): the host adds what the prefab would hold.
+		public static Action<string, GameObject> PrefabLoaded;
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();

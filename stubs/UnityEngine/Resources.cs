@@ -68,6 +68,7 @@ namespace UnityEngine
 			Type script = Script(name);
 			if (script != null)
 				go.AddComponent(script);
+			PlayerLoop.PrefabLoaded?.Invoke(path, go);
 			return go;
 		}
 

@@ -88,7 +88,13 @@ namespace UnityEngine
 			}
 		}
 
-		public Transform GetChild(int index) { return children[index]; }
+		// Under a placeholder, missing children up to the index are created blank (as Find creates missing parts).
+		public Transform GetChild(int index)
+		{
+			while (index >= children.Count && gameObject.placeholder && !destroyed)
+				GameObject.CreatePlaceholder("Child" + children.Count, this);
+			return children[index];
+		}
 		public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{

@@ -27,6 +27,29 @@ namespace UnityPlayer
 		static Player()
 		{
 			SceneManager.sceneLoaded += OnSceneLoaded;
+			PlayerLoop.PrefabLoaded = OnPrefabLoaded;
+		}
+
+		// What prefabs hold beyond the script named like them, where the client's code needs it.
+		private static void OnPrefabLoaded(string path, GameObject prefab)
+		{
+			if (path.StartsWith("Prefabs/Studios/"))
+			{
+				prefab.AddComponent<StudioSetItem>();
+			}
+			else if (path == "Prefabs/UI/MenuNavigation")
+			{
+				// the selection background holds one tab name per button
+				foreach (string tab in new[] { "Shop", "Teams", "Home", "Events", "Customize" })
+				{
+					prefab.transform.Find("Tabs/Background/" + tab).gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+				}
+				// the separators between the tabs are plain images, not buttons
+				for (int i = 1; i <= 4; i++)
+				{
+					new GameObject("Separator" + i).transform.SetParent(prefab.transform.Find("Tabs/Separators"), false);
+				}
+			}
 		}
 
 		// The main scene's objects: the scrolled menus and the root with the AppManager.

@@ -76,8 +76,14 @@ namespace controls
             gameTransition = flow.ShowTipScreen().OnComplete(() =>
             {
                 gameTransition = null;
-                activeGame = flow.GoToPlace(AppPlace.Game).GetComponent<Match3Game>();
+                // the game section stays outside the menus: it opens and starts even when no menu is up
+                InitGamePrefabs();
+                activeGame = (Match3Game)flow.appPlaceToExistingSection[AppPlace.Game];
                 activeGame.StartGame(gameData);
+                if (flow.Section != null)
+                {
+                    flow.GoToPlace(AppPlace.Game);
+                }
                 flow.HideTipScreen();
             });
         }

@@ -37,8 +37,13 @@ namespace Tests.Client.Core
 
 		public AppFlowTests()
 		{
-			Resources.Load<GameObject>(PrefabManager.GetPath(AppPlace.PopupFreeStuff.GetPrefabType())).AddComponent<HostPopup>();
-			Resources.Load<GameObject>(PrefabManager.GetPath(AppPlace.PopupCardRaffle.GetPrefabType())).AddComponent<PlainPopup>();
+			// the test's popups in place of the scripts the two prefabs hold
+			GameObject freeStuff = Resources.Load<GameObject>(PrefabManager.GetPath(AppPlace.PopupFreeStuff.GetPrefabType()));
+			GameObject raffle = Resources.Load<GameObject>(PrefabManager.GetPath(AppPlace.PopupCardRaffle.GetPrefabType()));
+			UnityEngine.Object.DestroyImmediate(freeStuff.GetComponent<MenuItem>());
+			UnityEngine.Object.DestroyImmediate(raffle.GetComponent<MenuItem>());
+			freeStuff.AddComponent<HostPopup>();
+			raffle.AddComponent<PlainPopup>();
 			JsonConvert.PopulateObject(@"{ ""onboardingPhase"": 100, ""purchasedSkins"": [], ""skinParts"": {}, ""friendsData"": [], ""cups"": [],
 				""specialOffers"": [], ""pendingServerMessages"": [], ""stats"": {}, ""oldUserUpdateTime"": -1000000 }", MainUser.Instance.GetUserState());
 			// the shipped arenas and the other parts of the server's general configuration the menus read when they start

@@ -11,12 +11,12 @@ namespace Tests.Client.Screens
 {
 	public class ArenaSelectTests : ScreensTestBase
 	{
-		[Fact(Skip = NeedsMetaServer)]
+		[Fact]
 		public void PlayPicksABoosterAndAsksForAMatchInTheUsersArena()
 		{
 			BootToHome();
 			var home = (ArenaSelectView)AppManager.Flow.Section;
-			Assert.True(UnityEngine.PlayerLoop.RunUntil(() => PhotonNetworkManager.Instance.CurrentLobby == TypedLobby.MatchMakingLobby, 600));
+			Assert.True(RunUntil(() => PhotonNetworkManager.Instance.CurrentLobby == TypedLobby.MatchMakingLobby, 600));
 
 			home.transform.Find("ButtonPlay").GetComponent<Button>().onClick.Invoke();
 			Assert.Equal(AppPlace.PopupBoosterSelect, AppManager.Flow.CurrentPlace);
@@ -24,7 +24,7 @@ namespace Tests.Client.Screens
 			boosterSelect.OnBoosterActionButtonClicked(SpecialAbilityType.Hammer);
 
 			Assert.Equal(AppPlace.PopupMatchMaking, AppManager.Flow.CurrentPlace);
-			Assert.True(UnityEngine.PlayerLoop.RunUntil(() => PhotonNetworkManager.Instance.State == ClientState.Joining || PhotonNetworkManager.Instance.State == ClientState.Joined, 120));
+			Assert.True(RunUntil(() => PhotonNetworkManager.Instance.State == ClientState.Joining || PhotonNetworkManager.Instance.State == ClientState.Joined, 120));
 		}
 	}
 }

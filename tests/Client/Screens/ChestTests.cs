@@ -49,12 +49,13 @@ namespace Tests.Client.Screens
 			Assert.Same(slots[1], opening.GetCoinCardSlot());
 		}
 
-		[Fact(Skip = NeedsMetaServer)]
+		[Fact]
 		public void ClaimedChestIsOpenedFromTheServersAnswer()
 		{
+			Prefab<ChestOpenView>(services.AppPlace.PopupChestOpen);
 			BootToHome();
 			ChestOpenView view = ChestOpenView.ClaimChest(null, ChestTier.SmallBronze);
-			Assert.True(PlayerLoop.RunUntil(() => ChestOpenView.lastChestResponse != string.Empty, 600));
+			Assert.True(RunUntil(() => ChestOpenView.lastChestResponse != string.Empty, 600));
 			Assert.Contains("chestData", ChestOpenView.lastChestResponse);
 			Assert.Equal(services.AppPlace.PopupChestOpen, controls.AppManager.Flow.CurrentPlace);
 			Assert.NotNull(view);

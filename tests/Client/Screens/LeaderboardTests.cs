@@ -50,13 +50,14 @@ namespace Tests.Client.Screens
 			Assert.Single(list.ContainerTransform.GetComponentsInChildren<ui.screens.LeaderboardUserItem>(false));
 		}
 
-		[Fact(Skip = NeedsMetaServer)]
+		[Fact]
 		public void LeaderboardPopupShowsTheServersGlobalBoard()
 		{
+			Prefab<ui.screens.PopupLeaderboards>(services.AppPlace.PopupLeaderboard);
 			BootToHome();
 			controls.AppManager.Flow.GoToPlace(services.AppPlace.PopupLeaderboard).GetComponent<ui.screens.PopupLeaderboards>().Init();
 			var list = controls.AppManager.Flow.Popup.GetComponentInChildren<LeaderboardScrollList>();
-			Assert.True(PlayerLoop.RunUntil(() => list.ContainerTransform.childCount > 0, 600));
+			Assert.True(RunUntil(() => list.ContainerTransform.childCount > 0, 600));
 		}
 	}
 }

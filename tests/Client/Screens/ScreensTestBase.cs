@@ -1,30 +1,37 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using controls;
 using Match3Engine.Data;
 using Match3Engine.Models;
+using MetaServer;
 using Newtonsoft.Json;
 using services;
 using UnityEngine;
+using UnityPlayer;
+using utils;
 
 namespace Tests.Client.Screens
 {
 	/// <summary>
-	/// A fresh Unity stand-in world per test, the shipped logic configuration and a signed-in user state.
-	/// Tests marked with NeedsMetaServer boot the real client against the meta-server stand-in (stubs/MetaServer,
-	/// not written yet): once it exists, start it in UseMetaServer and drop the Skip.
+	/// A fresh Unity stand-in world per test, the shipped logic configuration, a signed-in user state and the
+	/// meta-server stand-in (stubs/MetaServer) that the client is pointed at.
 	/// </summary>
 	public abstract class ScreensTestBase : IDisposable
 	{
-		protected const string NeedsMetaServer = "needs the meta-server stand-in (stubs/MetaServer)";
-		protected const string MetaServerAddress = "http://127.0.0.1:5580/";
-
 		static readonly ConfigurationsModel ShippedConfig = JsonConvert.DeserializeObject<ConfigurationsModel>(
 			File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "configurations.json")));
+
+		protected readonly MetaGameServer Server = new MetaGameServer();
 
 		protected ScreensTestBase()
 		{
 			PlayerLoop.Reset();
+			var w = new StreamWriter("/tmp/srvtests/" + GetType().Name + System.Environment.TickCount64 + ".log") { AutoFlush = true }; Console.SetOut(w); //DEBUG
+			Server.Start();
+			PlayerPrefs.SetString("serverAddress", Server.Address);
 			Configurations.logic = ShippedConfig.logic;
 			Configurations.general = new GeneralModel();
 			MainUser.Instance.ClearOnUserStateUpdated();
@@ -34,25 +41,34 @@ namespace Tests.Client.Screens
 		public void Dispose()
 		{
 			PlayerLoop.Reset();
+			Server.Stop();
 		}
 
-		// Points the client at the meta-server stand-in.
-		protected void UseMetaServer()
+		// Runs frames until done() holds, giving the server's answers real time (a millisecond a frame).
+		protected static bool RunUntil(Func<bool> done, int maxFrames)
 		{
-			PlayerPrefs.SetString("serverAddress", MetaServerAddress);
+			return PlayerLoop.RunUntil(() => { Thread.Sleep(1); return done(); }, maxFrames);
 		}
 
-		// Starts the client as the boot scene does and runs it to the home screen (signed in on the meta server).
+		// What the place's prefab holds: the place's own component
+		protected static void Prefab<T>(AppPlace place) where T : Component
+		{
+			Resources.Load<GameObject>(PrefabManager.GetPath(place.GetPrefabType())).AddComponent<T>();
+		}
+
+		// Starts the client on that device as the boot scene does (the host's main scene objects included), goes on as a guest and runs it to the home screen.
 		protected void BootToHome()
 		{
-			UseMetaServer();
-			PlayerLoop.Placeholder("BootManager").AddComponent<BootManager>();
-			Require(PlayerLoop.RunUntil(() => AppManager.Instance != null && AppManager.Flow.IsInit && AppManager.Flow.CurrentPlace == AppPlace.Home, 6000), "client did not reach home");
-		}
-
-		protected static void Require(bool condition, string message)
-		{
-			Xunit.Assert.True(condition, message);
+			// a device whose user finished the onboarding
+			PlayerPrefs.SetString("deviceID", "test-device");
+			Server.Game.Handle("user/authenticate", new Dictionary<string, string> { ["deviceID"] = "test-device" });
+			Server.Game.Users.Single().onboardingPhase = 4;
+			Transform boot = PlayerLoop.Placeholder(Player.BootObjectName).AddComponent<BootManager>().transform;
+			// the host runs the frames: it brings in the main scene's objects when the boot loads that scene
+			Player.RunFrames(1);
+			Xunit.Assert.True(RunUntil(() => boot.Find("BootUI/Connection").localScale == Vector3.one, 3000), "no sign-in choice");
+			boot.Find("BootUI/Connection/ProceedAsGuessButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Xunit.Assert.True(RunUntil(() => AppManager.Instance != null && AppManager.Flow.IsInit && AppManager.Flow.CurrentPlace == AppPlace.Home, 6000), "client did not reach home");
 		}
 	}
 }

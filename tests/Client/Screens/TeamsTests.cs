@@ -10,7 +10,7 @@ namespace Tests.Client.Screens
 {
 	public class TeamsTests : ScreensTestBase
 	{
-		[Fact(Skip = NeedsMetaServer)]
+		[Fact]
 		public void TeamIsCreatedThenJoinedByAnotherUser()
 		{
 			BootToHome();
@@ -20,7 +20,7 @@ namespace Tests.Client.Screens
 			var window = AppManager.Flow.Section.transform.Find("Panels/CreateTeamPanel/EditTeamWindow").GetComponent<EditTeamWindow>();
 			window.transform.Find("Name/Input").GetComponent<TMP_InputField>().text = "Testers";
 			window.transform.Find("SaveButton").GetComponent<Button>().onClick.Invoke();
-			Assert.True(PlayerLoop.RunUntil(() => MainUser.Instance.GetUserState().team != null, 600));
+			Assert.True(RunUntil(() => MainUser.Instance.GetUserState().team != null, 600));
 			string teamId = MainUser.Instance.GetUserState().team.teamId;
 			Assert.Equal("Testers", MainUser.Instance.GetUserState().team.name);
 			Assert.Equal(EntryRoles.Owner, MainUser.Instance.GetUserState().teamEntry.role);
@@ -30,16 +30,16 @@ namespace Tests.Client.Screens
 			MainUser.Instance.deviceID = "second-device";
 			bool signedIn = false;
 			network.MetaGameServerManager.Instance.Authenticate("second-device", null, r => signedIn = r.isSuccessful);
-			Assert.True(PlayerLoop.RunUntil(() => signedIn, 600));
+			Assert.True(RunUntil(() => signedIn, 600));
 			bool fetched = false;
 			PopupTeamInfo.FetchPendingTeam(teamId, null, () => fetched = true);
-			Assert.True(PlayerLoop.RunUntil(() => fetched, 600));
+			Assert.True(RunUntil(() => fetched, 600));
 			PopupTeamInfo.JoinPendingTeam();
-			Assert.True(PlayerLoop.RunUntil(() => MainUser.Instance.GetUserState().team != null && MainUser.Instance.GetUserState().team.teamId == teamId, 600));
+			Assert.True(RunUntil(() => MainUser.Instance.GetUserState().team != null && MainUser.Instance.GetUserState().team.teamId == teamId, 600));
 			Assert.Equal(EntryRoles.Member, MainUser.Instance.GetUserState().teamEntry.role);
 		}
 
-		[Fact(Skip = NeedsMetaServer)]
+		[Fact]
 		public void TooShortTeamNameIsRejectedBeforeAskingTheServer()
 		{
 			BootToHome();

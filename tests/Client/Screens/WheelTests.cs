@@ -8,7 +8,7 @@ namespace Tests.Client.Screens
 {
 	public class WheelTests : ScreensTestBase
 	{
-		[Fact(Skip = NeedsMetaServer)]
+		[Fact]
 		public void SpinAsksTheServerAndStopsOnItsPrize()
 		{
 			BootToHome();
@@ -22,7 +22,7 @@ namespace Tests.Client.Screens
 			wheel.SpinComplete += () => prizeShown = true;
 			wheel.transform.Find("SpinButton").GetComponent<Button>().onClick.Invoke();
 			Assert.Equal(WheelState.Spinning, wheel.State);
-			Assert.True(PlayerLoop.RunUntil(() => prizeShown, 3000));
+			Assert.True(RunUntil(() => prizeShown, 3000));
 
 			Assert.NotEqual(WheelState.Error, wheel.State);
 			Assert.True(MainUser.Instance.GetUserState().coinBalance >= coinsBefore);

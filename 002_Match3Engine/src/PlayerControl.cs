@@ -42,7 +42,7 @@ namespace Match3Engine
 			get
 			{
 				MatchRulesModel rules = Logic != null ? Logic.gameRules : null;
-				int cost = rules != null && rules.specialAbilityCostOverride > 0 ? rules.specialAbilityCostOverride : ability.Cost;
+				int cost = rules != null && rules.specialAbilityCostOverride > 0 ? rules.specialAbilityCostOverride : ability?.Cost ?? -1;
 				return rules != null ? cost + rules.increaseSpecialAbilityCostEveryUseBy * Model.specialAbilityUsed : cost;
 			}
 		}

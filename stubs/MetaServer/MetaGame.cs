@@ -233,6 +233,7 @@ namespace MetaServer
 			switch (prize.prizeType)
 			{
 				case PrizeType.Coins:
+				case PrizeType.Currency:
 					user.coinBalance += prize.coinAmount;
 					break;
 				case PrizeType.Booster:
@@ -260,11 +261,11 @@ namespace MetaServer
 			return Success(user, new JObject { ["wheelSlotModel"] = JObject.FromObject(slot), ["prizeIndex"] = slot.index, ["multiplier"] = 1 });
 		}
 
-		// A chest of three prizes: coins and two boosters of the configuration's abilities.
+		// A chest of three prizes: coins (a Currency card, as the client's chest cards read them) and two boosters of the configuration's abilities.
 		private ChestModel NewChest(ChestTier tier)
 		{
 			var abilities = gameConfig["logic"]["specialAbilities"]["abilities"].Select(a => a["type"].ToObject<SpecialAbilityType>()).ToList();
-			var prizes = new List<PrizeData> { new PrizeData { prizeType = PrizeType.Coins, coinAmount = 10 * (1 + random.Next(10)) } };
+			var prizes = new List<PrizeData> { new PrizeData { prizeType = PrizeType.Currency, coinAmount = 10 * (1 + random.Next(10)) } };
 			for (int i = 0; i < 2; i++)
 			{
 				prizes.Add(new PrizeData { prizeType = PrizeType.Booster, boosterType = abilities[random.Next(abilities.Count)] });

@@ -92,7 +92,7 @@ namespace UnityEngine
 			return done();
 		}
 
-		// Destroys every object, forgets loaded assets, clears PlayerPrefs and sets the clock back to 0.
+		// Destroys every object, forgets loaded assets and the host's prefab hook, clears PlayerPrefs and sets the clock back to 0.
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray())
@@ -105,6 +105,7 @@ namespace UnityEngine
 			AsyncOperation.Clear();
 			Application.QuitRequested = false;
 			Resources.Clear();
+			PrefabLoaded = null;
 			PlayerPrefs.DeleteAll();
 			SceneManagement.SceneManager.Clear();
 			fixedAccumulator = 0f;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources: prefabs come back as blank placeholder GameObjects holding the script named
-// like the prefab (if one exists), text assets are read from files under PlayerLoop.ResourcesRoot,
+// like the prefab (if one exists) and what the host adds (PlayerLoop.PrefabLoaded), text assets are read from files under PlayerLoop.ResourcesRoot,
 // sprites/materials/textures/clips are blank objects. An atlas's sprites (LoadAll<Sprite>) are blank ones named
 // by the lines of "<atlas path>.sprites.txt" under PlayerLoop.ResourcesRoot.
 using System;

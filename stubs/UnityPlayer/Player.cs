@@ -5,12 +5,14 @@
 //   click PATH    clicks the Button at a scene path, e.g. BootManager/BootUI/Connection/ProceedAsGuessButton
 //   tree [PATH]   prints the active objects under a path (or every root) with their components
 //   quit          ends the run
-// Scenes are not shipped: when the boot loads the main scene, the objects it would hold are created blank.
+// Scenes are not shipped: when the boot loads the main scene, the objects it would hold are created blank;
+// prefabs get the content the client's code needs where it differs from blank (OnPrefabLoaded).
 using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using controls;
+using Match3Engine.Data;
 using MetaServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -27,11 +29,10 @@ namespace UnityPlayer
 		static Player()
 		{
 			SceneManager.sceneLoaded += OnSceneLoaded;
-			PlayerLoop.PrefabLoaded = OnPrefabLoaded;
 		}
 
-		// What prefabs hold beyond the script named like them, where the client's code needs it.
-		private static void OnPrefabLoaded(string path, GameObject prefab)
+		// What prefabs hold beyond the script named like them, where the client's code needs it (PlayerLoop.PrefabLoaded).
+		public static void OnPrefabLoaded(string path, GameObject prefab)
 		{
 			if (path.StartsWith("Prefabs/Studios/"))
 			{
@@ -48,6 +49,40 @@ namespace UnityPlayer
 				for (int i = 1; i <= 4; i++)
 				{
 					new GameObject("Separator" + i).transform.SetParent(prefab.transform.Find("Tabs/Separators"), false);
+				}
+			}
+			else if (path == "Prefabs/Composition/BackgroundUnder")
+			{
+				// the board's checkers: two rows of two cells a unit apart, which the game repeats to the board's size
+				for (int row = 0; row < 2; row++)
+				{
+					for (int column = 0; column < 2; column++)
+					{
+						Transform cell = prefab.transform.Find("Checkers/" + (row == 0 ? "Row" : "RowAlternate") + "/Cell" + column);
+						cell.localPosition = new Vector3(column, 0, 0);
+						cell.gameObject.AddComponent<view.CellView>();
+					}
+					prefab.transform.Find("Checkers").GetChild(row).localPosition = new Vector3(0, -row, 0);
+				}
+			}
+			else if (path.StartsWith("Prefabs/SequenceParams/RoundStart_"))
+			{
+				// the round start banner's timing (seconds into its sequence) and the spread of the move markers
+				var steps = new (string name, float value)[]
+				{
+					("back PS start", 0.2f), ("back PS stop", 1f), ("move refill show", 0.4f), ("move refill show interval", 0.1f),
+					("move refill move", 0.8f), ("move refill move interval", 0.1f), ("move positions offset ratio", 1f),
+					("wait for turn start", 1.5f), ("cleanup", 2.5f)
+				};
+				prefab.AddComponent<AnimationSequenceParams>().animationParams =
+					steps.Select(s => new TweenParams { name = s.name, start = s.value, floatValue = s.value }).ToArray();
+			}
+			else if (path == "Prefabs/Composition/EmotesPopup")
+			{
+				// a button for each emote the character animates; the configured emotes are added as copies of the last
+				foreach (EmoteType emote in new[] { EmoteType.Thumbs, EmoteType.Sad, EmoteType.Angry, EmoteType.Laugh })
+				{
+					prefab.transform.Find("EmotesPanel/EmoteButtons/ScrollView/Viewport/Content/" + emote).gameObject.AddComponent<Button>();
 				}
 			}
 		}
@@ -72,6 +107,7 @@ namespace UnityPlayer
 			{
 				server.Start();
 				PlayerLoop.Reset();
+				PlayerLoop.PrefabLoaded = OnPrefabLoaded;
 				PlayerPrefs.SetString("serverAddress", server.Address);
 				PlayerLoop.Placeholder(BootObjectName).AddComponent<BootManager>();
 
@@ -116,8 +152,6 @@ namespace UnityPlayer
 			finally
 			{
 				server.Stop();
-				// requests still on their way end (failed) inside this run
-				RunFrames(30);
 				Console.SetOut(console);
 			}
 		}

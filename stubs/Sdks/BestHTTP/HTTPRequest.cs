@@ -12,6 +12,7 @@ namespace BestHTTP
 	public sealed class HTTPRequest
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+		HTTPUpdateDelegator delegator;
 
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		readonly List<(string name, byte[] data, string fileName)> binaryFields = new List<(string, byte[], string)>();
@@ -46,7 +47,7 @@ namespace BestHTTP
 		public HTTPRequest Send()
 		{
 			State = HTTPRequestStates.Processing;
-			HTTPUpdateDelegator.CheckInstance();
+			delegator = HTTPUpdateDelegator.CheckInstance();
 			Task.Run(Run);
 			return this;
 		}
@@ -79,7 +80,7 @@ namespace BestHTTP
 					Exception = e;
 				}
 			}
-			HTTPUpdateDelegator.Enqueue(this);
+			delegator.Enqueue(this);
 		}
 
 		HttpRequestMessage BuildMessage()

@@ -1,5 +1,6 @@
 // Stand-in for BestHTTP.HTTPUpdateDelegator (Best HTTP asset): a hidden MonoBehaviour whose Update
-// hands finished requests to their callbacks on the player loop's thread.
+// hands finished requests to their callbacks on the player loop's thread. Each request is answered through the
+// updater it was sent under: when that one is destroyed (a player reset), answers still on their way go with it.
 using System.Collections.Concurrent;
 using UnityEngine;
 
@@ -7,10 +8,10 @@ namespace BestHTTP
 {
 	public sealed class HTTPUpdateDelegator : MonoBehaviour
 	{
-		static readonly ConcurrentQueue<HTTPRequest> finished = new ConcurrentQueue<HTTPRequest>();
+		readonly ConcurrentQueue<HTTPRequest> finished = new ConcurrentQueue<HTTPRequest>();
 		static HTTPUpdateDelegator instance;
 
-		internal static void CheckInstance()
+		internal static HTTPUpdateDelegator CheckInstance()
 		{
 			if (instance == null)
 			{
@@ -18,9 +19,10 @@ namespace BestHTTP
 				DontDestroyOnLoad(go);
 				instance = go.AddComponent<HTTPUpdateDelegator>();
 			}
+			return instance;
 		}
 
-		internal static void Enqueue(HTTPRequest request)
+		internal void Enqueue(HTTPRequest request)
 		{
 			finished.Enqueue(request);
 		}

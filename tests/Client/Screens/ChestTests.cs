@@ -3,6 +3,7 @@ using System.Linq;
 using DG.Tweening;
 using Match3Engine.Data;
 using Match3Engine.Models;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using view.chests;
 using Xunit;
@@ -50,15 +51,30 @@ namespace Tests.Client.Screens
 		}
 
 		[Fact]
-		public void ClaimedChestIsOpenedFromTheServersAnswer()
+		public void ClaimedChestOpensIntoTheServersPrizes()
 		{
-			Prefab<ChestOpenView>(services.AppPlace.PopupChestOpen);
+			// the popup's prefab: the opening sequence with its three card slots and the chest's sprite
+			Transform prefabSequence = Prefab(services.AppPlace.PopupChestOpen).GetComponent<ChestOpenView>().transform.Find("OpeningSequence");
+			prefabSequence.Find("Shadow").GetComponent<SpriteRenderer>();
+			for (int i = 0; i < 3; i++)
+			{
+				prefabSequence.Find("Slot" + i).GetComponent<CardSlot>().slotIndex = i;
+			}
+			prefabSequence.GetComponent<ChestOpeningSequence>();
 			BootToHome();
+
 			ChestOpenView view = ChestOpenView.ClaimChest(null, ChestTier.SmallBronze);
-			Assert.True(RunUntil(() => ChestOpenView.lastChestResponse != string.Empty, 600));
-			Assert.Contains("chestData", ChestOpenView.lastChestResponse);
-			Assert.Equal(services.AppPlace.PopupChestOpen, controls.AppManager.Flow.CurrentPlace);
-			Assert.NotNull(view);
+			var open = view.transform.Find("Button").GetComponentInChildren<UnityEngine.UI.Button>();
+			Assert.True(RunUntil(() => open.interactable, 600));
+			open.onClick.Invoke();
+			Assert.True(RunUntil(() => view.GetComponentsInChildren<ChestCard>(true).Length == 3, 1000));
+
+			ChestModel chest = JObject.Parse(ChestOpenView.lastChestResponse)["chestData"].ToObject<ChestModel>();
+			var cards = Enumerable.Range(0, 3).Select(i => view.transform.Find("OpeningSequence/Slot" + i).GetComponentInChildren<ChestCard>(true).info).ToList();
+			Assert.Equal(chest.prizes.Select(p => p.boosterType), cards.Select(c => c.abilityType));
+			Assert.Equal(chest.prizes[0].coinAmount, cards[0].coinsAmount);
+			Assert.Same(view.transform.Find("OpeningSequence/Slot0").GetComponent<CardSlot>(), view.GetComponentInChildren<ChestOpeningSequence>().GetCoinCardSlot());
+			Assert.Equal(Server.Game.Users.Single().coinBalance, controls.MainUser.Instance.GetUserState().coinBalance);
 		}
 	}
 }

@@ -53,7 +53,12 @@ namespace Tests.Client.Screens
 		[Fact]
 		public void LeaderboardPopupShowsTheServersGlobalBoard()
 		{
-			Prefab<ui.screens.PopupLeaderboards>(services.AppPlace.PopupLeaderboard);
+			Transform popup = Prefab(services.AppPlace.PopupLeaderboard);
+			popup.GetComponent<ui.screens.PopupLeaderboards>();
+			foreach (string tab in new[] { "ButtonGlobal", "ButtonCountry", "ButtonTeams", "ButtonFriends" })
+			{
+				popup.Find("Content/Background/Tabs/" + tab).GetComponent<Image>();
+			}
 			BootToHome();
 			controls.AppManager.Flow.GoToPlace(services.AppPlace.PopupLeaderboard).GetComponent<ui.screens.PopupLeaderboards>().Init();
 			var list = controls.AppManager.Flow.Popup.GetComponentInChildren<LeaderboardScrollList>();

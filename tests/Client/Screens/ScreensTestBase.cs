@@ -8,6 +8,7 @@ using Match3Engine.Data;
 using Match3Engine.Models;
 using MetaServer;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using services;
 using UnityEngine;
 using UnityPlayer;
@@ -25,13 +26,19 @@ namespace Tests.Client.Screens
 			File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "configurations.json")));
 
 		protected readonly MetaGameServer Server = new MetaGameServer();
+		// The fields that name this device's user (signed up on the server, past the onboarding) in a request
+		protected readonly Dictionary<string, string> Me;
 
 		protected ScreensTestBase()
 		{
 			PlayerLoop.Reset();
+			PlayerLoop.PrefabLoaded = Player.OnPrefabLoaded;
 			var w = new StreamWriter("/tmp/srvtests/" + GetType().Name + System.Environment.TickCount64 + ".log") { AutoFlush = true }; Console.SetOut(w); //DEBUG
 			Server.Start();
 			PlayerPrefs.SetString("serverAddress", Server.Address);
+			PlayerPrefs.SetString("deviceID", "test-device");
+			Me = SignUp("test-device");
+			Server.Game.Users.Single().onboardingPhase = 4;
 			Configurations.logic = ShippedConfig.logic;
 			Configurations.general = new GeneralModel();
 			MainUser.Instance.ClearOnUserStateUpdated();
@@ -50,19 +57,22 @@ namespace Tests.Client.Screens
 			return PlayerLoop.RunUntil(() => { Thread.Sleep(1); return done(); }, maxFrames);
 		}
 
-		// What the place's prefab holds: the place's own component
-		protected static void Prefab<T>(AppPlace place) where T : Component
+		// A device's first start on the server: the fields that name its user in a request
+		protected Dictionary<string, string> SignUp(string deviceID)
 		{
-			Resources.Load<GameObject>(PrefabManager.GetPath(place.GetPrefabType())).AddComponent<T>();
+			JObject answer = Server.Game.Handle("user/authenticate", new Dictionary<string, string> { ["deviceID"] = deviceID });
+			return new Dictionary<string, string> { ["userId"] = (string)answer["userState"]["userId"], ["userToken"] = (string)answer["data"]["userToken"] };
 		}
 
-		// Starts the client on that device as the boot scene does (the host's main scene objects included), goes on as a guest and runs it to the home screen.
-		protected void BootToHome()
+		// The prefab of a place, for the test to give it what the real one holds
+		protected static Transform Prefab(AppPlace place)
 		{
-			// a device whose user finished the onboarding
-			PlayerPrefs.SetString("deviceID", "test-device");
-			Server.Game.Handle("user/authenticate", new Dictionary<string, string> { ["deviceID"] = "test-device" });
-			Server.Game.Users.Single().onboardingPhase = 4;
+			return Resources.Load<GameObject>(PrefabManager.GetPath(place.GetPrefabType())).transform;
+		}
+
+		// Starts the client on this device as the boot scene does (the host's main scene objects included), goes on as a guest and runs it to the home screen.
+		protected static void BootToHome()
+		{
 			Transform boot = PlayerLoop.Placeholder(Player.BootObjectName).AddComponent<BootManager>().transform;
 			// the host runs the frames: it brings in the main scene's objects when the boot loads that scene
 			Player.RunFrames(1);

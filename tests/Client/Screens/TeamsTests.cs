@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using controls;
 using services;
 using TMPro;
@@ -10,47 +12,49 @@ namespace Tests.Client.Screens
 {
 	public class TeamsTests : ScreensTestBase
 	{
-		[Fact]
-		public void TeamIsCreatedThenJoinedByAnotherUser()
+		// An open team that the named user founds on the server
+		string FoundTeam(Dictionary<string, string> founder)
 		{
+			Server.Game.Handle("teams/create", new Dictionary<string, string>(founder)
+			{
+				["name"] = "Testers", ["description"] = "", ["icon"] = "star", ["trophiesRequired"] = "0", ["isOpen"] = "true"
+			});
+			return Server.Game.Teams.Last().teamId;
+		}
+
+		[Fact]
+		public void TeamSharedByLinkIsJoinedFromItsInfoPopup()
+		{
+			string teamId = FoundTeam(SignUp("founder-device"));
 			BootToHome();
-			AppManager.Flow.GoToPlace(AppPlace.Teams);
-			PlayerLoop.RunFrames(60);
 
-			var window = AppManager.Flow.Section.transform.Find("Panels/CreateTeamPanel/EditTeamWindow").GetComponent<EditTeamWindow>();
-			window.transform.Find("Name/Input").GetComponent<TMP_InputField>().text = "Testers";
-			window.transform.Find("SaveButton").GetComponent<Button>().onClick.Invoke();
-			Assert.True(RunUntil(() => MainUser.Instance.GetUserState().team != null, 600));
-			string teamId = MainUser.Instance.GetUserState().team.teamId;
-			Assert.Equal("Testers", MainUser.Instance.GetUserState().team.name);
-			Assert.Equal(EntryRoles.Owner, MainUser.Instance.GetUserState().teamEntry.role);
-
-			// a second device signs in and joins through the team's link
-			PlayerPrefs.DeleteKey("userToken");
-			MainUser.Instance.deviceID = "second-device";
-			bool signedIn = false;
-			network.MetaGameServerManager.Instance.Authenticate("second-device", null, r => signedIn = r.isSuccessful);
-			Assert.True(RunUntil(() => signedIn, 600));
 			bool fetched = false;
 			PopupTeamInfo.FetchPendingTeam(teamId, null, () => fetched = true);
 			Assert.True(RunUntil(() => fetched, 600));
-			PopupTeamInfo.JoinPendingTeam();
-			Assert.True(RunUntil(() => MainUser.Instance.GetUserState().team != null && MainUser.Instance.GetUserState().team.teamId == teamId, 600));
+			PopupTeamInfo.ShowPendingTeam();
+			AppManager.Flow.Popup.GetComponent<PopupTeamInfo>().content.Find("JoinButton").GetComponent<Button>().onClick.Invoke();
+
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Teams, 600));
+			Assert.Equal(teamId, MainUser.Instance.GetUserState().team.teamId);
 			Assert.Equal(EntryRoles.Member, MainUser.Instance.GetUserState().teamEntry.role);
+			Assert.Equal(2, Server.Game.Teams.Single().memberCount);
 		}
 
 		[Fact]
 		public void TooShortTeamNameIsRejectedBeforeAskingTheServer()
 		{
+			FoundTeam(Me);
 			BootToHome();
-			var window = PlayerLoop.Placeholder("EditTeamWindow").AddComponent<EditTeamWindow>();
-			window.Init(null);
-			window.transform.Find("Name/Input").GetComponent<TMP_InputField>().text = "ab";
-			window.transform.Find("SaveButton").GetComponent<Button>().onClick.Invoke();
-			PlayerLoop.RunFrames(120);
+			AppManager.Flow.GoToPlace(AppPlace.PopupTeamInfo).GetComponent<PopupTeamInfo>().Init(MainUser.Instance.GetUserState().team);
+			AppManager.Flow.Popup.GetComponent<PopupTeamInfo>().content.Find("EditButton").GetComponent<Button>().onClick.Invoke();
 
-			Assert.Null(MainUser.Instance.GetUserState().team);
-			Assert.Equal(EditTeamWindow.ERROR_COLOR, window.transform.Find("Name/Label").GetComponent<TMP_Text>().color);
+			Transform window = AppManager.Flow.Popup.GetComponent<PopupEditTeam>().content.Find("EditTeamWindow");
+			window.Find("Name/Input").GetComponent<TMP_InputField>().text = "ab";
+			window.Find("SaveButton").GetComponent<Button>().onClick.Invoke();
+			UnityPlayer.Player.RunFrames(120);
+
+			Assert.Equal("Testers", Server.Game.Teams.Single().name);
+			Assert.Equal(EditTeamWindow.ERROR_COLOR, window.Find("Name/Label").GetComponent<TMP_Text>().color);
 		}
 	}
 }

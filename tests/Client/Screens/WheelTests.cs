@@ -1,3 +1,4 @@
+using System.Linq;
 using controls;
 using services;
 using UnityEngine;
@@ -12,7 +13,6 @@ namespace Tests.Client.Screens
 		public void SpinAsksTheServerAndStopsOnItsPrize()
 		{
 			BootToHome();
-			int coinsBefore = MainUser.Instance.GetUserState().coinBalance;
 			var popup = AppManager.Flow.GoToPlace(AppPlace.SpinWheel).GetComponent<WheelPopup>();
 			PlayerLoop.RunFrames(30);
 			var wheel = popup.GetComponentInChildren<Wheel>();
@@ -25,7 +25,8 @@ namespace Tests.Client.Screens
 			Assert.True(RunUntil(() => prizeShown, 3000));
 
 			Assert.NotEqual(WheelState.Error, wheel.State);
-			Assert.True(MainUser.Instance.GetUserState().coinBalance >= coinsBefore);
+			Assert.Equal(0, MainUser.Instance.GetUserState().spinBalance);
+			Assert.Equal(Server.Game.Users.Single().coinBalance, MainUser.Instance.GetUserState().coinBalance);
 		}
 	}
 }

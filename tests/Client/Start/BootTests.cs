@@ -38,7 +38,7 @@ namespace Tests.Client.Start
 				yield return line;
 			}
 			yield return "click " + Player.BootObjectName + "/BootUI/Connection/ProceedAsGuessButton";
-			foreach (string line in FramesUntil(log, "Boot - Done"))
+			foreach (string line in FramesUntil(log, "MOVED from Boot to Home"))
 			{
 				yield return line;
 			}
@@ -47,7 +47,7 @@ namespace Tests.Client.Start
 		}
 
 		[Fact]
-		public void TheBootAuthenticatesWithTheMetaServerAndEndsAfterTheGuestChoice()
+		public void TheBootAuthenticatesWithTheMetaServerAndReachesTheHomePlaceAfterTheGuestChoice()
 		{
 			var log = new StringWriter();
 			Player.Run(new LineSource(BootAsGuest(log)), log);
@@ -57,6 +57,8 @@ namespace Tests.Client.Start
 			Assert.Contains("click " + Player.BootObjectName + "/BootUI/Connection/ProceedAsGuessButton", text);
 			Assert.True(text.IndexOf("-> FBConnection") < text.IndexOf("click "));
 			Assert.Contains("Boot - Done", text);
+			Assert.Contains("MOVED from Boot to Home", text);
+			Assert.DoesNotContain("[Exception]", text);
 			Assert.DoesNotContain("no active button", text);
 			Assert.NotNull(controls.MainUser.Instance.GetUserState().userId);
 		}

@@ -80,7 +80,7 @@ namespace MetaServer
 				["teams/give_help"] = GiveHelp,
 				["teams/claim_request"] = ClaimTeamRequest,
 				["teams/user_message_sent"] = userState,
-				["user/refresh"] = userState,
+				["user/refresh"] = (f, u) => Success(u, new JObject { ["firebaseToken"] = "firebase-" + u.userId }),
 				["user/event"] = userState,
 				["user/ping"] = userState,
 				["user/reduce_stars"] = userState,
@@ -139,7 +139,8 @@ namespace MetaServer
 			return (nextId++).ToString("x8") + random.Next().ToString("x8");
 		}
 
-		// The known user (by credentials, else by device), or a new one; the answer carries its token and the configuration.
+		// The known user (by credentials, else by device), or a new one; the answer carries its tokens (the team chat's
+		// Firebase sign-in too, renewed by user/refresh) and the configuration.
 		private JObject Authenticate(Dictionary<string, string> fields, UserState user)
 		{
 			string deviceID = fields.GetValueOrDefault("deviceID");
@@ -162,7 +163,7 @@ namespace MetaServer
 				user.fbUserId = fields["fbUserId"];
 			}
 			user.sessionCount++;
-			return Success(user, new JObject { ["userToken"] = tokens[user.userId], ["gameConfig"] = gameConfig });
+			return Success(user, new JObject { ["userToken"] = tokens[user.userId], ["firebaseToken"] = "firebase-" + user.userId, ["gameConfig"] = gameConfig });
 		}
 
 		private UserState NewUser()
@@ -413,6 +414,7 @@ namespace MetaServer
 			}
 			user.coinBalance -= general.createTeamPrice;
 			var team = new TeamModel { teamId = NewId(), teamEntries = new List<TeamEntryModel>(), chestStarsPerLevel = new List<int>() };
+			team.messagesChannel = "teams/" + team.teamId + "/messages"; // the team chat's realtime database path
 			Teams.Add(team);
 			EnterTeam(user, team, 2);
 			return AlterTeamAttrs(fields, user);

@@ -1,7 +1,7 @@
 // Part of the Unity stand-in (no Unity counterpart): stands in for Inspector wiring on placeholder objects.
 // A component added to a placeholder gets its null serialized fields filled as Unity's deserialisation would:
-// components and GameObjects with blank children named after the field, strings "", collections empty (multi-dimensional arrays stay null: Unity does not serialize them),
-// UnityEvents and [Serializable] classes new.
+// components and GameObjects with blank children named after the field, strings "", collections empty,
+// UnityEvents and [Serializable] classes new. Multi-dimensional arrays stay null (Unity does not serialize them).
 using System;
 using System.Collections;
 using System.Collections.Generic;

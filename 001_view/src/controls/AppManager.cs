@@ -76,14 +76,9 @@ namespace controls
             gameTransition = flow.ShowTipScreen().OnComplete(() =>
             {
                 gameTransition = null;
-                // the game section stays outside the menus: it opens and starts even when no menu is up
-                InitGamePrefabs();
-                activeGame = (Match3Game)flow.appPlaceToExistingSection[AppPlace.Game];
+                // with no menus up (none came up) the game section, made while the tip screen shows, is used as it is
+                activeGame = flow.Section != null ? flow.GoToPlace(AppPlace.Game).GetComponent<Match3Game>() : (Match3Game)flow.GetSection(AppPlace.Game);
                 activeGame.StartGame(gameData);
-                if (flow.Section != null)
-                {
-                    flow.GoToPlace(AppPlace.Game);
-                }
                 flow.HideTipScreen();
             });
         }

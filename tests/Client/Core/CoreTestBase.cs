@@ -21,7 +21,7 @@ namespace Tests.Client.Core
 			MainUser.Instance.SetUserState(new UserState { userId = "me", userName = "Me", coinBalance = 100, trophies = 10 });
 		}
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			PlayerLoop.Reset();
 		}

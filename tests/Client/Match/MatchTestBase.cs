@@ -19,15 +19,11 @@ namespace Tests.Client.Match
 	{
 		protected const int BoardSize = 7;
 
-		// Blockers found running these with local fixes (then they pass): the Unity stand-in's Inspector wiring fills
-		// multi-dimensional array fields (BoardView.items) and Transform.SetParent(itself) loops; GemsSpriteMap finds no
-		// sprites (Resources.LoadAll<Sprite>); engine ComboModel.explodeImidiate must default to true (plain matches
-		// explode at once); AppManager.StartGame's flow cannot open the game section without the boot scene's menus.
-		protected const string NeedsGameStart = "the match cannot start in a test world yet (see MatchTestBase)";
-
 		protected MatchTestBase()
 		{
 			PlayerLoop.Reset();
+			// no match test talks to a meta server: nothing listens here
+			PlayerPrefs.SetString("serverAddress", "http://127.0.0.1:9/");
 			var config = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "configurations.json")));
 			Configurations.Init(config, "test");
 			Configurations.general.skins = new List<SkinModel> { new SkinModel { id = "koala-80s", character = "koala", spine = "80s" } };

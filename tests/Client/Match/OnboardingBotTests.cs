@@ -59,12 +59,9 @@ namespace Tests.Client.Match
 			PlayerLoop.RunFrames(600);
 			Assert.False(BotSwapped(game));
 
-			string before = $"cur={game.Logic.CurrentPlayer?.Index} canplay={bot.IsCanPlay} active={game.Logic.IsActive} state={game.State} time={Time.time} room={network.PhotonNetworkManager.Instance.CurrentRoom} turns={game.Logic.Turns} actions={game.Logic.actionList.Count} app={AppManager.Instance != null} ts={Time.timeScale}";
 			bot.Override = false;
 			bot.InteractWithBoard();
-			bool ok = PlayerLoop.RunUntil(() => BotSwapped(game), 600);
-			if (!ok) System.IO.File.AppendAllText("/tmp/mf/diag.txt", before + $" after: canplay={bot.IsCanPlay} over={bot.Override} state={game.State} turns={game.Logic.Turns} cur={game.Logic.CurrentPlayer?.Index} app={AppManager.Instance != null} gameNull={game == null} ts={Time.timeScale} time={Time.time} actions={string.Join(",", game.Logic.actionList.Select(a => a.playerIndex + ":" + a.type))}\n");
-			Assert.True(ok);
+			Assert.True(PlayerLoop.RunUntil(() => BotSwapped(game), 600));
 		}
 	}
 }

@@ -55,12 +55,13 @@ namespace Tests.Client.Screens
 		{
 			Transform popup = Prefab(services.AppPlace.PopupLeaderboard);
 			popup.GetComponent<ui.screens.PopupLeaderboards>();
+			// the tab buttons' images, which show the chosen tab
 			foreach (string tab in new[] { "ButtonGlobal", "ButtonCountry", "ButtonTeams", "ButtonFriends" })
 			{
 				popup.Find("Content/Background/Tabs/" + tab).GetComponent<Image>();
 			}
 			BootToHome();
-			controls.AppManager.Flow.GoToPlace(services.AppPlace.PopupLeaderboard).GetComponent<ui.screens.PopupLeaderboards>().Init();
+			controls.AppManager.Flow.GoToPlace(services.AppPlace.PopupLeaderboard);
 			var list = controls.AppManager.Flow.Popup.GetComponentInChildren<LeaderboardScrollList>();
 			Assert.True(RunUntil(() => list.ContainerTransform.childCount > 0, 600));
 		}

@@ -4,12 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using controls;
-using Match3Engine.Data;
 using Match3Engine.Models;
 using MetaServer;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using services;
+using Tests.Client.Core;
 using UnityEngine;
 using UnityPlayer;
 using utils;
@@ -17,10 +17,10 @@ using utils;
 namespace Tests.Client.Screens
 {
 	/// <summary>
-	/// A fresh Unity stand-in world per test, the shipped logic configuration, a signed-in user state and the
-	/// meta-server stand-in (stubs/MetaServer) that the client is pointed at.
+	/// The core test world with the shipped logic configuration, the host's prefab content and the meta-server
+	/// stand-in (stubs/MetaServer) that the client is pointed at.
 	/// </summary>
-	public abstract class ScreensTestBase : IDisposable
+	public abstract class ScreensTestBase : CoreTestBase
 	{
 		static readonly ConfigurationsModel ShippedConfig = JsonConvert.DeserializeObject<ConfigurationsModel>(
 			File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "configurations.json")));
@@ -31,23 +31,18 @@ namespace Tests.Client.Screens
 
 		protected ScreensTestBase()
 		{
-			PlayerLoop.Reset();
 			PlayerLoop.PrefabLoaded = Player.OnPrefabLoaded;
-			var w = new StreamWriter("/tmp/srvtests/" + GetType().Name + System.Environment.TickCount64 + ".log") { AutoFlush = true }; Console.SetOut(w); //DEBUG
+			Configurations.logic = ShippedConfig.logic;
 			Server.Start();
 			PlayerPrefs.SetString("serverAddress", Server.Address);
 			PlayerPrefs.SetString("deviceID", "test-device");
 			Me = SignUp("test-device");
 			Server.Game.Users.Single().onboardingPhase = 4;
-			Configurations.logic = ShippedConfig.logic;
-			Configurations.general = new GeneralModel();
-			MainUser.Instance.ClearOnUserStateUpdated();
-			MainUser.Instance.SetUserState(new UserState { userId = "me", userName = "Me", coinBalance = 1000 });
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
-			PlayerLoop.Reset();
+			base.Dispose();
 			Server.Stop();
 		}
 
@@ -70,7 +65,7 @@ namespace Tests.Client.Screens
 			return Resources.Load<GameObject>(PrefabManager.GetPath(place.GetPrefabType())).transform;
 		}
 
-		// Starts the client on this device as the boot scene does (the host's main scene objects included), goes on as a guest and runs it to the home screen.
+		// Starts the client on this device as the boot scene does, goes on as a guest and runs it to the home screen.
 		protected static void BootToHome()
 		{
 			Transform boot = PlayerLoop.Placeholder(Player.BootObjectName).AddComponent<BootManager>().transform;

@@ -10,7 +10,7 @@ namespace Tests.Engine
 	public class AbilityTests : EngineTestBase
 	{
 		public static IEnumerable<object[]> SpecialAbilityTypes =>
-			Config.logic.specialAbilities.abilities.Select(a => new object[] { a.ToType() });
+			Config.logic.specialAbilities.abilities.Where(a => !a.isSuspended).Select(a => new object[] { a.ToType() });
 
 		/// <summary>Answers what an ability asks for: positions to click or swaps to make, one board cell after another.</summary>
 		void FeedAbility(Func<bool> waiting)

@@ -71,13 +71,11 @@ namespace Match3Engine.Models
         public List<SpecialAbilityModelParam> additionalParams;
         public bool isSuspended;
 
-        [NonSerialized]
         public int index = -1; 
 
         [NonSerialized]
         public bool isDisabled = false;
 
-        [NonSerialized]
         public int rarity = 0;
 
         public float timeAdditionOnActivate = 0;

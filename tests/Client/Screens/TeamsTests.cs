@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using controls;
+using Match3Engine.Models;
 using services;
 using TMPro;
 using UnityEngine;
@@ -38,6 +39,24 @@ namespace Tests.Client.Screens
 			Assert.Equal(teamId, MainUser.Instance.GetUserState().team.teamId);
 			Assert.Equal(EntryRoles.Member, MainUser.Instance.GetUserState().teamEntry.role);
 			Assert.Equal(2, Server.Game.Teams.Single().memberCount);
+		}
+
+		[Fact]
+		public void TeamCreatedFromTheCreateTabIsJoinedByAnotherDevice()
+		{
+			BootToHome();
+			Transform screen = AppManager.Flow.GoToPlace(AppPlace.Teams).transform;
+			screen.Find("Tabs/CreateTeamPanel").GetComponent<Button>().onClick.Invoke();
+			Transform window = screen.Find("Panels/CreateTeamPanel/EditTeamWindow");
+			window.Find("Name/Input").GetComponent<TMP_InputField>().text = "Testers";
+			window.Find("SaveButton").GetComponent<Button>().onClick.Invoke();
+			Assert.True(RunUntil(() => MainUser.Instance.GetUserState().team != null, 600));
+
+			string teamId = MainUser.Instance.GetUserState().team.teamId;
+			Server.Game.Handle("teams/join", new Dictionary<string, string>(SignUp("joiner-device")) { ["teamId"] = teamId });
+			TeamModel team = Server.Game.Teams.Single();
+			Assert.Equal(new object[] { "Testers", "star", 2 }, new object[] { team.name, team.icon, team.memberCount });
+			Assert.Equal(EntryRoles.Owner, MainUser.Instance.GetUserState().teamEntry.role);
 		}
 
 		[Fact]

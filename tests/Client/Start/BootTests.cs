@@ -7,6 +7,13 @@ namespace Tests.Client.Start
 {
 	public class BootTests
 	{
+		// A fresh start: the screens of earlier tests are gone, and so are their listeners
+		public BootTests()
+		{
+			controls.MainUser.Instance.ClearOnUserStateUpdated();
+			network.PhotonNetworkManager.ClearEvents();
+		}
+
 		// Feeds the host one line at a time, so that the next line can depend on the log so far.
 		private class LineSource : TextReader
 		{

@@ -67,34 +67,46 @@ namespace MetaServer
 					return;
 				}
 
-				var body = new MemoryStream();
-				context.Request.InputStream.CopyTo(body);
-				string endPoint = context.Request.Url.AbsolutePath.TrimStart('/');
-
-				int status = 200;
-				JObject answer;
 				try
 				{
-					answer = Game.Handle(endPoint, RequestForm.Read(context.Request.ContentType, body.ToArray()));
+					Answer(context);
 				}
-				catch (Exception e)
+				catch (Exception)
 				{
-					status = 400;
-					answer = MetaGame.Failure("bad_request: " + e.Message);
+					// the client went away, or Stop closed the listener, while the request was being answered
 				}
-				if (answer == null)
-				{
-					status = 404;
-					answer = MetaGame.Failure("unknown_endpoint");
-				}
-
-				byte[] data = Encoding.UTF8.GetBytes(answer.ToString(Newtonsoft.Json.Formatting.None));
-				context.Response.StatusCode = status;
-				context.Response.ContentType = "application/json";
-				context.Response.ContentLength64 = data.Length;
-				context.Response.OutputStream.Write(data, 0, data.Length);
-				context.Response.Close();
 			}
+		}
+
+		private void Answer(HttpListenerContext context)
+		{
+			var body = new MemoryStream();
+			context.Request.InputStream.CopyTo(body);
+			string endPoint = context.Request.Url.AbsolutePath.TrimStart('/');
+
+			int status = 200;
+			JObject answer;
+			try
+			{
+				answer = Game.Handle(endPoint, RequestForm.Read(context.Request.ContentType, body.ToArray()));
+			}
+			catch (Exception e)
+			{
+				status = 400;
+				answer = MetaGame.Failure("bad_request: " + e.Message);
+			}
+			if (answer == null)
+			{
+				status = 404;
+				answer = MetaGame.Failure("unknown_endpoint");
+			}
+
+			byte[] data = Encoding.UTF8.GetBytes(answer.ToString(Newtonsoft.Json.Formatting.None));
+			context.Response.StatusCode = status;
+			context.Response.ContentType = "application/json";
+			context.Response.ContentLength64 = data.Length;
+			context.Response.OutputStream.Write(data, 0, data.Length);
+			context.Response.Close();
 		}
 	}
 }

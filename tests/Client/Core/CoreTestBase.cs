@@ -15,10 +15,21 @@ namespace Tests.Client.Core
 			PlayerLoop.Reset();
 			// no test talks to the real meta server: nothing listens here
 			PlayerPrefs.SetString("serverAddress", "http://127.0.0.1:9/");
-			PhotonNetworkManager.ClearEvents();
+			ForgetEarlierTests();
 			Configurations.general = new GeneralModel();
-			MainUser.Instance.ClearOnUserStateUpdated();
 			MainUser.Instance.SetUserState(new UserState { userId = "me", userName = "Me", coinBalance = 100, trophies = 10 });
+		}
+
+		// What outlives a test world in the client's statics: the user's listeners (the screens that listened are gone)
+		// and the network client, with its events, its room and its connection
+		internal static void ForgetEarlierTests()
+		{
+			MainUser.Instance.ClearOnUserStateUpdated();
+			PhotonNetworkManager.ClearEvents();
+			PhotonNetworkManager.Instance.Disconnect();
+			PhotonNetworkManager.Instance.Service();
+			PhotonNetworkManager.RelayEvents = true;
+			PhotonNetworkManager.ClearEventsBuffer();
 		}
 
 		public virtual void Dispose()

@@ -13,7 +13,7 @@ namespace Tests.Client.Match
 		[Fact]
 		public void ABotMatchIsPlayedToItsEndOnTheBoardAndThePlayersUI()
 		{
-			GameClientSide game = BuildMatch(BotMatch(Arena(2, 1), 42));
+			GameClientSide game = BuildMatch(BotMatch(Arena(2, 2), 42));
 			GameResultModel result = null;
 			game.gameEnd += r => result = r;
 			var bot = (PlayerAIControl)game.RemotePlayer;

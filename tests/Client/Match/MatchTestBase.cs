@@ -27,7 +27,7 @@ namespace Tests.Client.Match
 			var config = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "configurations.json")));
 			Configurations.Init(config, "test");
 			Configurations.general.skins = new List<SkinModel> { new SkinModel { id = "koala-80s", character = "koala", spine = "80s" } };
-			MainUser.Instance.ClearOnUserStateUpdated();
+			Tests.Client.Core.CoreTestBase.ForgetEarlierTests();
 			MainUser.Instance.SetUserState(new UserState { userId = "me", userName = "Me", skinId = "koala-80s", onboardingPhase = 4 });
 			MainUser.Instance.practiceState = new UserState { userId = "bot", userName = "Bot", skinId = "koala-80s" };
 		}

@@ -20,8 +20,7 @@ namespace Tests.Client.Network
 			server.Start();
 			PlayerPrefs.SetString("serverAddress", server.Address);
 			MainUser.Instance.deviceID = "test-device";
-			// screens of earlier tests are gone, and so are their listeners
-			MainUser.Instance.ClearOnUserStateUpdated();
+			Tests.Client.Core.CoreTestBase.ForgetEarlierTests();
 		}
 
 		public void Dispose()

@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
 using controls;
 using Match3Engine.Data;
 using network;
 using services;
 using ui;
+using ui.screens;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -14,6 +16,33 @@ namespace Tests.Client.Screens
 	{
 		[Fact]
 		public void ArenaSelectSendsTheArenaAndPlayRequest()
+		{
+			PhotonNetworkManager photon = RequestMatch();
+			Assert.Equal("CandyWorldBoard", photon.CurrentRoom.CustomProperties["mode"]);
+			Assert.Equal((int)SpecialAbilityType.Hammer, photon.LocalPlayer.CustomProperties["ability"]);
+		}
+
+		[Fact]
+		public void MatchRequestNobodyJoinsWaitsUntilCanceledBackToHome()
+		{
+			PhotonNetworkManager photon = RequestMatch();
+			MenuItem popup = AppManager.Flow.Popup;
+			var moves = new List<string>();
+			AppManager.Flow.PlaceChanged += (to, from) => moves.Add(from + ">" + to);
+			// nobody joins and this match has no timeout: the popup keeps waiting, the local player alone in the room
+			Assert.False(RunUntil(() => moves.Count > 0 || !photon.InRoom, 1500));
+			Assert.Equal(1, photon.CurrentRoom.PlayerCount);
+
+			popup.transform.Find("ButtonClose").GetComponent<Button>().onClick.Invoke();
+			Assert.True(RunUntil(() => popup == null && photon.InLobby, 600), "matchmaking not canceled");
+			Assert.Equal(new[] { "PopupMatchMaking>Home" }, moves);
+			Assert.Null(AppManager.Flow.Popup);
+			Assert.Null(photon.CurrentRoom);
+		}
+
+		// Boots to home in the third arena with a hammer charge, presses play, picks the hammer and runs until
+		// the client waits in its matchmaking room.
+		private PhotonNetworkManager RequestMatch()
 		{
 			UserState user = Server.Game.Users.Single();
 			user.trophies = 500;
@@ -36,8 +65,7 @@ namespace Tests.Client.Screens
 			PhotonNetworkManager photon = PhotonNetworkManager.Instance;
 			Assert.True(RunUntil(() => photon.InRoom, 600), "no matchmaking room");
 			Assert.Equal(AppPlace.PopupMatchMaking, AppManager.Flow.CurrentPlace);
-			Assert.Equal("CandyWorldBoard", photon.CurrentRoom.CustomProperties["mode"]);
-			Assert.Equal((int)SpecialAbilityType.Hammer, photon.LocalPlayer.CustomProperties["ability"]);
+			return photon;
 		}
 	}
 }

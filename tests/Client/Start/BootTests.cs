@@ -7,11 +7,10 @@ namespace Tests.Client.Start
 {
 	public class BootTests
 	{
-		// A fresh start: the screens of earlier tests are gone, and so are their listeners
+		// A fresh start: what earlier tests left in the client's statics is forgotten
 		public BootTests()
 		{
-			controls.MainUser.Instance.ClearOnUserStateUpdated();
-			network.PhotonNetworkManager.ClearEvents();
+			Tests.Client.Core.CoreTestBase.ForgetEarlierTests();
 		}
 
 		// Feeds the host one line at a time, so that the next line can depend on the log so far.

@@ -20,11 +20,12 @@ namespace Tests.Client.Core
 			MainUser.Instance.SetUserState(new UserState { userId = "me", userName = "Me", coinBalance = 100, trophies = 10 });
 		}
 
-		// What outlives a test world in the client's statics: the user's listeners (the screens that listened are gone)
-		// and the network client, with its events, its room and its connection
+		// What outlives a test world in the client's statics: the user's listeners (the screens that listened are gone),
+		// the last time-up's time (the clock starts at 0 again) and the network client, with its events, room and connection
 		internal static void ForgetEarlierTests()
 		{
 			MainUser.Instance.ClearOnUserStateUpdated();
+			view.effects.OnScreenEffects.LastTimeUp = 0f;
 			PhotonNetworkManager.ClearEvents();
 			PhotonNetworkManager.Instance.Disconnect();
 			PhotonNetworkManager.Instance.Service();

@@ -122,7 +122,7 @@ public class UIOnboarding
   {
     SetState(null);
 
-    if (AppManager.Instance.activeGame.gameData.MatchType > MatchType.Local)
+    if (!GameClientSide.IsBots(AppManager.Instance.activeGame.gameData.MatchType))
       return;
 
     if (IsDone) return;

@@ -70,6 +70,12 @@ namespace controls
 
         public Match3GameData RoomGameData { get; set; }
 
+        // The matches against the client's own bot
+        public static bool IsBots(MatchType matchType)
+        {
+            return matchType == MatchType.Training || matchType == MatchType.Practice;
+        }
+
         public view.BoardView boardView { get; private set; }
 
         public view.player.TurnsView turnsView { get; private set; }
@@ -240,7 +246,7 @@ namespace controls
                 MetaGameServerManager.Instance.ReportEvent("client_force_rebuild");
             }
             
-            var isOnboardingInstantTimeup = services.Onboarding.DisabledTimeup && IsCurrentPlayerLocal && RoomGameData.MatchType == MatchType.Local;
+            var isOnboardingInstantTimeup = services.Onboarding.DisabledTimeup && IsCurrentPlayerLocal && IsBots(RoomGameData.MatchType);
 
             if (isTimerActive && !isOnboardingInstantTimeup)
             {
@@ -251,7 +257,7 @@ namespace controls
                 GameUI.Elements.Timer.SetTimer(activeTimeInPercent, Logic.RemainingTime);
                 if (!isPaused && !IsProcessingBoard && Logic.RemainingTime == 0 && !services.Onboarding.DisabledTimeup)
                 {
-                    if (RoomGameData.MatchType == MatchType.Local)
+                    if (IsBots(RoomGameData.MatchType))
                     {
                         OnTimeUp(false, Logic.Turns);
                     }
@@ -493,7 +499,7 @@ namespace controls
             var playerOneAIlevel = -1f;
             var playerOneAIType = AnalyzerType.Control;
 
-            if (RoomGameData.MatchType == MatchType.Local)
+            if (IsBots(RoomGameData.MatchType))
             {
                 if (RoomGameData.IsTutorial)
                 {
@@ -512,7 +518,7 @@ namespace controls
             players.Add(MakePlayer(1, "Red", SlotColor.Red,
                 playerOneAIlevel, playerOneAIType, RoomGameData.Players[1].UserState.spawnBonus));
 
-            if (RoomGameData.MatchType != MatchType.Local && RoomGameData.GetPlayer(0).UserState.userId != MainUser.Instance.GetUserState().userId)
+            if (!IsBots(RoomGameData.MatchType) && RoomGameData.GetPlayer(0).UserState.userId != MainUser.Instance.GetUserState().userId)
             {
                 GameColors.Replace(players[0].SlotType, players[1].SlotType);
             }
@@ -594,7 +600,7 @@ namespace controls
             Logic.onGameEnd += OnLocalGameEnd;
             //NOTE: By passing the timup only when the player has complete the two turn sequence - we make sure the timeup is shared
             // between both players.
-            if (RoomGameData.MatchType != MatchType.Local)
+            if (!IsBots(RoomGameData.MatchType))
             {
                 Logic.onPostTimeup += ShowTimeUpSequence;
             }
@@ -623,11 +629,11 @@ namespace controls
             Logic.onPlayerBoardAbilityUse -= OnPlayerBoardAbilityUse;
             Logic.onBoardEvent -= OnBoardEvent;
             
-            if (RoomGameData.MatchType == MatchType.Local)
+            if (IsBots(RoomGameData.MatchType))
             {
                 Logic.onGameEnd -= OnLocalGameEnd;
             }
-            if (RoomGameData.MatchType != MatchType.Local)
+            if (!IsBots(RoomGameData.MatchType))
             {
                 Logic.onPostTimeup -= ShowTimeUpSequence;
             }
@@ -759,7 +765,7 @@ namespace controls
 		    playerModel.specialAbilityType = playerData.AbilityType;
 		    playerModel.BoardAbilities = playerData.BoardAbilities;
 
-		    if (RoomGameData.MatchType != MatchType.Local)
+		    if (!IsBots(RoomGameData.MatchType))
 		    {
 		        if (userState.userId != MainUser.Instance.GetUserState().userId)
 		        {
@@ -1612,7 +1618,7 @@ namespace controls
 
         private void UpdateDisconnectionSigns(Match3GameData gameData)
         {
-            if (gameData.MatchType == MatchType.Local)
+            if (IsBots(gameData.MatchType))
             {
                 return;
             }
@@ -1669,7 +1675,7 @@ namespace controls
             Debug.LogFormat("OnLocalGameEnd {0}", State);
             CurrentPlayer.DisableInteractionWithBoard();
 
-            if (RoomGameData.MatchType == MatchType.Local)
+            if (IsBots(RoomGameData.MatchType))
             {
                 ShowGameEnd(Logic.CurrentGameState, () =>
                 {
@@ -1813,7 +1819,7 @@ namespace controls
         {
             State = GameClientState.StartTurn;
 
-            if (RoomGameData.MatchType == MatchType.Local)
+            if (IsBots(RoomGameData.MatchType))
             {
                 DOVirtual.DelayedCall(0.4f, // start play when game display ready.
                     () => OnTurnReady(null), true);
@@ -1837,7 +1843,7 @@ namespace controls
 
             //NOTE: Making sure we are in sync with the server
 
-            if (RoomGameData.MatchType != MatchType.Local && GameData.GetGameStateString(Logic) != gameStateHash)
+            if (!IsBots(RoomGameData.MatchType) && GameData.GetGameStateString(Logic) != gameStateHash)
             {
                 try
                 {
@@ -1950,7 +1956,7 @@ namespace controls
         {
             if (Logic.RemainingTime == 0 && IsCurrentPlayerLocal && !services.Onboarding.DisabledTimeup)
             {
-                if (RoomGameData.MatchType == MatchType.Local)
+                if (IsBots(RoomGameData.MatchType))
                 {
                     //If player has no moves - do nothing, opponent will shuffle or move on its own.
                     return;
@@ -1985,7 +1991,7 @@ namespace controls
 
 			SoundsManager.StopSound(SFX.SFX_TIME_RUNNING_OUT);
 
-			if (RoomGameData.MatchType == MatchType.Local)
+			if (IsBots(RoomGameData.MatchType))
             {
 				if (!IsCurrentPlayerLocal) // For remote player need also to call for timeup after simulated turn.
 					OnTimeUp(false,Logic.Turns);
@@ -2072,7 +2078,7 @@ namespace controls
             CurrentPlayer.DisableInteractionWithBoard();
             
             if (!isLocalTimeup
-                || RoomGameData.MatchType != MatchType.Local)
+                || !IsBots(RoomGameData.MatchType))
             {
                 LocalTimeup();
             }

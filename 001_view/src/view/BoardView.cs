@@ -1442,7 +1442,7 @@ namespace view {
 
         public Sequence ShowHint(PossibleMoveModel hintMove) {
             Point targetDirection;
-            if (hintMove.outcomes[0].origin == hintMove.a) 
+            if (hintMove.outcomes.Count > 0 && hintMove.outcomes[0].origin == hintMove.a) 
             {
                 Point temp = hintMove.a;
                 hintMove.a = hintMove.b;

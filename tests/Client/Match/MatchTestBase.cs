@@ -50,7 +50,7 @@ namespace Tests.Client.Match
 		// A match of the local user (left) against the bot (right)
 		protected static Match3GameData BotMatch(ArenaItemConfig arena, int seed)
 		{
-			var data = new Match3GameData { MatchType = Match3Engine.Data.MatchType.Local, Seed = seed, ShowSettings = arena };
+			var data = new Match3GameData { MatchType = Match3Engine.Data.MatchType.Training, Seed = seed, ShowSettings = arena };
 			data.AddPlayer(MainUser.Instance.GetUserState(), SpecialAbilityType.Magic, new Dictionary<BoardAbilityType, int>());
 			data.AddPlayer(MainUser.Instance.practiceState, SpecialAbilityType.Magic, new Dictionary<BoardAbilityType, int>());
 			return data;

@@ -1119,7 +1119,7 @@ namespace controls
 				playerColor = CurrentPlayer.SlotType,
 				movesLeft = Logic.Moves,
 				chainReaction = response.chainReaction,
-				abilityType = CurrentPlayer.ability.Type,
+				abilityType = CurrentPlayer.ability?.Type ?? SpecialAbilityType.None,
 				isChargeAbility = Logic.IsCanChargeAbility,
 				deferFallPieces = response.deferFallPieces,
 				energyGivenPositions = response.energyGivenPositions,
@@ -1412,7 +1412,7 @@ namespace controls
 			if (!IsProcessingBoard)
 			{
 				postRollbackCallback();
-                if (CurrentPlayer.ability.IsActivated
+                if (CurrentPlayer.ability?.IsActivated == true
                     && !CurrentPlayer.ability.GotEnoughUserActions())
                 {
 					this.EndProcessing();

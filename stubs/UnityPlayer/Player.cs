@@ -77,6 +77,31 @@ namespace UnityPlayer
 				prefab.AddComponent<AnimationSequenceParams>().animationParams =
 					steps.Select(s => new TweenParams { name = s.name, start = s.value, floatValue = s.value }).ToArray();
 			}
+			else if (path == "Prefabs/Composition/GameUI")
+			{
+				// each player's move lights, one per move of a turn
+				foreach (string side in new[] { "PlayerLeft", "PlayerRight" })
+				{
+					prefab.transform.Find(side + "/Moves/Move0");
+					prefab.transform.Find(side + "/Moves/Move1");
+				}
+				// the countdown number's timing (seconds): it fades in white and grows, shrinks back, fades out
+				var steps = new (string name, float start, float value)[] { ("fade in", 0f, 1f), ("scale 1", 0f, 1.5f), ("scale 2", 0.3f, 1f), ("fade out", 0.6f, 0f) };
+				prefab.transform.Find("TopPanel/Timer/TimeUp").GetComponent<UIEffectTimeUp>().animationParamsPrefab.animationParams =
+					steps.Select(s => new TweenParams { name = s.name, start = s.start, duration = 0.3f, floatValue = s.value, vector3Value = Vector3.one }).ToArray();
+			}
+			else if (path == "Prefabs/Composition/Darkness")
+			{
+				// the board's flying text label (its script hides it on Awake)
+				prefab.transform.Find("FlyingText").gameObject.AddComponent<FlyingTextEffect>();
+			}
+			else if (path == "Prefabs/Slots/Cell")
+			{
+				// a gem: its board is the one that places it (SlotView.SetSlot), the prefab holds none
+				var slot = prefab.AddComponent<SlotView>();
+				UnityEngine.Object.DestroyImmediate(slot.boardView.gameObject);
+				slot.boardView = null;
+			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{
 				// a button for each emote the character animates; the configured emotes are added as copies of the last

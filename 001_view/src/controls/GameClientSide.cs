@@ -1113,7 +1113,7 @@ namespace controls
 				playerColor = CurrentPlayer.SlotType,
 				movesLeft = Logic.Moves,
 				chainReaction = response.chainReaction,
-				abilityType = CurrentPlayer.ability.Type,
+				abilityType = CurrentPlayer.ability?.Type ?? 0,
 				isChargeAbility = Logic.IsCanChargeAbility,
 				deferFallPieces = response.deferFallPieces,
 				energyGivenPositions = response.energyGivenPositions,
@@ -1406,7 +1406,7 @@ namespace controls
 			if (!IsProcessingBoard)
 			{
 				postRollbackCallback();
-                if (CurrentPlayer.ability.IsActivated
+                if (CurrentPlayer.ability?.IsActivated == true
                     && !CurrentPlayer.ability.GotEnoughUserActions())
                 {
 					this.EndProcessing();

@@ -2,10 +2,14 @@ using System;
 using System.Collections.Generic;
 using Match3Engine;
 using Match3Engine.Data;
+using Match3Engine.Models;
+using models;
 using network;
 using services;
+using ui;
 using ui.screens;
 using UnityEngine;
+using UnityEngine.UI;
 using view;
 
 namespace controls
@@ -28,6 +32,8 @@ namespace controls
         private void Awake()
         {
             appPlace = AppPlace.Game;
+            // the game's prefabs are built under the game section
+            GameBuilder.targetTransform = transform;
         }
 
         public void StartGame(Match3GameData data)
@@ -48,13 +54,16 @@ namespace controls
             gameData = data;
             lastRoomData = data;
             builder = new GameObject("GameBuilder").AddComponent<GameBuilder>();
-            builder.transform.SetParent(transform, false);
             builder.Build(OnGameBuilt, data, rebuildingModel);
         }
 
         private void OnGameBuilt(GameClientSide builtGame, Match3GameData data)
         {
             game = builtGame;
+            game.gameEnd += OnGameEnd;
+            // the top panel's settings button opens the in-game settings, whose leave concedes the match
+            GameUI.Elements.TopPanel.transform.Find("ButtonSettings").GetComponent<Button>().onClick.AddListener(GameBuilder.SettingsPopup.Show);
+            GameBuilder.SettingsPopup.leaveGame = LeaveGame;
             if (gameReady != null)
             {
                 gameReady();
@@ -63,6 +72,13 @@ namespace controls
             {
                 return;
             }
+            // the match starts once its opening (the characters enter, the gems drop) is over
+            game.onOpeningSequenceComplete += StartPlaying;
+            game.ShowOpeningSequence();
+        }
+
+        private void StartPlaying()
+        {
             if (PhotonNetworkManager.Instance.CurrentRoom == null)
             {
                 // no room: a local game starts at once
@@ -73,6 +89,52 @@ namespace controls
                 // tell the game server this client is ready; it answers with the game-ready event
                 PhotonNetworkManager.Instance.SyncGameState(false);
             }
+        }
+
+        // The user concedes: the game waits for the game server's end of the match
+        private void LeaveGame()
+        {
+            game.UserLeaveGame();
+            game.RequestLeaveGame();
+            PhotonNetworkManager.Instance.CloseRoom();
+        }
+
+        // The match is over: with the user's state as the meta server has it after the match, the match-end popup
+        // shows the result; closing it returns to Home
+        private void OnGameEnd(GameResultModel result)
+        {
+            MetaGameServerManager.Instance.RefreshUserState(response => ShowMatchEnd(result));
+        }
+
+        private void ShowMatchEnd(GameResultModel result)
+        {
+            UserState user = MainUser.Instance.GetUserState();
+            UserState opponent = MainUser.GetOtherPlayer(gameData);
+            bool player1Won = result.resultState == GameState.Player1Win || result.resultState == GameState.Player1TechnicalWin || result.resultState == GameState.Player1ConcedeWin;
+            var popup = AppManager.Flow.GoToPlace(AppPlace.PopupMatchEnd).GetComponent<PopupMatchEnd>();
+            popup.gameMatchConcluded = AppManager.Instance.ReturnFromGame;
+            popup.Init(new MatchEndModel
+            {
+                userName = user.userName,
+                userAvatar = user.PictureUrl(),
+                userTrophies = user.trophies,
+                userScore = game.LocalPlayer.Score,
+                userCountry = user.country,
+                opponentName = opponent.userName,
+                isOpponentTutorialAvatar = gameData.IsTutorial,
+                opponentAvatar = gameData.IsTutorial ? opponent.skinId : opponent.PictureUrl(),
+                opponentOldTrophies = opponent.trophies,
+                opponentNewTrophies = result.opponentNewTrophies,
+                opponentScore = game.RemotePlayer.Score,
+                opponentCountry = opponent.country,
+                matchType = gameData.MatchType,
+                didUserWon = player1Won == (game.LocalPlayer.Index == 0),
+                isRematchEnabled = !gameData.IsTutorial,
+                isConcedeWin = result.resultState == GameState.Player1ConcedeWin || result.resultState == GameState.Player2ConcedeWin,
+                abilityUsed = gameData.GetPlayer(user.userId).AbilityType,
+                opponentAbilityUsed = gameData.GetOtherPlayer(user.userId).AbilityType,
+                gameResultModel = result
+            });
         }
 
         /// <param name="leaveRoom">also leave the game server's room</param>
@@ -87,6 +149,11 @@ namespace controls
             {
                 builder.Destroy();
                 builder = null;
+            }
+            // what the game built under the section (board, effects, UI, popups) goes with it
+            foreach (Transform built in transform)
+            {
+                Destroy(built.gameObject);
             }
             if (leaveRoom)
             {

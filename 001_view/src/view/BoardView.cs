@@ -1374,6 +1374,8 @@ namespace view {
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.ColumnEffect);
                     break;
                 case SlotValueType.Fireworks:
+                case SlotValueType.Cross:
+                case SlotValueType.FourthOfJuly:
                     SoundsManager.PlaySound(SFX.SFX_ROW_PIECE_ACTIVATED);
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.RowEffect);
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.ColumnEffect);
@@ -1391,6 +1393,7 @@ namespace view {
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.RowEffect);
                     break;
                 case SlotValueType.FireworksBomb:
+                case SlotValueType.Star:
                     SoundsManager.PlaySound(SFX.SFX_BOMB_PIECE_ACTIVATED);
                     ShakeCamera();
                     AddDestructionEffect(position, slot.color, PrefabTypes.Effects.BombEffect);
@@ -1792,14 +1795,14 @@ namespace view {
                 if (combo.specialAbilityType == SpecialAbilityType.Magic) {
                     destructiveEffect.GetComponent<MagicEffect>().slotColor = GetSlotView(combo.origin).Slot.color;
                 }
-                if (combo.specialAbilityType == SpecialAbilityType.UFO || combo.specialAbilityType == SpecialAbilityType.BalloonBlast) {
+                if (combo.specialAbilityType == SpecialAbilityType.UFOBeam || combo.specialAbilityType == SpecialAbilityType.BalloonBlast) {
                     List<SlotView> slots = new List<SlotView>();
 
                     foreach (Point point in combo.positions) {
                         slots.Add(GetSlotView(point));
                     }
 
-                    if (combo.specialAbilityType == SpecialAbilityType.UFO) {
+                    if (combo.specialAbilityType == SpecialAbilityType.UFOBeam) {
                         ((UFOBeamEffect)destructiveEffect).slots = slots;
                     }
                     else {
@@ -2071,7 +2074,7 @@ namespace view {
                     abilityDestructiveEffect = PrefabManager.InstantiatePrefab<B52BomberEffect>(PrefabTypes.Abilities.B52BomberEffect);
                     break;
 
-                case SpecialAbilityType.UFO:
+                case SpecialAbilityType.UFOBeam:
                     abilityDestructiveEffect = PrefabManager.InstantiatePrefab<UFOBeamEffect>(PrefabTypes.Abilities.UFOBeamEffect);
                     break;
 

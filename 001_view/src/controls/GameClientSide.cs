@@ -1119,7 +1119,7 @@ namespace controls
 				playerColor = CurrentPlayer.SlotType,
 				movesLeft = Logic.Moves,
 				chainReaction = response.chainReaction,
-				abilityType = CurrentPlayer.ability?.Type ?? SpecialAbilityType.None,
+				abilityType = CurrentPlayer.ability?.Type ?? 0,
 				isChargeAbility = Logic.IsCanChargeAbility,
 				deferFallPieces = response.deferFallPieces,
 				energyGivenPositions = response.energyGivenPositions,

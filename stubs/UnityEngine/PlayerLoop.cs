@@ -1,5 +1,5 @@
 // Part of the Unity stand-in (no Unity counterpart; the host's handle): drives frames with a fixed simulated
-// time step, running FixedUpdate, Start, Update, Invokes, coroutines, LateUpdate and end-of-frame Destroys.
+// time step, running FixedUpdate, OnMouseDown, Start, Update, Invokes, coroutines, LateUpdate and end-of-frame Destroys.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,6 +54,12 @@ namespace UnityEngine
 				Time.deltaTime = dt;
 				Time.time += dt;
 
+				// the pointer went down on an object's collider: its scripts get OnMouseDown before Update, as in Unity
+				GameObject pressed = Input.pressed;
+				if (Input.GetMouseButtonDown(0) && pressed != null && !pressed.destroyed && pressed.activeInHierarchy && pressed.components.Any(c => c is Collider2D collider && collider.enabled))
+					foreach (MonoBehaviour mb in pressed.components.OfType<MonoBehaviour>().ToArray())
+						Lifecycle.Send(mb, "OnMouseDown");
+
 				foreach (MonoBehaviour mb in Snapshot())
 					if (!mb.started && !mb.destroyed && mb.isActiveAndEnabled)
 					{
@@ -104,6 +110,7 @@ namespace UnityEngine
 			Scheduler.Clear();
 			AsyncOperation.Clear();
 			Application.QuitRequested = false;
+			Input.Reset();
 			Resources.Clear();
 			PrefabLoaded = null;
 			PlayerPrefs.DeleteAll();

@@ -3,8 +3,15 @@
 // and runs the player loop. Typed lines take the place of the input devices:
 //   frames N      runs N frames (the network threads get a millisecond of real time per frame)
 //   click PATH    clicks the Button at a scene path, e.g. BootManager/BootUI/Connection/ProceedAsGuessButton
-//   tree [PATH]   prints the active objects under a path (or every root) with their components
+//   tap PATH      presses and releases the pointer on the object at a scene path (a frame each): scripts reading
+//                 Input see the press, and the object's scripts get OnMouseDown when it has a collider
+//   tap C R       the same on the board tile (Cell) at column C and row R of the match's board (0 0 is top left)
+//   drag C R DIR  drags the board tile at column C, row R left, right, up or down (a frame each: press, move, release)
+//   type PATH TEXT  types TEXT into the input field at a scene path (replacing its text) and presses Return
+//   tree [PATH]   prints the active objects under a path (or every root) with their components, a board tile's
+//                 column and row, and an object's text
 //   quit          ends the run
+// What the clicked, tapped or typed-into code throws is logged (Debug.LogException) and the run goes on.
 // Scenes are not shipped: when the boot loads the main scene, the objects it would hold are created blank;
 // prefabs get the content the client's code needs where it differs from blank (OnPrefabLoaded).
 using System;
@@ -12,6 +19,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using controls;
+using TMPro;
 using Match3Engine.Data;
 using MetaServer;
 using UnityEngine;
@@ -126,17 +134,26 @@ namespace UnityPlayer
 						case "click":
 							Click(argument, output);
 							break;
+						case "tap":
+							Tap(argument, output);
+							break;
+						case "drag":
+							Drag(argument, output);
+							break;
+						case "type":
+							Type(argument, output);
+							break;
 						case "tree":
 							if (argument == null)
 							{
 								foreach (Transform root in Roots())
 								{
-									Tree(root, "", output);
+									Tree(root, "", output, Tiles());
 								}
 							}
 							else if (Find(argument) != null)
 							{
-								Tree(Find(argument), "", output);
+								Tree(Find(argument), "", output, Tiles());
 							}
 							else
 							{
@@ -144,7 +161,7 @@ namespace UnityPlayer
 							}
 							break;
 						default:
-							output.WriteLine("unknown command: " + line + " (frames N, click PATH, tree [PATH], quit)");
+							output.WriteLine("unknown command: " + line + " (frames N, click PATH, tap PATH|C R, drag C R left|right|up|down, type PATH TEXT, tree [PATH], quit)");
 							break;
 					}
 				}
@@ -192,17 +209,151 @@ namespace UnityPlayer
 				return;
 			}
 			output.WriteLine("click " + path);
-			button.OnPointerClick(new PointerEventData());
+			try
+			{
+				button.OnPointerClick(new PointerEventData());
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
 		}
 
-		private static void Tree(Transform transform, string indent, TextWriter output)
+		// The match's board tiles (Cell objects) by column and row.
+		private static GameObject[,] Tiles()
 		{
-			output.WriteLine(indent + transform.name + " [" + string.Join(", ", transform.GetComponents<Component>().Select(c => c.GetType().Name)) + "]");
+			return UnityEngine.Object.FindObjectsOfType<view.BoardView>().FirstOrDefault(b => b.items != null)?.items;
+		}
+
+		// The board tile at "C R", or the active object at a path.
+		private static GameObject Target(string argument)
+		{
+			string[] words = argument?.Split(' ') ?? new string[0];
+			GameObject[,] tiles = Tiles();
+			if (words.Length == 2 && int.TryParse(words[0], out int column) && int.TryParse(words[1], out int row))
+			{
+				return tiles != null && column >= 0 && row >= 0 && column < tiles.GetLength(0) && row < tiles.GetLength(1) && tiles[column, row] != null ? tiles[column, row] : null;
+			}
+			return argument == null ? null : Find(argument)?.gameObject;
+		}
+
+		// Where the main camera shows an object on the screen.
+		private static Vector3 ScreenPoint(GameObject target)
+		{
+			Camera camera = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera");
+			return camera != null ? camera.WorldToScreenPoint(target.transform.position) : new Vector3(Screen.width / 2f, Screen.height / 2f);
+		}
+
+		private static void Tap(string argument, TextWriter output)
+		{
+			GameObject target = Target(argument);
+			if (target == null)
+			{
+				output.WriteLine("no active object or board tile at " + argument);
+				return;
+			}
+			output.WriteLine("tap " + argument);
+			Input.PointerDown(ScreenPoint(target), target);
+			RunFrames(1);
+			Input.PointerUp();
+			RunFrames(1);
+		}
+
+		private static void Drag(string argument, TextWriter output)
+		{
+			string[] words = argument?.Split(' ') ?? new string[0];
+			var directions = new[] { ("left", Vector3.left), ("right", Vector3.right), ("up", Vector3.up), ("down", Vector3.down) };
+			GameObject target = words.Length == 3 ? Target(words[0] + " " + words[1]) : null;
+			Vector3 direction = directions.FirstOrDefault(d => words.Length == 3 && d.Item1 == words[2]).Item2;
+			if (target == null || direction == Vector3.zero)
+			{
+				output.WriteLine("no board tile to drag at " + argument + " (drag C R left|right|up|down)");
+				return;
+			}
+			output.WriteLine("drag " + argument);
+			Vector3 start = ScreenPoint(target);
+			Input.PointerDown(start, target);
+			RunFrames(1);
+			Input.PointerMove(start + direction * 100f);
+			RunFrames(1);
+			Input.PointerUp();
+			RunFrames(1);
+		}
+
+		// Types into a text entry as its keyboard would: each character through the validation and onValueChanged, then
+		// Return ends the edit (TMP: onSubmit and onEndEdit; uGUI: onEndEdit).
+		private static void Type(string argument, TextWriter output)
+		{
+			int split = argument == null ? -1 : Enumerable.Range(1, argument.Length - 1).Reverse()
+				.FirstOrDefault(i => argument[i] == ' ' && Find(argument.Substring(0, i)) is Transform t && (t.GetComponents<TMP_InputField>().Any() || t.GetComponents<InputField>().Any()), -1);
+			if (split < 0)
+			{
+				output.WriteLine("no active input field at " + argument + " (type PATH TEXT)");
+				return;
+			}
+			Transform field = Find(argument.Substring(0, split));
+			TMP_InputField tmp = field.GetComponents<TMP_InputField>().FirstOrDefault();
+			InputField legacy = field.GetComponents<InputField>().FirstOrDefault();
+			output.WriteLine("type " + argument);
+			try
+			{
+				string text = "";
+				foreach (char key in argument.Substring(split + 1))
+				{
+					char added = tmp?.onValidateInput != null ? tmp.onValidateInput(text, text.Length, key) : key;
+					if (added == '\0')
+					{
+						continue;
+					}
+					text += added;
+					if (tmp != null)
+					{
+						tmp.text = text;
+						tmp.onValueChanged.Invoke(text);
+					}
+					else
+					{
+						legacy.text = text;
+						legacy.onValueChanged.Invoke(text);
+					}
+				}
+				Input.Typed("\n");
+				if (tmp != null)
+				{
+					tmp.onSubmit.Invoke(text);
+					tmp.onEndEdit.Invoke(text);
+				}
+				else
+				{
+					legacy.onEndEdit.Invoke(text);
+				}
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
+		}
+
+		private static void Tree(Transform transform, string indent, TextWriter output, GameObject[,] tiles)
+		{
+			string cell = "";
+			for (int column = 0; tiles != null && column < tiles.GetLength(0); column++)
+			{
+				for (int row = 0; row < tiles.GetLength(1); row++)
+				{
+					cell = tiles[column, row] == transform.gameObject ? " (" + column + " " + row + ")" : cell;
+				}
+			}
+			string text = transform.GetComponents<TMP_Text>().Select(t => t.text).Concat(transform.GetComponents<Text>().Select(t => t.text))
+				.Concat(transform.GetComponents<TMP_InputField>().Select(t => t.text)).Concat(transform.GetComponents<InputField>().Select(t => t.text))
+				.FirstOrDefault(t => !string.IsNullOrEmpty(t))?.Replace('\n', ' ');
+			text = text == null ? "" : " \"" + (text.Length > 40 ? text.Substring(0, 37) + "..." : text) + "\"";
+			output.WriteLine(indent + transform.name + cell + " [" + string.Join(", ", transform.GetComponents<Component>().Select(c => c.GetType().Name)) + "]" + text);
 			foreach (Transform child in transform)
 			{
 				if (child.gameObject.activeSelf)
 				{
-					Tree(child, indent + "  ", output);
+					Tree(child, indent + "  ", output, tiles);
 				}
 			}
 		}

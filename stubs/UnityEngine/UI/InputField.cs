@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.UI.InputField: a legacy text entry holding its text.
+// Stand-in for UnityEngine.UI.InputField: a legacy text entry holding its text, with its value changed and end of
+// edit events (the host types into it).
 using System;
 using UnityEngine.Events;
 
@@ -11,9 +12,16 @@ namespace UnityEngine.UI
 		{
 		}
 
+		[Serializable]
+		public class OnChangeEvent : UnityEvent<string>
+		{
+		}
+
 		SubmitEvent endEdit = new SubmitEvent();
+		OnChangeEvent valueChanged = new OnChangeEvent();
 
 		public SubmitEvent onEndEdit { get { return endEdit; } set { endEdit = value; } }
+		public OnChangeEvent onValueChanged { get { return valueChanged; } set { valueChanged = value; } }
 		public string text { get; set; } = "";
 		public bool isFocused { get; private set; }
 

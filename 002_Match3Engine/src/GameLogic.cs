@@ -624,6 +624,7 @@ namespace Match3Engine
 		{
 			CurrentPlayer.swapped = OnPlayerPlayedSwap;
 			passiveAbility = ability.Type;
+			passiveActivatedThisMove = true;
 			isUsePassive = false;
 			onAbilityPassive(new AbilityPassiveResponse()
 			{

@@ -56,11 +56,14 @@ namespace Tests.Engine
 		[Fact]
 		public void ChargedAbilityIsActivatedUnlessHintingOrPlayingBadly()
 		{
-			Start(seed: 5);
+			Start(seed: 5, ability: SpecialAbilityType.DoubleScore);
 			Current.Energy = Current.EnergyToAbility;
 			var analyzer = new AIAnalyzer(Current, 1f, logic, AnalyzerType.Control);
 
 			Assert.Equal(PlayerActionType.AbilityActivate, analyzer.CalculateNextMove(true).type);
+			Current.abilityActivated();
+			// the passive in play waits for the swap it doubles
+			Assert.Equal(PlayerActionType.Swap, analyzer.CalculateNextMove(true).type);
 			Assert.Equal(PlayerActionType.Swap, analyzer.CalculateNextMove(false).type);
 			analyzer.SetBadPlay(1);
 			Assert.Equal(PlayerActionType.Swap, analyzer.CalculateNextMove(true).type);

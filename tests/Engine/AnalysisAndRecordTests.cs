@@ -51,24 +51,25 @@ namespace Tests.Engine
 		[Fact]
 		public void SavedGameRebuildsAndPlaysOnIdentically()
 		{
-			Start();
+			Start(ability: SpecialAbilityType.Magic);
 			PlayPossibleMove();
-			PlayPossibleMove();
+			Current.Energy = Current.EnergyToAbility;
+			Current.abilityActivated();
 			string json = JsonConvert.SerializeObject(logic.ToModel());
 			Assert.Equal(GameData.GetGameStateString(logic), JsonConvert.DeserializeObject<GameModel>(json).engineStateHash);
 
 			GameLogic original = logic;
 			TestPlayer[] originalPlayers = players;
 			GameModel model = JsonConvert.DeserializeObject<GameModel>(json);
-			Start();
+			Start(ability: SpecialAbilityType.Magic);
 			var restored = new List<PlayerControl> { new PlayerControl(model.playerOne), new PlayerControl(model.playerTwo) };
 			logic.PreparePlayers(restored);
 			logic.Rebuild(model)();
 			Assert.Equal(GameData.GetGameStateString(original), GameData.GetGameStateString(logic));
 
-			PossibleMoveModel move = BoardAnalyzer.GetPossibleMoves(logic.Board)[0];
-			original.CurrentPlayer.swapped(move.a, move.b);
-			logic.CurrentPlayer.swapped(move.a, move.b);
+			// the booster waits for its tile in both
+			original.CurrentPlayer.clicked(new Point(3, 3));
+			logic.CurrentPlayer.clicked(new Point(3, 3));
 			Assert.Equal(GameData.GetGameStateString(original), GameData.GetGameStateString(logic));
 		}
 

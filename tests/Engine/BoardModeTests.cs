@@ -28,6 +28,16 @@ namespace Tests.Engine
 		}
 
 		[Fact]
+		public void FrozenFeudKeepsItsFrozenTiles()
+		{
+			Start("FrozenFeudBoard");
+			Assert.Equal(3, logic.Board.Where(slot => slot.hitPoints > 1).Count);
+			for (int i = 0; i < 6; i++)
+				PlayPossibleMove();
+			Assert.Equal(3, logic.Board.Where(slot => slot.hitPoints > 1).Count);
+		}
+
+		[Fact]
 		public void BottomRowDisappearEndsTheLastMoveOnce()
 		{
 			Start("BottomRowDisappearBoard");

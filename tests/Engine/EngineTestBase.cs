@@ -62,7 +62,7 @@ namespace Tests.Engine
 			logic.onPlayerAbilityUse += r => { events.Add("abilityUse"); r.onDoneCallback(); };
 			logic.onPlayerBoardAbilityUse += r => { events.Add("boardAbilityUse"); r.onDoneCallback(); };
 			logic.onPlayerAbilityDeactivate += () => events.Add("abilityDeactivate");
-			logic.onAbilityPassive += r => events.Add("passive");
+			logic.onAbilityPassive += r => { events.Add("passive"); r.onDoneCallback(); };
 			logic.onAutoMatchPerformed += r => { events.Add("autoMatch"); r.onDoneCallback(); };
 			logic.onMemoryGameActivate += r => events.Add("memoryGame");
 			logic.onGameEnd += () => { events.Add("gameEnd"); gameEnded = true; };

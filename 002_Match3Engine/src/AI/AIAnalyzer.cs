@@ -96,7 +96,8 @@ namespace Match3Engine.AI
 		bool IsAbilityCharged()
 		{
 			return player.ability != null && !logic.IsAbilityLocked && !player.IsAbilityUsedThisMove
-				&& player.EnergyToAbility > 0 && player.Energy >= player.EnergyToAbility;
+				&& player.EnergyToAbility > 0 && player.Energy >= player.EnergyToAbility
+				&& logic.passiveAbility == SpecialAbilityType.None && player.ability.CheckAvailability(logic);
 		}
 
 		bool IsRandomType()

@@ -139,6 +139,7 @@ namespace Match3Engine.Models
                 turnScore = turnScore,
                 slotType = slotType,
                 specialAbilityType = specialAbilityType,
+                activeSpecialAbilityType = activeSpecialAbilityType,
                 specialAbilityUsed = specialAbilityUsed,
                 isAbilityUsedThisMove = isAbilityUsedThisMove,
                 isBoardAbilityUsedThisMove = isBoardAbilityUsedThisMove,

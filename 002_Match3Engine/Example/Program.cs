@@ -16,7 +16,10 @@ namespace Match3Engine.Example
 	{
 		public static int Main(string[] args)
 		{
-			if (args.Length < 2)
+			AnalyzerType[] analyzers = { AnalyzerType.Advanced, AnalyzerType.MCTS };
+			int seed = 0;
+			if (args.Length < 2 || !int.TryParse(args[1], out seed)
+				|| args.Length > 2 && !Enum.TryParse(args[2], true, out analyzers[0]) || args.Length > 3 && !Enum.TryParse(args[3], true, out analyzers[1]))
 			{
 				Console.WriteLine("usage: <arenaId> <seed> [analyzer1] [analyzer2]   (analyzers: Null, Control, Advanced, MCTS, Ranked)");
 				return 1;
@@ -31,13 +34,7 @@ namespace Match3Engine.Example
 				Console.WriteLine("unknown arena " + args[0] + "; arenas: " + string.Join(", ", Array.ConvertAll(config.general.arenas, a => a.id)));
 				return 1;
 			}
-			AnalyzerType[] analyzers =
-			{
-				args.Length > 2 ? (AnalyzerType)Enum.Parse(typeof(AnalyzerType), args[2], true) : AnalyzerType.Advanced,
-				args.Length > 3 ? (AnalyzerType)Enum.Parse(typeof(AnalyzerType), args[3], true) : AnalyzerType.MCTS
-			};
-
-			GameLogic logic = new GameLogic(int.Parse(args[1]));
+			GameLogic logic = new GameLogic(seed);
 			logic.PrepareGame(arena, true);
 			var players = new List<PlayerControl>
 			{

@@ -112,8 +112,9 @@ namespace UnityEngine
 				foreach (Component c in go.components)
 					if (type.IsInstanceOfType(c))
 						return c;
+			// asked for inactive ones too, the prefab holds it on a child that may be hidden
 			if (placeholder && !destroyed && Wiring.CanAdd(type))
-				return AddComponent(Wiring.Concrete(type));
+				return (includeInactive ? CreatePlaceholder(Wiring.Concrete(type).Name, transformComponent) : this).AddComponent(Wiring.Concrete(type));
 			return null;
 		}
 

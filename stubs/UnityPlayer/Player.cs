@@ -8,6 +8,7 @@
 // Scenes are not shipped: when the boot loads the main scene, the objects it would hold are created blank;
 // prefabs get the content the client's code needs where it differs from blank (OnPrefabLoaded).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -31,9 +32,23 @@ namespace UnityPlayer
 			SceneManager.sceneLoaded += OnSceneLoaded;
 		}
 
+		// Prefabs whose script is named otherwise than the prefab.
+		static readonly Dictionary<string, Type> Scripts = new Dictionary<string, Type>
+		{
+			["Prefabs/UI/PopupLeaderboard"] = typeof(ui.screens.PopupLeaderboards),
+			["Prefabs/UI/PopupDailyTournamentLeaderboard"] = typeof(ui.screens.PopupDailyTournamentLeaderboards),
+			["Prefabs/Chest/PopupChestOpen"] = typeof(view.chests.ChestOpenView),
+			["Prefabs/UI/ScreenFriends"] = typeof(ui.friends.FriendsView),
+			["Prefabs/Teams/PopupRemovedFromTeam"] = typeof(view.teams.PopupJoinTeam),
+		};
+
 		// What prefabs hold beyond the script named like them, where the client's code needs it (PlayerLoop.PrefabLoaded).
 		public static void OnPrefabLoaded(string path, GameObject prefab)
 		{
+			if (Scripts.TryGetValue(path, out Type script))
+			{
+				prefab.AddComponent(script);
+			}
 			if (path.StartsWith("Prefabs/Studios/"))
 			{
 				prefab.AddComponent<StudioSetItem>();
@@ -77,6 +92,20 @@ namespace UnityPlayer
 				prefab.AddComponent<AnimationSequenceParams>().animationParams =
 					steps.Select(s => new TweenParams { name = s.name, start = s.value, floatValue = s.value }).ToArray();
 			}
+			else if (path == "Prefabs/MasterLeague/MasterLeagueRankLogos")
+			{
+				// a logo per arena
+				foreach (ArenaTrophiesConfig arena in Configurations.general.trophiesForArena)
+				{
+					prefab.transform.Find(arena.arenaId);
+				}
+			}
+			else if (path == "Prefabs/UI/PopupFacebookLike" || path == "Prefabs/UI/PopupFacebookConnect")
+			{
+				// the popup's button: like the game's page, or connect, for coins
+				prefab.transform.Find("Content/ButtonFacebook").gameObject.AddComponent<ui.arenaSelect.FBMenuButton>().type =
+					path.EndsWith("Like") ? ui.arenaSelect.FBMenuButton.FBButtonType.Like : ui.arenaSelect.FBMenuButton.FBButtonType.Connect;
+			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{
 				// a button for each emote the character animates; the configured emotes are added as copies of the last
@@ -92,8 +121,7 @@ namespace UnityPlayer
 		{
 			if (scene.name == "MainGame3d")
 			{
-				GameObject scaffold = PlayerLoop.Placeholder("Scaffold");
-				scaffold.GetComponentInChildren<ScrollRect>().content = (RectTransform)scaffold.transform.Find("Viewport/Content");
+				PlayerLoop.Placeholder("Scaffold");
 				PlayerLoop.Placeholder("AppManager").AddComponent<AppManager>();
 			}
 		}

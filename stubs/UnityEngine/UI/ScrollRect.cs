@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI.ScrollRect: a scroll view; positions are held and changes reported through
-// onValueChanged.
+// onValueChanged. On a placeholder the content is the Viewport/Content child.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -17,7 +17,10 @@ namespace UnityEngine.UI
 		Vector2 normalized = new Vector2(0f, 1f);
 		RectTransform viewRect;
 
-		public RectTransform content { get; set; }
+		RectTransform contentRect;
+
+		// a placeholder's scrolled content is its Viewport/Content
+		public RectTransform content { get { return contentRect == null && gameObject.placeholder ? contentRect = (RectTransform)transform.Find("Viewport/Content") : contentRect; } set { contentRect = value; } }
 		public RectTransform viewport { get { return viewRect != null ? viewRect : transform as RectTransform; } set { viewRect = value; } }
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;

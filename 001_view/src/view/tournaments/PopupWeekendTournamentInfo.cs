@@ -1,0 +1,8 @@
+using ui.screens;
+
+namespace view.tournaments
+{
+    public class PopupWeekendTournamentInfo : PopupItem
+    {
+    }
+}

@@ -185,7 +185,7 @@ namespace MetaServer
 				skinParts = new Dictionary<string, int>(),
 				chests = new List<UnclaimedChestData>(),
 				dailyCoinsOptions = new List<int>(),
-				progressChestPrizeItems = new List<PrizeData>(),
+				progressChestPrizeItems = ProgressChestPrizes(),
 				progressChestPrizeCumFreq = new List<List<float>>(),
 				freeBoosterTimes = new Dictionary<SpecialAbilityType, int>(),
 				freeTicketTimes = new Dictionary<RarityTier, int>(),
@@ -313,8 +313,19 @@ namespace MetaServer
 			return Success(user, new JObject { ["chestData"] = JObject.FromObject(chest) });
 		}
 
+		// The star prize's raffle: a coins card and two cards of the configuration's abilities.
+		private List<PrizeData> ProgressChestPrizes()
+		{
+			List<PrizeData> prizes = NewChest(ChestTier.Star).prizes;
+			prizes[0].prizeType = PrizeType.Coins;
+			return prizes;
+		}
+
+		// The picked card's prize; the star count starts again with new cards.
 		private JObject ClaimProgressChestPrize(Dictionary<string, string> fields, UserState user)
 		{
+			user.currentProgressChestCounter = 0;
+			user.progressChestPrizeItems = ProgressChestPrizes();
 			var prize = new PrizeData { prizeType = Enum.Parse<PrizeType>(fields["prizeType"]) };
 			if (fields.ContainsKey("boosterType"))
 			{

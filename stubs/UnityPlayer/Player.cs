@@ -106,6 +106,45 @@ namespace UnityPlayer
 				prefab.transform.Find("Content/ButtonFacebook").gameObject.AddComponent<ui.arenaSelect.FBMenuButton>().type =
 					path.EndsWith("Like") ? ui.arenaSelect.FBMenuButton.FBButtonType.Like : ui.arenaSelect.FBMenuButton.FBButtonType.Connect;
 			}
+			else if (path == "Prefabs/UI/ScreenStore")
+			{
+				// a coin pack per configured pack and a chest per chest tier on sale
+				Transform content = prefab.transform.Find("Scroll View/Viewport/Content");
+				for (int i = 0; i < Configurations.general.store.coins.Length; i++)
+				{
+					content.Find("Coins/CoinPack" + i).gameObject.AddComponent<view.store.StoreItem>();
+				}
+				for (int i = 0; i < Configurations.general.chestTiers.Count(tier => tier.purchasableInStore); i++)
+				{
+					content.Find("Chests/Chest" + i).gameObject.AddComponent<view.store.StorePiggyItem>();
+				}
+			}
+			else if (path == "Prefabs/Chest/PopupChestOpen")
+			{
+				// the opening sequence: the chest's shadow and a card slot per prize
+				Transform sequence = prefab.transform.Find("OpeningSequence");
+				sequence.gameObject.AddComponent<view.chests.ChestOpeningSequence>();
+				sequence.Find("Shadow").gameObject.AddComponent<SpriteRenderer>();
+				for (int i = 0; i < 3; i++)
+				{
+					sequence.Find("Slot" + i).gameObject.AddComponent<CardSlot>().slotIndex = i;
+				}
+			}
+			else if (path == "Prefabs/UI/PopupCardRaffle")
+			{
+				// a three by three grid of card slots, each a button
+				for (int i = 0; i < 9; i++)
+				{
+					Transform slot = prefab.transform.Find("Content/Cards/Slot" + i);
+					slot.gameObject.AddComponent<CardSlot>().slotIndex = i;
+					slot.Find("Button").gameObject.AddComponent<Button>();
+				}
+			}
+			else if (path == "Prefabs/UI/PopupFreeStuff")
+			{
+				// the wheel's button
+				prefab.transform.Find("Content/Top/SpinButton").gameObject.AddComponent<ui.arenaSelect.SpinButton>();
+			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{
 				// a button for each emote the character animates; the configured emotes are added as copies of the last

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.UI.Selectable: an interactable UI element with its target graphic and transition.
+// Stand-in for UnityEngine.UI.Selectable: an interactable UI element with its target graphic (on a placeholder, its
+// Image, as a new Unity button has) and transition.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -15,7 +16,7 @@ namespace UnityEngine.UI
 			get
 			{
 				if (target == null)
-					target = gameObject.components.Find(c => c is Graphic && !c.destroyed) as Graphic;
+					target = gameObject.components.Find(c => c is Graphic && !c.destroyed) as Graphic ?? (gameObject.placeholder ? gameObject.GetComponent<Image>() : null);
 				return target;
 			}
 			set { target = value; }

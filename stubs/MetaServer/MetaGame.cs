@@ -29,6 +29,10 @@ namespace MetaServer
 		private readonly Dictionary<string, string> devices = new Dictionary<string, string>();
 		private readonly Dictionary<string, string> teamPasswords = new Dictionary<string, string>();
 		private readonly Dictionary<string, string> inviteCodes = new Dictionary<string, string>();
+		private readonly Dictionary<string, List<string>> favorites = new Dictionary<string, List<string>>();
+		// the users each user last played against, and today's daily tournament wins, by user id (kept by the match results)
+		public readonly Dictionary<string, List<string>> RecentOpponents = new Dictionary<string, List<string>>();
+		public readonly Dictionary<string, int> DailyTournamentWins = new Dictionary<string, int>();
 
 		public MetaGame(JObject gameConfig)
 		{
@@ -55,11 +59,11 @@ namespace MetaServer
 				["buy_ability_pack"] = BuyAbilityPack,
 				["buy_tournament_ticket"] = BuyTournamentTicket,
 				["sell_boosters"] = SellBoosters,
-				["buy_special_offer_for_coins"] = (f, u) => Success(u, new JObject { ["offerId"] = f["offerId"] }),
+				["buy_special_offer_for_coins"] = BuySpecialOfferForCoins,
 				["facebook/claim_like_reward"] = (f, u) => { u.coinBalance += general.fbLikeCoinReward; u.likeState = 1; return Success(u); },
 				["tournament/toggle_weekend_notification"] = (f, u) => { u.notifyWeekendTournament = bool.Parse(f["shouldSend"]) ? 1 : 0; return Success(u); },
 				["leaderboard"] = Leaderboard,
-				["booster_challenge_data"] = (f, u) => Success(u, new JObject { ["favorites"] = new JArray(), ["recent"] = new JArray() }),
+				["booster_challenge_data"] = (f, u) => Success(u, new JObject { ["favorites"] = Challengers(favorites.GetValueOrDefault(u.userId)), ["recent"] = Challengers(RecentOpponents.GetValueOrDefault(u.userId)) }),
 				["purchased"] = (f, u) => Failure("purchase_not_verified"),
 				["facebook/consume_purchase"] = (f, u) => Failure("purchase_not_verified"),
 				["promocodes/consume"] = (f, u) => Failure("invalid_code"),
@@ -84,22 +88,22 @@ namespace MetaServer
 				["user/event"] = userState,
 				["user/ping"] = userState,
 				["user/reduce_stars"] = userState,
-				["rewarded_video_watched"] = userState,
+				["rewarded_video_watched"] = RewardedVideoWatched,
 				["friends/send_gift"] = userState,
-				["friends/become"] = userState,
-				["facebook/connect"] = userState,
+				["friends/become"] = BecomeFriends,
+				["facebook/connect"] = FacebookConnect,
 				["facebook/update_friends"] = userState,
 				["facebook/invites_sent"] = userState,
-				["claim_mission"] = userState,
+				["claim_mission"] = (f, u) => ClaimMission(u, u.bonusMission),
 				["claim_daily_booster"] = userState,
-				["claim_weekend_ticket_mission"] = userState,
-				["claim_daily_outfit"] = userState,
-				["buy_booster_refill_now"] = userState,
+				["claim_weekend_ticket_mission"] = (f, u) => ClaimMission(u, u.weekendTicketMission),
+				["claim_daily_outfit"] = ClaimDailyOutfit,
+				["buy_booster_refill_now"] = BuyBoosterRefillNow,
 				["start_unlock_counter"] = userState,
 				["stats/offer_impression"] = userState,
 				["stats/offer_conversion"] = userState,
 				["custom_log"] = userState,
-				["set_favorites"] = userState,
+				["set_favorites"] = (f, u) => { favorites[u.userId] = f["favoriteUserIds"].Split(',', StringSplitOptions.RemoveEmptyEntries).ToList(); return Success(u); },
 			};
 		}
 
@@ -166,8 +170,10 @@ namespace MetaServer
 			return Success(user, new JObject { ["userToken"] = tokens[user.userId], ["firebaseToken"] = "firebase-" + user.userId, ["gameConfig"] = gameConfig });
 		}
 
+		// A new user wears the configuration's default skin and is offered a store pack for coins.
 		private UserState NewUser()
 		{
+			string skinId = general.skins.First(s => s.isDefault).id;
 			return new UserState
 			{
 				userId = NewId(),
@@ -181,7 +187,8 @@ namespace MetaServer
 				abilityCharges = new Dictionary<SpecialAbilityType, int>(),
 				unlockedSpecialAbilities = new List<SpecialAbilityType>(),
 				tournamentTickets = new Dictionary<RarityTier, int>(),
-				purchasedSkins = new List<string>(),
+				skinId = skinId,
+				purchasedSkins = new List<string> { skinId },
 				skinParts = new Dictionary<string, int>(),
 				chests = new List<UnclaimedChestData>(),
 				dailyCoinsOptions = new List<int>(),
@@ -189,7 +196,7 @@ namespace MetaServer
 				progressChestPrizeCumFreq = new List<List<float>>(),
 				freeBoosterTimes = new Dictionary<SpecialAbilityType, int>(),
 				freeTicketTimes = new Dictionary<RarityTier, int>(),
-				specialOffers = new List<SpecialOfferData>(),
+				specialOffers = new List<SpecialOfferData> { NewStoreOffer() },
 				pendingServerMessages = new List<PendingServerMessage>(),
 				friendsData = new List<FriendUserState>(),
 				dailyOutfitProgress = new DailyOutfitProgressModel { target = DailyOutfitMatches },
@@ -272,6 +279,52 @@ namespace MetaServer
 				prizes.Add(new PrizeData { prizeType = PrizeType.Booster, boosterType = abilities[random.Next(abilities.Count)] });
 			}
 			return new ChestModel { id = NewId(), type = tier, prizes = prizes, coinValue = prizes[0].coinAmount, newUnlocks = new List<string>() };
+		}
+
+		// Three charges of one of the configuration's abilities, for their cost in coins, in the store for a day.
+		private SpecialOfferData NewStoreOffer()
+		{
+			JToken ability = gameConfig["logic"]["specialAbilities"]["abilities"].ElementAt(random.Next(gameConfig["logic"]["specialAbilities"]["abilities"].Count()));
+			var product = new SpecialOfferProductData { productType = SpecialOfferProductType.Booster, boosterType = ability["type"].ToObject<SpecialAbilityType>(), amount = 3 };
+			return new SpecialOfferData { offerId = NewId(), slot = SpecialOfferSlot.Store, coinPrice = 3 * ability.Value<int>("cost"), expiry = Now + 86400, products = new List<SpecialOfferProductData> { product } };
+		}
+
+		// The offer's price is taken and its products are given; a chest comes unopened, for the client to open.
+		private JObject BuySpecialOfferForCoins(Dictionary<string, string> fields, UserState user)
+		{
+			SpecialOfferData offer = user.specialOffers.First(o => o.offerId == fields["offerId"]);
+			if (offer.purchased || user.coinBalance < offer.coinPrice)
+			{
+				return Failure(offer.purchased ? "already_purchased" : "not_enough_coins");
+			}
+			user.coinBalance -= offer.coinPrice;
+			offer.purchased = true;
+			var data = new JObject { ["offerId"] = offer.offerId };
+			foreach (SpecialOfferProductData product in offer.products)
+			{
+				switch (product.productType)
+				{
+					case SpecialOfferProductType.Coins:
+						user.coinBalance += product.amount;
+						break;
+					case SpecialOfferProductType.Booster:
+						AddCharges(user, product.boosterType, product.amount);
+						break;
+					case SpecialOfferProductType.Ticket:
+					case SpecialOfferProductType.TournamentTicket:
+						user.tournamentTickets[product.ticketType] = user.tournamentTickets.GetValueOrDefault(product.ticketType) + product.amount;
+						break;
+					case SpecialOfferProductType.SkinParts:
+						user.skinParts[product.outfitId] = user.skinParts.GetValueOrDefault(product.outfitId) + product.amount;
+						break;
+					case SpecialOfferProductType.Chest:
+						var chest = new UnclaimedChestData { id = NewId(), tier = product.chestTier, source = ChestSource.Paid };
+						user.chests.Add(chest);
+						data["chestId"] = chest.id;
+						break;
+				}
+			}
+			return Success(user, data);
 		}
 
 		private JObject BuyChest(Dictionary<string, string> fields, UserState user)
@@ -364,23 +417,152 @@ namespace MetaServer
 			return Success(user);
 		}
 
-		// Users ranked by trophies (teams, for the Teams tab).
+		// Each tab ranks what it names: teams by trophies; users by trophies, all of them, those of the user's country
+		// (Local, Country) or the user and friends (Friends); today's daily tournament players by their wins in it.
 		private JObject Leaderboard(Dictionary<string, string> fields, UserState user)
 		{
-			JArray entries;
-			if (Enum.Parse<WeeklyLeaderboardTab>(fields["leaderboardType"]) == WeeklyLeaderboardTab.Teams)
+			var tab = Enum.Parse<WeeklyLeaderboardTab>(fields["leaderboardType"]);
+			if (tab == WeeklyLeaderboardTab.Teams)
 			{
-				entries = JArray.FromObject(Teams.OrderByDescending(t => t.trophies));
+				return Success(user, new JObject { ["leaderboardData"] = JArray.FromObject(Teams.OrderByDescending(t => t.trophies)) });
 			}
-			else
+			if (tab == WeeklyLeaderboardTab.DailyTournament)
 			{
-				entries = JArray.FromObject(Users.OrderByDescending(u => u.trophies).Select((u, i) => new LeaderboardEntryModel
+				int day = (Now - general.dailyTournamentSequenceStartTime) / 86400;
+				string tournamentId = general.dailyTournamentSequence[day % general.dailyTournamentSequence.Count];
+				Func<UserState, JObject> entry = u => JObject.FromObject(new LeaderboardDailyTournamentModel
 				{
-					entryId = u.userId, userId = u.userId, userName = u.userName, fbUserId = u.fbUserId, country = u.country,
-					picUrl = u.picUrl, trophiesEarned = u.trophies, teamName = u.team?.name, rank = i + 1
-				}));
+					userId = u.userId, fbUserId = u.fbUserId, country = u.country, userName = u.userName, picUrl = u.picUrl, teamName = u.team?.name,
+					wins = DailyTournamentWins.GetValueOrDefault(u.userId), tournamentId = tournamentId, daysSinceDailyTournamentsStart = day
+				});
+				var players = Users.Where(u => DailyTournamentWins.ContainsKey(u.userId)).OrderByDescending(u => DailyTournamentWins[u.userId]);
+				return Success(user, new JObject { ["leaderboardData"] = new JArray(players.Select(entry)), ["userEntry"] = entry(user), ["tournamentModelId"] = tournamentId });
 			}
+			IEnumerable<UserState> ranked = Users;
+			if (tab == WeeklyLeaderboardTab.Local || tab == WeeklyLeaderboardTab.Country)
+			{
+				ranked = Users.Where(u => u.country == user.country);
+			}
+			else if (tab == WeeklyLeaderboardTab.Friends)
+			{
+				ranked = Users.Where(u => u == user || user.friendsData.Any(f => f.userId == u.userId));
+			}
+			var entries = JArray.FromObject(ranked.OrderByDescending(u => u.trophies).Select((u, i) => new LeaderboardEntryModel
+			{
+				entryId = u.userId, userId = u.userId, userName = u.userName, fbUserId = u.fbUserId, country = u.country,
+				picUrl = u.picUrl, trophiesEarned = u.trophies, teamName = u.team?.name, rank = i + 1
+			}));
 			return Success(user, new JObject { ["leaderboardData"] = entries });
+		}
+
+		// The users of the list, as the booster challenge lists them.
+		private JArray Challengers(List<string> userIds)
+		{
+			return JArray.FromObject((userIds ?? new List<string>()).Select(id => Users.First(u => u.userId == id)).Select(u => new { u.userId, u.fbUserId, u.userName, u.picUrl }));
+		}
+
+		// The first outfit of the daily sequence that the user lacks becomes owned: the stars it needs are used up,
+		// the missing ones paid for in coins.
+		private JObject ClaimDailyOutfit(Dictionary<string, string> fields, UserState user)
+		{
+			SkinModel outfit = general.skins.First(s => s.id == general.dailyOutfitSequence.First(id => !user.purchasedSkins.Contains(id)));
+			int stars = Math.Min(user.dailyOutfitStars, outfit.starsNeeded);
+			int price = (outfit.starsNeeded - stars) * general.dailyOutfitPricePerStar;
+			if (user.coinBalance < price)
+			{
+				return Failure("not_enough_coins");
+			}
+			user.coinBalance -= price;
+			user.dailyOutfitStars -= stars;
+			user.purchasedSkins.Add(outfit.id);
+			user.dailyOutfitProgress.claimed = true;
+			return Success(user);
+		}
+
+		// A completed mission's prizes: coins, and stars towards the daily outfit.
+		private JObject ClaimMission(UserState user, DailyMissionModel mission)
+		{
+			if (mission == null || mission.isClaimed || mission.progress < mission.target)
+			{
+				return Failure("mission_not_complete");
+			}
+			mission.isClaimed = true;
+			user.coinBalance += mission.coinsPrize;
+			user.dailyOutfitStars += mission.starsPrize;
+			return Success(user);
+		}
+
+		// Ends the free booster's cooldown for the price left of it (as PopupRefillFreeItem prices it).
+		private JObject BuyBoosterRefillNow(Dictionary<string, string> fields, UserState user)
+		{
+			var type = Enum.Parse<SpecialAbilityType>(fields["boosterType"]);
+			FreeItemData data = general.freeBoostersData[type];
+			float left = (float)(user.freeBoosterTimes.GetValueOrDefault(type) - Now) / Math.Max(1, data.cooldown);
+			int price = Math.Max(data.minCoinPrice, (int)Math.Ceiling(data.coinPrice * Math.Clamp(left, 0f, 1f)));
+			if (user.coinBalance < price)
+			{
+				return Failure("not_enough_coins");
+			}
+			user.coinBalance -= price;
+			user.freeBoosterTimes.Remove(type);
+			return Success(user);
+		}
+
+		// The reward of a video watched: coins, a spin, hours off the daily coins' wait, or minutes off a free booster's cooldown.
+		private JObject RewardedVideoWatched(Dictionary<string, string> fields, UserState user)
+		{
+			switch (fields["rewardType"])
+			{
+				case "Coins":
+					user.coinBalance += general.rvCoinReward;
+					break;
+				case "spin":
+					user.spinBalance++;
+					break;
+				case "DropSkip":
+					user.nextDailyCoinsTime -= general.adsDailyBoosterSkipAmount * 3600;
+					user.stats.dailyBoosterSkipCount++;
+					break;
+				case "FreeBoosterTimeDecrease":
+					if (user.nextBoostersRVWatchedResetTime <= Now)
+					{
+						user.boosterRVWatchedCounter = 0;
+						user.nextBoostersRVWatchedResetTime = Now + 86400;
+					}
+					user.boosterRVWatchedCounter++;
+					var type = Enum.Parse<SpecialAbilityType>(fields["boosterType"]);
+					user.freeBoosterTimes[type] = user.freeBoosterTimes.GetValueOrDefault(type) - general.boosterRVTimeDecrease;
+					break;
+			}
+			return Success(user);
+		}
+
+		private static FriendUserState Friend(UserState user)
+		{
+			return new FriendUserState { userId = user.userId, userName = user.userName, fbUserId = user.fbUserId, picUrl = user.picUrl, country = user.country, skinId = user.skinId, trophies = user.trophies };
+		}
+
+		private JObject BecomeFriends(Dictionary<string, string> fields, UserState user)
+		{
+			UserState friend = Users.First(u => u.userId == fields["friendUserId"]);
+			if (friend != user && user.friendsData.All(f => f.userId != friend.userId))
+			{
+				user.friendsData.Add(Friend(friend));
+				friend.friendsData.Add(Friend(user));
+			}
+			return Success(user);
+		}
+
+		// The Facebook stand-in's access tokens begin with the user's Facebook id ("<id>:<secret>"); the first
+		// connection earns the configured reward.
+		private JObject FacebookConnect(Dictionary<string, string> fields, UserState user)
+		{
+			if (string.IsNullOrEmpty(user.fbUserId))
+			{
+				user.coinBalance += general.fbConnectCoinReward;
+			}
+			user.fbUserId = fields["fbAccessToken"].Split(':')[0];
+			return Success(user);
 		}
 
 		private TeamEntryModel TeamEntry(UserState user, Dictionary<string, string> fields)

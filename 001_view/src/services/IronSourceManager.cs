@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using controls;
 using network;
 using UnityEngine;
@@ -7,7 +6,6 @@ namespace services
 {
     /// <summary>
     /// Rewarded videos (IronSource). Keeps the cooldown after each video and the games a user plays before seeing any.
-    /// This platform has no ad network, so no video is ever ready.
     /// </summary>
     public static class IronSourceManager
     {
@@ -15,19 +13,32 @@ namespace services
 
         private static string userId;
         private static bool useUnityAds;
-        // videos ready to show; no ad network on this platform loads any
-        private static readonly HashSet<VideoRewardType> loaded = new HashSet<VideoRewardType>();
+        // the video being shown: its reward's callback, and whether it was watched to the end
+        private static System.Action<bool> showing;
+        private static bool rewarded;
 
         public static void Init(string appUserId, bool unityAds)
         {
             userId = appUserId;
             useUnityAds = unityAds;
-            Debug.LogFormat("IronSourceManager.Init user {0}, unity ads {1}: no ad network on {2}", userId, useUnityAds, Application.platform);
+            Debug.LogFormat("IronSourceManager.Init user {0}, unity ads {1}", userId, useUnityAds);
+            IronSource.Agent.setUserId(userId);
+            IronSourceEvents.onRewardedVideoAdRewardedEvent += placement =>
+            {
+                rewarded = true;
+                PlayerPrefs.SetInt(LAST_WATCHED_KEY + placement.getPlacementName(), MetaGameServerManager.Instance.EstimatedServerTime);
+            };
+            IronSourceEvents.onRewardedVideoAdClosedEvent += () =>
+            {
+                var onFinished = showing;
+                showing = null;
+                onFinished?.Invoke(rewarded);
+            };
         }
 
         public static bool IsRewardedAvailable(VideoRewardType type)
         {
-            return loaded.Contains(type) && !HasLimitReached(type) && !IsRewardedInCooldown(type);
+            return IronSource.Agent.isRewardedVideoAvailable() && !HasLimitReached(type) && !IsRewardedInCooldown(type);
         }
 
         /// <summary>New users see no videos before playing enough games.</summary>
@@ -50,14 +61,14 @@ namespace services
         /// <summary>Shows a video; onFinished(true) when it was watched to the end.</summary>
         public static void ShowRewarded(VideoRewardType type, System.Action<bool> onFinished)
         {
-            if (!loaded.Contains(type))
+            if (!IronSource.Agent.isRewardedVideoAvailable())
             {
                 onFinished(false);
                 return;
             }
-            PlayerPrefs.SetInt(LAST_WATCHED_KEY + type, MetaGameServerManager.Instance.EstimatedServerTime);
-            loaded.Remove(type);
-            onFinished(true);
+            showing = onFinished;
+            rewarded = false;
+            IronSource.Agent.showRewardedVideo(type.ToString());
         }
     }
 }

@@ -1,5 +1,7 @@
-// Stand-in for Facebook.Unity.FB (Facebook SDK for Unity): initialisation succeeds; nobody is logged in (a login
-// answers cancelled), Graph API calls and payments answer with an error, app events go to the log.
+// Stand-in for Facebook.Unity.FB (Facebook SDK for Unity): initialisation succeeds with nobody logged in; a login
+// (which the user asks for) succeeds as a stand-in identity, an id and a name with no friends, whose access token is
+// "<id>:<secret>" (the meta server stand-in reads the id from it). Graph API calls answer from that identity
+// ("/me", "/me/friends"; "/app/purchases" has none), other calls and payments with an error; app events go to the log.
 // Answers come in the next frame, on the player loop's thread.
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,6 +11,8 @@ namespace Facebook.Unity
 	public sealed class FB
 	{
 		const string Unavailable = "Facebook is not available";
+		public const string UserId = "100000000000001";
+		public const string UserName = "Facebook User";
 
 		FB() { }
 
@@ -33,7 +37,8 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
-			Answer(callback, new FacebookResult(true, null, "{\"cancelled\":true}"));
+			AccessToken.CurrentAccessToken = new AccessToken(UserId + ":" + System.Guid.NewGuid().ToString("N"), UserId);
+			Answer(callback, new FacebookResult(false, null, "{\"user_id\":\"" + UserId + "\"}", AccessToken.CurrentAccessToken));
 		}
 
 		public static void LogOut()
@@ -43,7 +48,13 @@ namespace Facebook.Unity
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
 		{
-			Answer(callback, new FacebookResult(false, Unavailable, null));
+			string path = query.Split('?')[0].Trim('/');
+			string answer = null;
+			if (path == "me")
+				answer = "{\"id\":\"" + UserId + "\",\"name\":\"" + UserName + "\"}";
+			else if (path == "me/friends" || path == "app/purchases")
+				answer = "{\"data\":[]}";
+			Answer(callback, IsLoggedIn && answer != null ? new FacebookResult(false, null, answer) : new FacebookResult(false, Unavailable, null));
 		}
 
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)

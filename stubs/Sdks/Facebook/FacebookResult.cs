@@ -3,8 +3,9 @@ namespace Facebook.Unity
 {
 	internal class FacebookResult : ILoginResult, IGraphResult, IPayResult
 	{
-		public FacebookResult(bool cancelled, string error, string rawResult)
+		public FacebookResult(bool cancelled, string error, string rawResult, AccessToken accessToken = null)
 		{
+			AccessToken = accessToken;
 			Cancelled = cancelled;
 			Error = error;
 			RawResult = rawResult;
@@ -13,6 +14,6 @@ namespace Facebook.Unity
 		public string Error { get; private set; }
 		public string RawResult { get; private set; }
 		public bool Cancelled { get; private set; }
-		public AccessToken AccessToken { get { return null; } }
+		public AccessToken AccessToken { get; private set; }
 	}
 }

@@ -7,6 +7,7 @@ using System.Linq;
 using Match3Engine;
 using Match3Engine.Data;
 using Match3Engine.Models;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace MetaServer
@@ -16,6 +17,7 @@ namespace MetaServer
 		private const int NewUserCoins = 500;
 		// matches a day's play needs for the day's outfit
 		private const int DailyOutfitMatches = 3;
+		private static readonly JsonSerializer State = JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new StateContractResolver() });
 
 		private readonly JObject gameConfig;
 		private readonly GeneralModel general;
@@ -44,7 +46,7 @@ namespace MetaServer
 			{
 				["user/authenticate"] = Authenticate,
 				["user/customize"] = Customize,
-				["user/get_public_state"] = (f, u) => Success(u, new JObject { ["public_user_state"] = JObject.FromObject(Users.First(x => x.userId == f["uid"])) }),
+				["user/get_public_state"] = (f, u) => Success(u, new JObject { ["public_user_state"] = JObject.FromObject(Users.First(x => x.userId == f["uid"]), State) }),
 				["user/claim_checkin_prize"] = (f, u) => { u.coinBalance += general.checkinPrizeCoinsReward; return Success(u); },
 				["user/finish_onboarding_phase"] = FinishOnboardingPhase,
 				["user/skip_onboarding"] = (f, u) => { u.onboardingPhase = 4; return Success(u); },
@@ -135,7 +137,7 @@ namespace MetaServer
 
 		private static JObject Success(UserState user, JObject data = null)
 		{
-			return new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = data ?? new JObject(), ["userState"] = JObject.FromObject(user) };
+			return new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = data ?? new JObject(), ["userState"] = JObject.FromObject(user, State) };
 		}
 
 		private string NewId()

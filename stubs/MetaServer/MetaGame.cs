@@ -1,9 +1,12 @@
 // Part of the meta server stand-in (the game's meta-game server): the users, teams and configuration it keeps in
 // memory, and one small handler per endpoint of network/MetaGameNetworkAPIEndpoints. Calls that change nothing the
 // client reads answer with the user state. Billing and promo codes cannot be verified here, so they fail.
+// What the state implies for the home screen (a studio unlocked, the name prompt, removed from a team) waits in the
+// user's pending server messages; team requests are posted to the team chat (the Firebase stand-in's database).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Firebase.Database;
 using Match3Engine;
 using Match3Engine.Data;
 using Match3Engine.Models;
@@ -43,7 +46,7 @@ namespace MetaServer
 				["user/get_public_state"] = (f, u) => Success(u, new JObject { ["public_user_state"] = JObject.FromObject(Users.First(x => x.userId == f["uid"])) }),
 				["user/claim_checkin_prize"] = (f, u) => { u.coinBalance += general.checkinPrizeCoinsReward; return Success(u); },
 				["user/finish_onboarding_phase"] = FinishOnboardingPhase,
-				["user/skip_onboarding"] = (f, u) => { u.onboardingPhase = 4; return Success(u); },
+				["user/skip_onboarding"] = (f, u) => { EndOnboarding(u); return Success(u); },
 				["user/inbox/claim"] = RemoveMessage,
 				["user/delete_pending_server_message"] = RemoveMessage,
 				["spin_wheel"] = SpinWheel,
@@ -69,7 +72,7 @@ namespace MetaServer
 				["teams/create"] = CreateTeam,
 				["teams/join"] = JoinTeam,
 				["teams/leave"] = (f, u) => { LeaveTeam(u); return Success(u); },
-				["teams/kick"] = (f, u) => { LeaveTeam(Users.First(x => x.teamEntry != null && x.teamEntry.teamEntryId == f["teamEntryId"])); return Success(u); },
+				["teams/kick"] = Kick,
 				["teams/alter_attrs"] = AlterTeamAttrs,
 				["teams/promote_member"] = (f, u) => { var entry = TeamEntry(u, f); entry.role++; return Success(u, new JObject { ["teamEntry"] = JObject.FromObject(entry) }); },
 				["teams/give_ownership"] = (f, u) => { TeamEntry(u, f).role = 2; u.teamEntry.role = 1; return Success(u); },
@@ -129,9 +132,37 @@ namespace MetaServer
 			return new JObject { ["success"] = false, ["reason"] = reason, ["serverTime"] = Now, ["data"] = new JObject() };
 		}
 
-		private static JObject Success(UserState user, JObject data = null)
+		private JObject Success(UserState user, JObject data = null)
 		{
-			return new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = data ?? new JObject(), ["userState"] = JObject.FromObject(user) };
+			UpdateArena(user);
+			JObject state = JObject.FromObject(user);
+			// each pending message names its type, as the client reads it (PendingServerMessageConverter)
+			for (int i = 0; i < user.pendingServerMessages.Count; i++)
+			{
+				state["pendingServerMessages"][i]["type"] = user.pendingServerMessages[i].GetType().Name;
+			}
+			return new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = data ?? new JObject(), ["userState"] = state };
+		}
+
+		// The arena of the user's trophies; a higher one than before unlocks its studio (a message for the home screen).
+		private void UpdateArena(UserState user)
+		{
+			int arena = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1;
+			if (arena > user.currentArenaIndex)
+			{
+				user.currentArenaIndex = arena;
+				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arena });
+			}
+		}
+
+		// A user without a name is asked for one once the onboarding is over.
+		private void EndOnboarding(UserState user)
+		{
+			user.onboardingPhase = 4;
+			if (!user.userNameChanged && user.fbUserId == null)
+			{
+				user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
+			}
 		}
 
 		private string NewId()
@@ -212,6 +243,10 @@ namespace MetaServer
 
 		private JObject FinishOnboardingPhase(Dictionary<string, string> fields, UserState user)
 		{
+			if (user.onboardingPhase == 3)
+			{
+				EndOnboarding(user);
+			}
 			user.onboardingPhase = Math.Min(user.onboardingPhase + 1, 4);
 			user.coinBalance += general.baseCoinsPerWin;
 			user.trophies += general.baseTrophiesPerWin;
@@ -406,6 +441,15 @@ namespace MetaServer
 			user.teamEntry = null;
 		}
 
+		// The member leaves the team and is told so on their home screen.
+		private JObject Kick(Dictionary<string, string> fields, UserState user)
+		{
+			UserState member = Users.First(x => x.teamEntry != null && x.teamEntry.teamEntryId == fields["teamEntryId"]);
+			LeaveTeam(member);
+			member.pendingServerMessages.Add(new PendingRemovedFromTeamMessage { id = NewId() });
+			return Success(user);
+		}
+
 		private JObject CreateTeam(Dictionary<string, string> fields, UserState user)
 		{
 			if (user.coinBalance < general.createTeamPrice)
@@ -464,14 +508,29 @@ namespace MetaServer
 				teamRequestId = NewId(), helpedTeamEntryIds = new List<string>(), target = general.maxHelpsPerDay,
 				itemType = Enum.Parse<PrizeType>(fields["itemType"]), itemName = fields["itemName"], requestedTime = Now
 			};
+			PostRequest(user);
 			return Success(user);
+		}
+
+		// The request as a message in the team chat (the realtime database's team channel), keyed by its id.
+		private static void PostRequest(UserState user)
+		{
+			TeamRequestModel request = user.teamEntry.teamRequest;
+			FirebaseDatabase.DefaultInstance.GetReference(user.team.messagesChannel).Child(request.teamRequestId).SetValueAsync(new Dictionary<string, object>
+			{
+				["messageType"] = "RequestMessage", ["teamEntryId"] = user.teamEntry.teamEntryId, ["userId"] = user.userId, ["userName"] = user.userName,
+				["itemName"] = request.itemName, ["current"] = request.current, ["target"] = request.target,
+				["timestamp"] = request.requestedTime, ["timestampDesc"] = -request.requestedTime
+			});
 		}
 
 		// Counts the help on the teammate's request and pays the helper.
 		private JObject GiveHelp(Dictionary<string, string> fields, UserState user)
 		{
-			TeamRequestModel request = TeamEntry(user, fields).teamRequest;
+			TeamEntryModel entry = TeamEntry(user, fields);
+			TeamRequestModel request = entry.teamRequest;
 			request.current++;
+			PostRequest(Users.First(x => x.teamEntry == entry));
 			request.helpedTeamEntryIds.Add(user.teamEntry.teamEntryId);
 			user.teamEntry.totalHelpsGiven++;
 			user.teamEntry.helpsGivenToday++;

@@ -4,6 +4,9 @@
 //   frames N      runs N frames (the network threads get a millisecond of real time per frame)
 //   click PATH    clicks the Button at a scene path, e.g. BootManager/BootUI/Connection/ProceedAsGuessButton
 //   tree [PATH]   prints the active objects under a path (or every root) with their components
+//   background N  sends the app to the background for N seconds of real time and back: as Unity does, every script
+//                 gets OnApplicationFocus(false) and OnApplicationPause(true), no frame runs, then
+//                 OnApplicationPause(false) and OnApplicationFocus(true)
 //   quit          ends the run
 // Scenes are not shipped: when the boot loads the main scene, the objects it would hold are created blank;
 // prefabs get the content the client's code needs where it differs from blank (OnPrefabLoaded).
@@ -87,7 +90,7 @@ namespace UnityPlayer
 			}
 		}
 
-		// The main scene's objects: the scrolled menus and the root with the AppManager.
+		// The main scene's objects: the scrolled menus, the root with the AppManager and the connection overlay.
 		private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 		{
 			if (scene.name == "MainGame3d")
@@ -95,6 +98,7 @@ namespace UnityPlayer
 				GameObject scaffold = PlayerLoop.Placeholder("Scaffold");
 				scaffold.GetComponentInChildren<ScrollRect>().content = (RectTransform)scaffold.transform.Find("Viewport/Content");
 				PlayerLoop.Placeholder("AppManager").AddComponent<AppManager>();
+				PlayerLoop.Placeholder("DisconnectionHandler").AddComponent<ui.notifications.DisconnectionHandler>();
 			}
 		}
 
@@ -126,6 +130,9 @@ namespace UnityPlayer
 						case "click":
 							Click(argument, output);
 							break;
+						case "background":
+							Background(int.Parse(argument));
+							break;
 						case "tree":
 							if (argument == null)
 							{
@@ -144,7 +151,7 @@ namespace UnityPlayer
 							}
 							break;
 						default:
-							output.WriteLine("unknown command: " + line + " (frames N, click PATH, tree [PATH], quit)");
+							output.WriteLine("unknown command: " + line + " (frames N, click PATH, background N, tree [PATH], quit)");
 							break;
 					}
 				}
@@ -164,6 +171,16 @@ namespace UnityPlayer
 				PlayerLoop.RunFrame();
 				Thread.Sleep(1);
 			}
+		}
+
+		// The app goes to the background for some seconds and comes back (the network threads go on meanwhile).
+		public static void Background(int seconds)
+		{
+			PlayerLoop.SendToAll("OnApplicationFocus", false);
+			PlayerLoop.SendToAll("OnApplicationPause", true);
+			Thread.Sleep(seconds * 1000);
+			PlayerLoop.SendToAll("OnApplicationPause", false);
+			PlayerLoop.SendToAll("OnApplicationFocus", true);
 		}
 
 		private static Transform[] Roots()

@@ -1,18 +1,21 @@
-// Stand-in for Firebase.Database.DatabaseReference (Firebase Unity SDK): a database location. Writes are
-// accepted and dropped (the stand-in database holds no data).
-using System;
+// Stand-in for Firebase.Database.DatabaseReference (Firebase Unity SDK): a database location. Writes go to the
+// stand-in database (FirebaseDatabase); pushed children get keys in the order they were pushed, as the SDK's do.
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Firebase.Database
 {
 	public sealed class DatabaseReference : Query
 	{
+		static long pushed;
 		readonly string path;
 
 		internal DatabaseReference(string path) : base(null)
 		{
 			this.path = path.Trim('/');
 		}
+
+		internal string Path { get { return path; } }
 
 		public string Key { get { return path.Length == 0 ? null : path.Substring(path.LastIndexOf('/') + 1); } }
 
@@ -23,12 +26,12 @@ namespace Firebase.Database
 
 		public DatabaseReference Push()
 		{
-			return Child(Guid.NewGuid().ToString("N"));
+			return Child(Interlocked.Increment(ref pushed).ToString("x12"));
 		}
 
 		public Task SetValueAsync(object value)
 		{
-			UnityEngine.Debug.Log("Firebase database: set /" + path + " (dropped)");
+			FirebaseDatabase.DefaultInstance.Set(path, value);
 			return Task.CompletedTask;
 		}
 

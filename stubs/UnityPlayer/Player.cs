@@ -80,6 +80,19 @@ namespace UnityPlayer
 				prefab.AddComponent<AnimationSequenceParams>().animationParams =
 					steps.Select(s => new TweenParams { name = s.name, start = s.value, floatValue = s.value }).ToArray();
 			}
+			else if (path == "Prefabs/UI/ScreenTeams")
+			{
+				// the team chat's message templates, one per message type that this version posts
+				Transform messages = prefab.transform.Find("Panels/TeamChatPanel/ScrollView/Viewport/Content");
+				messages.Find("UserMessage").gameObject.AddComponent<view.teams.UserMessage>();
+				messages.Find("RequestMessage").gameObject.AddComponent<view.teams.TeamRequestMessage>();
+			}
+			else if (path == "Prefabs/UI/PopupMultiplayerUnlocked")
+			{
+				// the unlock animation's steps: start (seconds), length and the scale they grow to
+				prefab.AddComponent<AnimationSequenceParams>().animationParams = new[] { "TitleScale", "CircleScale", "AvatarPopup", "SpotsPopup" }
+					.Select((name, i) => new TweenParams { name = name, start = 0.3f * i, duration = 0.4f, floatValue = 1f }).ToArray();
+			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{
 				// a button for each emote the character animates; the configured emotes are added as copies of the last

@@ -60,6 +60,28 @@ namespace Tests.Client.Screens
 		}
 
 		[Fact]
+		public void ChatMessageSentAndTeammatesRequestArriveInTheChat()
+		{
+			string teamId = FoundTeam(Me);
+			var teammate = SignUp("teammate-device");
+			Server.Game.Handle("teams/join", new Dictionary<string, string>(teammate) { ["teamId"] = teamId });
+			BootToHome();
+			Transform chat = AppManager.Flow.GoToPlace(AppPlace.Teams).transform.Find("Panels/TeamChatPanel");
+			Assert.True(RunUntil(() => !AppManager.Flow.IsAnimating, 600));
+
+			chat.Find("Bottom/NewMessageButton").GetComponent<Button>().onClick.Invoke();
+			chat.Find("WriteMessage/Message").GetComponent<InputField>().text = "hello team";
+			chat.Find("WriteMessage/Message/SendButton").GetComponent<Button>().onClick.Invoke();
+			Server.Game.Handle("teams/request", new Dictionary<string, string>(teammate) { ["itemType"] = "Coins", ["itemName"] = "Coins" });
+
+			Transform messages = chat.Find("ScrollView/Viewport/Content");
+			Assert.True(RunUntil(() => messages.GetComponentsInChildren<TeamRequestMessage>().Length == 1, 600));
+			Assert.Equal("hello team", messages.GetComponentInChildren<UserMessage>().transform.Find("My/Content").GetComponent<MMText>().text);
+			messages.GetComponentInChildren<TeamRequestMessage>().transform.Find("HelpButton").GetComponent<Button>().onClick.Invoke();
+			Assert.True(RunUntil(() => Server.Game.Teams.Single().teamEntries.Single(e => e.userId == teammate["userId"]).teamRequest.current == 1, 600));
+		}
+
+		[Fact]
 		public void TooShortTeamNameIsRejectedBeforeAskingTheServer()
 		{
 			FoundTeam(Me);

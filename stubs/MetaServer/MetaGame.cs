@@ -46,7 +46,7 @@ namespace MetaServer
 				["user/get_public_state"] = (f, u) => Success(u, new JObject { ["public_user_state"] = JObject.FromObject(Users.First(x => x.userId == f["uid"])) }),
 				["user/claim_checkin_prize"] = (f, u) => { u.coinBalance += general.checkinPrizeCoinsReward; return Success(u); },
 				["user/finish_onboarding_phase"] = FinishOnboardingPhase,
-				["user/skip_onboarding"] = (f, u) => { EndOnboarding(u); return Success(u); },
+				["user/skip_onboarding"] = (f, u) => { u.onboardingPhase = 4; return Success(u); },
 				["user/inbox/claim"] = RemoveMessage,
 				["user/delete_pending_server_message"] = RemoveMessage,
 				["spin_wheel"] = SpinWheel,
@@ -145,23 +145,18 @@ namespace MetaServer
 		}
 
 		// The arena of the user's trophies; a higher one than before unlocks its studio (a message for the home screen).
+		// Out of the academy, other players see the user's name: a user without one is asked for it.
 		private void UpdateArena(UserState user)
 		{
 			int arena = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1;
 			if (arena > user.currentArenaIndex)
 			{
-				user.currentArenaIndex = arena;
 				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arena });
-			}
-		}
-
-		// A user without a name is asked for one once the onboarding is over.
-		private void EndOnboarding(UserState user)
-		{
-			user.onboardingPhase = 4;
-			if (!user.userNameChanged && user.fbUserId == null)
-			{
-				user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
+				if (user.currentArenaIndex == 0 && !user.userNameChanged && user.fbUserId == null)
+				{
+					user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
+				}
+				user.currentArenaIndex = arena;
 			}
 		}
 
@@ -243,10 +238,6 @@ namespace MetaServer
 
 		private JObject FinishOnboardingPhase(Dictionary<string, string> fields, UserState user)
 		{
-			if (user.onboardingPhase == 3)
-			{
-				EndOnboarding(user);
-			}
 			user.onboardingPhase = Math.Min(user.onboardingPhase + 1, 4);
 			user.coinBalance += general.baseCoinsPerWin;
 			user.trophies += general.baseTrophiesPerWin;

@@ -40,6 +40,20 @@ namespace Tests.Client.Screens
 			Assert.Null(photon.CurrentRoom);
 		}
 
+		[Fact]
+		public void LastOnboardingWinUnlocksTheFirstStudioAtHome()
+		{
+			UserState user = Server.Game.Users.Single();
+			user.onboardingPhase = 3;
+			user.trophies = 90;
+			Server.Game.Handle("user/finish_onboarding_phase", new Dictionary<string, string>(Me));
+			BootToHome();
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupMultiplayerUnlocked, 600));
+			// the shown message is deleted on the server; the name prompt waits for the next visit home
+			Assert.True(RunUntil(() => user.pendingServerMessages.Count == 1, 600));
+			Assert.IsType<Match3Engine.Models.PendingShowEnterYourNameMessage>(user.pendingServerMessages.Single());
+		}
+
 		// Boots to home in the third arena with a hammer charge, presses play, picks the hammer and runs until
 		// the client waits in its matchmaking room.
 		private PhotonNetworkManager RequestMatch()

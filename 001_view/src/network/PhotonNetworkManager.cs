@@ -332,6 +332,11 @@ namespace network
 
 		public void JoinRoom(string roomName, MatchType matchType, string[] expectedUsers, TypedLobby lobby, SpecialAbilityType ability, bool createIfNotExists = true)
 		{
+			if (matchType == MatchType.Tournament)
+			{
+				// a round's game room: its room-ready starts the tournament's match
+				TournamentClientStatus = TournamentClientStatus.WaitingToJoin;
+			}
 			OnMaster(() => OpJoinRoom(new EnterRoomParams
 			{
 				RoomName = roomName,

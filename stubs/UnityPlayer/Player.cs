@@ -10,6 +10,9 @@
 //   type PATH TEXT  types TEXT into the input field at a scene path (replacing its text) and presses Return
 //   tree [PATH]   prints the active objects under a path (or every root) with their components, a board tile's
 //                 column and row, and an object's text
+//   background N  sends the app to the background for N seconds of real time and back: as Unity does, every script
+//                 gets OnApplicationFocus(false) and OnApplicationPause(true), no frame runs, then
+//                 OnApplicationPause(false) and OnApplicationFocus(true)
 //   quit          ends the run
 // What the clicked, tapped or typed-into code throws is logged (Debug.LogException) and the run goes on.
 // Scenes are not shipped: when the boot loads the main scene, the objects it would hold are created blank;
@@ -178,6 +181,19 @@ namespace UnityPlayer
 				// the wheel's button
 				prefab.transform.Find("Content/Top/SpinButton").gameObject.AddComponent<ui.arenaSelect.SpinButton>();
 			}
+			else if (path == "Prefabs/UI/ScreenTeams")
+			{
+				// the team chat's message templates, one per message type that this version posts
+				Transform messages = prefab.transform.Find("Panels/TeamChatPanel/ScrollView/Viewport/Content");
+				messages.Find("UserMessage").gameObject.AddComponent<view.teams.UserMessage>();
+				messages.Find("RequestMessage").gameObject.AddComponent<view.teams.TeamRequestMessage>();
+			}
+			else if (path == "Prefabs/UI/PopupMultiplayerUnlocked")
+			{
+				// the unlock animation's steps: start (seconds), length and the scale they grow to
+				prefab.AddComponent<AnimationSequenceParams>().animationParams = new[] { "TitleScale", "CircleScale", "AvatarPopup", "SpotsPopup" }
+					.Select((name, i) => new TweenParams { name = name, start = 0.3f * i, duration = 0.4f, floatValue = 1f }).ToArray();
+			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{
 				// a button for each emote the character animates; the configured emotes are added as copies of the last
@@ -188,13 +204,14 @@ namespace UnityPlayer
 			}
 		}
 
-		// The main scene's objects: the scrolled menus and the root with the AppManager.
+		// The main scene's objects: the scrolled menus, the root with the AppManager and the connection overlay.
 		private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 		{
 			if (scene.name == "MainGame3d")
 			{
 				PlayerLoop.Placeholder("Scaffold");
 				PlayerLoop.Placeholder("AppManager").AddComponent<AppManager>();
+				PlayerLoop.Placeholder("DisconnectionHandler").AddComponent<ui.notifications.DisconnectionHandler>();
 			}
 		}
 
@@ -226,6 +243,9 @@ namespace UnityPlayer
 						case "click":
 							Click(argument, output);
 							break;
+						case "background":
+							Background(int.Parse(argument));
+							break;
 						case "tap":
 							Tap(argument, output);
 							break;
@@ -253,7 +273,7 @@ namespace UnityPlayer
 							}
 							break;
 						default:
-							output.WriteLine("unknown command: " + line + " (frames N, click PATH, tap PATH|C R, drag C R left|right|up|down, type PATH TEXT, tree [PATH], quit)");
+							output.WriteLine("unknown command: " + line + " (frames N, click PATH, tap PATH|C R, drag C R left|right|up|down, type PATH TEXT, background N, tree [PATH], quit)");
 							break;
 					}
 				}
@@ -273,6 +293,16 @@ namespace UnityPlayer
 				PlayerLoop.RunFrame();
 				Thread.Sleep(1);
 			}
+		}
+
+		// The app goes to the background for some seconds and comes back (the network threads go on meanwhile).
+		public static void Background(int seconds)
+		{
+			PlayerLoop.SendToAll("OnApplicationFocus", false);
+			PlayerLoop.SendToAll("OnApplicationPause", true);
+			Thread.Sleep(seconds * 1000);
+			PlayerLoop.SendToAll("OnApplicationPause", false);
+			PlayerLoop.SendToAll("OnApplicationFocus", true);
 		}
 
 		private static Transform[] Roots()

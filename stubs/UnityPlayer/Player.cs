@@ -3,15 +3,27 @@
 // and runs the player loop. Typed lines take the place of the input devices:
 //   frames N      runs N frames (the network threads get a millisecond of real time per frame)
 //   click PATH    clicks the Button at a scene path, e.g. BootManager/BootUI/Connection/ProceedAsGuessButton
-//   tree [PATH]   prints the active objects under a path (or every root) with their components
+//   tap PATH      presses and releases the pointer on the object at a scene path (a frame each): scripts reading
+//                 Input see the press, and the object's scripts get OnMouseDown when it has a collider
+//   tap C R       the same on the board tile (Cell) at column C and row R of the match's board (0 0 is top left)
+//   drag C R DIR  drags the board tile at column C, row R left, right, up or down (a frame each: press, move, release)
+//   type PATH TEXT  types TEXT into the input field at a scene path (replacing its text) and presses Return
+//   tree [PATH]   prints the active objects under a path (or every root) with their components, a board tile's
+//                 column and row, and an object's text
+//   background N  sends the app to the background for N seconds of real time and back: as Unity does, every script
+//                 gets OnApplicationFocus(false) and OnApplicationPause(true), no frame runs, then
+//                 OnApplicationPause(false) and OnApplicationFocus(true)
 //   quit          ends the run
+// What the clicked, tapped or typed-into code throws is logged (Debug.LogException) and the run goes on.
 // Scenes are not shipped: when the boot loads the main scene, the objects it would hold are created blank;
 // prefabs get the content the client's code needs where it differs from blank (OnPrefabLoaded).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using controls;
+using TMPro;
 using Match3Engine.Data;
 using MetaServer;
 using UnityEngine;
@@ -31,9 +43,23 @@ namespace UnityPlayer
 			SceneManager.sceneLoaded += OnSceneLoaded;
 		}
 
+		// Prefabs whose script is named otherwise than the prefab.
+		static readonly Dictionary<string, Type> Scripts = new Dictionary<string, Type>
+		{
+			["Prefabs/UI/PopupLeaderboard"] = typeof(ui.screens.PopupLeaderboards),
+			["Prefabs/UI/PopupDailyTournamentLeaderboard"] = typeof(ui.screens.PopupDailyTournamentLeaderboards),
+			["Prefabs/Chest/PopupChestOpen"] = typeof(view.chests.ChestOpenView),
+			["Prefabs/UI/ScreenFriends"] = typeof(ui.friends.FriendsView),
+			["Prefabs/Teams/PopupRemovedFromTeam"] = typeof(view.teams.PopupJoinTeam),
+		};
+
 		// What prefabs hold beyond the script named like them, where the client's code needs it (PlayerLoop.PrefabLoaded).
 		public static void OnPrefabLoaded(string path, GameObject prefab)
 		{
+			if (Scripts.TryGetValue(path, out Type script))
+			{
+				prefab.AddComponent(script);
+			}
 			if (path.StartsWith("Prefabs/Studios/"))
 			{
 				prefab.AddComponent<StudioSetItem>();
@@ -102,6 +128,72 @@ namespace UnityPlayer
 				UnityEngine.Object.DestroyImmediate(slot.boardView.gameObject);
 				slot.boardView = null;
 			}
+			else if (path == "Prefabs/MasterLeague/MasterLeagueRankLogos")
+			{
+				// a logo per arena
+				foreach (ArenaTrophiesConfig arena in Configurations.general.trophiesForArena)
+				{
+					prefab.transform.Find(arena.arenaId);
+				}
+			}
+			else if (path == "Prefabs/UI/PopupFacebookLike" || path == "Prefabs/UI/PopupFacebookConnect")
+			{
+				// the popup's button: like the game's page, or connect, for coins
+				prefab.transform.Find("Content/ButtonFacebook").gameObject.AddComponent<ui.arenaSelect.FBMenuButton>().type =
+					path.EndsWith("Like") ? ui.arenaSelect.FBMenuButton.FBButtonType.Like : ui.arenaSelect.FBMenuButton.FBButtonType.Connect;
+			}
+			else if (path == "Prefabs/UI/ScreenStore")
+			{
+				// a coin pack per configured pack and a chest per chest tier on sale
+				Transform content = prefab.transform.Find("Scroll View/Viewport/Content");
+				for (int i = 0; i < Configurations.general.store.coins.Length; i++)
+				{
+					content.Find("Coins/CoinPack" + i).gameObject.AddComponent<view.store.StoreItem>();
+				}
+				for (int i = 0; i < Configurations.general.chestTiers.Count(tier => tier.purchasableInStore); i++)
+				{
+					content.Find("Chests/Chest" + i).gameObject.AddComponent<view.store.StorePiggyItem>();
+				}
+			}
+			else if (path == "Prefabs/Chest/PopupChestOpen")
+			{
+				// the opening sequence: the chest's shadow and a card slot per prize
+				Transform sequence = prefab.transform.Find("OpeningSequence");
+				sequence.gameObject.AddComponent<view.chests.ChestOpeningSequence>();
+				sequence.Find("Shadow").gameObject.AddComponent<SpriteRenderer>();
+				for (int i = 0; i < 3; i++)
+				{
+					sequence.Find("Slot" + i).gameObject.AddComponent<CardSlot>().slotIndex = i;
+				}
+			}
+			else if (path == "Prefabs/UI/PopupCardRaffle")
+			{
+				// a three by three grid of card slots, each a button
+				for (int i = 0; i < 9; i++)
+				{
+					Transform slot = prefab.transform.Find("Content/Cards/Slot" + i);
+					slot.gameObject.AddComponent<CardSlot>().slotIndex = i;
+					slot.Find("Button").gameObject.AddComponent<Button>();
+				}
+			}
+			else if (path == "Prefabs/UI/PopupFreeStuff")
+			{
+				// the wheel's button
+				prefab.transform.Find("Content/Top/SpinButton").gameObject.AddComponent<ui.arenaSelect.SpinButton>();
+			}
+			else if (path == "Prefabs/UI/ScreenTeams")
+			{
+				// the team chat's message templates, one per message type that this version posts
+				Transform messages = prefab.transform.Find("Panels/TeamChatPanel/ScrollView/Viewport/Content");
+				messages.Find("UserMessage").gameObject.AddComponent<view.teams.UserMessage>();
+				messages.Find("RequestMessage").gameObject.AddComponent<view.teams.TeamRequestMessage>();
+			}
+			else if (path == "Prefabs/UI/PopupMultiplayerUnlocked")
+			{
+				// the unlock animation's steps: start (seconds), length and the scale they grow to
+				prefab.AddComponent<AnimationSequenceParams>().animationParams = new[] { "TitleScale", "CircleScale", "AvatarPopup", "SpotsPopup" }
+					.Select((name, i) => new TweenParams { name = name, start = 0.3f * i, duration = 0.4f, floatValue = 1f }).ToArray();
+			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{
 				// a button for each emote the character animates; the configured emotes are added as copies of the last
@@ -112,14 +204,14 @@ namespace UnityPlayer
 			}
 		}
 
-		// The main scene's objects: the scrolled menus and the root with the AppManager.
+		// The main scene's objects: the scrolled menus, the root with the AppManager and the connection overlay.
 		private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 		{
 			if (scene.name == "MainGame3d")
 			{
-				GameObject scaffold = PlayerLoop.Placeholder("Scaffold");
-				scaffold.GetComponentInChildren<ScrollRect>().content = (RectTransform)scaffold.transform.Find("Viewport/Content");
+				PlayerLoop.Placeholder("Scaffold");
 				PlayerLoop.Placeholder("AppManager").AddComponent<AppManager>();
+				PlayerLoop.Placeholder("DisconnectionHandler").AddComponent<ui.notifications.DisconnectionHandler>();
 			}
 		}
 
@@ -151,17 +243,29 @@ namespace UnityPlayer
 						case "click":
 							Click(argument, output);
 							break;
+						case "background":
+							Background(int.Parse(argument));
+							break;
+						case "tap":
+							Tap(argument, output);
+							break;
+						case "drag":
+							Drag(argument, output);
+							break;
+						case "type":
+							Type(argument, output);
+							break;
 						case "tree":
 							if (argument == null)
 							{
 								foreach (Transform root in Roots())
 								{
-									Tree(root, "", output);
+									Tree(root, "", output, Tiles());
 								}
 							}
 							else if (Find(argument) != null)
 							{
-								Tree(Find(argument), "", output);
+								Tree(Find(argument), "", output, Tiles());
 							}
 							else
 							{
@@ -169,7 +273,7 @@ namespace UnityPlayer
 							}
 							break;
 						default:
-							output.WriteLine("unknown command: " + line + " (frames N, click PATH, tree [PATH], quit)");
+							output.WriteLine("unknown command: " + line + " (frames N, click PATH, tap PATH|C R, drag C R left|right|up|down, type PATH TEXT, background N, tree [PATH], quit)");
 							break;
 					}
 				}
@@ -189,6 +293,16 @@ namespace UnityPlayer
 				PlayerLoop.RunFrame();
 				Thread.Sleep(1);
 			}
+		}
+
+		// The app goes to the background for some seconds and comes back (the network threads go on meanwhile).
+		public static void Background(int seconds)
+		{
+			PlayerLoop.SendToAll("OnApplicationFocus", false);
+			PlayerLoop.SendToAll("OnApplicationPause", true);
+			Thread.Sleep(seconds * 1000);
+			PlayerLoop.SendToAll("OnApplicationPause", false);
+			PlayerLoop.SendToAll("OnApplicationFocus", true);
 		}
 
 		private static Transform[] Roots()
@@ -217,17 +331,151 @@ namespace UnityPlayer
 				return;
 			}
 			output.WriteLine("click " + path);
-			button.OnPointerClick(new PointerEventData());
+			try
+			{
+				button.OnPointerClick(new PointerEventData());
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
 		}
 
-		private static void Tree(Transform transform, string indent, TextWriter output)
+		// The match's board tiles (Cell objects) by column and row.
+		private static GameObject[,] Tiles()
 		{
-			output.WriteLine(indent + transform.name + " [" + string.Join(", ", transform.GetComponents<Component>().Select(c => c.GetType().Name)) + "]");
+			return UnityEngine.Object.FindObjectsOfType<view.BoardView>().FirstOrDefault(b => b.items != null)?.items;
+		}
+
+		// The board tile at "C R", or the active object at a path.
+		private static GameObject Target(string argument)
+		{
+			string[] words = argument?.Split(' ') ?? new string[0];
+			GameObject[,] tiles = Tiles();
+			if (words.Length == 2 && int.TryParse(words[0], out int column) && int.TryParse(words[1], out int row))
+			{
+				return tiles != null && column >= 0 && row >= 0 && column < tiles.GetLength(0) && row < tiles.GetLength(1) && tiles[column, row] != null ? tiles[column, row] : null;
+			}
+			return argument == null ? null : Find(argument)?.gameObject;
+		}
+
+		// Where the main camera shows an object on the screen.
+		private static Vector3 ScreenPoint(GameObject target)
+		{
+			Camera camera = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera");
+			return camera != null ? camera.WorldToScreenPoint(target.transform.position) : new Vector3(Screen.width / 2f, Screen.height / 2f);
+		}
+
+		private static void Tap(string argument, TextWriter output)
+		{
+			GameObject target = Target(argument);
+			if (target == null)
+			{
+				output.WriteLine("no active object or board tile at " + argument);
+				return;
+			}
+			output.WriteLine("tap " + argument);
+			Input.PointerDown(ScreenPoint(target), target);
+			RunFrames(1);
+			Input.PointerUp();
+			RunFrames(1);
+		}
+
+		private static void Drag(string argument, TextWriter output)
+		{
+			string[] words = argument?.Split(' ') ?? new string[0];
+			var directions = new[] { ("left", Vector3.left), ("right", Vector3.right), ("up", Vector3.up), ("down", Vector3.down) };
+			GameObject target = words.Length == 3 ? Target(words[0] + " " + words[1]) : null;
+			Vector3 direction = directions.FirstOrDefault(d => words.Length == 3 && d.Item1 == words[2]).Item2;
+			if (target == null || direction == Vector3.zero)
+			{
+				output.WriteLine("no board tile to drag at " + argument + " (drag C R left|right|up|down)");
+				return;
+			}
+			output.WriteLine("drag " + argument);
+			Vector3 start = ScreenPoint(target);
+			Input.PointerDown(start, target);
+			RunFrames(1);
+			Input.PointerMove(start + direction * 100f);
+			RunFrames(1);
+			Input.PointerUp();
+			RunFrames(1);
+		}
+
+		// Types into a text entry as its keyboard would: each character through the validation and onValueChanged, then
+		// Return ends the edit (TMP: onSubmit and onEndEdit; uGUI: onEndEdit).
+		private static void Type(string argument, TextWriter output)
+		{
+			int split = argument == null ? -1 : Enumerable.Range(1, argument.Length - 1).Reverse()
+				.FirstOrDefault(i => argument[i] == ' ' && Find(argument.Substring(0, i)) is Transform t && (t.GetComponents<TMP_InputField>().Any() || t.GetComponents<InputField>().Any()), -1);
+			if (split < 0)
+			{
+				output.WriteLine("no active input field at " + argument + " (type PATH TEXT)");
+				return;
+			}
+			Transform field = Find(argument.Substring(0, split));
+			TMP_InputField tmp = field.GetComponents<TMP_InputField>().FirstOrDefault();
+			InputField legacy = field.GetComponents<InputField>().FirstOrDefault();
+			output.WriteLine("type " + argument);
+			try
+			{
+				string text = "";
+				foreach (char key in argument.Substring(split + 1))
+				{
+					char added = tmp?.onValidateInput != null ? tmp.onValidateInput(text, text.Length, key) : key;
+					if (added == '\0')
+					{
+						continue;
+					}
+					text += added;
+					if (tmp != null)
+					{
+						tmp.text = text;
+						tmp.onValueChanged.Invoke(text);
+					}
+					else
+					{
+						legacy.text = text;
+						legacy.onValueChanged.Invoke(text);
+					}
+				}
+				Input.Typed("\n");
+				if (tmp != null)
+				{
+					tmp.onSubmit.Invoke(text);
+					tmp.onEndEdit.Invoke(text);
+				}
+				else
+				{
+					legacy.onEndEdit.Invoke(text);
+				}
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
+		}
+
+		private static void Tree(Transform transform, string indent, TextWriter output, GameObject[,] tiles)
+		{
+			string cell = "";
+			for (int column = 0; tiles != null && column < tiles.GetLength(0); column++)
+			{
+				for (int row = 0; row < tiles.GetLength(1); row++)
+				{
+					cell = tiles[column, row] == transform.gameObject ? " (" + column + " " + row + ")" : cell;
+				}
+			}
+			string text = transform.GetComponents<TMP_Text>().Select(t => t.text).Concat(transform.GetComponents<Text>().Select(t => t.text))
+				.Concat(transform.GetComponents<TMP_InputField>().Select(t => t.text)).Concat(transform.GetComponents<InputField>().Select(t => t.text))
+				.FirstOrDefault(t => !string.IsNullOrEmpty(t))?.Replace('\n', ' ');
+			text = text == null ? "" : " \"" + (text.Length > 40 ? text.Substring(0, 37) + "..." : text) + "\"";
+			output.WriteLine(indent + transform.name + cell + " [" + string.Join(", ", transform.GetComponents<Component>().Select(c => c.GetType().Name)) + "]" + text);
 			foreach (Transform child in transform)
 			{
 				if (child.gameObject.activeSelf)
 				{
-					Tree(child, indent + "  ", output);
+					Tree(child, indent + "  ", output, tiles);
 				}
 			}
 		}

@@ -368,7 +368,7 @@ namespace onboarding
             this.game = AppManager.Instance.activeGame.game;
             this.game.Logic.SetCurrentPlayerIndex(1);
             this.game.Logic.onGameEnd -= this.game.OnLocalGameEnd;
-            this.board = this.game.GetComponentInChildren<BoardView>();
+            this.board = this.game.boardView;
             this.gameTextBubble.transform.SetParent(this.game.transform);
             game.onOpeningSequenceComplete += () => currentStep.onComplete();
             if (createMoreCombos)
@@ -396,7 +396,7 @@ namespace onboarding
 
         protected void ToggleSlotDragsLock(bool locked)
         {
-            SlotDrag[] slotDrags = game.transform.GetComponentsInChildren<SlotDrag>();
+            SlotDrag[] slotDrags = board.GetComponentsInChildren<SlotDrag>();
             foreach (SlotDrag slotDrag in slotDrags)
             {
                 slotDrag.locked = locked;

@@ -15,6 +15,9 @@ namespace UnityEngine
 		public static string ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 		// Called with each prefab that Resources.Load makes (path, blank prefab): the host adds what the prefab would hold.
 		public static Action<string, GameObject> PrefabLoaded;
+		// Scripts that no scene or prefab object holds (the host names them): a placeholder grows no blank one, so
+		// GetComponent answers null for them as Unity does.
+		public static readonly HashSet<Type> NotOnPlaceholders = new HashSet<Type>();
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();

@@ -33,7 +33,7 @@ namespace UnityEngine
 		internal static bool CanAdd(Type t)
 		{
 			t = Concrete(t);
-			return typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters
+			return typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters && !PlayerLoop.NotOnPlaceholders.Contains(t)
 				&& t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour);
 		}
 

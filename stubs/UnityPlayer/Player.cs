@@ -29,6 +29,8 @@ namespace UnityPlayer
 		static Player()
 		{
 			SceneManager.sceneLoaded += OnSceneLoaded;
+			// the grey overlays, which the home screen clears away on return from a game, are none of the scene's objects
+			PlayerLoop.NotOnPlaceholders.Add(typeof(view.effects.GreyControl));
 		}
 
 		// What prefabs hold beyond the script named like them, where the client's code needs it (PlayerLoop.PrefabLoaded).

@@ -109,6 +109,8 @@ namespace controls
                 activeGame.StopCurrentGame(false);
                 activeGame = null;
             }
+            // the menus come back before moving to Home (their scroll view is looked up among the active objects)
+            flow.FromGameToMenus();
             flow.GoToPlace(AppPlace.Home);
         }
     }

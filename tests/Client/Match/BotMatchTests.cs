@@ -1,8 +1,9 @@
-using System.Threading;
 using controls;
 using Match3Engine.Data;
 using Match3Engine.Models;
+using services;
 using TMPro;
+using ui;
 using UnityEngine;
 using Xunit;
 
@@ -11,15 +12,17 @@ namespace Tests.Client.Match
 	public class BotMatchTests : MatchTestBase
 	{
 		[Fact]
-		public void ABotMatchIsPlayedToItsEndOnTheBoardAndThePlayersUI()
+		public void ABotMatchIsPlayedToItsEndThenTheMatchEndPopupLeadsHome()
 		{
 			GameClientSide game = BuildMatch(BotMatch(Arena(2, 2), 42));
 			GameResultModel result = null;
 			game.gameEnd += r => result = r;
 			var bot = (PlayerAIControl)game.RemotePlayer;
+			// the user's trophies on the meta server by the match's end
+			Server.Game.Users[0].trophies = 52;
 
 			// the local player lets its turn time out; the bot plays its moves and wins: its colour takes the board
-			bool ended = PlayerLoop.RunUntil(() => { Thread.Sleep(1); return result != null; }, 20000);
+			bool ended = RunUntil(() => result != null, 20000);
 
 			Assert.True(ended, "the game did not end");
 			Assert.True(game.Logic.actionList.Exists(a => a.playerIndex == bot.Index && a.type == Match3Engine.PlayerActionType.Swap));
@@ -32,6 +35,15 @@ namespace Tests.Client.Match
 					Assert.Equal(bot.SlotType, game.boardView.GetSlotView(x, y).Slot.color);
 				}
 			}
+
+			// the match-end popup shows the scores and the user's trophies as the meta server has them; closing it goes Home
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd, 600), "no match-end popup");
+			Transform popup = Object.FindObjectOfType<PopupMatchEnd>().transform;
+			Assert.Equal(bot.Score.ToString(), popup.Find("ResultContainer/Player2Score").GetComponent<TMP_Text>().text);
+			Assert.Equal((52 - result.trophiesEarned).ToString(), popup.Find("ResultContainer/Player1/Trophies/TextLevel").GetComponent<TMP_Text>().text);
+			popup.Find("ButtonCancel").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Home, 600), "not back at Home");
+			Assert.Null(AppManager.Instance.activeGame);
 		}
 	}
 }

@@ -68,7 +68,15 @@ namespace services
         /// </summary>
         public static void ExecuteOnboardingPhase()
         {
-            Action onPhaseDone = () => currentPhase = null;
+            Action onPhaseDone = () =>
+            {
+                currentPhase = null;
+                // the next phase starts when the player is back at Home (the match-end popup leads there)
+                if (!IsDone)
+                {
+                    AppManager.Flow.PlaceChanged += StartAtHome;
+                }
+            };
 
             switch (Phase)
             {
@@ -84,6 +92,15 @@ namespace services
                 case OnboardingPhase.ShowSelect:
                     currentPhase = new OnboardingPhaseWaitForCharUnlock(onPhaseDone);
                     break;
+            }
+        }
+
+        private static void StartAtHome(AppPlace current, AppPlace old)
+        {
+            if (current == AppPlace.Home)
+            {
+                AppManager.Flow.PlaceChanged -= StartAtHome;
+                ExecuteOnboardingPhase();
             }
         }
 

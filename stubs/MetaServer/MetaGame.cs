@@ -100,6 +100,9 @@ namespace MetaServer
 				["stats/offer_conversion"] = userState,
 				["custom_log"] = userState,
 				["set_favorites"] = userState,
+				// the game server's (stubs/Sdks/Photon/GameServer): the user of a match, its result
+				["game/match_start"] = userState,
+				["game/match_end"] = MatchEnd,
 			};
 		}
 
@@ -116,7 +119,8 @@ namespace MetaServer
 			string userId, token;
 			fields.TryGetValue("userId", out userId);
 			fields.TryGetValue("userToken", out token);
-			UserState user = userId != null && token != null && tokens.GetValueOrDefault(userId) == token ? Users.First(u => u.userId == userId) : null;
+			// the game server's requests name the user with no token
+			UserState user = userId != null && (endPoint.StartsWith("game/") || token != null && tokens.GetValueOrDefault(userId) == token) ? Users.First(u => u.userId == userId) : null;
 			if (user == null && endPoint != "user/authenticate")
 			{
 				return Failure("unknown_user");
@@ -166,6 +170,7 @@ namespace MetaServer
 			return Success(user, new JObject { ["userToken"] = tokens[user.userId], ["firebaseToken"] = "firebase-" + user.userId, ["gameConfig"] = gameConfig });
 		}
 
+		// A new user holds a charge of each free booster.
 		private UserState NewUser()
 		{
 			return new UserState
@@ -178,7 +183,7 @@ namespace MetaServer
 				progressChestTarget = general.progressChestTarget,
 				stats = new UserStatsModel(),
 				cups = new List<CupModel>(),
-				abilityCharges = new Dictionary<SpecialAbilityType, int>(),
+				abilityCharges = general.freeBoostersData.Keys.ToDictionary(type => type, type => 1),
 				unlockedSpecialAbilities = new List<SpecialAbilityType>(),
 				tournamentTickets = new Dictionary<RarityTier, int>(),
 				purchasedSkins = new List<string>(),
@@ -187,7 +192,7 @@ namespace MetaServer
 				dailyCoinsOptions = new List<int>(),
 				progressChestPrizeItems = new List<PrizeData>(),
 				progressChestPrizeCumFreq = new List<List<float>>(),
-				freeBoosterTimes = new Dictionary<SpecialAbilityType, int>(),
+				freeBoosterTimes = general.freeBoostersData.Keys.ToDictionary(type => type, type => 0),
 				freeTicketTimes = new Dictionary<RarityTier, int>(),
 				specialOffers = new List<SpecialOfferData>(),
 				pendingServerMessages = new List<PendingServerMessage>(),
@@ -215,7 +220,31 @@ namespace MetaServer
 			user.onboardingPhase = Math.Min(user.onboardingPhase + 1, 4);
 			user.coinBalance += general.baseCoinsPerWin;
 			user.trophies += general.baseTrophiesPerWin;
+			FollowTrophies(user);
 			return Success(user, new JObject { ["coinsEarned"] = general.baseCoinsPerWin, ["trophiesEarned"] = general.baseTrophiesPerWin, ["starsCollected"] = 0 });
+		}
+
+		// The user's arena is the last of trophiesForArena whose trophies the user has.
+		private void FollowTrophies(UserState user)
+		{
+			user.currentArenaIndex = Array.FindLastIndex(general.trophiesForArena, arena => arena.minTrophies <= user.trophies);
+		}
+
+		// A match's result from the game server: a win earns the coins and the arena's trophies, a loss loses its
+		// trophies; the stars fill the progress chest. The rewards answer.
+		private JObject MatchEnd(Dictionary<string, string> fields, UserState user)
+		{
+			ArenaTrophiesConfig arena = general.trophiesForArena[user.currentArenaIndex];
+			bool won = bool.Parse(fields["won"]);
+			int coins = won ? general.baseCoinsPerWin : 0;
+			int trophies = won ? arena.trophiesWon : -Math.Min(arena.trophiesLost, user.trophies);
+			int stars = int.Parse(fields["stars"]);
+			user.coinBalance += coins;
+			user.trophies += trophies;
+			user.currentProgressChestCounter = Math.Min(user.currentProgressChestCounter + stars, user.progressChestTarget);
+			int arenaIndex = user.currentArenaIndex;
+			FollowTrophies(user);
+			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = user.currentArenaIndex > arenaIndex });
 		}
 
 		private JObject RemoveMessage(Dictionary<string, string> fields, UserState user)

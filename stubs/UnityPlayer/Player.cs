@@ -77,6 +77,13 @@ namespace UnityPlayer
 				prefab.AddComponent<AnimationSequenceParams>().animationParams =
 					steps.Select(s => new TweenParams { name = s.name, start = s.value, floatValue = s.value }).ToArray();
 			}
+			else if (path == "Prefabs/UI/PopupBoosterSelect")
+			{
+				// the booster list's scroll view and the diamond offer button
+				var scroll = prefab.transform.Find("Content/ScrollView").GetComponent<ScrollRect>();
+				scroll.content = (RectTransform)scroll.transform.Find("Viewport/Content");
+				prefab.transform.Find("Content/TopMenu/DiamondOfferButton").gameObject.AddComponent<DiamondBoosterSpecialOfferButton>();
+			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{
 				// a button for each emote the character animates; the configured emotes are added as copies of the last

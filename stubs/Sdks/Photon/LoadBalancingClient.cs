@@ -3,8 +3,9 @@
 // Every operation is answered during a later Service() call, one state step per call (ConnectingToMasterserver,
 // ConnectedToMasterserver, Authenticating, ConnectedToMaster/JoinedLobby; DisconnectingFromMasterserver,
 // ConnectingToGameserver, Joining, Joined; Leaving, DisconnectingFromGameserver and back to the master), and each
-// change is reported through OnStateChangeAction. No other player ever joins: the local player is alone in its
-// room, random joins find no match, and raised events reach only the local player when it is among the receivers.
+// change is reported through OnStateChangeAction. No other live player ever joins: the local player is alone in its
+// room, random joins find no match, and raised events reach the local player when it is among the receivers, and the
+// room's game server (GameServer, which seats a bot in a matchmaking room) if it has one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,6 +108,8 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		{
 			for (int count = pending.Count; count > 0 && pending.Count > 0; count--)
 				pending.Dequeue()();
+			if (CurrentRoom != null && CurrentRoom.Server != null)
+				CurrentRoom.Server.Update();
 		}
 
 		public virtual void OnEvent(EventData photonEvent)
@@ -191,6 +194,8 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		{
 			if (!CheckState(InRoom, "OpLeaveRoom"))
 				return false;
+			if (!becomeInactive && CurrentRoom.Server != null)
+				CurrentRoom.Server.OnLeave();
 			LeaveCurrentRoom(becomeInactive);
 			State = ClientState.Leaving;
 			Steps(() => State = ClientState.DisconnectingFromGameserver,
@@ -211,13 +216,20 @@ namespace ExitGames.Client.Photon.LoadBalancing
 				: raiseEventOptions.Receivers == ReceiverGroup.All
 					|| (raiseEventOptions.Receivers == ReceiverGroup.MasterClient && LocalPlayer.IsMasterClient);
 			if (toLocalPlayer)
-			{
-				var photonEvent = new EventData { Code = eventCode };
-				photonEvent[ParameterCode.CustomEventContent] = customEventContent;
-				photonEvent[ParameterCode.ActorNr] = LocalPlayer.ActorNumber;
-				Steps(() => OnEvent(photonEvent));
-			}
+				Receive(eventCode, customEventContent, LocalPlayer.ActorNumber);
+			GameServer server = CurrentRoom.Server;
+			if (server != null)
+				Steps(() => server.OnEvent(eventCode, customEventContent as string));
 			return true;
+		}
+
+		// An event of the room reaches this client at its next service.
+		internal void Receive(byte eventCode, object customEventContent, int sender)
+		{
+			var photonEvent = new EventData { Code = eventCode };
+			photonEvent[ParameterCode.CustomEventContent] = customEventContent;
+			photonEvent[ParameterCode.ActorNr] = sender;
+			Steps(() => OnEvent(photonEvent));
 		}
 
 		bool EnterRoom(byte operationCode, EnterRoomParams enterRoomParams, Func<Room> findRoom, short errorCode, string errorMessage)
@@ -260,6 +272,8 @@ namespace ExitGames.Client.Photon.LoadBalancing
 						var joinEvent = new EventData { Code = EventCode.Join };
 						joinEvent[ParameterCode.ActorNr] = LocalPlayer.ActorNumber;
 						OnEvent(joinEvent);
+						if (operationCode == OperationCode.CreateGame)
+							room.Server = GameServer.Open(this, room, enterRoomParams.Lobby);
 					});
 			});
 			return true;

@@ -1,5 +1,6 @@
 // Stand-in for ExitGames.Client.Photon.LoadBalancing.Room (Photon LoadBalancing client): the room the client is in.
-// Nobody else ever joins: the local player is alone in it (and so its master client).
+// No live player ever joins: the local player is alone in it (and so its master client), but for the bot that the
+// room's game server (GameServer) seats.
 using System.Collections.Generic;
 
 namespace ExitGames.Client.Photon.LoadBalancing
@@ -7,6 +8,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 	public class Room
 	{
 		internal int nextActorNumber = 1;
+		internal GameServer Server;
 
 		public Room(string roomName, RoomOptions options)
 		{

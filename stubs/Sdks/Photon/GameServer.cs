@@ -260,7 +260,8 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			EndGame(logic.CurrentGameState, logic.CurrentGameState == GameState.Player1Win || logic.CurrentGameState == GameState.Player1TechnicalWin || logic.CurrentGameState == GameState.Player1ConcedeWin);
 		}
 
-		// The result goes to the meta server; its rewards, to the client.
+		// The result goes to the meta server, with the winner's stars: one, two at half as much again as the loser's score,
+		// three at double; its rewards, to the client.
 		void EndGame(GameState resultState, bool won)
 		{
 			JObject rewards = Meta("game/match_end", new Dictionary<string, string>
@@ -268,7 +269,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 				["userId"] = gameData.Players[0].UserState.userId,
 				["matchType"] = gameData.MatchType.ToString(),
 				["won"] = won.ToString(),
-				["stars"] = Math.Min(3, human.RoundsWon).ToString()
+				["stars"] = (won ? Math.Min(3, 1 + 2 * (human.Score - botPlayer.Score) / Math.Max(1, botPlayer.Score)) : 0).ToString()
 			})["data"].ToObject<JObject>();
 			var result = rewards.ToObject<GameResultModel>();
 			result.resultState = resultState;

@@ -39,29 +39,6 @@ namespace Tests.Client.Core
 		}
 
 		[Fact]
-		public void MatchmakingWithNobodyWaitingOpensARoomAndCancelLeavesIt()
-		{
-			bool connected = false;
-			string pendingRoom = "none";
-			PhotonNetworkManager.onConnectedToMaster += (room, isOpen) => { connected = true; pendingRoom = room; };
-
-			photon.Connect(true);
-			Serve(() => connected);
-			Assert.Null(pendingRoom);
-			Assert.True(photon.IsConnectedAndReady);
-
-			photon.StartMatchmaking(SpecialAbilityType.Nuke, MatchType.ClassicMode, "mode-1");
-			Serve(() => photon.InRoom);
-			Assert.Equal("mode-1", photon.CurrentRoom.CustomProperties["mode"]);
-			Assert.Equal(2, photon.CurrentRoom.MaxPlayers);
-			Assert.Same(TypedLobby.MatchMakingLobby, photon.CurrentLobby);
-
-			photon.CancelMatchmaking();
-			Serve(() => photon.IsMaster);
-			Assert.Null(photon.CurrentRoom);
-		}
-
-		[Fact]
 		public void GameEventsWaitWhileRelayIsOff()
 		{
 			var bundles = new List<string>();

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using controls;
+using Match3Engine;
 using Match3Engine.Data;
+using Match3Engine.Models;
 using network;
 using services;
 using ui;
@@ -15,29 +17,55 @@ namespace Tests.Client.Screens
 	public class ArenaSelectTests : ScreensTestBase
 	{
 		[Fact]
-		public void ArenaSelectSendsTheArenaAndPlayRequest()
+		public void PlayFromHomeAgainstTheGameServersBotToTheEnd()
 		{
+			UserState user = Server.Game.Users.Single();
 			PhotonNetworkManager photon = RequestMatch();
-			Assert.Equal("CandyWorldBoard", photon.CurrentRoom.CustomProperties["mode"]);
-			Assert.Equal((int)SpecialAbilityType.Hammer, photon.LocalPlayer.CustomProperties["ability"]);
+			// nobody joins: after the arena's search time the game server seats its bot and the game starts
+			Assert.True(RunUntil(() => AppManager.Instance.activeGame?.game?.Logic != null, 1200), "no game against the bot");
+			GameClientSide game = AppManager.Instance.activeGame.game;
+			Assert.Equal(2, photon.CurrentRoom.PlayerCount);
+			Assert.Contains(Configurations.general.skins, skin => skin.name == game.RemotePlayer.Name);
+
+			// the user swaps the first possible move on the board; the bot's moves come as the remote player's
+			int botMoves = 0;
+			PhotonNetworkManager.onBundle += bundle => botMoves++;
+			Assert.True(PlayerLoop.RunUntil(() =>
+			{
+				if (game.State == GameClientState.WaitingPlayerInput && game.CurrentPlayer == game.LocalPlayer)
+				{
+					PossibleMoveModel move = BoardAnalyzer.GetPossibleMoves(game.Logic.Board).First();
+					game.OnBoardPlayerSwapped(move.a, move.b);
+				}
+				return AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd;
+			}, 30000), "the match did not end");
+			Assert.True(botMoves >= 5);
+
+			// the result on the server (the first studio's trophies won or lost, the coins of a win) and in the client
+			bool won = game.LocalPlayer.Score > game.RemotePlayer.Score;
+			Assert.Equal(won ? 150 : 100, user.trophies);
+			Assert.Equal(won ? 600 : 580, user.coinBalance);
+			Assert.Equal(user.trophies, MainUser.Instance.GetUserState().trophies);
+			Assert.Equal(user.coinBalance, MainUser.Instance.GetUserState().coinBalance);
+			Assert.False(photon.CurrentRoom != null && photon.CurrentRoom.IsOpen);
 		}
 
 		[Fact]
-		public void MatchRequestNobodyJoinsWaitsUntilCanceledBackToHome()
+		public void CancelingTheWaitReturnsHomeAndNoBotComes()
 		{
 			PhotonNetworkManager photon = RequestMatch();
+			Assert.Equal("classic", photon.CurrentRoom.CustomProperties["mode"]);
+			Assert.Equal((int)SpecialAbilityType.Magic, photon.LocalPlayer.CustomProperties["ability"]);
 			MenuItem popup = AppManager.Flow.Popup;
 			var moves = new List<string>();
 			AppManager.Flow.PlaceChanged += (to, from) => moves.Add(from + ">" + to);
-			// nobody joins and this match has no timeout: the popup keeps waiting, the local player alone in the room
-			Assert.False(RunUntil(() => moves.Count > 0 || !photon.InRoom, 1500));
-			Assert.Equal(1, photon.CurrentRoom.PlayerCount);
 
 			popup.transform.Find("ButtonClose").GetComponent<Button>().onClick.Invoke();
 			Assert.True(RunUntil(() => popup == null && photon.InLobby, 600), "matchmaking not canceled");
+			// past the search time: no room, no game
+			Assert.False(RunUntil(() => photon.InRoom || moves.Count > 1, 700));
 			Assert.Equal(new[] { "PopupMatchMaking>Home" }, moves);
 			Assert.Null(AppManager.Flow.Popup);
-			Assert.Null(photon.CurrentRoom);
 		}
 
 		[Fact]
@@ -54,26 +82,24 @@ namespace Tests.Client.Screens
 			Assert.IsType<Match3Engine.Models.PendingShowEnterYourNameMessage>(user.pendingServerMessages.Single());
 		}
 
-		// Boots to home in the third arena with a hammer charge, presses play, picks the hammer and runs until
-		// the client waits in its matchmaking room.
+		// Past the onboarding (its wins on the server, the studio's messages seen) the user boots to home in the first
+		// studio, presses play, plays the first bronze booster (a new user's charge) and runs until the client waits in
+		// its matchmaking room.
 		private PhotonNetworkManager RequestMatch()
 		{
-			UserState user = Server.Game.Users.Single();
-			user.trophies = 500;
-			user.currentArenaIndex = 2; // CandyWorldBoard
-			user.abilityCharges[SpecialAbilityType.Hammer] = 1;
-			// the booster list's scroll view and the diamond offer button, as the popup's prefab holds them
-			Transform prefab = Prefab(AppPlace.PopupBoosterSelect);
-			prefab.Find("Content/TopMenu/DiamondOfferButton").gameObject.AddComponent<DiamondBoosterSpecialOfferButton>();
-			var scroll = prefab.Find("Content/ScrollView").GetComponent<ScrollRect>();
-			scroll.content = (RectTransform)scroll.transform.Find("Viewport/Content");
+			for (int i = 0; i < 4; i++)
+			{
+				Server.Game.Handle("user/finish_onboarding_phase", new Dictionary<string, string>(Me));
+			}
+			foreach (PendingServerMessage message in Server.Game.Users.Single().pendingServerMessages.ToList())
+			{
+				Server.Game.Handle("user/delete_pending_server_message", new Dictionary<string, string>(Me) { ["messageId"] = message.id });
+			}
 			BootToHome();
 
 			Object.FindObjectOfType<ArenaSelectView>().transform.Find("ButtonPlay").GetComponent<Button>().onClick.Invoke();
 			Assert.Equal(AppPlace.PopupBoosterSelect, AppManager.Flow.CurrentPlace);
-			// the second bronze card (the first, DIG, is chosen by default)
-			var card = AppManager.Flow.Popup.GetComponentsInChildren<BoosterSelectCard>().Single(c => c.abilityType == SpecialAbilityType.Hammer);
-			card.cardContainer.GetComponent<Button>().onClick.Invoke();
+			var card = AppManager.Flow.Popup.GetComponentsInChildren<BoosterSelectCard>().First(c => c.abilityType == SpecialAbilityType.Magic);
 			card.actionButton.onClick.Invoke();
 
 			PhotonNetworkManager photon = PhotonNetworkManager.Instance;

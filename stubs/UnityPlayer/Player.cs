@@ -41,6 +41,8 @@ namespace UnityPlayer
 		static Player()
 		{
 			SceneManager.sceneLoaded += OnSceneLoaded;
+			// the grey overlays, which the home screen clears away on return from a game, are none of the scene's objects
+			PlayerLoop.NotOnPlaceholders.Add(typeof(view.effects.GreyControl));
 		}
 
 		// Prefabs whose script is named otherwise than the prefab.

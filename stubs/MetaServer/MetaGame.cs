@@ -109,6 +109,9 @@ namespace MetaServer
 				["stats/offer_conversion"] = userState,
 				["custom_log"] = userState,
 				["set_favorites"] = (f, u) => { favorites[u.userId] = f["favoriteUserIds"].Split(',', StringSplitOptions.RemoveEmptyEntries).ToList(); return Success(u); },
+				// the game server's (stubs/Sdks/Photon/GameServer): the user of a match, its result
+				["game/match_start"] = userState,
+				["game/match_end"] = MatchEnd,
 			};
 		}
 
@@ -125,7 +128,8 @@ namespace MetaServer
 			string userId, token;
 			fields.TryGetValue("userId", out userId);
 			fields.TryGetValue("userToken", out token);
-			UserState user = userId != null && token != null && tokens.GetValueOrDefault(userId) == token ? Users.First(u => u.userId == userId) : null;
+			// the game server's requests name the user with no token
+			UserState user = userId != null && (endPoint.StartsWith("game/") || token != null && tokens.GetValueOrDefault(userId) == token) ? Users.First(u => u.userId == userId) : null;
 			if (user == null && endPoint != "user/authenticate")
 			{
 				return Failure("unknown_user");
@@ -198,7 +202,7 @@ namespace MetaServer
 			return Success(user, new JObject { ["userToken"] = tokens[user.userId], ["firebaseToken"] = "firebase-" + user.userId, ["gameConfig"] = gameConfig });
 		}
 
-		// A new user wears the configuration's default skin and is offered a store pack for coins.
+		// A new user wears the configuration's default skin, holds a charge of each free booster and is offered a store pack for coins.
 		private UserState NewUser()
 		{
 			string skinId = general.skins.First(s => s.isDefault).id;
@@ -212,7 +216,7 @@ namespace MetaServer
 				progressChestTarget = general.progressChestTarget,
 				stats = new UserStatsModel(),
 				cups = new List<CupModel>(),
-				abilityCharges = new Dictionary<SpecialAbilityType, int>(),
+				abilityCharges = general.freeBoostersData.Keys.ToDictionary(type => type, type => 1),
 				unlockedSpecialAbilities = new List<SpecialAbilityType>(),
 				tournamentTickets = new Dictionary<RarityTier, int>(),
 				skinId = skinId,
@@ -222,7 +226,7 @@ namespace MetaServer
 				dailyCoinsOptions = new List<int>(),
 				progressChestPrizeItems = ProgressChestPrizes(),
 				progressChestPrizeCumFreq = new List<List<float>>(),
-				freeBoosterTimes = new Dictionary<SpecialAbilityType, int>(),
+				freeBoosterTimes = general.freeBoostersData.Keys.ToDictionary(type => type, type => 0),
 				freeTicketTimes = new Dictionary<RarityTier, int>(),
 				specialOffers = new List<SpecialOfferData> { NewStoreOffer() },
 				pendingServerMessages = new List<PendingServerMessage>(),
@@ -251,6 +255,22 @@ namespace MetaServer
 			user.coinBalance += general.baseCoinsPerWin;
 			user.trophies += general.baseTrophiesPerWin;
 			return Success(user, new JObject { ["coinsEarned"] = general.baseCoinsPerWin, ["trophiesEarned"] = general.baseTrophiesPerWin, ["starsCollected"] = 0 });
+		}
+
+		// A match's result from the game server: a win earns the coins and the arena's trophies, a loss loses its
+		// trophies; the stars fill the progress chest. The rewards answer (the arena follows the trophies as every answer's does).
+		private JObject MatchEnd(Dictionary<string, string> fields, UserState user)
+		{
+			ArenaTrophiesConfig arena = general.trophiesForArena[user.currentArenaIndex];
+			bool won = bool.Parse(fields["won"]);
+			int coins = won ? general.baseCoinsPerWin : 0;
+			int trophies = won ? arena.trophiesWon : -Math.Min(arena.trophiesLost, user.trophies);
+			int stars = int.Parse(fields["stars"]);
+			user.coinBalance += coins;
+			user.trophies += trophies;
+			user.currentProgressChestCounter = Math.Min(user.currentProgressChestCounter + stars, user.progressChestTarget);
+			bool arenaProgressed = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1 > user.currentArenaIndex;
+			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = arenaProgressed });
 		}
 
 		private JObject RemoveMessage(Dictionary<string, string> fields, UserState user)

@@ -351,7 +351,7 @@ namespace onboarding
             newUser.picUrl = null;
             MainUser.Instance.practiceState = newUser;
             Dictionary<BoardAbilityType, int> boardAbilities = Configurations.general.GetArenaConfigById(this.opponent.showId).matchRules.boardAbilities;
-            match3GameData.AddPlayer(MainUser.Instance.GetUserState(), SpecialAbilityType.None, boardAbilities);
+            match3GameData.AddPlayer(MainUser.Instance.GetUserState(), Onboarding.IsInAcademy ? Onboarding.trainingSpecialAbility : SpecialAbilityType.None, boardAbilities);
             match3GameData.AddPlayer(newUser, SpecialAbilityType.None, boardAbilities);
             AppManager.Instance.StartGame(match3GameData);
             Match3Game.gameReady += OnGameReady;
@@ -366,7 +366,7 @@ namespace onboarding
                 createMoreCombos = (bool)currentStep.functionParams["createMoreCombos"];
             }
             this.game = AppManager.Instance.activeGame.game;
-            this.game.Logic.SetCurrentPlayerIndex(1);
+            this.game.Logic.SetCurrentPlayerIndex(0);
             this.game.Logic.onGameEnd -= this.game.OnLocalGameEnd;
             this.board = this.game.boardView;
             this.gameTextBubble.transform.SetParent(this.game.transform);

@@ -13,7 +13,7 @@ namespace services
     {
         public static bool IS_BOARD_HIDDEN;
         public static bool IsBoosterLocked;
-        public static SpecialAbilityType trainingSpecialAbility;
+        public static SpecialAbilityType trainingSpecialAbility = SpecialAbilityType.Magic;
 
         private static OnboardingPhaseBase currentPhase;
 

@@ -95,7 +95,7 @@ namespace onboarding
 
         protected int scoreBeforeMove = -1;
 
-        protected string jumpToStepName;
+        public string jumpToStepName;
 
         public bool IsForceQuit;
 

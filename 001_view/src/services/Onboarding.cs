@@ -112,6 +112,9 @@ namespace services
             if (currentPhase != null)
             {
                 currentPhase.IsForceQuit = true;
+                // the phase goes on to its match end, which ends the tutorial's match
+                currentPhase.jumpToStepName = "MatchEndPopup";
+                currentPhase.ProceedToNextStep();
             }
             Singleton<MetaGameServerManager>.Instance.SkipOnboarding();
         }

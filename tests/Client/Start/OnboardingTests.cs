@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using controls;
+using Match3Engine.Models;
+using UnityPlayer;
+using Xunit;
+
+namespace Tests.Client.Start
+{
+	/// <summary>
+	/// A new guest's onboarding in the host, by typed lines: taps anywhere for the host's bubbles, drags of the board
+	/// tiles that the tutorial leaves free, and the match-end popup's close back to Home.
+	/// </summary>
+	public class OnboardingTests
+	{
+		public OnboardingTests()
+		{
+			Tests.Client.Core.CoreTestBase.ForgetEarlierTests();
+		}
+
+		// The lines one at a time, so that the next can depend on the game so far
+		private class LineSource : TextReader
+		{
+			private readonly IEnumerator<string> lines;
+
+			public LineSource(IEnumerable<string> lines)
+			{
+				this.lines = lines.GetEnumerator();
+			}
+
+			public override string ReadLine()
+			{
+				return lines.MoveNext() ? lines.Current : null;
+			}
+		}
+
+		// A drag of a tile that the tutorial leaves free into a match, as "drag C R DIR"
+		private static string FreeMatchDrag()
+		{
+			GameClientSide game = AppManager.Instance?.activeGame?.game;
+			if (game == null || game.CurrentPlayer != game.LocalPlayer || !game.LocalPlayer.IsCanPlay)
+			{
+				return null;
+			}
+			foreach (PossibleMoveModel move in game.Logic.currentPossibleMoves)
+			{
+				foreach (var (from, to) in new[] { (move.a, move.b), (move.b, move.a) })
+				{
+					if (!game.boardView.GetSlotView(from).GetComponent<SlotDrag>().locked)
+					{
+						string direction = to.x > from.x ? "right" : to.x < from.x ? "left" : to.y > from.y ? "down" : "up";
+						return "drag " + from.x + " " + from.y + " " + direction;
+					}
+				}
+			}
+			return null;
+		}
+
+		// Boots a new guest, then plays the tutorial until the log holds the end text (onStep runs on every line)
+		private static IEnumerable<string> Play(StringWriter log, string end, Action onStep = null)
+		{
+			for (int i = 0; i < 300 && !log.ToString().Contains("-> FBConnection"); i++)
+			{
+				yield return "frames 10";
+			}
+			yield return "click " + Player.BootObjectName + "/BootUI/Connection/ProceedAsGuessButton";
+			for (int i = 0; i < 2000 && !log.ToString().Contains(end); i++)
+			{
+				onStep?.Invoke();
+				yield return AppManager.Instance?.flow.CurrentPlace == services.AppPlace.PopupMatchEnd
+					? "click CameraPopupsUI/PopupMatchEnd(Clone)/ButtonCancel"
+					: FreeMatchDrag() ?? "tap CameraUI";
+				yield return "frames 30";
+			}
+			yield return "quit";
+		}
+
+		[Fact]
+		public void ANewGuestPlaysTheOpeningTutorialAndIsBackAtHomeForTheFirstGame()
+		{
+			var log = new StringWriter();
+			Player.Run(new LineSource(Play(log, "ONBOARDING FirstGame : WaitForMainMenuPlayClick")), log);
+
+			string text = log.ToString();
+			Assert.Contains("ONBOARDING Opening : ExplainSpecialMatch", text);
+			Assert.Contains("MOVED from PopupMatchEnd to Home", text);
+			Assert.Contains("ONBOARDING FirstGame : WaitForMainMenuPlayClick", text);
+			Assert.Equal(1, MainUser.Instance.GetUserState().onboardingPhase);
+			Assert.DoesNotContain("[Exception]", text);
+			Assert.DoesNotContain("[Error]", text);
+		}
+
+		[Fact]
+		public void LeavingTheOpeningTutorialSkipsTheOnboardingToHome()
+		{
+			var log = new StringWriter();
+			bool left = false;
+			// the in-game settings' leave confirmation, once the tutorial asks for the first move
+			Action leave = () =>
+			{
+				if (!left && log.ToString().Contains("ONBOARDING Opening : StartGameAndHighlightBasicCombo"))
+				{
+					left = true;
+					view.GameBuilder.SettingsPopup.LeaveGame();
+				}
+			};
+			Player.Run(new LineSource(Play(log, "MOVED from PopupMatchEnd to Home", leave)), log);
+
+			string text = log.ToString();
+			Assert.True(left);
+			Assert.Contains("MOVED from PopupMatchEnd to Home", text);
+			Assert.DoesNotContain("ONBOARDING Opening : MakeSecondMove", text);
+			Assert.Equal(4, MainUser.Instance.GetUserState().onboardingPhase);
+			Assert.DoesNotContain("[Exception]", text);
+		}
+	}
+}

@@ -53,6 +53,8 @@ public class PlayerUI : MonoBehaviour
         Booster.ActivateButtonClicked += () =>
         {
             if (SpecialAbilityActivated != null) SpecialAbilityActivated();
+            // the activate button is the booster's special ability button
+            if (specialAbilityButton.clicked != null) specialAbilityButton.clicked();
         };
         Helpers.HelperClicked += type =>
         {

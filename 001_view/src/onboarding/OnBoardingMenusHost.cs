@@ -170,9 +170,12 @@ namespace onboarding
                 autoCloseTween.Kill();
             }
             HideTapToContinue();
-            if (OnCloseBubbleStart != null)
+            // a step's handler is for the bubble it opened
+            Action onCloseBubbleStart = OnCloseBubbleStart;
+            OnCloseBubbleStart = null;
+            if (onCloseBubbleStart != null)
             {
-                OnCloseBubbleStart();
+                onCloseBubbleStart();
             }
             bubble.DOScale(0, BUBBLE_DURATION).SetEase(Ease.InBack).SetTarget(this);
         }

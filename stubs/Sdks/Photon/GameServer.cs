@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using MatchType = Match3Engine.Data.MatchType;
 using System.Net.Http;
 using Match3Engine;
 using Match3Engine.AI;
@@ -20,6 +19,7 @@ using Match3Engine.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using MatchType = Match3Engine.Data.MatchType;
 
 namespace ExitGames.Client.Photon.LoadBalancing
 {

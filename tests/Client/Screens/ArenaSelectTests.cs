@@ -47,7 +47,11 @@ namespace Tests.Client.Screens
 			Assert.Equal(won ? 600 : 580, user.coinBalance);
 			Assert.Equal(user.trophies, MainUser.Instance.GetUserState().trophies);
 			Assert.Equal(user.coinBalance, MainUser.Instance.GetUserState().coinBalance);
-			Assert.False(photon.CurrentRoom != null && photon.CurrentRoom.IsOpen);
+
+			// closing the popup returns home, where the top bar shows the new coins
+			AppManager.Flow.Popup.transform.Find("ButtonCancel").GetComponent<Button>().onClick.Invoke();
+			TMPro.TMP_Text coins = Object.FindObjectOfType<services.flow.TopUIBar>().transform.Find("Coins/Text").GetComponent<TMPro.TMP_Text>();
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Home && coins.text == user.coinBalance.ToString(), 600), "not home with the coins: " + coins.text);
 		}
 
 		[Fact]

@@ -19,7 +19,7 @@ public class WheelTester : MonoBehaviour
             index = 0,
             prizeData = new PrizeData {
                 prizeType = PrizeType.Booster,
-                rarityTier = RarityTier.Legendary
+                rarityTier = RarityTier.Diamond
             }
         },
         new WheelSlotModel {
@@ -51,7 +51,7 @@ public class WheelTester : MonoBehaviour
             index = 4,
             prizeData = new PrizeData {
                 prizeType = PrizeType.Booster,
-                rarityTier = RarityTier.Epic
+                rarityTier = RarityTier.Gold
             }
         },
         new WheelSlotModel {
@@ -82,7 +82,7 @@ public class WheelTester : MonoBehaviour
             index = 8,
             prizeData = new PrizeData {
                 prizeType = PrizeType.Booster,
-                rarityTier = RarityTier.Rare
+                rarityTier = RarityTier.Silver
             }
         },
         new WheelSlotModel {
@@ -136,9 +136,9 @@ public class WheelTester : MonoBehaviour
                 {
                     var rarity = (int)slotModels[targetSlot].prizeData.rarityTier;
 
-                    wheel.SetTarget(targetSlot, rarity == 3 ? SpecialAbilityType.Horizontal :
-                                                rarity == 2 ? SpecialAbilityType.Horizontal_Candy :
-                                                rarity == 1 ? SpecialAbilityType.LightBall :
+                    wheel.SetTarget(targetSlot, rarity == 3 ? SpecialAbilityType.CrossAttack :
+                                                rarity == 2 ? SpecialAbilityType.DualRockets :
+                                                rarity == 1 ? SpecialAbilityType.Magic :
                                                               SpecialAbilityType.None);
                 });
             break;

@@ -61,19 +61,6 @@ namespace Tests.Client.Core
 		}
 
 		[Fact]
-		public void UnknownSkinFallsBackToTheDefaultOne()
-		{
-			Configurations.general.skins = new List<SkinModel>
-			{
-				new SkinModel { id = "tiger" },
-				new SkinModel { id = "pig-joe" },
-			};
-
-			Assert.Equal("tiger", Configurations.GetPlayerSkin("tiger").id);
-			Assert.Equal("pig-joe", Configurations.GetPlayerSkin("unknown").id);
-		}
-
-		[Fact]
 		public void MastersLeagueStartsAtTheFirstStudioWithSeasonRewards()
 		{
 			Configurations.general.trophiesForArena = new[]

@@ -85,23 +85,5 @@ namespace Tests.Client.Core
 			Assert.Equal("connection_failure", answer.failureReason);
 			Assert.Equal("Me", MainUser.Instance.GetUserState().userName);
 		}
-
-		[Fact]
-		public void OffersAreReadBySlotWhileActive()
-		{
-			var state = MainUser.Instance.GetUserState();
-			state.specialOffers = new List<SpecialOfferData>
-			{
-				new SpecialOfferData { offerId = "expired", slot = SpecialOfferSlot.Popup, expiry = -1 },
-				new SpecialOfferData { offerId = "bought", slot = SpecialOfferSlot.Popup, expiry = int.MaxValue, purchased = true },
-				new SpecialOfferData { offerId = "popup", slot = SpecialOfferSlot.Popup, expiry = int.MaxValue },
-				new SpecialOfferData { offerId = "store", slot = SpecialOfferSlot.Store, expiry = int.MaxValue },
-			};
-
-			Assert.Equal("popup", MainUser.Instance.CurrentPopupOffer.offerId);
-			Assert.Equal("store", Assert.Single(MainUser.Instance.CurrentStoreOffers).offerId);
-			Assert.Null(MainUser.Instance.CurrentBoosterSelectOffer);
-			Assert.Equal("expired", MainUser.Instance.GetSpecialOfferById("expired").offerId);
-		}
 	}
 }

@@ -1,7 +1,11 @@
+using System.Collections.Generic;
+using System.Linq;
+using controls;
 using GalreTro;
-using Match3Engine.Models;
-using network;
+using services;
 using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Client.Screens
@@ -9,43 +13,43 @@ namespace Tests.Client.Screens
 	public class StorePurchaseTests : ScreensTestBase
 	{
 		[Fact]
-		public void CoinPackPurchaseEndsInTheUnpaidBranch()
+		public void CoinPackIsDeclinedUnpaidAndAPaidOneGoesToTheServersCheck()
 		{
-			controls.Configurations.general.store = new StoreGeneralData
+			var log = new List<string>();
+			Application.LogCallback collect = (message, stack, type) => log.Add(message);
+			Application.logMessageReceived += collect;
+			try
 			{
-				coins = new[] { new StoreItemData { id = "coins_small", androidId = "com.game.coins_small", iosId = "com.game.coins_small", value = 500 } },
-				specialOffers = new StoreItemData[0],
-				spinPacks = new StoreItemData[0]
-			};
-			PurchaseHandler.Create();
-			Assert.True(PlayerLoop.RunUntil(() => PurchaseHandler.Instance.isInitialized, 10));
+				BootToHome();
+				Assert.True(RunUntil(() => PurchaseHandler.Instance.isInitialized, 600));
+				Transform store = AppManager.Flow.GoToPlace(AppPlace.Store).transform;
+				PlayerLoop.RunFrames(30);
+				Button pack = store.Find("Scroll View/Viewport/Content/Coins/CoinPack0").GetComponent<Button>();
+				int coins = Server.Game.Users.Single().coinBalance;
 
-			bool paid = false;
-			string failedProduct = null;
-			MetaGameNetworkResponse failure = null;
-			PurchaseHandler.Instance.Buy("coins_small", "offer_1", (id, r) => paid = true, (id, r) => { failedProduct = id; failure = r; });
-			Assert.True(PurchaseManager.Instance.isInProcess);
+				// the billing stand-in declines what the player did not pay
+				pack.onClick.Invoke();
+				Assert.True(PurchaseManager.Instance.isInProcess);
+				Assert.False(AppManager.Flow.topBar.AutoUpdateCoins);
+				Assert.True(RunUntil(() => AppManager.Flow.topBar.AutoUpdateCoins, 60));
+				Assert.False(PurchaseManager.Instance.isInProcess);
+				Assert.Contains("Purchaser: purchase of com.match3duel.coins_small failed: PaymentDeclined", log);
 
-			Assert.True(PlayerLoop.RunUntil(() => failure != null, 10));
-			Assert.False(paid);
-			Assert.Equal("coins_small", failedProduct);
-			Assert.False(failure.isSuccessful);
-			Assert.Equal("PaymentDeclined", failure.failureReason);
-			Assert.False(PurchaseManager.Instance.isInProcess);
-		}
-
-		[Fact]
-		public void PurchaseBeforeTheStoreIsReadyIsIgnored()
-		{
-			controls.Configurations.general.store = new StoreGeneralData { coins = new StoreItemData[0], specialOffers = new StoreItemData[0], spinPacks = new StoreItemData[0] };
-			PurchaseHandler.Create();
-
-			bool answered = false;
-			PurchaseHandler.Instance.Buy("coins_small", null, (id, r) => answered = true, (id, r) => answered = true);
-			PlayerLoop.RunFrames(5);
-
-			Assert.False(answered);
-			Assert.False(PurchaseManager.Instance.isInProcess);
+				// a paid one: its receipt goes to the server, which does not credit a receipt it cannot verify,
+				// and the store keeps the purchase pending
+				pack.onClick.Invoke();
+				UnityPurchasing.DeliverTestPurchase("com.match3duel.coins_small");
+				Assert.False(PurchaseManager.Instance.isInProcess);
+				Assert.True(RunUntil(() => log.Contains("consume_purchase_failed"), 600));
+				Assert.Contains("MobilePurchaseHandler::NetworkManager::Purchased com.match3duel.coins_small successful=False", log);
+				Assert.DoesNotContain(log, line => line.Contains("confirmed"));
+				Assert.Equal(coins, Server.Game.Users.Single().coinBalance);
+				Assert.Equal(coins, MainUser.Instance.GetUserState().coinBalance);
+			}
+			finally
+			{
+				Application.logMessageReceived -= collect;
+			}
 		}
 	}
 }

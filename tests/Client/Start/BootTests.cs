@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityPlayer;
 using Xunit;
 
@@ -50,6 +51,33 @@ namespace Tests.Client.Start
 			}
 			yield return "frames 60";
 			yield return "quit";
+		}
+
+		private static IEnumerable<string> DragInTheTutorialMatch(StringWriter log, List<string> swaps)
+		{
+			foreach (string line in BootAsGuest(log).TakeWhile(line => line != "quit"))
+			{
+				yield return line;
+			}
+			foreach (string line in FramesUntil(log, "new:WaitingPlayerInput"))
+			{
+				yield return line;
+			}
+			UnityEngine.Object.FindObjectsOfType<view.BoardView>().First(b => b.items != null).playerSwapped += (from, to) => swaps.Add(from + " " + to);
+			yield return "tree";
+			yield return "drag 3 2 up";
+			yield return "quit";
+		}
+
+		[Fact]
+		public void ATypedDragOfABoardTileSwapsItOnTheBoard()
+		{
+			var log = new StringWriter();
+			var swaps = new List<string>();
+			Player.Run(new LineSource(DragInTheTutorialMatch(log, swaps)), log);
+
+			Assert.Contains("Cell(Clone) (3 2) [", log.ToString());
+			Assert.Equal(new[] { "(3,2) (3,1)" }, swaps);
 		}
 
 		[Fact]

@@ -10,11 +10,15 @@
 //   type PATH TEXT  types TEXT into the input field at a scene path (replacing its text) and presses Return
 //   tree [PATH]   prints the active objects under a path (or every root) with their components, a board tile's
 //                 column and row, and an object's text
+//   background N  sends the app to the background for N seconds of real time and back: as Unity does, every script
+//                 gets OnApplicationFocus(false) and OnApplicationPause(true), no frame runs, then
+//                 OnApplicationPause(false) and OnApplicationFocus(true)
 //   quit          ends the run
 // What the clicked, tapped or typed-into code throws is logged (Debug.LogException) and the run goes on.
 // Scenes are not shipped: when the boot loads the main scene, the objects it would hold are created blank;
 // prefabs get the content the client's code needs where it differs from blank (OnPrefabLoaded).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -39,9 +43,23 @@ namespace UnityPlayer
 			SceneManager.sceneLoaded += OnSceneLoaded;
 		}
 
+		// Prefabs whose script is named otherwise than the prefab.
+		static readonly Dictionary<string, Type> Scripts = new Dictionary<string, Type>
+		{
+			["Prefabs/UI/PopupLeaderboard"] = typeof(ui.screens.PopupLeaderboards),
+			["Prefabs/UI/PopupDailyTournamentLeaderboard"] = typeof(ui.screens.PopupDailyTournamentLeaderboards),
+			["Prefabs/Chest/PopupChestOpen"] = typeof(view.chests.ChestOpenView),
+			["Prefabs/UI/ScreenFriends"] = typeof(ui.friends.FriendsView),
+			["Prefabs/Teams/PopupRemovedFromTeam"] = typeof(view.teams.PopupJoinTeam),
+		};
+
 		// What prefabs hold beyond the script named like them, where the client's code needs it (PlayerLoop.PrefabLoaded).
 		public static void OnPrefabLoaded(string path, GameObject prefab)
 		{
+			if (Scripts.TryGetValue(path, out Type script))
+			{
+				prefab.AddComponent(script);
+			}
 			if (path.StartsWith("Prefabs/Studios/"))
 			{
 				prefab.AddComponent<StudioSetItem>();
@@ -85,6 +103,97 @@ namespace UnityPlayer
 				prefab.AddComponent<AnimationSequenceParams>().animationParams =
 					steps.Select(s => new TweenParams { name = s.name, start = s.value, floatValue = s.value }).ToArray();
 			}
+			else if (path == "Prefabs/Composition/GameUI")
+			{
+				// each player's move lights, one per move of a turn
+				foreach (string side in new[] { "PlayerLeft", "PlayerRight" })
+				{
+					prefab.transform.Find(side + "/Moves/Move0");
+					prefab.transform.Find(side + "/Moves/Move1");
+				}
+				// the countdown number's timing (seconds): it fades in white and grows, shrinks back, fades out
+				var steps = new (string name, float start, float value)[] { ("fade in", 0f, 1f), ("scale 1", 0f, 1.5f), ("scale 2", 0.3f, 1f), ("fade out", 0.6f, 0f) };
+				prefab.transform.Find("TopPanel/Timer/TimeUp").GetComponent<UIEffectTimeUp>().animationParamsPrefab.animationParams =
+					steps.Select(s => new TweenParams { name = s.name, start = s.start, duration = 0.3f, floatValue = s.value, vector3Value = Vector3.one }).ToArray();
+			}
+			else if (path == "Prefabs/Composition/Darkness")
+			{
+				// the board's flying text label (its script hides it on Awake)
+				prefab.transform.Find("FlyingText").gameObject.AddComponent<FlyingTextEffect>();
+			}
+			else if (path == "Prefabs/Slots/Cell")
+			{
+				// a gem: its board is the one that places it (SlotView.SetSlot), the prefab holds none
+				var slot = prefab.AddComponent<SlotView>();
+				UnityEngine.Object.DestroyImmediate(slot.boardView.gameObject);
+				slot.boardView = null;
+			}
+			else if (path == "Prefabs/MasterLeague/MasterLeagueRankLogos")
+			{
+				// a logo per arena
+				foreach (ArenaTrophiesConfig arena in Configurations.general.trophiesForArena)
+				{
+					prefab.transform.Find(arena.arenaId);
+				}
+			}
+			else if (path == "Prefabs/UI/PopupFacebookLike" || path == "Prefabs/UI/PopupFacebookConnect")
+			{
+				// the popup's button: like the game's page, or connect, for coins
+				prefab.transform.Find("Content/ButtonFacebook").gameObject.AddComponent<ui.arenaSelect.FBMenuButton>().type =
+					path.EndsWith("Like") ? ui.arenaSelect.FBMenuButton.FBButtonType.Like : ui.arenaSelect.FBMenuButton.FBButtonType.Connect;
+			}
+			else if (path == "Prefabs/UI/ScreenStore")
+			{
+				// a coin pack per configured pack and a chest per chest tier on sale
+				Transform content = prefab.transform.Find("Scroll View/Viewport/Content");
+				for (int i = 0; i < Configurations.general.store.coins.Length; i++)
+				{
+					content.Find("Coins/CoinPack" + i).gameObject.AddComponent<view.store.StoreItem>();
+				}
+				for (int i = 0; i < Configurations.general.chestTiers.Count(tier => tier.purchasableInStore); i++)
+				{
+					content.Find("Chests/Chest" + i).gameObject.AddComponent<view.store.StorePiggyItem>();
+				}
+			}
+			else if (path == "Prefabs/Chest/PopupChestOpen")
+			{
+				// the opening sequence: the chest's shadow and a card slot per prize
+				Transform sequence = prefab.transform.Find("OpeningSequence");
+				sequence.gameObject.AddComponent<view.chests.ChestOpeningSequence>();
+				sequence.Find("Shadow").gameObject.AddComponent<SpriteRenderer>();
+				for (int i = 0; i < 3; i++)
+				{
+					sequence.Find("Slot" + i).gameObject.AddComponent<CardSlot>().slotIndex = i;
+				}
+			}
+			else if (path == "Prefabs/UI/PopupCardRaffle")
+			{
+				// a three by three grid of card slots, each a button
+				for (int i = 0; i < 9; i++)
+				{
+					Transform slot = prefab.transform.Find("Content/Cards/Slot" + i);
+					slot.gameObject.AddComponent<CardSlot>().slotIndex = i;
+					slot.Find("Button").gameObject.AddComponent<Button>();
+				}
+			}
+			else if (path == "Prefabs/UI/PopupFreeStuff")
+			{
+				// the wheel's button
+				prefab.transform.Find("Content/Top/SpinButton").gameObject.AddComponent<ui.arenaSelect.SpinButton>();
+			}
+			else if (path == "Prefabs/UI/ScreenTeams")
+			{
+				// the team chat's message templates, one per message type that this version posts
+				Transform messages = prefab.transform.Find("Panels/TeamChatPanel/ScrollView/Viewport/Content");
+				messages.Find("UserMessage").gameObject.AddComponent<view.teams.UserMessage>();
+				messages.Find("RequestMessage").gameObject.AddComponent<view.teams.TeamRequestMessage>();
+			}
+			else if (path == "Prefabs/UI/PopupMultiplayerUnlocked")
+			{
+				// the unlock animation's steps: start (seconds), length and the scale they grow to
+				prefab.AddComponent<AnimationSequenceParams>().animationParams = new[] { "TitleScale", "CircleScale", "AvatarPopup", "SpotsPopup" }
+					.Select((name, i) => new TweenParams { name = name, start = 0.3f * i, duration = 0.4f, floatValue = 1f }).ToArray();
+			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{
 				// a button for each emote the character animates; the configured emotes are added as copies of the last
@@ -95,14 +204,14 @@ namespace UnityPlayer
 			}
 		}
 
-		// The main scene's objects: the scrolled menus and the root with the AppManager.
+		// The main scene's objects: the scrolled menus, the root with the AppManager and the connection overlay.
 		private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 		{
 			if (scene.name == "MainGame3d")
 			{
-				GameObject scaffold = PlayerLoop.Placeholder("Scaffold");
-				scaffold.GetComponentInChildren<ScrollRect>().content = (RectTransform)scaffold.transform.Find("Viewport/Content");
+				PlayerLoop.Placeholder("Scaffold");
 				PlayerLoop.Placeholder("AppManager").AddComponent<AppManager>();
+				PlayerLoop.Placeholder("DisconnectionHandler").AddComponent<ui.notifications.DisconnectionHandler>();
 			}
 		}
 
@@ -134,6 +243,9 @@ namespace UnityPlayer
 						case "click":
 							Click(argument, output);
 							break;
+						case "background":
+							Background(int.Parse(argument));
+							break;
 						case "tap":
 							Tap(argument, output);
 							break;
@@ -161,7 +273,7 @@ namespace UnityPlayer
 							}
 							break;
 						default:
-							output.WriteLine("unknown command: " + line + " (frames N, click PATH, tap PATH|C R, drag C R left|right|up|down, type PATH TEXT, tree [PATH], quit)");
+							output.WriteLine("unknown command: " + line + " (frames N, click PATH, tap PATH|C R, drag C R left|right|up|down, type PATH TEXT, background N, tree [PATH], quit)");
 							break;
 					}
 				}
@@ -181,6 +293,16 @@ namespace UnityPlayer
 				PlayerLoop.RunFrame();
 				Thread.Sleep(1);
 			}
+		}
+
+		// The app goes to the background for some seconds and comes back (the network threads go on meanwhile).
+		public static void Background(int seconds)
+		{
+			PlayerLoop.SendToAll("OnApplicationFocus", false);
+			PlayerLoop.SendToAll("OnApplicationPause", true);
+			Thread.Sleep(seconds * 1000);
+			PlayerLoop.SendToAll("OnApplicationPause", false);
+			PlayerLoop.SendToAll("OnApplicationFocus", true);
 		}
 
 		private static Transform[] Roots()

@@ -64,6 +64,10 @@ namespace Tests.Client.Start
 				yield return line;
 			}
 			UnityEngine.Object.FindObjectsOfType<view.BoardView>().First(b => b.items != null).playerSwapped += (from, to) => swaps.Add(from + " " + to);
+			// the tutorial's welcome bubble waits for a tap, then the hinted tile may be dragged up
+			yield return "frames 120";
+			yield return "tap MenusHost(Clone)/Bubble";
+			yield return "frames 60";
 			yield return "tree";
 			yield return "drag 3 2 up";
 			yield return "quit";

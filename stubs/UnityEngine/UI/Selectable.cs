@@ -16,7 +16,7 @@ namespace UnityEngine.UI
 			get
 			{
 				if (target == null)
-					target = gameObject.components.Find(c => c is Graphic && !c.destroyed) as Graphic ?? (gameObject.placeholder ? gameObject.GetComponent<Image>() : null);
+					target = gameObject.placeholder ? gameObject.GetComponent<Image>() : gameObject.components.Find(c => c is Graphic && !c.destroyed) as Graphic;
 				return target;
 			}
 			set { target = value; }

@@ -53,13 +53,6 @@ namespace Tests.Client.Screens
 		[Fact]
 		public void LeaderboardPopupShowsTheServersGlobalBoard()
 		{
-			Transform popup = Prefab(services.AppPlace.PopupLeaderboard);
-			popup.GetComponent<ui.screens.PopupLeaderboards>();
-			// the tab buttons' images, which show the chosen tab
-			foreach (string tab in new[] { "ButtonGlobal", "ButtonCountry", "ButtonTeams", "ButtonFriends" })
-			{
-				popup.Find("Content/Background/Tabs/" + tab).GetComponent<Image>();
-			}
 			BootToHome();
 			controls.AppManager.Flow.GoToPlace(services.AppPlace.PopupLeaderboard);
 			var list = controls.AppManager.Flow.Popup.GetComponentInChildren<LeaderboardScrollList>();

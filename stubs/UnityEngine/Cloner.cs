@@ -1,5 +1,6 @@
 // Part of the Unity stand-in (no Unity counterpart): Object.Instantiate. Copies a GameObject with its children
-// and components: engine-side state fully, a script's serialized fields (public or [SerializeField]);
+// and components: engine-side state fully, a script's serialized fields (public or [SerializeField], [Serializable]
+// classes by value);
 // references into the copied hierarchy point at the copies; UnityEvents start without runtime listeners.
 using System;
 using System.Collections;
@@ -156,8 +157,25 @@ namespace UnityEngine
 						newDict[Remap(entry.Key, map)] = Remap(entry.Value, map);
 					return newDict;
 				default:
-					return value;
+					return CopySerializable(value, map);
 			}
+		}
+
+		// A [Serializable] class of a script's field is copied by value, as Unity's serialization does.
+		static object CopySerializable(object value, Dictionary<object, object> map)
+		{
+			Type type = value.GetType();
+			if (!type.IsClass || !type.IsSerializable || type.Assembly == typeof(object).Assembly)
+				return value;
+			if (map.TryGetValue(value, out object done))
+				return done;
+			object copy = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : RuntimeHelpers.GetUninitializedObject(type);
+			map[value] = copy;
+			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(Flags))
+					if (Wiring.IsSerialized(f))
+						f.SetValue(copy, Remap(f.GetValue(value), map));
+			return copy;
 		}
 	}
 }

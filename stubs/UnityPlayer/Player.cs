@@ -142,6 +142,19 @@ namespace UnityPlayer
 				prefab.transform.Find("Content/ButtonFacebook").gameObject.AddComponent<ui.arenaSelect.FBMenuButton>().type =
 					path.EndsWith("Like") ? ui.arenaSelect.FBMenuButton.FBButtonType.Like : ui.arenaSelect.FBMenuButton.FBButtonType.Connect;
 			}
+			else if (path == "Prefabs/UI/ScreenArenaSelect")
+			{
+				// the layouts: the masters league's progress in its place of the studio, in the masters league only
+				prefab.GetComponent<MultiLayoutSelector>().groupDefinitions = new[] { "Normal", "Academy", "ML", "MLLastArena" }.Select(name => new LayoutGroup
+				{
+					groupName = name,
+					definitions = new[] { "MastersLeagueProgress", "StudioItem" }.Select(item => new ObjectLayoutDefinition
+					{
+						objectId = item, objectTransform = prefab.transform.Find(item), controlIsActive = true,
+						isActive = name.StartsWith("ML") == (item == "MastersLeagueProgress"), controlPosition = false, controlScale = false
+					}).ToList()
+				}).ToList();
+			}
 			else if (path == "Prefabs/UI/ScreenStore")
 			{
 				// a coin pack per configured pack and a chest per chest tier on sale
@@ -175,6 +188,20 @@ namespace UnityPlayer
 					slot.gameObject.AddComponent<CardSlot>().slotIndex = i;
 					slot.Find("Button").gameObject.AddComponent<Button>();
 				}
+			}
+			else if (path == "Prefabs/MasterLeague/PopupMasterLeagueExplanation")
+			{
+				// three pages to scroll through, a dot for each
+				for (int i = 0; i < 3; i++)
+				{
+					prefab.transform.Find("Content/ScrollView/Viewport/Content/Page" + i).gameObject.AddComponent<TextMeshProUGUI>();
+					prefab.transform.Find("Content/Dots/Dot" + i).gameObject.AddComponent<Image>();
+				}
+			}
+			else if (path == "Prefabs/UI/PopupChestDetails" || path == "Prefabs/Wheel/WheelPopup")
+			{
+				// the coin balance with its own button to the coin shop
+				prefab.transform.Find("Content/CoinBalance").gameObject.AddComponent<ui.screens.CoinBalanceView>();
 			}
 			else if (path == "Prefabs/UI/PopupFreeStuff")
 			{

@@ -37,6 +37,7 @@ namespace Tests.Client.Core
 
 		public AppFlowTests()
 		{
+			PlayerLoop.PrefabLoaded = UnityPlayer.Player.OnPrefabLoaded;
 			// the test's popups in place of the scripts the two prefabs hold
 			GameObject freeStuff = Resources.Load<GameObject>(PrefabManager.GetPath(AppPlace.PopupFreeStuff.GetPrefabType()));
 			GameObject raffle = Resources.Load<GameObject>(PrefabManager.GetPath(AppPlace.PopupCardRaffle.GetPrefabType()));

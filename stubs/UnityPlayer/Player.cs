@@ -77,6 +77,11 @@ namespace UnityPlayer
 				prefab.AddComponent<AnimationSequenceParams>().animationParams =
 					steps.Select(s => new TweenParams { name = s.name, start = s.value, floatValue = s.value }).ToArray();
 			}
+			else if (path == "Prefabs/UI/ScreenOutfits")
+			{
+				// the daily outfit's card is a part of the screen, hidden once every daily outfit is owned
+				prefab.transform.Find("DailyOutfitItem").gameObject.AddComponent<DailyOutfitItem>();
+			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{
 				// a button for each emote the character animates; the configured emotes are added as copies of the last

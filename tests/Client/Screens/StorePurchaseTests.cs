@@ -1,7 +1,11 @@
+using System.Linq;
+using controls;
 using GalreTro;
 using Match3Engine.Models;
 using network;
+using services;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Client.Screens
@@ -46,6 +50,37 @@ namespace Tests.Client.Screens
 
 			Assert.False(answered);
 			Assert.False(PurchaseManager.Instance.isInProcess);
+		}
+
+		[Fact]
+		public void SpecialOfferBoughtForCoinsTakesItsPriceAndGivesItsItems()
+		{
+			BootToHome();
+			var store = AppManager.Flow.GoToPlace(AppPlace.Store);
+			PlayerLoop.RunFrames(30);
+			var template = store.GetComponentInChildren<ui.screens.SpecialOfferDynamicTemplate>();
+			SpecialOfferProductData product = template.offer.products.Single();
+			int coins = MainUser.Instance.GetUserState().coinBalance;
+
+			template.onClick.Invoke();
+
+			Assert.True(RunUntil(() => MainUser.Instance.GetUserState().coinBalance == coins - template.offer.coinPrice, 300));
+			Assert.Equal(product.amount, MainUser.Instance.GetUserState().abilityCharges[product.boosterType]);
+			Assert.Empty(MainUser.Instance.CurrentStoreOffers);
+		}
+
+		[Fact]
+		public void FacebookConnectFromTheStoreRecordsTheUsersFacebookId()
+		{
+			BootToHome();
+			var store = AppManager.Flow.GoToPlace(AppPlace.Store);
+			PlayerLoop.RunFrames(30);
+
+			store.transform.Find("Scroll View/Viewport/Content/ButtonFB").GetComponent<Button>().onClick.Invoke();
+
+			Assert.True(RunUntil(() => MainUser.IsFbConnected, 300));
+			Assert.Equal(Facebook.Unity.FB.UserId, Server.Game.Users.Single().fbUserId);
+			Facebook.Unity.FB.LogOut();
 		}
 	}
 }

@@ -1,9 +1,12 @@
 // Part of the meta server stand-in (the game's meta-game server): the users, teams and configuration it keeps in
 // memory, and one small handler per endpoint of network/MetaGameNetworkAPIEndpoints. Calls that change nothing the
 // client reads answer with the user state. Billing and promo codes cannot be verified here, so they fail.
+// What the state implies for the home screen (a studio unlocked, the name prompt, removed from a team) waits in the
+// user's pending server messages; team requests are posted to the team chat (the Firebase stand-in's database).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Firebase.Database;
 using Match3Engine;
 using Match3Engine.Data;
 using Match3Engine.Models;
@@ -75,7 +78,7 @@ namespace MetaServer
 				["teams/create"] = CreateTeam,
 				["teams/join"] = JoinTeam,
 				["teams/leave"] = (f, u) => { LeaveTeam(u); return Success(u); },
-				["teams/kick"] = (f, u) => { LeaveTeam(Users.First(x => x.teamEntry != null && x.teamEntry.teamEntryId == f["teamEntryId"])); return Success(u); },
+				["teams/kick"] = Kick,
 				["teams/alter_attrs"] = AlterTeamAttrs,
 				["teams/promote_member"] = (f, u) => { var entry = TeamEntry(u, f); entry.role++; return Success(u, new JObject { ["teamEntry"] = JObject.FromObject(entry) }); },
 				["teams/give_ownership"] = (f, u) => { TeamEntry(u, f).role = 2; u.teamEntry.role = 1; return Success(u); },
@@ -135,9 +138,32 @@ namespace MetaServer
 			return new JObject { ["success"] = false, ["reason"] = reason, ["serverTime"] = Now, ["data"] = new JObject() };
 		}
 
-		private static JObject Success(UserState user, JObject data = null)
+		private JObject Success(UserState user, JObject data = null)
 		{
-			return new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = data ?? new JObject(), ["userState"] = JObject.FromObject(user, State) };
+			UpdateArena(user);
+			JObject state = JObject.FromObject(user, State);
+			// each pending message names its type, as the client reads it (PendingServerMessageConverter)
+			for (int i = 0; i < user.pendingServerMessages.Count; i++)
+			{
+				state["pendingServerMessages"][i]["type"] = user.pendingServerMessages[i].GetType().Name;
+			}
+			return new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = data ?? new JObject(), ["userState"] = state };
+		}
+
+		// The arena of the user's trophies; a higher one than before unlocks its studio (a message for the home screen).
+		// Out of the academy, other players see the user's name: a user without one is asked for it.
+		private void UpdateArena(UserState user)
+		{
+			int arena = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1;
+			if (arena > user.currentArenaIndex)
+			{
+				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arena });
+				if (user.currentArenaIndex == 0 && !user.userNameChanged && user.fbUserId == null)
+				{
+					user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
+				}
+				user.currentArenaIndex = arena;
+			}
 		}
 
 		private string NewId()
@@ -194,7 +220,7 @@ namespace MetaServer
 				skinParts = new Dictionary<string, int>(),
 				chests = new List<UnclaimedChestData>(),
 				dailyCoinsOptions = new List<int>(),
-				progressChestPrizeItems = new List<PrizeData>(),
+				progressChestPrizeItems = ProgressChestPrizes(),
 				progressChestPrizeCumFreq = new List<List<float>>(),
 				freeBoosterTimes = new Dictionary<SpecialAbilityType, int>(),
 				freeTicketTimes = new Dictionary<RarityTier, int>(),
@@ -368,8 +394,19 @@ namespace MetaServer
 			return Success(user, new JObject { ["chestData"] = JObject.FromObject(chest) });
 		}
 
+		// The star prize's raffle: a coins card and two cards of the configuration's abilities.
+		private List<PrizeData> ProgressChestPrizes()
+		{
+			List<PrizeData> prizes = NewChest(ChestTier.Star).prizes;
+			prizes[0].prizeType = PrizeType.Coins;
+			return prizes;
+		}
+
+		// The picked card's prize; the star count starts again with new cards.
 		private JObject ClaimProgressChestPrize(Dictionary<string, string> fields, UserState user)
 		{
+			user.currentProgressChestCounter = 0;
+			user.progressChestPrizeItems = ProgressChestPrizes();
 			var prize = new PrizeData { prizeType = Enum.Parse<PrizeType>(fields["prizeType"]) };
 			if (fields.ContainsKey("boosterType"))
 			{
@@ -590,6 +627,15 @@ namespace MetaServer
 			user.teamEntry = null;
 		}
 
+		// The member leaves the team and is told so on their home screen.
+		private JObject Kick(Dictionary<string, string> fields, UserState user)
+		{
+			UserState member = Users.First(x => x.teamEntry != null && x.teamEntry.teamEntryId == fields["teamEntryId"]);
+			LeaveTeam(member);
+			member.pendingServerMessages.Add(new PendingRemovedFromTeamMessage { id = NewId() });
+			return Success(user);
+		}
+
 		private JObject CreateTeam(Dictionary<string, string> fields, UserState user)
 		{
 			if (user.coinBalance < general.createTeamPrice)
@@ -648,14 +694,29 @@ namespace MetaServer
 				teamRequestId = NewId(), helpedTeamEntryIds = new List<string>(), target = general.maxHelpsPerDay,
 				itemType = Enum.Parse<PrizeType>(fields["itemType"]), itemName = fields["itemName"], requestedTime = Now
 			};
+			PostRequest(user);
 			return Success(user);
+		}
+
+		// The request as a message in the team chat (the realtime database's team channel), keyed by its id.
+		private static void PostRequest(UserState user)
+		{
+			TeamRequestModel request = user.teamEntry.teamRequest;
+			FirebaseDatabase.DefaultInstance.GetReference(user.team.messagesChannel).Child(request.teamRequestId).SetValueAsync(new Dictionary<string, object>
+			{
+				["messageType"] = "RequestMessage", ["teamEntryId"] = user.teamEntry.teamEntryId, ["userId"] = user.userId, ["userName"] = user.userName,
+				["itemName"] = request.itemName, ["current"] = request.current, ["target"] = request.target,
+				["timestamp"] = request.requestedTime, ["timestampDesc"] = -request.requestedTime
+			});
 		}
 
 		// Counts the help on the teammate's request and pays the helper.
 		private JObject GiveHelp(Dictionary<string, string> fields, UserState user)
 		{
-			TeamRequestModel request = TeamEntry(user, fields).teamRequest;
+			TeamEntryModel entry = TeamEntry(user, fields);
+			TeamRequestModel request = entry.teamRequest;
 			request.current++;
+			PostRequest(Users.First(x => x.teamEntry == entry));
 			request.helpedTeamEntryIds.Add(user.teamEntry.teamEntryId);
 			user.teamEntry.totalHelpsGiven++;
 			user.teamEntry.helpsGivenToday++;

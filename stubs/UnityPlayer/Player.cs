@@ -230,6 +230,11 @@ namespace UnityPlayer
 				prefab.AddComponent<AnimationSequenceParams>().animationParams = new[] { "TitleScale", "CircleScale", "AvatarPopup", "SpotsPopup" }
 					.Select((name, i) => new TweenParams { name = name, start = 0.3f * i, duration = 0.4f, floatValue = 1f }).ToArray();
 			}
+			else if (path == "Prefabs/UI/ScreenOutfits")
+			{
+				// the daily outfit's card is a part of the screen, hidden once every daily outfit is owned
+				prefab.transform.Find("DailyOutfitItem").gameObject.AddComponent<DailyOutfitItem>();
+			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{
 				// a button for each emote the character animates; the configured emotes are added as copies of the last

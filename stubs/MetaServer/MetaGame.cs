@@ -103,6 +103,7 @@ namespace MetaServer
 				["stats/offer_conversion"] = userState,
 				["custom_log"] = userState,
 				["set_favorites"] = userState,
+				["game/tournament_end"] = TournamentEnd,
 			};
 		}
 
@@ -242,6 +243,20 @@ namespace MetaServer
 			user.coinBalance += general.baseCoinsPerWin;
 			user.trophies += general.baseTrophiesPerWin;
 			return Success(user, new JObject { ["coinsEarned"] = general.baseCoinsPerWin, ["trophiesEarned"] = general.baseTrophiesPerWin, ["starsCollected"] = 0 });
+		}
+
+		// A tournament's end from the game server: its winner gets the coins and the cup of its prizes, and a message
+		// with the prizes for the home or tournament screen (whose chests the client claims when collecting them).
+		private JObject TournamentEnd(Dictionary<string, string> fields, UserState user)
+		{
+			TournamentEventModel tournament = general.tournaments.First(t => t.id == fields["tournamentId"]);
+			user.coinBalance += tournament.prizes.coins;
+			user.cups.Add(new CupModel { cupSource = CupSource.Tournament, rarityTier = tournament.tier, cupType = tournament.prizes.cupType, createdAt = Now, amount = 1 });
+			user.pendingServerMessages.Add(new PendingTournamentEndMessage
+			{
+				id = NewId(), tournamentId = tournament.id, tournamentInstanceId = fields["tournamentInstanceId"], tier = tournament.tier, rank = 1, rewards = tournament.prizes
+			});
+			return Success(user);
 		}
 
 		private JObject RemoveMessage(Dictionary<string, string> fields, UserState user)

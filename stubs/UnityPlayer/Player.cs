@@ -95,6 +95,34 @@ namespace UnityPlayer
 				messages.Find("UserMessage").gameObject.AddComponent<view.teams.UserMessage>();
 				messages.Find("RequestMessage").gameObject.AddComponent<view.teams.TeamRequestMessage>();
 			}
+			else if (path == "Prefabs/Tournaments/TournamentTree")
+			{
+				// the bracket: a node per match under its round's tier (the final first), each linked to the two it follows
+				Transform bracket = prefab.transform.Find("Content/Scroll View/Viewport/Content");
+				string[] tiers = { "Final", "SemiFinals", "QuarterFinals", "RoundOf16", "RoundOf32" };
+				var round = new TournamentTreeNode[0];
+				for (int depth = 0; depth < tiers.Length; depth++)
+				{
+					TournamentTreeNode[] nodes = Enumerable.Range(0, 1 << depth).Select(i => bracket.Find(tiers[depth] + "/Match" + i).gameObject.AddComponent<TournamentTreeNode>()).ToArray();
+					for (int i = 0; i < nodes.Length; i++)
+					{
+						nodes[i].depth = depth;
+						if (depth > 0)
+						{
+							nodes[i].child = round[i / 2];
+							if (i % 2 == 0)
+							{
+								round[i / 2].leftParent = nodes[i];
+							}
+							else
+							{
+								round[i / 2].rightParent = nodes[i];
+							}
+						}
+					}
+					round = nodes;
+				}
+			}
 			else if (path == "Prefabs/UI/PopupMultiplayerUnlocked")
 			{
 				// the unlock animation's steps: start (seconds), length and the scale they grow to

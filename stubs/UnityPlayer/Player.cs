@@ -18,6 +18,7 @@
 // Scenes are not shipped: when the boot loads the main scene, the objects it would hold are created blank;
 // prefabs get the content the client's code needs where it differs from blank (OnPrefabLoaded).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -42,9 +43,23 @@ namespace UnityPlayer
 			SceneManager.sceneLoaded += OnSceneLoaded;
 		}
 
+		// Prefabs whose script is named otherwise than the prefab.
+		static readonly Dictionary<string, Type> Scripts = new Dictionary<string, Type>
+		{
+			["Prefabs/UI/PopupLeaderboard"] = typeof(ui.screens.PopupLeaderboards),
+			["Prefabs/UI/PopupDailyTournamentLeaderboard"] = typeof(ui.screens.PopupDailyTournamentLeaderboards),
+			["Prefabs/Chest/PopupChestOpen"] = typeof(view.chests.ChestOpenView),
+			["Prefabs/UI/ScreenFriends"] = typeof(ui.friends.FriendsView),
+			["Prefabs/Teams/PopupRemovedFromTeam"] = typeof(view.teams.PopupJoinTeam),
+		};
+
 		// What prefabs hold beyond the script named like them, where the client's code needs it (PlayerLoop.PrefabLoaded).
 		public static void OnPrefabLoaded(string path, GameObject prefab)
 		{
+			if (Scripts.TryGetValue(path, out Type script))
+			{
+				prefab.AddComponent(script);
+			}
 			if (path.StartsWith("Prefabs/Studios/"))
 			{
 				prefab.AddComponent<StudioSetItem>();
@@ -87,6 +102,84 @@ namespace UnityPlayer
 				};
 				prefab.AddComponent<AnimationSequenceParams>().animationParams =
 					steps.Select(s => new TweenParams { name = s.name, start = s.value, floatValue = s.value }).ToArray();
+			}
+			else if (path == "Prefabs/Composition/GameUI")
+			{
+				// each player's move lights, one per move of a turn
+				foreach (string side in new[] { "PlayerLeft", "PlayerRight" })
+				{
+					prefab.transform.Find(side + "/Moves/Move0");
+					prefab.transform.Find(side + "/Moves/Move1");
+				}
+				// the countdown number's timing (seconds): it fades in white and grows, shrinks back, fades out
+				var steps = new (string name, float start, float value)[] { ("fade in", 0f, 1f), ("scale 1", 0f, 1.5f), ("scale 2", 0.3f, 1f), ("fade out", 0.6f, 0f) };
+				prefab.transform.Find("TopPanel/Timer/TimeUp").GetComponent<UIEffectTimeUp>().animationParamsPrefab.animationParams =
+					steps.Select(s => new TweenParams { name = s.name, start = s.start, duration = 0.3f, floatValue = s.value, vector3Value = Vector3.one }).ToArray();
+			}
+			else if (path == "Prefabs/Composition/Darkness")
+			{
+				// the board's flying text label (its script hides it on Awake)
+				prefab.transform.Find("FlyingText").gameObject.AddComponent<FlyingTextEffect>();
+			}
+			else if (path == "Prefabs/Slots/Cell")
+			{
+				// a gem: its board is the one that places it (SlotView.SetSlot), the prefab holds none
+				var slot = prefab.AddComponent<SlotView>();
+				UnityEngine.Object.DestroyImmediate(slot.boardView.gameObject);
+				slot.boardView = null;
+			}
+			else if (path == "Prefabs/MasterLeague/MasterLeagueRankLogos")
+			{
+				// a logo per arena
+				foreach (ArenaTrophiesConfig arena in Configurations.general.trophiesForArena)
+				{
+					prefab.transform.Find(arena.arenaId);
+				}
+			}
+			else if (path == "Prefabs/UI/PopupFacebookLike" || path == "Prefabs/UI/PopupFacebookConnect")
+			{
+				// the popup's button: like the game's page, or connect, for coins
+				prefab.transform.Find("Content/ButtonFacebook").gameObject.AddComponent<ui.arenaSelect.FBMenuButton>().type =
+					path.EndsWith("Like") ? ui.arenaSelect.FBMenuButton.FBButtonType.Like : ui.arenaSelect.FBMenuButton.FBButtonType.Connect;
+			}
+			else if (path == "Prefabs/UI/ScreenStore")
+			{
+				// a coin pack per configured pack and a chest per chest tier on sale
+				Transform content = prefab.transform.Find("Scroll View/Viewport/Content");
+				for (int i = 0; i < Configurations.general.store.coins.Length; i++)
+				{
+					content.Find("Coins/CoinPack" + i).gameObject.AddComponent<view.store.StoreItem>();
+				}
+				for (int i = 0; i < Configurations.general.chestTiers.Count(tier => tier.purchasableInStore); i++)
+				{
+					content.Find("Chests/Chest" + i).gameObject.AddComponent<view.store.StorePiggyItem>();
+				}
+			}
+			else if (path == "Prefabs/Chest/PopupChestOpen")
+			{
+				// the opening sequence: the chest's shadow and a card slot per prize
+				Transform sequence = prefab.transform.Find("OpeningSequence");
+				sequence.gameObject.AddComponent<view.chests.ChestOpeningSequence>();
+				sequence.Find("Shadow").gameObject.AddComponent<SpriteRenderer>();
+				for (int i = 0; i < 3; i++)
+				{
+					sequence.Find("Slot" + i).gameObject.AddComponent<CardSlot>().slotIndex = i;
+				}
+			}
+			else if (path == "Prefabs/UI/PopupCardRaffle")
+			{
+				// a three by three grid of card slots, each a button
+				for (int i = 0; i < 9; i++)
+				{
+					Transform slot = prefab.transform.Find("Content/Cards/Slot" + i);
+					slot.gameObject.AddComponent<CardSlot>().slotIndex = i;
+					slot.Find("Button").gameObject.AddComponent<Button>();
+				}
+			}
+			else if (path == "Prefabs/UI/PopupFreeStuff")
+			{
+				// the wheel's button
+				prefab.transform.Find("Content/Top/SpinButton").gameObject.AddComponent<ui.arenaSelect.SpinButton>();
 			}
 			else if (path == "Prefabs/UI/ScreenTeams")
 			{
@@ -144,8 +237,7 @@ namespace UnityPlayer
 		{
 			if (scene.name == "MainGame3d")
 			{
-				GameObject scaffold = PlayerLoop.Placeholder("Scaffold");
-				scaffold.GetComponentInChildren<ScrollRect>().content = (RectTransform)scaffold.transform.Find("Viewport/Content");
+				PlayerLoop.Placeholder("Scaffold");
 				PlayerLoop.Placeholder("AppManager").AddComponent<AppManager>();
 				PlayerLoop.Placeholder("DisconnectionHandler").AddComponent<ui.notifications.DisconnectionHandler>();
 			}

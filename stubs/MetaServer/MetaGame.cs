@@ -109,6 +109,9 @@ namespace MetaServer
 				["stats/offer_conversion"] = userState,
 				["custom_log"] = userState,
 				["set_favorites"] = (f, u) => { favorites[u.userId] = f["favoriteUserIds"].Split(',', StringSplitOptions.RemoveEmptyEntries).ToList(); return Success(u); },
+				// the game server's (stubs/Sdks/Photon/GameServer): the user of a match, its result, a tournament's end
+				["game/match_start"] = userState,
+				["game/match_end"] = MatchEnd,
 				["game/tournament_end"] = TournamentEnd,
 			};
 		}
@@ -126,7 +129,8 @@ namespace MetaServer
 			string userId, token;
 			fields.TryGetValue("userId", out userId);
 			fields.TryGetValue("userToken", out token);
-			UserState user = userId != null && token != null && tokens.GetValueOrDefault(userId) == token ? Users.First(u => u.userId == userId) : null;
+			// the game server's requests name the user with no token
+			UserState user = userId != null && (endPoint.StartsWith("game/") || token != null && tokens.GetValueOrDefault(userId) == token) ? Users.First(u => u.userId == userId) : null;
 			if (user == null && endPoint != "user/authenticate")
 			{
 				return Failure("unknown_user");
@@ -141,7 +145,6 @@ namespace MetaServer
 
 		private JObject Success(UserState user, JObject data = null)
 		{
-			UpdateArena(user);
 			JObject state = JObject.FromObject(user, State);
 			// each pending message names its type, as the client reads it (PendingServerMessageConverter)
 			for (int i = 0; i < user.pendingServerMessages.Count; i++)
@@ -149,22 +152,6 @@ namespace MetaServer
 				state["pendingServerMessages"][i]["type"] = user.pendingServerMessages[i].GetType().Name;
 			}
 			return new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = data ?? new JObject(), ["userState"] = state };
-		}
-
-		// The arena of the user's trophies; a higher one than before unlocks its studio (a message for the home screen).
-		// Out of the academy, other players see the user's name: a user without one is asked for it.
-		private void UpdateArena(UserState user)
-		{
-			int arena = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1;
-			if (arena > user.currentArenaIndex)
-			{
-				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arena });
-				if (user.currentArenaIndex == 0 && !user.userNameChanged && user.fbUserId == null)
-				{
-					user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
-				}
-				user.currentArenaIndex = arena;
-			}
 		}
 
 		private string NewId()
@@ -199,7 +186,8 @@ namespace MetaServer
 			return Success(user, new JObject { ["userToken"] = tokens[user.userId], ["firebaseToken"] = "firebase-" + user.userId, ["gameConfig"] = gameConfig });
 		}
 
-		// A new user wears the configuration's default skin and is offered a store pack for coins.
+		// A new user wears the configuration's default skin, is offered a store pack for coins and holds a charge of
+		// each free booster.
 		private UserState NewUser()
 		{
 			string skinId = general.skins.First(s => s.isDefault).id;
@@ -213,7 +201,7 @@ namespace MetaServer
 				progressChestTarget = general.progressChestTarget,
 				stats = new UserStatsModel(),
 				cups = new List<CupModel>(),
-				abilityCharges = new Dictionary<SpecialAbilityType, int>(),
+				abilityCharges = general.freeBoostersData.Keys.ToDictionary(type => type, type => 1),
 				unlockedSpecialAbilities = new List<SpecialAbilityType>(),
 				tournamentTickets = new Dictionary<RarityTier, int>(),
 				skinId = skinId,
@@ -223,7 +211,7 @@ namespace MetaServer
 				dailyCoinsOptions = new List<int>(),
 				progressChestPrizeItems = ProgressChestPrizes(),
 				progressChestPrizeCumFreq = new List<List<float>>(),
-				freeBoosterTimes = new Dictionary<SpecialAbilityType, int>(),
+				freeBoosterTimes = general.freeBoostersData.Keys.ToDictionary(type => type, type => 0),
 				freeTicketTimes = new Dictionary<RarityTier, int>(),
 				specialOffers = new List<SpecialOfferData> { NewStoreOffer() },
 				pendingServerMessages = new List<PendingServerMessage>(),
@@ -251,7 +239,42 @@ namespace MetaServer
 			user.onboardingPhase = Math.Min(user.onboardingPhase + 1, 4);
 			user.coinBalance += general.baseCoinsPerWin;
 			user.trophies += general.baseTrophiesPerWin;
+			FollowTrophies(user);
 			return Success(user, new JObject { ["coinsEarned"] = general.baseCoinsPerWin, ["trophiesEarned"] = general.baseTrophiesPerWin, ["starsCollected"] = 0 });
+		}
+
+		// The user's arena is the last of trophiesForArena whose trophies the user has. A higher one than before unlocks
+		// its studio (a message for the home screen); out of the academy, other players see the user's name: a user
+		// without one is asked for it.
+		private void FollowTrophies(UserState user)
+		{
+			int arenaIndex = Array.FindLastIndex(general.trophiesForArena, arena => arena.minTrophies <= user.trophies);
+			if (arenaIndex > user.currentArenaIndex)
+			{
+				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arenaIndex });
+				if (user.currentArenaIndex == 0 && !user.userNameChanged && user.fbUserId == null)
+				{
+					user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
+				}
+			}
+			user.currentArenaIndex = arenaIndex;
+		}
+
+		// A match's result from the game server: a win earns the coins and the arena's trophies, a loss loses its
+		// trophies; the stars fill the progress chest. The rewards answer.
+		private JObject MatchEnd(Dictionary<string, string> fields, UserState user)
+		{
+			ArenaTrophiesConfig arena = general.trophiesForArena[user.currentArenaIndex];
+			bool won = bool.Parse(fields["won"]);
+			int coins = won ? general.baseCoinsPerWin : 0;
+			int trophies = won ? arena.trophiesWon : -Math.Min(arena.trophiesLost, user.trophies);
+			int stars = int.Parse(fields["stars"]);
+			user.coinBalance += coins;
+			user.trophies += trophies;
+			user.currentProgressChestCounter = Math.Min(user.currentProgressChestCounter + stars, user.progressChestTarget);
+			int arenaIndex = user.currentArenaIndex;
+			FollowTrophies(user);
+			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = user.currentArenaIndex > arenaIndex });
 		}
 
 		// A tournament's end from the game server: its winner gets the coins and the cup of its prizes, and a message

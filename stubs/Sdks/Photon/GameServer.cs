@@ -7,6 +7,11 @@
 // At the game's end (or when the client leaves mid-game) the result goes to the meta server stand-in (the
 // "serverAddress" setting, game/match_end) and its rewards to the client. The configuration is the shipped
 // data/configurations.json; the user's state comes from the meta server (game/match_start).
+// A challenge (a hidden room of the challenges lobby) is answered as the challenged player would: accepted a moment
+// later, and the bot plays in their stead once the challenger is back in the room. After a game the bot agrees to a
+// rematch: the booster the client then picks starts a new game in the room. A client back in the room mid-game (after
+// a reconnect) asks to sync: the answer is the server's game, to check against or, on error, to rebuild from.
+// Tournament rooms and their rounds' games are TournamentServer's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,19 +31,23 @@ namespace ExitGames.Client.Photon.LoadBalancing
 	public class GameServer
 	{
 		// the client's event codes (PhotonNetworkManager)
-		const byte EV_ROOM_READY = 2, EV_GAME_READY = 3, EV_GAME_END = 4, EV_TIMEUP = 5, EV_TURN_READY = 7, EV_BUNDLE = 20,
+		const byte EV_ROOM_READY = 2, EV_GAME_READY = 3, EV_GAME_END = 4, EV_TIMEUP = 5, EV_VERIFY = 6, EV_TURN_READY = 7, EV_CHALLENGE = 11, EV_BUNDLE = 20,
 			EV_USE_POWERUP = 21, EV_ACTIVATE_ABILITY = 22, EV_ACTIVATE_BOARD_ABILITY = 23, EV_DEACTIVATE_ABILITY = 24,
-			EV_TURN_CLIENT_READY = 40, EV_TIMEUP_ACK = 41, EV_SYNC_REQUEST = 42, EV_CLOSE_ROOM = 44;
+			EV_REMATCH = 26, EV_TURN_CLIENT_READY = 40, EV_TIMEUP_ACK = 41, EV_SYNC_REQUEST = 42, EV_ABILITY_SELECT = 43, EV_CLOSE_ROOM = 44;
+		// seconds a challenged player takes to accept
+		const float ChallengeAnswerTime = 2f;
 
-		static readonly ConfigurationsModel config = JsonConvert.DeserializeObject<ConfigurationsModel>(
+		internal static readonly ConfigurationsModel config = JsonConvert.DeserializeObject<ConfigurationsModel>(
 			File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "configurations.json")));
-		static readonly System.Random random = new System.Random(1);
+		internal static readonly System.Random random = new System.Random(1);
 
-		readonly LoadBalancingClient client;
-		readonly Room room;
-		readonly Match3GameData gameData = new Match3GameData();
+		protected readonly LoadBalancingClient client;
+		protected readonly Room room;
+		internal readonly Match3GameData gameData = new Match3GameData();
 		readonly Queue<Action> pending = new Queue<Action>();
-		float seatTime;
+		internal float seatTime;
+		// a round's game of a tournament: the game and whether the user won go to it
+		internal Action<GameLogic, bool> roundEnded;
 		Player bot;
 		GameLogic logic;
 		PlayerControl human;
@@ -52,6 +61,17 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		internal static GameServer Open(LoadBalancingClient client, Room room, TypedLobby lobby)
 		{
 			object matchType = room.CustomProperties["matchType"];
+			if (lobby == TypedLobby.TournamentsLobby)
+			{
+				return TournamentServer.Open(client, room);
+			}
+			if (lobby == TypedLobby.ChallengesLobby && matchType != null && (MatchType)(int)matchType == MatchType.Challenge)
+			{
+				UserState challenged = Meta("game/match_start", new Dictionary<string, string> { ["userId"] = room.ExpectedUsers[0] })["userState"].ToObject<UserState>();
+				var challenge = new GameServer(client, room, MatchType.Challenge, null, challenged);
+				challenge.seatTime = Time.realtimeSinceStartup + ChallengeAnswerTime;
+				return challenge;
+			}
 			if (lobby != TypedLobby.MatchMakingLobby || matchType == null || (MatchType)(int)matchType != MatchType.Pve && (MatchType)(int)matchType != MatchType.DailyMode)
 			{
 				return null;
@@ -61,35 +81,62 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			return server;
 		}
 
-		// The game of a room between the client's user and a bot, on the arena of the game mode, with a new seed.
-		public GameServer(LoadBalancingClient client, Room room, MatchType matchType, string modeId)
+		protected GameServer(LoadBalancingClient client, Room room)
 		{
 			this.client = client;
 			this.room = room;
+		}
+
+		// The game of a room between the client's user and a bot (in the place of the given player, if any), on the
+		// arena of the game mode (by default the user's arena), with a new seed.
+		public GameServer(LoadBalancingClient client, Room room, MatchType matchType, string modeId, UserState opponent = null) : this(client, room)
+		{
 			Player user = client.LocalPlayer;
 			UserState userState = Meta("game/match_start", new Dictionary<string, string> { ["userId"] = (string)user.CustomProperties["userId"] })["userState"].ToObject<UserState>();
 			SkinModel skin = config.general.skins[random.Next(config.general.skins.Count)];
 			SpecialAbilityModel[] boosters = config.logic.specialAbilities.abilities.Where(a => a.IsUsed).ToArray();
+			modeId = modeId ?? config.general.trophiesForArena[userState.currentArenaIndex].gameModeId;
 			gameData.MatchType = matchType;
 			gameData.Seed = random.Next();
 			gameData.ShowSettings = config.general.GetArenaConfigById(config.general.trophiesForArena.FirstOrDefault(t => t.gameModeId == modeId)?.arenaId ?? modeId);
 			gameData.AddPlayer(userState, (SpecialAbilityType)(int)user.CustomProperties["ability"], null);
-			gameData.AddPlayer(new UserState { userId = "bot-" + room.Name, userName = skin.name, skinId = skin.id, trophies = userState.trophies, country = userState.country },
+			gameData.AddPlayer(opponent ?? new UserState { userId = "bot-" + room.Name, userName = skin.name, skinId = skin.id, trophies = userState.trophies, country = userState.country },
 				boosters[random.Next(boosters.Length)].ToType(), null);
 		}
 
-		// Seats the bot and tells the client the room is ready.
+		// Seats the bot and tells the client the room is ready (a challenge: that it is accepted; the room stays open
+		// for the challenger's return).
 		public void SeatBot()
 		{
-			bot = new Player(gameData.Players[1].UserState.userName, -1, false) { UserId = gameData.Players[1].UserState.userId };
+			UserState opponent = gameData.Players[1].UserState;
+			bot = new Player(opponent.userName, -1, false) { UserId = opponent.userId };
 			room.AddPlayer(bot);
-			room.IsOpen = false;
 			client.Receive(EventCode.Join, null, bot.ActorNumber);
+			if (gameData.MatchType == MatchType.Challenge)
+			{
+				Send(EV_CHALLENGE, new JObject
+				{
+					["state"] = (int)ChallengeState.Accepted, ["friendId"] = opponent.userId, ["friendName"] = opponent.userName, ["friendFbId"] = opponent.fbUserId, ["roomName"] = room.Name
+				});
+				return;
+			}
+			room.IsOpen = false;
 			Send(EV_ROOM_READY, gameData);
 		}
 
+		// The client (back) in the room: the challenger's return starts the challenge with the booster picked.
+		internal virtual void OnJoin()
+		{
+			if (gameData.MatchType == MatchType.Challenge && bot != null && logic == null)
+			{
+				gameData.Players[0].AbilityType = (SpecialAbilityType)(int)client.LocalPlayer.CustomProperties["ability"];
+				room.IsOpen = false;
+				Send(EV_ROOM_READY, gameData);
+			}
+		}
+
 		// Called on each client service: seats the bot when its time has come; the human's turn times up.
-		internal void Update()
+		internal virtual void Update()
 		{
 			if (bot == null && seatTime > 0 && Time.realtimeSinceStartup >= seatTime)
 			{
@@ -103,11 +150,38 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		}
 
 		// An event the client raised in the room.
-		internal void OnEvent(byte eventCode, string content)
+		internal virtual void OnEvent(byte eventCode, string content)
 		{
 			if (eventCode == EV_SYNC_REQUEST && logic == null && bot != null)
 			{
 				StartGame();
+			}
+			else if (eventCode == EV_SYNC_REQUEST && logic != null && logic.IsActive)
+			{
+				gameData.CrashRecoveryGameModel = logic.ToModel();
+				if (JsonConvert.DeserializeObject<NetworkActionSyncRequestModel>(content).isError)
+				{
+					Send(EV_ROOM_READY, gameData);
+				}
+				else
+				{
+					Send(EV_VERIFY, new NetworkActionVerifyModel { gameStateHash = GameData.GetGameStateString(logic), matchData = gameData });
+				}
+				gameData.CrashRecoveryGameModel = null;
+			}
+			else if (eventCode == EV_REMATCH && logic != null && !logic.IsActive && JsonConvert.DeserializeObject<NetworkActionRematch>(content).decision)
+			{
+				Send(EV_REMATCH, new NetworkActionRematch { decision = true });
+			}
+			else if (eventCode == EV_ABILITY_SELECT && logic != null && !logic.IsActive)
+			{
+				// the rematch: a new game in the room
+				logic = null;
+				pending.Clear();
+				timeupTurns = -1;
+				gameData.Seed = random.Next();
+				gameData.Players[0].AbilityType = JsonConvert.DeserializeObject<NetworkActionRematch>(content).abilityType;
+				Send(EV_ROOM_READY, gameData);
 			}
 			else if (logic == null || !logic.IsActive)
 			{
@@ -149,10 +223,11 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			Play();
 		}
 
-		// The client left the room for good (the bot goes too): a game under way is lost by giving up.
-		internal void OnLeave()
+		// The client left the room for good (the bot goes too, but from a challenge waiting for its challenger): a game
+		// under way is lost by giving up.
+		internal virtual void OnLeave()
 		{
-			if (bot != null)
+			if (bot != null && (logic != null || gameData.MatchType != MatchType.Challenge))
 			{
 				room.Players.Remove(bot.ActorNumber);
 			}
@@ -263,6 +338,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		// The result goes to the meta server; its rewards, to the client.
 		void EndGame(GameState resultState, bool won)
 		{
+			roundEnded?.Invoke(logic, won);
 			JObject rewards = Meta("game/match_end", new Dictionary<string, string>
 			{
 				["userId"] = gameData.Players[0].UserState.userId,
@@ -282,7 +358,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		}
 
 		// A request of the game server to the meta server: the answer's JSON.
-		static JObject Meta(string endPoint, Dictionary<string, string> fields)
+		internal static JObject Meta(string endPoint, Dictionary<string, string> fields)
 		{
 			using (var http = new HttpClient())
 			using (HttpResponseMessage response = http.Send(new HttpRequestMessage(HttpMethod.Post, PlayerPrefs.GetString("serverAddress") + endPoint) { Content = new FormUrlEncodedContent(fields) }))

@@ -5,7 +5,8 @@
 // ConnectingToGameserver, Joining, Joined; Leaving, DisconnectingFromGameserver and back to the master), and each
 // change is reported through OnStateChangeAction. No other live player ever joins: the local player is alone in its
 // room, random joins find no match, and raised events reach the local player when it is among the receivers, and the
-// room's game server (GameServer, which seats a bot in a matchmaking room) if it has one.
+// room's game server (GameServer, which seats a bot in a matchmaking room, or TournamentServer) if it has one, opened
+// when the room is first entered and told of each later entry.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -158,7 +159,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 				string name = enterRoomParams.RoomName ?? Guid.NewGuid().ToString();
 				if (rooms.ContainsKey(name))
 					return null;
-				return rooms[name] = new Room(name, enterRoomParams.RoomOptions);
+				return rooms[name] = new Room(name, enterRoomParams.RoomOptions) { ExpectedUsers = enterRoomParams.ExpectedUsers };
 			}, ErrorCode.GameIdAlreadyExists, "A game with the name already exists.");
 		}
 
@@ -272,7 +273,9 @@ namespace ExitGames.Client.Photon.LoadBalancing
 						var joinEvent = new EventData { Code = EventCode.Join };
 						joinEvent[ParameterCode.ActorNr] = LocalPlayer.ActorNumber;
 						OnEvent(joinEvent);
-						if (operationCode == OperationCode.CreateGame)
+						if (room.Server != null)
+							room.Server.OnJoin();
+						else
 							room.Server = GameServer.Open(this, room, enterRoomParams.Lobby);
 					});
 			});

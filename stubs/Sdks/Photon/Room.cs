@@ -29,6 +29,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		public byte MaxPlayers { get; set; }
 		public int PlayerTtl { get; set; }
 		public int EmptyRoomTtl { get; set; }
+		public string[] ExpectedUsers { get; internal set; }
 		public int MasterClientId { get; internal set; }
 		public Hashtable CustomProperties { get; private set; } = new Hashtable();
 		public Dictionary<int, Player> Players { get; private set; } = new Dictionary<int, Player>();

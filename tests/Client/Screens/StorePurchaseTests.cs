@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using controls;
 using GalreTro;
 using Match3Engine.Models;
-using UnityEngine.Purchasing;
-using UnityEngine;
-using controls;
 using network;
 using services;
+using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 

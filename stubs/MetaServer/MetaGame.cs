@@ -109,9 +109,10 @@ namespace MetaServer
 				["stats/offer_conversion"] = userState,
 				["custom_log"] = userState,
 				["set_favorites"] = (f, u) => { favorites[u.userId] = f["favoriteUserIds"].Split(',', StringSplitOptions.RemoveEmptyEntries).ToList(); return Success(u); },
-				// the game server's (stubs/Sdks/Photon/GameServer): the user of a match, its result
+				// the game server's (stubs/Sdks/Photon/GameServer): the user of a match, its result, a tournament's end
 				["game/match_start"] = userState,
 				["game/match_end"] = MatchEnd,
+				["game/tournament_end"] = TournamentEnd,
 			};
 		}
 
@@ -144,7 +145,6 @@ namespace MetaServer
 
 		private JObject Success(UserState user, JObject data = null)
 		{
-			UpdateArena(user);
 			JObject state = JObject.FromObject(user, State);
 			// each pending message names its type, as the client reads it (PendingServerMessageConverter)
 			for (int i = 0; i < user.pendingServerMessages.Count; i++)
@@ -152,22 +152,6 @@ namespace MetaServer
 				state["pendingServerMessages"][i]["type"] = user.pendingServerMessages[i].GetType().Name;
 			}
 			return new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = data ?? new JObject(), ["userState"] = state };
-		}
-
-		// The arena of the user's trophies; a higher one than before unlocks its studio (a message for the home screen).
-		// Out of the academy, other players see the user's name: a user without one is asked for it.
-		private void UpdateArena(UserState user)
-		{
-			int arena = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1;
-			if (arena > user.currentArenaIndex)
-			{
-				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arena });
-				if (user.currentArenaIndex == 0 && !user.userNameChanged && user.fbUserId == null)
-				{
-					user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
-				}
-				user.currentArenaIndex = arena;
-			}
 		}
 
 		private string NewId()
@@ -254,11 +238,29 @@ namespace MetaServer
 			user.onboardingPhase = Math.Min(user.onboardingPhase + 1, 4);
 			user.coinBalance += general.baseCoinsPerWin;
 			user.trophies += general.baseTrophiesPerWin;
+			FollowTrophies(user);
 			return Success(user, new JObject { ["coinsEarned"] = general.baseCoinsPerWin, ["trophiesEarned"] = general.baseTrophiesPerWin, ["starsCollected"] = 0 });
 		}
 
+		// The user's arena is the last of trophiesForArena whose trophies the user has. A higher one than before unlocks
+		// its studio (a message for the home screen); out of the academy, other players see the user's name: a user
+		// without one is asked for it.
+		private void FollowTrophies(UserState user)
+		{
+			int arenaIndex = Array.FindLastIndex(general.trophiesForArena, arena => arena.minTrophies <= user.trophies);
+			if (arenaIndex > user.currentArenaIndex)
+			{
+				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arenaIndex });
+				if (user.currentArenaIndex == 0 && !user.userNameChanged && user.fbUserId == null)
+				{
+					user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
+				}
+			}
+			user.currentArenaIndex = arenaIndex;
+		}
+
 		// A match's result from the game server: a win earns the coins and the arena's trophies, a loss loses its
-		// trophies; the stars fill the progress chest. The rewards answer (the arena follows the trophies as every answer's does).
+		// trophies; the stars fill the progress chest. The rewards answer.
 		private JObject MatchEnd(Dictionary<string, string> fields, UserState user)
 		{
 			ArenaTrophiesConfig arena = general.trophiesForArena[user.currentArenaIndex];
@@ -269,8 +271,23 @@ namespace MetaServer
 			user.coinBalance += coins;
 			user.trophies += trophies;
 			user.currentProgressChestCounter = Math.Min(user.currentProgressChestCounter + stars, user.progressChestTarget);
-			bool arenaProgressed = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1 > user.currentArenaIndex;
-			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = arenaProgressed });
+			int arenaIndex = user.currentArenaIndex;
+			FollowTrophies(user);
+			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = user.currentArenaIndex > arenaIndex });
+		}
+
+		// A tournament's end from the game server: its winner gets the coins and the cup of its prizes, and a message
+		// with the prizes for the home or tournament screen (whose chests the client claims when collecting them).
+		private JObject TournamentEnd(Dictionary<string, string> fields, UserState user)
+		{
+			TournamentEventModel tournament = general.tournaments.First(t => t.id == fields["tournamentId"]);
+			user.coinBalance += tournament.prizes.coins;
+			user.cups.Add(new CupModel { cupSource = CupSource.Tournament, rarityTier = tournament.tier, cupType = tournament.prizes.cupType, createdAt = Now, amount = 1 });
+			user.pendingServerMessages.Add(new PendingTournamentEndMessage
+			{
+				id = NewId(), tournamentId = tournament.id, tournamentInstanceId = fields["tournamentInstanceId"], tier = tournament.tier, rank = 1, rewards = tournament.prizes
+			});
+			return Success(user);
 		}
 
 		private JObject RemoveMessage(Dictionary<string, string> fields, UserState user)

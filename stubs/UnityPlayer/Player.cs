@@ -23,9 +23,9 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using controls;
-using TMPro;
 using Match3Engine.Data;
 using MetaServer;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -151,6 +151,19 @@ namespace UnityPlayer
 				prefab.transform.Find("Content/ButtonFacebook").gameObject.AddComponent<ui.arenaSelect.FBMenuButton>().type =
 					path.EndsWith("Like") ? ui.arenaSelect.FBMenuButton.FBButtonType.Like : ui.arenaSelect.FBMenuButton.FBButtonType.Connect;
 			}
+			else if (path == "Prefabs/UI/ScreenArenaSelect")
+			{
+				// the layouts: the masters league's progress in its place of the studio, in the masters league only
+				prefab.GetComponent<MultiLayoutSelector>().groupDefinitions = new[] { "Normal", "Academy", "ML", "MLLastArena" }.Select(name => new LayoutGroup
+				{
+					groupName = name,
+					definitions = new[] { "MastersLeagueProgress", "StudioItem" }.Select(item => new ObjectLayoutDefinition
+					{
+						objectId = item, objectTransform = prefab.transform.Find(item), controlIsActive = true,
+						isActive = name.StartsWith("ML") == (item == "MastersLeagueProgress"), controlPosition = false, controlScale = false
+					}).ToList()
+				}).ToList();
+			}
 			else if (path == "Prefabs/UI/ScreenStore")
 			{
 				// a coin pack per configured pack and a chest per chest tier on sale
@@ -185,6 +198,20 @@ namespace UnityPlayer
 					slot.Find("Button").gameObject.AddComponent<Button>();
 				}
 			}
+			else if (path == "Prefabs/MasterLeague/PopupMasterLeagueExplanation")
+			{
+				// three pages to scroll through, a dot for each
+				for (int i = 0; i < 3; i++)
+				{
+					prefab.transform.Find("Content/ScrollView/Viewport/Content/Page" + i).gameObject.AddComponent<TextMeshProUGUI>();
+					prefab.transform.Find("Content/Dots/Dot" + i).gameObject.AddComponent<Image>();
+				}
+			}
+			else if (path == "Prefabs/UI/PopupChestDetails" || path == "Prefabs/Wheel/WheelPopup")
+			{
+				// the coin balance with its own button to the coin shop
+				prefab.transform.Find("Content/CoinBalance").gameObject.AddComponent<ui.screens.CoinBalanceView>();
+			}
 			else if (path == "Prefabs/UI/PopupFreeStuff")
 			{
 				// the wheel's button
@@ -197,11 +224,44 @@ namespace UnityPlayer
 				messages.Find("UserMessage").gameObject.AddComponent<view.teams.UserMessage>();
 				messages.Find("RequestMessage").gameObject.AddComponent<view.teams.TeamRequestMessage>();
 			}
+			else if (path == "Prefabs/Tournaments/TournamentTree")
+			{
+				// the bracket: a node per match under its round's tier (the final first), each linked to the two it follows
+				Transform bracket = prefab.transform.Find("Content/Scroll View/Viewport/Content");
+				string[] tiers = { "Final", "SemiFinals", "QuarterFinals", "RoundOf16", "RoundOf32" };
+				var round = new TournamentTreeNode[0];
+				for (int depth = 0; depth < tiers.Length; depth++)
+				{
+					TournamentTreeNode[] nodes = Enumerable.Range(0, 1 << depth).Select(i => bracket.Find(tiers[depth] + "/Match" + i).gameObject.AddComponent<TournamentTreeNode>()).ToArray();
+					for (int i = 0; i < nodes.Length; i++)
+					{
+						nodes[i].depth = depth;
+						if (depth > 0)
+						{
+							nodes[i].child = round[i / 2];
+							if (i % 2 == 0)
+							{
+								round[i / 2].leftParent = nodes[i];
+							}
+							else
+							{
+								round[i / 2].rightParent = nodes[i];
+							}
+						}
+					}
+					round = nodes;
+				}
+			}
 			else if (path == "Prefabs/UI/PopupMultiplayerUnlocked")
 			{
 				// the unlock animation's steps: start (seconds), length and the scale they grow to
 				prefab.AddComponent<AnimationSequenceParams>().animationParams = new[] { "TitleScale", "CircleScale", "AvatarPopup", "SpotsPopup" }
 					.Select((name, i) => new TweenParams { name = name, start = 0.3f * i, duration = 0.4f, floatValue = 1f }).ToArray();
+			}
+			else if (path == "Prefabs/UI/ScreenOutfits")
+			{
+				// the daily outfit's card is a part of the screen, hidden once every daily outfit is owned
+				prefab.transform.Find("DailyOutfitItem").gameObject.AddComponent<DailyOutfitItem>();
 			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{

@@ -85,6 +85,17 @@ namespace Match3Engine.Models
 			return string.Format("{0}{1}{2}", (char)('A' + (int)color), (char)('a' + (int)value), hitPoints);
 		}
 
+		// The same tile as the view shows it (the fields ToStringDetailed prints; not who made a special)
+		public override bool Equals(object obj)
+		{
+			return obj is SlotModel slot && ToStringDetailed() == slot.ToStringDetailed();
+		}
+
+		public override int GetHashCode()
+		{
+			return ToStringDetailed().GetHashCode();
+		}
+
 		public string ToStringDetailed()
 		{
 			return string.Format("[color: {0}, color2: {1}, value: {2}, score: {3}, hitPoints: {4}, status: {5}]", color, color2, value, score, hitPoints, status);

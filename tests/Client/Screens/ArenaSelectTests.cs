@@ -55,6 +55,22 @@ namespace Tests.Client.Screens
 		}
 
 		[Fact]
+		public void LeavingTheMatchAgainstTheBotLosesItOnTheServer()
+		{
+			UserState user = Server.Game.Users.Single();
+			RequestMatch();
+			Assert.True(RunUntil(() => AppManager.Instance.activeGame?.game?.State == GameClientState.WaitingPlayerInput, 1500), "no local turn");
+			Transform settings = view.GameBuilder.SettingsPopup.transform;
+			settings.Find("Settings/ButtonLeave").GetComponent<Button>().onClick.Invoke();
+			settings.Find("ExitConfirmation/ButtonYES").GetComponent<Button>().onClick.Invoke();
+
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd, 1200), "no match end");
+			Assert.Equal("TECHNICAL LOSS", AppManager.Flow.Popup.transform.Find("ResultContainer/TextLose").GetComponent<TMPro.TMP_Text>().text);
+			Assert.Equal(100, user.trophies);
+			Assert.Equal(100, MainUser.Instance.GetUserState().trophies);
+		}
+
+		[Fact]
 		public void CancelingTheWaitReturnsHomeAndNoBotComes()
 		{
 			PhotonNetworkManager photon = RequestMatch();

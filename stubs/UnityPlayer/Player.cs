@@ -189,12 +189,17 @@ namespace UnityPlayer
 					slot.Find("Button").gameObject.AddComponent<Button>();
 				}
 			}
-			else if (path == "Prefabs/MasterLeague/PopupMasterLeagueExplanation")
+			else if (path == "Prefabs/MasterLeague/PopupMasterLeagueExplanation" || path == "Prefabs/UI/PopupOldUsersTransition")
 			{
 				// three pages to scroll through, a dot for each
 				for (int i = 0; i < 3; i++)
 				{
-					prefab.transform.Find("Content/ScrollView/Viewport/Content/Page" + i).gameObject.AddComponent<TextMeshProUGUI>();
+					GameObject page = prefab.transform.Find("Content/ScrollView/Viewport/Content/Page" + i).gameObject;
+					page.AddComponent<TextMeshProUGUI>();
+					if (path.EndsWith("Transition"))
+					{
+						page.AddComponent<PopupOldUsersPanel>();
+					}
 					prefab.transform.Find("Content/Dots/Dot" + i).gameObject.AddComponent<Image>();
 				}
 			}

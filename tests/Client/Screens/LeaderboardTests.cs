@@ -1,11 +1,9 @@
-using System.Collections.Generic;
 using System.Linq;
-using Match3Engine.Data;
-using network;
-using Newtonsoft.Json.Linq;
+using controls;
+using services;
 using TMPro;
 using ui;
-using UnityEngine;
+using ui.screens;
 using UnityEngine.UI;
 using Xunit;
 
@@ -13,50 +11,24 @@ namespace Tests.Client.Screens
 {
 	public class LeaderboardTests : ScreensTestBase
 	{
-		// The server's leaderboard answer, as FriendsLeaderboardPanel reads it.
-		const string FriendsAnswer = @"{ ""success"": true, ""data"": { ""leaderboardData"": [
-			{ ""userId"": ""ann"", ""userName"": ""Ann Lee"", ""trophiesEarned"": 1500, ""teamName"": ""Stars"" },
-			{ ""userId"": ""me"", ""userName"": ""Me"", ""trophiesEarned"": 1200 },
-			{ ""userId"": ""bob"", ""userName"": ""Bob"", ""trophiesEarned"": 900 } ] } }";
-
 		[Fact]
-		public void FriendsListIsFilledFromTheServerAnswerInRankOrder()
+		public void LeaderboardPopupRanksTheServersPlayersAndATabReplacesTheBoard()
 		{
-			var list = PlayerLoop.Placeholder("ScrollViewItemsList").AddComponent<LeaderboardScrollList>();
-			bool completed = false;
-			list.complete = () => completed = true;
-			var response = new MetaGameNetworkResponse(JObject.Parse(FriendsAnswer));
-
-			list.UpdateList(response.responseData["leaderboardData"].ToObject<List<object>>(), WeeklyLeaderboardTab.Friends);
-
-			Assert.True(completed);
-			var rows = list.ContainerTransform.GetComponentsInChildren<ui.screens.LeaderboardUserItem>(true).ToList();
-			Assert.Equal(3, rows.Count);
-			Assert.Equal(new[] { "1", "2", "3" }, rows.Select(r => r.transform.Find("TextRank").GetComponent<TMP_Text>().text));
-			Assert.Equal("You", rows[1].transform.Find("TextNameShort").GetComponent<TMP_Text>().text);
-			Assert.True(rows[1].transform.Find("BackgroundMe").gameObject.activeSelf);
-			Assert.Equal("Stars", rows[0].transform.Find("TextTeamShort").GetComponent<TMP_Text>().text);
-		}
-
-		[Fact]
-		public void NewAnswerReplacesTheRowsOfThePreviousOne()
-		{
-			var list = PlayerLoop.Placeholder("ScrollViewItemsList").AddComponent<LeaderboardScrollList>();
-			var entries = new MetaGameNetworkResponse(JObject.Parse(FriendsAnswer)).responseData["leaderboardData"].ToObject<List<object>>();
-			list.UpdateList(entries, WeeklyLeaderboardTab.Global);
-			list.UpdateList(entries.Take(1).ToList(), WeeklyLeaderboardTab.Global);
-			PlayerLoop.RunFrames(2);
-
-			Assert.Single(list.ContainerTransform.GetComponentsInChildren<ui.screens.LeaderboardUserItem>(false));
-		}
-
-		[Fact]
-		public void LeaderboardPopupShowsTheServersGlobalBoard()
-		{
+			SignUp("ann-device");
+			SignUp("bob-device");
 			BootToHome();
-			controls.AppManager.Flow.GoToPlace(services.AppPlace.PopupLeaderboard);
-			var list = controls.AppManager.Flow.Popup.GetComponentInChildren<LeaderboardScrollList>();
-			Assert.True(RunUntil(() => list.ContainerTransform.childCount > 0, 600));
+
+			var popup = AppManager.Flow.GoToPlace(AppPlace.PopupLeaderboard);
+			var list = popup.GetComponentInChildren<LeaderboardScrollList>();
+			Assert.True(RunUntil(() => list.ContainerTransform.childCount == 3, 600));
+			var rows = list.ContainerTransform.GetComponentsInChildren<LeaderboardUserItem>(true);
+			Assert.Equal(new[] { "1", "2", "3" }, rows.Select(r => r.transform.Find("TextRank").GetComponent<TMP_Text>().text));
+			var mine = rows.Single(r => r.transform.Find("TextNameShort").GetComponent<TMP_Text>().text == "You");
+			Assert.True(mine.transform.Find("BackgroundMe").gameObject.activeSelf);
+
+			// the server has no team: the teams board replaces the players' rows with none
+			popup.transform.Find("Content/Background/Tabs/ButtonTeams").GetComponent<Button>().onClick.Invoke();
+			Assert.True(RunUntil(() => list.ContainerTransform.childCount == 0, 600));
 		}
 	}
 }

@@ -13,7 +13,9 @@ namespace Tests.Client.Screens
 		public void SpinAsksTheServerAndStopsOnItsPrize()
 		{
 			BootToHome();
-			var popup = AppManager.Flow.GoToPlace(AppPlace.SpinWheel).GetComponent<WheelPopup>();
+			// the free stuff popup's wheel button opens the wheel
+			AppManager.Flow.GoToPlace(AppPlace.PopupFreeStuff).transform.Find("Content/Top/SpinButton").GetComponent<Button>().onClick.Invoke();
+			var popup = AppManager.Flow.Popup.GetComponent<WheelPopup>();
 			PlayerLoop.RunFrames(30);
 			var wheel = popup.GetComponentInChildren<Wheel>();
 			Assert.Equal(WheelState.Idle, wheel.State);

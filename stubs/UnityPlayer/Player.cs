@@ -23,9 +23,9 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using controls;
-using TMPro;
 using Match3Engine.Data;
 using MetaServer;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -41,6 +41,8 @@ namespace UnityPlayer
 		static Player()
 		{
 			SceneManager.sceneLoaded += OnSceneLoaded;
+			// the grey overlays, which the home screen clears away on return from a game, are none of the scene's objects
+			PlayerLoop.NotOnPlaceholders.Add(typeof(view.effects.GreyControl));
 		}
 
 		// Prefabs whose script is named otherwise than the prefab.
@@ -102,6 +104,13 @@ namespace UnityPlayer
 				};
 				prefab.AddComponent<AnimationSequenceParams>().animationParams =
 					steps.Select(s => new TweenParams { name = s.name, start = s.value, floatValue = s.value }).ToArray();
+			}
+			else if (path == "Prefabs/UI/PopupBoosterSelect")
+			{
+				// the booster list's scroll view and the diamond offer button
+				var scroll = prefab.transform.Find("Content/ScrollView").GetComponent<ScrollRect>();
+				scroll.content = (RectTransform)scroll.transform.Find("Viewport/Content");
+				prefab.transform.Find("Content/TopMenu/DiamondOfferButton").gameObject.AddComponent<DiamondBoosterSpecialOfferButton>();
 			}
 			else if (path == "Prefabs/Composition/GameUI")
 			{
@@ -220,11 +229,44 @@ namespace UnityPlayer
 				messages.Find("UserMessage").gameObject.AddComponent<view.teams.UserMessage>();
 				messages.Find("RequestMessage").gameObject.AddComponent<view.teams.TeamRequestMessage>();
 			}
+			else if (path == "Prefabs/Tournaments/TournamentTree")
+			{
+				// the bracket: a node per match under its round's tier (the final first), each linked to the two it follows
+				Transform bracket = prefab.transform.Find("Content/Scroll View/Viewport/Content");
+				string[] tiers = { "Final", "SemiFinals", "QuarterFinals", "RoundOf16", "RoundOf32" };
+				var round = new TournamentTreeNode[0];
+				for (int depth = 0; depth < tiers.Length; depth++)
+				{
+					TournamentTreeNode[] nodes = Enumerable.Range(0, 1 << depth).Select(i => bracket.Find(tiers[depth] + "/Match" + i).gameObject.AddComponent<TournamentTreeNode>()).ToArray();
+					for (int i = 0; i < nodes.Length; i++)
+					{
+						nodes[i].depth = depth;
+						if (depth > 0)
+						{
+							nodes[i].child = round[i / 2];
+							if (i % 2 == 0)
+							{
+								round[i / 2].leftParent = nodes[i];
+							}
+							else
+							{
+								round[i / 2].rightParent = nodes[i];
+							}
+						}
+					}
+					round = nodes;
+				}
+			}
 			else if (path == "Prefabs/UI/PopupMultiplayerUnlocked")
 			{
 				// the unlock animation's steps: start (seconds), length and the scale they grow to
 				prefab.AddComponent<AnimationSequenceParams>().animationParams = new[] { "TitleScale", "CircleScale", "AvatarPopup", "SpotsPopup" }
 					.Select((name, i) => new TweenParams { name = name, start = 0.3f * i, duration = 0.4f, floatValue = 1f }).ToArray();
+			}
+			else if (path == "Prefabs/UI/ScreenOutfits")
+			{
+				// the daily outfit's card is a part of the screen, hidden once every daily outfit is owned
+				prefab.transform.Find("DailyOutfitItem").gameObject.AddComponent<DailyOutfitItem>();
 			}
 			else if (path == "Prefabs/Composition/EmotesPopup")
 			{

@@ -58,5 +58,22 @@ namespace Tests.Client.Screens
 			var list = controls.AppManager.Flow.Popup.GetComponentInChildren<LeaderboardScrollList>();
 			Assert.True(RunUntil(() => list.ContainerTransform.childCount > 0, 600));
 		}
+
+		[Fact]
+		public void FriendsTabRanksOnlyTheUserAndFriends()
+		{
+			string friend = SignUp("friend-device")["userId"];
+			SignUp("stranger-device");
+			Server.Game.Handle("friends/become", new Dictionary<string, string>(Me) { ["friendUserId"] = friend });
+			BootToHome();
+
+			MetaGameNetworkResponse global = null, friends = null;
+			MetaGameServerManager.Instance.GetLeaderboardData(WeeklyLeaderboardTab.Global, 0, r => global = r);
+			MetaGameServerManager.Instance.GetLeaderboardData(WeeklyLeaderboardTab.Friends, 0, r => friends = r);
+			Assert.True(RunUntil(() => global != null && friends != null, 300));
+
+			Assert.Equal(3, global.responseData["leaderboardData"].Count());
+			Assert.Equal(new[] { Me["userId"], friend }.OrderBy(id => id), friends.responseData["leaderboardData"].Select(e => (string)e["userId"]).OrderBy(id => id));
+		}
 	}
 }

@@ -35,9 +35,10 @@ namespace MetaServer
 		private readonly Dictionary<string, string> teamPasswords = new Dictionary<string, string>();
 		private readonly Dictionary<string, string> inviteCodes = new Dictionary<string, string>();
 		private readonly Dictionary<string, List<string>> favorites = new Dictionary<string, List<string>>();
-		// the users each user last played against, and today's daily tournament wins, by user id (kept by the match results)
-		public readonly Dictionary<string, List<string>> RecentOpponents = new Dictionary<string, List<string>>();
-		public readonly Dictionary<string, int> DailyTournamentWins = new Dictionary<string, int>();
+		// by user id: the users each one last played against, and the daily tournaments won on the day dailyTournamentDay
+		private readonly Dictionary<string, List<string>> recentOpponents = new Dictionary<string, List<string>>();
+		private readonly Dictionary<string, int> dailyTournamentWins = new Dictionary<string, int>();
+		private int dailyTournamentDay;
 
 		public MetaGame(JObject gameConfig)
 		{
@@ -68,7 +69,7 @@ namespace MetaServer
 				["facebook/claim_like_reward"] = (f, u) => { u.coinBalance += general.fbLikeCoinReward; u.likeState = 1; return Success(u); },
 				["tournament/toggle_weekend_notification"] = (f, u) => { u.notifyWeekendTournament = bool.Parse(f["shouldSend"]) ? 1 : 0; return Success(u); },
 				["leaderboard"] = Leaderboard,
-				["booster_challenge_data"] = (f, u) => Success(u, new JObject { ["favorites"] = Challengers(favorites.GetValueOrDefault(u.userId)), ["recent"] = Challengers(RecentOpponents.GetValueOrDefault(u.userId)) }),
+				["booster_challenge_data"] = (f, u) => Success(u, new JObject { ["favorites"] = Challengers(favorites.GetValueOrDefault(u.userId)), ["recent"] = Challengers(recentOpponents.GetValueOrDefault(u.userId)) }),
 				["purchased"] = (f, u) => Failure("purchase_not_verified"),
 				["facebook/consume_purchase"] = (f, u) => Failure("purchase_not_verified"),
 				["promocodes/consume"] = (f, u) => Failure("invalid_code"),
@@ -273,6 +274,12 @@ namespace MetaServer
 			user.currentProgressChestCounter = Math.Min(user.currentProgressChestCounter + stars, user.progressChestTarget);
 			int arenaIndex = user.currentArenaIndex;
 			FollowTrophies(user);
+			UserState opponent = Users.FirstOrDefault(u => u.userId == fields.GetValueOrDefault("opponentId"));
+			if (opponent != null)
+			{
+				MetRecently(user, opponent);
+				MetRecently(opponent, user);
+			}
 			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = user.currentArenaIndex > arenaIndex });
 		}
 
@@ -281,6 +288,10 @@ namespace MetaServer
 		private JObject TournamentEnd(Dictionary<string, string> fields, UserState user)
 		{
 			TournamentEventModel tournament = general.tournaments.First(t => t.id == fields["tournamentId"]);
+			if (tournament.id == DailyTournamentId())
+			{
+				dailyTournamentWins[user.userId] = dailyTournamentWins.GetValueOrDefault(user.userId) + 1;
+			}
 			user.coinBalance += tournament.prizes.coins;
 			user.cups.Add(new CupModel { cupSource = CupSource.Tournament, rarityTier = tournament.tier, cupType = tournament.prizes.cupType, createdAt = Now, amount = 1 });
 			user.pendingServerMessages.Add(new PendingTournamentEndMessage
@@ -504,14 +515,13 @@ namespace MetaServer
 			}
 			if (tab == WeeklyLeaderboardTab.DailyTournament)
 			{
-				int day = (Now - general.dailyTournamentSequenceStartTime) / 86400;
-				string tournamentId = general.dailyTournamentSequence[day % general.dailyTournamentSequence.Count];
+				string tournamentId = DailyTournamentId();
 				Func<UserState, JObject> entry = u => JObject.FromObject(new LeaderboardDailyTournamentModel
 				{
 					userId = u.userId, fbUserId = u.fbUserId, country = u.country, userName = u.userName, picUrl = u.picUrl, teamName = u.team?.name,
-					wins = DailyTournamentWins.GetValueOrDefault(u.userId), tournamentId = tournamentId, daysSinceDailyTournamentsStart = day
+					wins = dailyTournamentWins.GetValueOrDefault(u.userId), tournamentId = tournamentId, daysSinceDailyTournamentsStart = dailyTournamentDay
 				});
-				var players = Users.Where(u => DailyTournamentWins.ContainsKey(u.userId)).OrderByDescending(u => DailyTournamentWins[u.userId]);
+				var players = Users.Where(u => dailyTournamentWins.ContainsKey(u.userId)).OrderByDescending(u => dailyTournamentWins[u.userId]);
 				return Success(user, new JObject { ["leaderboardData"] = new JArray(players.Select(entry)), ["userEntry"] = entry(user), ["tournamentModelId"] = tournamentId });
 			}
 			IEnumerable<UserState> ranked = Users;
@@ -529,6 +539,26 @@ namespace MetaServer
 				picUrl = u.picUrl, trophiesEarned = u.trophies, teamName = u.team?.name, rank = i + 1
 			}));
 			return Success(user, new JObject { ["leaderboardData"] = entries });
+		}
+
+		// Today's daily tournament; a new day starts its wins afresh.
+		private string DailyTournamentId()
+		{
+			int day = (Now - general.dailyTournamentSequenceStartTime) / 86400;
+			if (day != dailyTournamentDay)
+			{
+				dailyTournamentWins.Clear();
+				dailyTournamentDay = day;
+			}
+			return general.dailyTournamentSequence[day % general.dailyTournamentSequence.Count];
+		}
+
+		// The opponent comes first in the user's recent opponents.
+		private void MetRecently(UserState user, UserState opponent)
+		{
+			List<string> recent = recentOpponents.GetValueOrDefault(user.userId) ?? (recentOpponents[user.userId] = new List<string>());
+			recent.Remove(opponent.userId);
+			recent.Insert(0, opponent.userId);
 		}
 
 		// The users of the list, as the booster challenge lists them.

@@ -343,6 +343,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			JObject rewards = Meta("game/match_end", new Dictionary<string, string>
 			{
 				["userId"] = gameData.Players[0].UserState.userId,
+				["opponentId"] = gameData.Players[1].UserState.userId,
 				["matchType"] = gameData.MatchType.ToString(),
 				["won"] = won.ToString(),
 				["stars"] = (won ? Math.Min(3, 1 + 2 * (human.Score - botPlayer.Score) / Math.Max(1, botPlayer.Score)) : 0).ToString()

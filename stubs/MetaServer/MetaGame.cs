@@ -360,7 +360,8 @@ namespace MetaServer
 		// Three charges of one of the configuration's abilities, for their cost in coins, in the store for a day.
 		private SpecialOfferData NewStoreOffer()
 		{
-			JToken ability = gameConfig["logic"]["specialAbilities"]["abilities"].ElementAt(random.Next(gameConfig["logic"]["specialAbilities"]["abilities"].Count()));
+			JToken[] abilities = gameConfig["logic"]["specialAbilities"]["abilities"].ToArray();
+			JToken ability = abilities[random.Next(abilities.Length)];
 			var product = new SpecialOfferProductData { productType = SpecialOfferProductType.Booster, boosterType = ability["type"].ToObject<SpecialAbilityType>(), amount = 3 };
 			return new SpecialOfferData { offerId = NewId(), slot = SpecialOfferSlot.Store, coinPrice = 3 * ability.Value<int>("cost"), expiry = Now + 86400, products = new List<SpecialOfferProductData> { product } };
 		}

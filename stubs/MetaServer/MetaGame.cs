@@ -145,6 +145,7 @@ namespace MetaServer
 
 		private JObject Success(UserState user, JObject data = null)
 		{
+			UpdateArena(user);
 			JObject state = JObject.FromObject(user, State);
 			// each pending message names its type, as the client reads it (PendingServerMessageConverter)
 			for (int i = 0; i < user.pendingServerMessages.Count; i++)
@@ -152,6 +153,22 @@ namespace MetaServer
 				state["pendingServerMessages"][i]["type"] = user.pendingServerMessages[i].GetType().Name;
 			}
 			return new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = data ?? new JObject(), ["userState"] = state };
+		}
+
+		// The arena of the user's trophies; a higher one than before unlocks its studio (a message for the home screen).
+		// Out of the academy, other players see the user's name: a user without one is asked for it.
+		private void UpdateArena(UserState user)
+		{
+			int arena = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1;
+			if (arena > user.currentArenaIndex)
+			{
+				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arena });
+				if (user.currentArenaIndex == 0 && !user.userNameChanged && user.fbUserId == null)
+				{
+					user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
+				}
+				user.currentArenaIndex = arena;
+			}
 		}
 
 		private string NewId()
@@ -186,8 +203,7 @@ namespace MetaServer
 			return Success(user, new JObject { ["userToken"] = tokens[user.userId], ["firebaseToken"] = "firebase-" + user.userId, ["gameConfig"] = gameConfig });
 		}
 
-		// A new user wears the configuration's default skin, is offered a store pack for coins and holds a charge of
-		// each free booster.
+		// A new user wears the configuration's default skin, holds a charge of each free booster and is offered a store pack for coins.
 		private UserState NewUser()
 		{
 			string skinId = general.skins.First(s => s.isDefault).id;
@@ -239,29 +255,11 @@ namespace MetaServer
 			user.onboardingPhase = Math.Min(user.onboardingPhase + 1, 4);
 			user.coinBalance += general.baseCoinsPerWin;
 			user.trophies += general.baseTrophiesPerWin;
-			FollowTrophies(user);
 			return Success(user, new JObject { ["coinsEarned"] = general.baseCoinsPerWin, ["trophiesEarned"] = general.baseTrophiesPerWin, ["starsCollected"] = 0 });
 		}
 
-		// The user's arena is the last of trophiesForArena whose trophies the user has. A higher one than before unlocks
-		// its studio (a message for the home screen); out of the academy, other players see the user's name: a user
-		// without one is asked for it.
-		private void FollowTrophies(UserState user)
-		{
-			int arenaIndex = Array.FindLastIndex(general.trophiesForArena, arena => arena.minTrophies <= user.trophies);
-			if (arenaIndex > user.currentArenaIndex)
-			{
-				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arenaIndex });
-				if (user.currentArenaIndex == 0 && !user.userNameChanged && user.fbUserId == null)
-				{
-					user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
-				}
-			}
-			user.currentArenaIndex = arenaIndex;
-		}
-
 		// A match's result from the game server: a win earns the coins and the arena's trophies, a loss loses its
-		// trophies; the stars fill the progress chest. The rewards answer.
+		// trophies; the stars fill the progress chest. The rewards answer (the arena follows the trophies as every answer's does).
 		private JObject MatchEnd(Dictionary<string, string> fields, UserState user)
 		{
 			ArenaTrophiesConfig arena = general.trophiesForArena[user.currentArenaIndex];
@@ -272,9 +270,8 @@ namespace MetaServer
 			user.coinBalance += coins;
 			user.trophies += trophies;
 			user.currentProgressChestCounter = Math.Min(user.currentProgressChestCounter + stars, user.progressChestTarget);
-			int arenaIndex = user.currentArenaIndex;
-			FollowTrophies(user);
-			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = user.currentArenaIndex > arenaIndex });
+			bool arenaProgressed = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1 > user.currentArenaIndex;
+			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = arenaProgressed });
 		}
 
 		// A tournament's end from the game server: its winner gets the coins and the cup of its prizes, and a message

@@ -205,7 +205,13 @@ namespace UnityPlayer
 				var round = new TournamentTreeNode[0];
 				for (int depth = 0; depth < tiers.Length; depth++)
 				{
-					TournamentTreeNode[] nodes = Enumerable.Range(0, 1 << depth).Select(i => bracket.Find(tiers[depth] + "/Match" + i).gameObject.AddComponent<TournamentTreeNode>()).ToArray();
+					// plain objects, so that the links left empty stay empty
+					TournamentTreeNode[] nodes = Enumerable.Range(0, 1 << depth).Select(i =>
+					{
+						var node = new GameObject("Match" + i);
+						node.transform.SetParent(bracket.Find(tiers[depth]), false);
+						return node.AddComponent<TournamentTreeNode>();
+					}).ToArray();
 					for (int i = 0; i < nodes.Length; i++)
 					{
 						nodes[i].depth = depth;

@@ -83,7 +83,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 					matches.Add(new TournamentMatchModel
 					{
 						Id = id, ChildMatchId = id.Length > 1 ? id.Substring(0, id.Length - 1) : null, Status = TournamentMatchStatus.WaitingForPlayers,
-						UserIds = new List<string>(), Scores = new List<int>(), TimeBank = new List<int>(), IsLeaf = round.Count == size / 2
+						UserIds = new List<string>(), Scores = new List<int> { 0, 0 }, TimeBank = new List<int>(), IsLeaf = round.Count == size / 2
 					});
 				}
 				round = round.SelectMany(id => new[] { id + "0", id + "1" }).ToList();
@@ -161,7 +161,6 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			bool userPlays = false;
 			foreach (TournamentMatchModel match in Round())
 			{
-				match.Scores = new List<int> { 0, 0 };
 				if (match.UserIds.Contains(userId))
 				{
 					userPlays = true;

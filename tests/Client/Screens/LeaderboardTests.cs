@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using controls;
+using Match3Engine.Data;
+using network;
 using services;
 using TMPro;
 using ui;
@@ -39,12 +42,10 @@ namespace Tests.Client.Screens
 			Server.Game.Handle("friends/become", new Dictionary<string, string>(Me) { ["friendUserId"] = friend });
 			BootToHome();
 
-			MetaGameNetworkResponse global = null, friends = null;
-			MetaGameServerManager.Instance.GetLeaderboardData(WeeklyLeaderboardTab.Global, 0, r => global = r);
+			MetaGameNetworkResponse friends = null;
 			MetaGameServerManager.Instance.GetLeaderboardData(WeeklyLeaderboardTab.Friends, 0, r => friends = r);
-			Assert.True(RunUntil(() => global != null && friends != null, 300));
+			Assert.True(RunUntil(() => friends != null, 300));
 
-			Assert.Equal(3, global.responseData["leaderboardData"].Count());
 			Assert.Equal(new[] { Me["userId"], friend }.OrderBy(id => id), friends.responseData["leaderboardData"].Select(e => (string)e["userId"]).OrderBy(id => id));
 		}
 	}

@@ -198,12 +198,17 @@ namespace UnityPlayer
 					slot.Find("Button").gameObject.AddComponent<Button>();
 				}
 			}
-			else if (path == "Prefabs/MasterLeague/PopupMasterLeagueExplanation")
+			else if (path == "Prefabs/MasterLeague/PopupMasterLeagueExplanation" || path == "Prefabs/UI/PopupOldUsersTransition")
 			{
 				// three pages to scroll through, a dot for each
 				for (int i = 0; i < 3; i++)
 				{
-					prefab.transform.Find("Content/ScrollView/Viewport/Content/Page" + i).gameObject.AddComponent<TextMeshProUGUI>();
+					GameObject page = prefab.transform.Find("Content/ScrollView/Viewport/Content/Page" + i).gameObject;
+					page.AddComponent<TextMeshProUGUI>();
+					if (path.EndsWith("Transition"))
+					{
+						page.AddComponent<PopupOldUsersPanel>();
+					}
 					prefab.transform.Find("Content/Dots/Dot" + i).gameObject.AddComponent<Image>();
 				}
 			}
@@ -232,7 +237,13 @@ namespace UnityPlayer
 				var round = new TournamentTreeNode[0];
 				for (int depth = 0; depth < tiers.Length; depth++)
 				{
-					TournamentTreeNode[] nodes = Enumerable.Range(0, 1 << depth).Select(i => bracket.Find(tiers[depth] + "/Match" + i).gameObject.AddComponent<TournamentTreeNode>()).ToArray();
+					// plain objects, so that the links left empty stay empty
+					TournamentTreeNode[] nodes = Enumerable.Range(0, 1 << depth).Select(i =>
+					{
+						var node = new GameObject("Match" + i);
+						node.transform.SetParent(bracket.Find(tiers[depth]), false);
+						return node.AddComponent<TournamentTreeNode>();
+					}).ToArray();
 					for (int i = 0; i < nodes.Length; i++)
 					{
 						nodes[i].depth = depth;

@@ -128,7 +128,8 @@ namespace controls
                 opponentScore = game.RemotePlayer.Score,
                 opponentCountry = opponent.country,
                 matchType = gameData.MatchType,
-                didUserWon = player1Won == (game.LocalPlayer.Index == 0),
+                // the give-up states are the receiving player's own
+                didUserWon = result.resultState == GameState.OPPONENT_GIVE_UP || result.resultState != GameState.PLAYER_GIVE_UP && player1Won == (game.LocalPlayer.Index == 0),
                 isRematchEnabled = !gameData.IsTutorial,
                 isConcedeWin = result.resultState == GameState.Player1ConcedeWin || result.resultState == GameState.Player2ConcedeWin,
                 abilityUsed = gameData.GetPlayer(user.userId).AbilityType,

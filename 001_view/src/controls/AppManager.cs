@@ -109,9 +109,9 @@ namespace controls
                 activeGame.StopCurrentGame(false);
                 activeGame = null;
             }
-            // the menus come back before moving to Home (their scroll view is looked up among the active objects)
+            // the menus come back before moving to Home, or to the tournament under way (their scroll view is looked up among the active objects)
             flow.FromGameToMenus();
-            flow.GoToPlace(AppPlace.Home);
+            flow.GoToPlace(PhotonNetworkManager.Instance.TournamentID != null ? AppPlace.Events : AppPlace.Home);
         }
     }
 }

@@ -55,6 +55,8 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		AIAnalyzer analyzer;
 		string turnStartHash;
 		int timeupTurns = -1;
+		// the game went to the client to rebuild from: further requests for it wait for the client's next move
+		bool rebuildSent;
 
 		// A room the client opened in the matchmaking lobby for a match against whoever comes: nobody does, so after
 		// the user's arena's searchTimeout a bot is seated. Other rooms get no game server here.
@@ -152,6 +154,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		// An event the client raised in the room.
 		internal virtual void OnEvent(byte eventCode, string content)
 		{
+			rebuildSent &= eventCode == EV_SYNC_REQUEST;
 			if (eventCode == EV_SYNC_REQUEST && logic == null && bot != null)
 			{
 				StartGame();
@@ -161,7 +164,11 @@ namespace ExitGames.Client.Photon.LoadBalancing
 				gameData.CrashRecoveryGameModel = logic.ToModel();
 				if (JsonConvert.DeserializeObject<NetworkActionSyncRequestModel>(content).isError)
 				{
-					Send(EV_ROOM_READY, gameData);
+					if (!rebuildSent)
+					{
+						Send(EV_ROOM_READY, gameData);
+					}
+					rebuildSent = true;
 				}
 				else
 				{

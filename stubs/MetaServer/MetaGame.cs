@@ -35,9 +35,10 @@ namespace MetaServer
 		private readonly Dictionary<string, string> teamPasswords = new Dictionary<string, string>();
 		private readonly Dictionary<string, string> inviteCodes = new Dictionary<string, string>();
 		private readonly Dictionary<string, List<string>> favorites = new Dictionary<string, List<string>>();
-		// the users each user last played against, and today's daily tournament wins, by user id (kept by the match results)
-		public readonly Dictionary<string, List<string>> RecentOpponents = new Dictionary<string, List<string>>();
-		public readonly Dictionary<string, int> DailyTournamentWins = new Dictionary<string, int>();
+		// by user id: the users each one last played against, and the daily tournaments won on the day dailyTournamentDay
+		private readonly Dictionary<string, List<string>> recentOpponents = new Dictionary<string, List<string>>();
+		private readonly Dictionary<string, int> dailyTournamentWins = new Dictionary<string, int>();
+		private int dailyTournamentDay;
 
 		public MetaGame(JObject gameConfig)
 		{
@@ -68,7 +69,7 @@ namespace MetaServer
 				["facebook/claim_like_reward"] = (f, u) => { u.coinBalance += general.fbLikeCoinReward; u.likeState = 1; return Success(u); },
 				["tournament/toggle_weekend_notification"] = (f, u) => { u.notifyWeekendTournament = bool.Parse(f["shouldSend"]) ? 1 : 0; return Success(u); },
 				["leaderboard"] = Leaderboard,
-				["booster_challenge_data"] = (f, u) => Success(u, new JObject { ["favorites"] = Challengers(favorites.GetValueOrDefault(u.userId)), ["recent"] = Challengers(RecentOpponents.GetValueOrDefault(u.userId)) }),
+				["booster_challenge_data"] = (f, u) => Success(u, new JObject { ["favorites"] = Challengers(favorites.GetValueOrDefault(u.userId)), ["recent"] = Challengers(recentOpponents.GetValueOrDefault(u.userId)) }),
 				["purchased"] = (f, u) => Failure("purchase_not_verified"),
 				["facebook/consume_purchase"] = (f, u) => Failure("purchase_not_verified"),
 				["promocodes/consume"] = (f, u) => Failure("invalid_code"),
@@ -109,9 +110,10 @@ namespace MetaServer
 				["stats/offer_conversion"] = userState,
 				["custom_log"] = userState,
 				["set_favorites"] = (f, u) => { favorites[u.userId] = f["favoriteUserIds"].Split(',', StringSplitOptions.RemoveEmptyEntries).ToList(); return Success(u); },
-				// the game server's (stubs/Sdks/Photon/GameServer): the user of a match, its result
+				// the game server's (stubs/Sdks/Photon/GameServer): the user of a match, its result, a tournament's end
 				["game/match_start"] = userState,
 				["game/match_end"] = MatchEnd,
+				["game/tournament_end"] = TournamentEnd,
 			};
 		}
 
@@ -144,7 +146,6 @@ namespace MetaServer
 
 		private JObject Success(UserState user, JObject data = null)
 		{
-			UpdateArena(user);
 			JObject state = JObject.FromObject(user, State);
 			// each pending message names its type, as the client reads it (PendingServerMessageConverter)
 			for (int i = 0; i < user.pendingServerMessages.Count; i++)
@@ -152,22 +153,6 @@ namespace MetaServer
 				state["pendingServerMessages"][i]["type"] = user.pendingServerMessages[i].GetType().Name;
 			}
 			return new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = data ?? new JObject(), ["userState"] = state };
-		}
-
-		// The arena of the user's trophies; a higher one than before unlocks its studio (a message for the home screen).
-		// Out of the academy, other players see the user's name: a user without one is asked for it.
-		private void UpdateArena(UserState user)
-		{
-			int arena = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1;
-			if (arena > user.currentArenaIndex)
-			{
-				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arena });
-				if (user.currentArenaIndex == 0 && !user.userNameChanged && user.fbUserId == null)
-				{
-					user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
-				}
-				user.currentArenaIndex = arena;
-			}
 		}
 
 		private string NewId()
@@ -254,11 +239,29 @@ namespace MetaServer
 			user.onboardingPhase = Math.Min(user.onboardingPhase + 1, 4);
 			user.coinBalance += general.baseCoinsPerWin;
 			user.trophies += general.baseTrophiesPerWin;
+			FollowTrophies(user);
 			return Success(user, new JObject { ["coinsEarned"] = general.baseCoinsPerWin, ["trophiesEarned"] = general.baseTrophiesPerWin, ["starsCollected"] = 0 });
 		}
 
+		// The user's arena is the last of trophiesForArena whose trophies the user has. A higher one than before unlocks
+		// its studio (a message for the home screen); out of the academy, other players see the user's name: a user
+		// without one is asked for it.
+		private void FollowTrophies(UserState user)
+		{
+			int arenaIndex = Array.FindLastIndex(general.trophiesForArena, arena => arena.minTrophies <= user.trophies);
+			if (arenaIndex > user.currentArenaIndex)
+			{
+				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arenaIndex });
+				if (user.currentArenaIndex == 0 && !user.userNameChanged && user.fbUserId == null)
+				{
+					user.pendingServerMessages.Add(new PendingShowEnterYourNameMessage { id = NewId() });
+				}
+			}
+			user.currentArenaIndex = arenaIndex;
+		}
+
 		// A match's result from the game server: a win earns the coins and the arena's trophies, a loss loses its
-		// trophies; the stars fill the progress chest. The rewards answer (the arena follows the trophies as every answer's does).
+		// trophies; the stars fill the progress chest. The rewards answer.
 		private JObject MatchEnd(Dictionary<string, string> fields, UserState user)
 		{
 			ArenaTrophiesConfig arena = general.trophiesForArena[user.currentArenaIndex];
@@ -269,8 +272,33 @@ namespace MetaServer
 			user.coinBalance += coins;
 			user.trophies += trophies;
 			user.currentProgressChestCounter = Math.Min(user.currentProgressChestCounter + stars, user.progressChestTarget);
-			bool arenaProgressed = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1 > user.currentArenaIndex;
-			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = arenaProgressed });
+			int arenaIndex = user.currentArenaIndex;
+			FollowTrophies(user);
+			UserState opponent = Users.FirstOrDefault(u => u.userId == fields.GetValueOrDefault("opponentId"));
+			if (opponent != null)
+			{
+				MetRecently(user, opponent);
+				MetRecently(opponent, user);
+			}
+			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = user.currentArenaIndex > arenaIndex });
+		}
+
+		// A tournament's end from the game server: its winner gets the coins and the cup of its prizes, and a message
+		// with the prizes for the home or tournament screen (whose chests the client claims when collecting them).
+		private JObject TournamentEnd(Dictionary<string, string> fields, UserState user)
+		{
+			TournamentEventModel tournament = general.tournaments.First(t => t.id == fields["tournamentId"]);
+			if (tournament.id == DailyTournamentId())
+			{
+				dailyTournamentWins[user.userId] = dailyTournamentWins.GetValueOrDefault(user.userId) + 1;
+			}
+			user.coinBalance += tournament.prizes.coins;
+			user.cups.Add(new CupModel { cupSource = CupSource.Tournament, rarityTier = tournament.tier, cupType = tournament.prizes.cupType, createdAt = Now, amount = 1 });
+			user.pendingServerMessages.Add(new PendingTournamentEndMessage
+			{
+				id = NewId(), tournamentId = tournament.id, tournamentInstanceId = fields["tournamentInstanceId"], tier = tournament.tier, rank = 1, rewards = tournament.prizes
+			});
+			return Success(user);
 		}
 
 		private JObject RemoveMessage(Dictionary<string, string> fields, UserState user)
@@ -332,7 +360,8 @@ namespace MetaServer
 		// Three charges of one of the configuration's abilities, for their cost in coins, in the store for a day.
 		private SpecialOfferData NewStoreOffer()
 		{
-			JToken ability = gameConfig["logic"]["specialAbilities"]["abilities"].ElementAt(random.Next(gameConfig["logic"]["specialAbilities"]["abilities"].Count()));
+			JToken[] abilities = gameConfig["logic"]["specialAbilities"]["abilities"].ToArray();
+			JToken ability = abilities[random.Next(abilities.Length)];
 			var product = new SpecialOfferProductData { productType = SpecialOfferProductType.Booster, boosterType = ability["type"].ToObject<SpecialAbilityType>(), amount = 3 };
 			return new SpecialOfferData { offerId = NewId(), slot = SpecialOfferSlot.Store, coinPrice = 3 * ability.Value<int>("cost"), expiry = Now + 86400, products = new List<SpecialOfferProductData> { product } };
 		}
@@ -487,14 +516,13 @@ namespace MetaServer
 			}
 			if (tab == WeeklyLeaderboardTab.DailyTournament)
 			{
-				int day = (Now - general.dailyTournamentSequenceStartTime) / 86400;
-				string tournamentId = general.dailyTournamentSequence[day % general.dailyTournamentSequence.Count];
+				string tournamentId = DailyTournamentId();
 				Func<UserState, JObject> entry = u => JObject.FromObject(new LeaderboardDailyTournamentModel
 				{
 					userId = u.userId, fbUserId = u.fbUserId, country = u.country, userName = u.userName, picUrl = u.picUrl, teamName = u.team?.name,
-					wins = DailyTournamentWins.GetValueOrDefault(u.userId), tournamentId = tournamentId, daysSinceDailyTournamentsStart = day
+					wins = dailyTournamentWins.GetValueOrDefault(u.userId), tournamentId = tournamentId, daysSinceDailyTournamentsStart = dailyTournamentDay
 				});
-				var players = Users.Where(u => DailyTournamentWins.ContainsKey(u.userId)).OrderByDescending(u => DailyTournamentWins[u.userId]);
+				var players = Users.Where(u => dailyTournamentWins.ContainsKey(u.userId)).OrderByDescending(u => dailyTournamentWins[u.userId]);
 				return Success(user, new JObject { ["leaderboardData"] = new JArray(players.Select(entry)), ["userEntry"] = entry(user), ["tournamentModelId"] = tournamentId });
 			}
 			IEnumerable<UserState> ranked = Users;
@@ -512,6 +540,26 @@ namespace MetaServer
 				picUrl = u.picUrl, trophiesEarned = u.trophies, teamName = u.team?.name, rank = i + 1
 			}));
 			return Success(user, new JObject { ["leaderboardData"] = entries });
+		}
+
+		// Today's daily tournament; a new day starts its wins afresh.
+		private string DailyTournamentId()
+		{
+			int day = (Now - general.dailyTournamentSequenceStartTime) / 86400;
+			if (day != dailyTournamentDay)
+			{
+				dailyTournamentWins.Clear();
+				dailyTournamentDay = day;
+			}
+			return general.dailyTournamentSequence[day % general.dailyTournamentSequence.Count];
+		}
+
+		// The opponent comes first in the user's recent opponents.
+		private void MetRecently(UserState user, UserState opponent)
+		{
+			List<string> recent = recentOpponents.GetValueOrDefault(user.userId) ?? (recentOpponents[user.userId] = new List<string>());
+			recent.Remove(opponent.userId);
+			recent.Insert(0, opponent.userId);
 		}
 
 		// The users of the list, as the booster challenge lists them.

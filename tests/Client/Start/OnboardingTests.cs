@@ -36,7 +36,10 @@ namespace Tests.Client.Start
 			}
 		}
 
-		// A drag of a tile that the tutorial leaves free into a match, as "drag C R DIR"
+		private static int drags;
+
+		// A drag into a match of a tile that the tutorial leaves free, as "drag C R DIR" (the next one each time, as the
+		// tutorial may also hold a free tile to one direction)
 		private static string FreeMatchDrag()
 		{
 			GameClientSide game = AppManager.Instance?.activeGame?.game;
@@ -44,18 +47,11 @@ namespace Tests.Client.Start
 			{
 				return null;
 			}
-			foreach (PossibleMoveModel move in game.Logic.currentPossibleMoves)
-			{
-				foreach (var (from, to) in new[] { (move.a, move.b), (move.b, move.a) })
-				{
-					if (!game.boardView.GetSlotView(from).GetComponent<SlotDrag>().locked)
-					{
-						string direction = to.x > from.x ? "right" : to.x < from.x ? "left" : to.y > from.y ? "down" : "up";
-						return "drag " + from.x + " " + from.y + " " + direction;
-					}
-				}
-			}
-			return null;
+			List<string> free = game.Logic.currentPossibleMoves.SelectMany(move => new[] { (move.a, move.b), (move.b, move.a) })
+				.Where(m => !game.boardView.GetSlotView(m.Item1).GetComponent<SlotDrag>().locked)
+				.Select(m => "drag " + m.Item1.x + " " + m.Item1.y + " " + (m.Item2.x > m.Item1.x ? "right" : m.Item2.x < m.Item1.x ? "left" : m.Item2.y > m.Item1.y ? "down" : "up"))
+				.ToList();
+			return free.Count == 0 ? null : free[drags++ % free.Count];
 		}
 
 		// Boots a new guest, then plays the tutorial until the log holds the end text (onStep runs on every line)

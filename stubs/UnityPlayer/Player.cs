@@ -290,6 +290,9 @@ namespace UnityPlayer
 			if (scene.name == "MainGame3d")
 			{
 				PlayerLoop.Placeholder("Scaffold");
+				// the bars and popups are drawn by canvases on the main camera's screen
+				PlayerLoop.Placeholder("CameraUI").AddComponent<Canvas>().worldCamera = Camera.main;
+				PlayerLoop.Placeholder("CameraPopupsUI").AddComponent<Canvas>().worldCamera = Camera.main;
 				PlayerLoop.Placeholder("AppManager").AddComponent<AppManager>();
 				PlayerLoop.Placeholder("DisconnectionHandler").AddComponent<ui.notifications.DisconnectionHandler>();
 			}

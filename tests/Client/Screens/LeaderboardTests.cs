@@ -28,6 +28,9 @@ namespace Tests.Client.Screens
 			Assert.Equal(new[] { "1", "2", "3" }, rows.Select(r => r.transform.Find("TextRank").GetComponent<TMP_Text>().text));
 			var mine = rows.Single(r => r.transform.Find("TextNameShort").GetComponent<TMP_Text>().text == "You");
 			Assert.True(mine.transform.Find("BackgroundMe").gameObject.activeSelf);
+			// a second on, the list hides the rows off screen: these are on it
+			RunUntil(() => false, 120);
+			Assert.All(rows, r => Assert.True(r.gameObject.activeSelf));
 
 			// the server has no team: the teams board replaces the players' rows with none
 			popup.transform.Find("Content/Background/Tabs/ButtonTeams").GetComponent<Button>().onClick.Invoke();

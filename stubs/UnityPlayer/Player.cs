@@ -176,6 +176,13 @@ namespace UnityPlayer
 				{
 					content.Find("Chests/Chest" + i).gameObject.AddComponent<view.store.StorePiggyItem>();
 				}
+				// the special offer's price and discount texts
+				Transform offer = content.Find("SpecialOfferContainer/SpecialOfferDynamicTemplate");
+				offer.gameObject.AddComponent<ui.screens.SpecialOfferDynamicTemplate>();
+				foreach (string text in new[] { "NewPriceText", "OldPriceText", "DiscountText" })
+				{
+					offer.Find(text).gameObject.AddComponent<TextMeshProUGUI>();
+				}
 			}
 			else if (path == "Prefabs/Chest/PopupChestOpen")
 			{

@@ -1,6 +1,7 @@
 using System.Linq;
 using controls;
 using services;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +24,8 @@ namespace Tests.Client.Screens
 			Assert.Contains(outfit, MainUser.Instance.GetUserState().purchasedSkins);
 			Assert.Contains(screen.GetComponentsInChildren<SkinViewItem>(), item => item.Model.id == outfit && item.IsOwned());
 			Assert.Contains(outfit, Server.Game.Users.Single().purchasedSkins);
+			// the default outfit and the claimed one: every outfit of the configuration
+			Assert.Equal("2/2 collected", screen.transform.Find("Logo/CollectedText").GetComponent<TMP_Text>().text);
 		}
 	}
 }

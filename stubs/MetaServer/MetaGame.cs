@@ -38,6 +38,8 @@ namespace MetaServer
 		// by user id: the users each one last played against, and the daily tournaments won on the day dailyTournamentDay
 		private readonly Dictionary<string, List<string>> recentOpponents = new Dictionary<string, List<string>>();
 		private readonly Dictionary<string, int> dailyTournamentWins = new Dictionary<string, int>();
+		// the store transactions already credited
+		private readonly HashSet<string> transactions = new HashSet<string>();
 		private int dailyTournamentDay;
 
 		public MetaGame(JObject gameConfig)
@@ -70,7 +72,7 @@ namespace MetaServer
 				["tournament/toggle_weekend_notification"] = (f, u) => { u.notifyWeekendTournament = bool.Parse(f["shouldSend"]) ? 1 : 0; return Success(u); },
 				["leaderboard"] = Leaderboard,
 				["booster_challenge_data"] = (f, u) => Success(u, new JObject { ["favorites"] = Challengers(favorites.GetValueOrDefault(u.userId)), ["recent"] = Challengers(recentOpponents.GetValueOrDefault(u.userId)) }),
-				["purchased"] = (f, u) => Failure("purchase_not_verified"),
+				["purchased"] = Purchased,
 				["facebook/consume_purchase"] = (f, u) => Failure("purchase_not_verified"),
 				["promocodes/consume"] = (f, u) => Failure("invalid_code"),
 				["claim_invited_friend_reward"] = (f, u) => Failure("no_reward"),
@@ -402,6 +404,38 @@ namespace MetaServer
 				}
 			}
 			return Success(user, data);
+		}
+
+		// A paid purchase, credited once per transaction of its receipt (the game's server checks receipts with the store;
+		// this one trusts the billing stand-in's, which only a test's delivered purchase carries): an offer's products, or
+		// the pack's spins or coins.
+		private JObject Purchased(Dictionary<string, string> fields, UserState user)
+		{
+			string receipt = fields.GetValueOrDefault("receipt");
+			string transaction = string.IsNullOrEmpty(receipt) ? null : (string)JObject.Parse(receipt)["TransactionID"];
+			if (transaction == null)
+			{
+				return Failure("purchase_not_verified");
+			}
+			if (!transactions.Add(transaction))
+			{
+				return Failure("purchase_already_consumed");
+			}
+			if (user.specialOffers.Any(o => o.offerId == fields.GetValueOrDefault("offerId")))
+			{
+				return BuySpecialOfferForCoins(fields, user);
+			}
+			string productId = fields["appStoreProductId"];
+			StoreItemData item = general.store.GetAllItems().First(i => i.id == productId || i.androidId == productId || i.iosId == productId);
+			if (general.store.spinPacks.Contains(item))
+			{
+				user.spinBalance += item.value;
+			}
+			else
+			{
+				user.coinBalance += item.value;
+			}
+			return Success(user);
 		}
 
 		private JObject BuyChest(Dictionary<string, string> fields, UserState user)

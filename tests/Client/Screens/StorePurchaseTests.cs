@@ -15,7 +15,7 @@ namespace Tests.Client.Screens
 	public class StorePurchaseTests : ScreensTestBase
 	{
 		[Fact]
-		public void CoinPackIsDeclinedUnpaidAndAPaidOneGoesToTheServersCheck()
+		public void CoinPackIsDeclinedUnpaidAndAPaidOneCreditsItsCoins()
 		{
 			var log = new List<string>();
 			Application.LogCallback collect = (message, stack, type) => log.Add(message);
@@ -37,16 +37,14 @@ namespace Tests.Client.Screens
 				Assert.False(PurchaseManager.Instance.isInProcess);
 				Assert.Contains("Purchaser: purchase of com.match3duel.coins_small failed: PaymentDeclined", log);
 
-				// a paid one: its receipt goes to the server, which does not credit a receipt it cannot verify,
-				// and the store keeps the purchase pending
+				// a paid one: its receipt goes to the server, which credits the pack's coins, and the store confirms it
 				pack.onClick.Invoke();
 				UnityPurchasing.DeliverTestPurchase("com.match3duel.coins_small");
 				Assert.False(PurchaseManager.Instance.isInProcess);
-				Assert.True(RunUntil(() => log.Contains("consume_purchase_failed"), 600));
-				Assert.Contains("MobilePurchaseHandler::NetworkManager::Purchased com.match3duel.coins_small successful=False", log);
-				Assert.DoesNotContain(log, line => line.Contains("confirmed"));
-				Assert.Equal(coins, Server.Game.Users.Single().coinBalance);
-				Assert.Equal(coins, MainUser.Instance.GetUserState().coinBalance);
+				int value = Configurations.general.store.coins[0].value;
+				Assert.True(RunUntil(() => MainUser.Instance.GetUserState().coinBalance == coins + value, 600));
+				Assert.Equal(coins + value, Server.Game.Users.Single().coinBalance);
+				Assert.Contains("Store: purchase of com.match3duel.coins_small confirmed", log);
 			}
 			finally
 			{

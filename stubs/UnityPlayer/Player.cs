@@ -176,6 +176,13 @@ namespace UnityPlayer
 				{
 					content.Find("Chests/Chest" + i).gameObject.AddComponent<view.store.StorePiggyItem>();
 				}
+				// the special offer's price and discount texts
+				Transform offer = content.Find("SpecialOfferContainer/SpecialOfferDynamicTemplate");
+				offer.gameObject.AddComponent<ui.screens.SpecialOfferDynamicTemplate>();
+				foreach (string text in new[] { "NewPriceText", "OldPriceText", "DiscountText" })
+				{
+					offer.Find(text).gameObject.AddComponent<TextMeshProUGUI>();
+				}
 			}
 			else if (path == "Prefabs/Chest/PopupChestOpen")
 			{
@@ -290,6 +297,9 @@ namespace UnityPlayer
 			if (scene.name == "MainGame3d")
 			{
 				PlayerLoop.Placeholder("Scaffold");
+				// the bars and popups are drawn by canvases on the main camera's screen
+				PlayerLoop.Placeholder("CameraUI").AddComponent<Canvas>().worldCamera = Camera.main;
+				PlayerLoop.Placeholder("CameraPopupsUI").AddComponent<Canvas>().worldCamera = Camera.main;
 				PlayerLoop.Placeholder("AppManager").AddComponent<AppManager>();
 				PlayerLoop.Placeholder("DisconnectionHandler").AddComponent<ui.notifications.DisconnectionHandler>();
 			}

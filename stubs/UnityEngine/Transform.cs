@@ -50,11 +50,9 @@ namespace UnityEngine
 		{
 			if (p == null)
 				p = null;
+			// Unity keeps the parent of a transform asked to be its own
 			if (ReferenceEquals(p, this))
-			{
-				Debug.LogError("Transform " + name + " cannot be its own parent.");
 				return;
-			}
 			if (ReferenceEquals(p, parentTransform))
 			{
 				if (p != null)

@@ -22,6 +22,7 @@ namespace view.abilities
         public virtual Sequence GetEffect(Vector3[] targetPositions, bool isLeft, out float time)
         {
             ShinyLabelEffect shiny = GetComponent<ShinyLabelEffect>();
+            shiny.transform.SetParent(transform);
             Sequence sequence = shiny.Init(null, 0.7f);
             time = shiny.EnterDuration;
 

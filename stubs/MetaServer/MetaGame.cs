@@ -113,6 +113,7 @@ namespace MetaServer
 				["game/match_start"] = userState,
 				["game/match_end"] = MatchEnd,
 				["game/tournament_end"] = TournamentEnd,
+				["game/bot"] = (f, u) => Success(Bot(f, u)),
 			};
 		}
 
@@ -272,6 +273,24 @@ namespace MetaServer
 			user.currentProgressChestCounter = Math.Min(user.currentProgressChestCounter + stars, user.progressChestTarget);
 			bool arenaProgressed = general.trophiesForArena.Count(a => a.minTrophies <= user.trophies) - 1 > user.currentArenaIndex;
 			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = arenaProgressed });
+		}
+
+		// The game server's bot as a player: a user of its own, made with the trophies of the user it first meets.
+		private UserState Bot(Dictionary<string, string> fields, UserState user)
+		{
+			UserState bot = Users.FirstOrDefault(u => u.userId == fields["botId"]);
+			if (bot == null)
+			{
+				bot = NewUser();
+				bot.userId = fields["botId"];
+				bot.userName = fields["botName"];
+				bot.skinId = fields["skinId"];
+				bot.trophies = user.trophies;
+				bot.currentArenaIndex = user.currentArenaIndex;
+				bot.onboardingPhase = 4;
+				Users.Add(bot);
+			}
+			return bot;
 		}
 
 		// A tournament's end from the game server: its winner gets the coins and the cup of its prizes, and a message

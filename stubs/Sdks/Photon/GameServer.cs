@@ -1,6 +1,6 @@
 // Stand-in for the game's Photon server plugin (the game server that runs matchmaking rooms and games). No live
 // player ever joins, so once the arena's searchTimeout has passed in a room the client opened for a match, it seats a
-// bot (name and skin from the configuration's skins), tells the client the room is ready (network/PhotonNetworkManager's
+// bot (name and skin from the configuration's skins, a player of the meta server's), tells the client the room is ready (network/PhotonNetworkManager's
 // events, JSON content) and, when the client asks to sync, that the game is ready. It keeps its own game on the room's
 // seed: the client's moves arrive as events and are played on it; the bot's turns are chosen by the engine's AIAnalyzer
 // and sent as the remote player's moves, each with the game state before it; the human's turn times up on its clock.
@@ -102,7 +102,12 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			gameData.Seed = random.Next();
 			gameData.ShowSettings = config.general.GetArenaConfigById(config.general.trophiesForArena.FirstOrDefault(t => t.gameModeId == modeId)?.arenaId ?? modeId);
 			gameData.AddPlayer(userState, (SpecialAbilityType)(int)user.CustomProperties["ability"], null);
-			gameData.AddPlayer(opponent ?? new UserState { userId = "bot-" + room.Name, userName = skin.name, skinId = skin.id, trophies = userState.trophies, country = userState.country },
+			// the bot plays as a player of the meta server's (one a skin), met again on its leaderboards
+			opponent = opponent ?? Meta("game/bot", new Dictionary<string, string>
+			{
+				["userId"] = userState.userId, ["botId"] = "bot-" + skin.id, ["botName"] = skin.name, ["skinId"] = skin.id
+			})["userState"].ToObject<UserState>();
+			gameData.AddPlayer(opponent,
 				boosters[random.Next(boosters.Length)].ToType(), null);
 		}
 

@@ -23,7 +23,7 @@ namespace Tests.Client.Screens
 			{
 				Server.Game.Handle("user/finish_onboarding_phase", new Dictionary<string, string>(Me));
 			}
-			foreach (PendingServerMessage message in Server.Game.Users.Single().pendingServerMessages.ToList())
+			foreach (PendingServerMessage message in Server.Game.Users.First().pendingServerMessages.ToList())
 			{
 				Server.Game.Handle("user/delete_pending_server_message", new Dictionary<string, string>(Me) { ["messageId"] = message.id });
 			}
@@ -35,6 +35,30 @@ namespace Tests.Client.Screens
 			button.GetComponent<Button>().onClick.Invoke();
 		}
 
+		static GameClientSide Game => AppManager.Instance.activeGame?.game;
+
+		// Home's play (or daily-mode) button, the user's free booster, and the wait for the bot: the game, at the user's turn.
+		static GameClientSide PlayFromHome(string button)
+		{
+			Click(Object.FindObjectOfType<ArenaSelectView>().transform.Find(button));
+			PickBooster();
+			Assert.True(RunUntil(() => Game?.Logic != null && Game.State == GameClientState.WaitingPlayerInput, 3000), "no game against the bot");
+			return Game;
+		}
+
+		static void PickBooster()
+		{
+			Click(AppManager.Flow.Popup.GetComponentsInChildren<BoosterSelectCard>().First(c => c.abilityType == SpecialAbilityType.Magic).actionButton.transform);
+		}
+
+		// The user leaves the game from its settings: the match-end popup.
+		static void Concede()
+		{
+			Click(GameBuilder.SettingsPopup.transform.Find("Settings/ButtonLeave"));
+			Click(GameBuilder.SettingsPopup.transform.Find("ExitConfirmation/ButtonYES"));
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd, 1200), "no match-end popup");
+		}
+
 		[Fact]
 		public void ATournamentRoundIsPlayedAgainstItsBotAndTheBracketShowsTheResult()
 		{
@@ -44,7 +68,7 @@ namespace Tests.Client.Screens
 			Transform events = AppManager.Flow.GoToPlace(AppPlace.Events).transform;
 			Assert.True(RunUntil(() => PhotonNetworkManager.Instance.CurrentLobby == ExitGames.Client.Photon.LoadBalancing.TypedLobby.TournamentsLobby, 600));
 			Click(events.GetComponentInChildren<view.tournaments.TournamentEntranceItem>().transform.Find("Button"));
-			Click(AppManager.Flow.Popup.GetComponentsInChildren<BoosterSelectCard>().First(c => c.abilityType == SpecialAbilityType.Magic).actionButton.transform);
+			PickBooster();
 
 			// enrolled with the bots, the round starts: the user's match is a game against its bot
 			Assert.True(RunUntil(() => AppManager.Instance.activeGame?.game?.Logic != null, 3000), "no round's game");
@@ -54,13 +78,73 @@ namespace Tests.Client.Screens
 			Assert.Equal(8, state.Players.Count);
 
 			// the user concedes; back in the tournament the bracket shows the round's results
-			Assert.True(RunUntil(() => AppManager.Instance.activeGame.game.State == GameClientState.WaitingPlayerInput, 3000), "no user's turn");
-			Click(GameBuilder.SettingsPopup.transform.Find("Settings/ButtonLeave"));
-			Click(GameBuilder.SettingsPopup.transform.Find("ExitConfirmation/ButtonYES"));
-			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd, 1200), "no match-end popup");
+			Assert.True(RunUntil(() => Game.State == GameClientState.WaitingPlayerInput, 3000), "no user's turn");
+			Concede();
 			Click(AppManager.Flow.Popup.transform.Find("ButtonCancel"));
 			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Events && state.Matches.Count(m => m.IsLeaf && m.Status == TournamentMatchStatus.Finished) == 4, 1200), "no round's results");
 			Assert.NotEqual(userId, state.Matches.Single(m => m.Id == match.Id).WinnerUserId);
+
+			// out of it, the user leaves the tournament
+			Click(Object.FindObjectOfType<TournamentTree>().transform.Find("RetireButton"));
+			Click(AppManager.Flow.Popup.GetComponent<PopupConfirmation>().content.Find("Background/Buttons/YesButton"));
+			Assert.Null(PhotonNetworkManager.Instance.TournamentID);
+			Assert.True(RunUntil(() => PhotonNetworkManager.Instance.IsMaster, 600), "not back on the master");
+		}
+
+		[Fact]
+		public void TheDailyModeIsPlayedOnTheDaysModesBoard()
+		{
+			BootPastOnboarding();
+			GameClientSide game = PlayFromHome("ButtonPlayDailyMode");
+			Assert.Equal(MatchType.DailyMode, game.RoomGameData.MatchType);
+			string mode = Configurations.general.dailyModeSequence[ArenaSelectDailyModePlayButton.DaysSinceDailyModeStarted() % Configurations.general.dailyModeSequence.Count];
+			Assert.Equal(Configurations.general.GetMatchRulesByGameModeId(mode).boardModelName, game.RoomGameData.ShowSettings.matchRules.boardModelName);
+		}
+
+		[Fact]
+		public void AChallengedPlayerAcceptsAndTheirBotPlaysTheMatch()
+		{
+			var rival = SignUp("rival-device");
+			BootPastOnboarding();
+			var stats = AppManager.Flow.GoToPlace(AppPlace.PopupStats).GetComponent<ui.profile.PopupStats>();
+			stats.LoadAndShowUserStats(rival["userId"]);
+			Assert.True(RunUntil(() => !stats.content.Find("Loading").gameObject.activeSelf, 600), "no rival's stats");
+			Click(stats.content.Find("ChallengeButton"));
+
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupBoosterSelect, 600), "challenge not accepted");
+			PickBooster();
+			Assert.True(RunUntil(() => Game?.Logic != null, 1200), "no challenge game");
+			Assert.Equal(MatchType.Challenge, Game.RoomGameData.MatchType);
+			Assert.Equal(rival["userId"], Game.RoomGameData.Players[1].UserState.userId);
+		}
+
+		[Fact]
+		public void ARematchAskedFromTheMatchEndIsAnsweredByTheBotWithANewGame()
+		{
+			BootPastOnboarding();
+			GameClientSide first = PlayFromHome("ButtonPlay");
+			Concede();
+			Click(AppManager.Flow.Popup.transform.Find("RematchContainer/ButtonRematch"));
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupBoosterSelect, 600), "no rematch answer");
+			PickBooster();
+			Assert.True(RunUntil(() => Game?.Logic != null && Game != first, 1200), "no rematch game");
+		}
+
+		[Fact]
+		public void BackFromTheBackgroundMidMatchTheClientRejoinsAndPlaysOn()
+		{
+			BootPastOnboarding();
+			GameClientSide game = PlayFromHome("ButtonPlay");
+			PhotonNetworkManager photon = PhotonNetworkManager.Instance;
+			string room = photon.CurrentRoom.Name;
+			bool reconnected = false;
+			PhotonNetworkManager.onConnectedToMaster += (name, open) => reconnected = name == room;
+			UnityPlayer.Player.Background(3);
+			// reconnected to the master with the room to go back to, then in the room again with the same game
+			Assert.True(RunUntil(() => reconnected && photon.InRoom, 1200), "not back in the room");
+			Assert.Equal(room, photon.CurrentRoom.Name);
+			Assert.Same(game, Game);
+			Assert.True(game.Logic.IsActive);
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace services
     {
         public static bool IS_BOARD_HIDDEN;
         public static bool IsBoosterLocked;
-        public static SpecialAbilityType trainingSpecialAbility;
+        public static SpecialAbilityType trainingSpecialAbility = SpecialAbilityType.Magic;
 
         private static OnboardingPhaseBase currentPhase;
 
@@ -68,7 +68,15 @@ namespace services
         /// </summary>
         public static void ExecuteOnboardingPhase()
         {
-            Action onPhaseDone = () => currentPhase = null;
+            Action onPhaseDone = () =>
+            {
+                currentPhase = null;
+                // the next phase starts when the player is back at Home (the match-end popup leads there)
+                if (!IsDone)
+                {
+                    AppManager.Flow.PlaceChanged += StartAtHome;
+                }
+            };
 
             switch (Phase)
             {
@@ -87,6 +95,15 @@ namespace services
             }
         }
 
+        private static void StartAtHome(AppPlace current, AppPlace old)
+        {
+            if (current == AppPlace.Home)
+            {
+                AppManager.Flow.PlaceChanged -= StartAtHome;
+                ExecuteOnboardingPhase();
+            }
+        }
+
         /// <summary>
         /// Ends the running phase and tells the server to skip the rest of the onboarding
         /// </summary>
@@ -95,6 +112,9 @@ namespace services
             if (currentPhase != null)
             {
                 currentPhase.IsForceQuit = true;
+                // the phase goes on to its match end, which ends the tutorial's match
+                currentPhase.jumpToStepName = "MatchEndPopup";
+                currentPhase.ProceedToNextStep();
             }
             Singleton<MetaGameServerManager>.Instance.SkipOnboarding();
         }

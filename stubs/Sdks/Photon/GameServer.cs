@@ -16,7 +16,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using MatchType = Match3Engine.Data.MatchType;
 using System.Net.Http;
 using Match3Engine;
 using Match3Engine.AI;
@@ -25,6 +24,7 @@ using Match3Engine.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using MatchType = Match3Engine.Data.MatchType;
 
 namespace ExitGames.Client.Photon.LoadBalancing
 {
@@ -355,6 +355,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			JObject rewards = Meta("game/match_end", new Dictionary<string, string>
 			{
 				["userId"] = gameData.Players[0].UserState.userId,
+				["opponentId"] = gameData.Players[1].UserState.userId,
 				["matchType"] = gameData.MatchType.ToString(),
 				["won"] = won.ToString(),
 				["stars"] = (won ? Math.Min(3, 1 + 2 * (human.Score - botPlayer.Score) / Math.Max(1, botPlayer.Score)) : 0).ToString()

@@ -47,7 +47,27 @@ namespace Tests.Client.Screens
 			Assert.Equal(won ? 600 : 580, user.coinBalance);
 			Assert.Equal(user.trophies, MainUser.Instance.GetUserState().trophies);
 			Assert.Equal(user.coinBalance, MainUser.Instance.GetUserState().coinBalance);
-			Assert.False(photon.CurrentRoom != null && photon.CurrentRoom.IsOpen);
+
+			// closing the popup returns home, where the top bar shows the new coins
+			AppManager.Flow.Popup.transform.Find("ButtonCancel").GetComponent<Button>().onClick.Invoke();
+			TMPro.TMP_Text coins = Object.FindObjectOfType<services.flow.TopUIBar>().transform.Find("Coins/Text").GetComponent<TMPro.TMP_Text>();
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Home && coins.text == user.coinBalance.ToString(), 600), "not home with the coins: " + coins.text);
+		}
+
+		[Fact]
+		public void LeavingTheMatchAgainstTheBotLosesItOnTheServer()
+		{
+			UserState user = Server.Game.Users.Single();
+			RequestMatch();
+			Assert.True(RunUntil(() => AppManager.Instance.activeGame?.game?.State == GameClientState.WaitingPlayerInput, 1500), "no local turn");
+			Transform settings = view.GameBuilder.SettingsPopup.transform;
+			settings.Find("Settings/ButtonLeave").GetComponent<Button>().onClick.Invoke();
+			settings.Find("ExitConfirmation/ButtonYES").GetComponent<Button>().onClick.Invoke();
+
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd, 1200), "no match end");
+			Assert.Equal("TECHNICAL LOSS", AppManager.Flow.Popup.transform.Find("ResultContainer/TextLose").GetComponent<TMPro.TMP_Text>().text);
+			Assert.Equal(100, user.trophies);
+			Assert.Equal(100, MainUser.Instance.GetUserState().trophies);
 		}
 
 		[Fact]

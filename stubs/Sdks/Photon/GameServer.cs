@@ -194,6 +194,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 				gameData.Seed = random.Next();
 				gameData.Players[0].AbilityType = JsonConvert.DeserializeObject<NetworkActionRematch>(content).abilityType;
 				Send(EV_ROOM_READY, gameData);
+				return;
 			}
 			else if (logic == null || !logic.IsActive)
 			{

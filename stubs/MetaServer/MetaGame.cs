@@ -38,6 +38,8 @@ namespace MetaServer
 		// by user id: the users each one last played against, and the daily tournaments won on the day dailyTournamentDay
 		private readonly Dictionary<string, List<string>> recentOpponents = new Dictionary<string, List<string>>();
 		private readonly Dictionary<string, int> dailyTournamentWins = new Dictionary<string, int>();
+		// the store transactions already credited
+		private readonly HashSet<string> transactions = new HashSet<string>();
 		private int dailyTournamentDay;
 
 		public MetaGame(JObject gameConfig)
@@ -70,7 +72,7 @@ namespace MetaServer
 				["tournament/toggle_weekend_notification"] = (f, u) => { u.notifyWeekendTournament = bool.Parse(f["shouldSend"]) ? 1 : 0; return Success(u); },
 				["leaderboard"] = Leaderboard,
 				["booster_challenge_data"] = (f, u) => Success(u, new JObject { ["favorites"] = Challengers(favorites.GetValueOrDefault(u.userId)), ["recent"] = Challengers(recentOpponents.GetValueOrDefault(u.userId)) }),
-				["purchased"] = (f, u) => Failure("purchase_not_verified"),
+				["purchased"] = Purchased,
 				["facebook/consume_purchase"] = (f, u) => Failure("purchase_not_verified"),
 				["promocodes/consume"] = (f, u) => Failure("invalid_code"),
 				["claim_invited_friend_reward"] = (f, u) => Failure("no_reward"),
@@ -114,6 +116,7 @@ namespace MetaServer
 				["game/match_start"] = userState,
 				["game/match_end"] = MatchEnd,
 				["game/tournament_end"] = TournamentEnd,
+				["game/bot"] = (f, u) => Success(Bot(f, u)),
 			};
 		}
 
@@ -283,6 +286,24 @@ namespace MetaServer
 			return Success(user, new JObject { ["coinsEarned"] = coins, ["trophiesEarned"] = trophies, ["starsCollected"] = stars, ["arenaProgressed"] = user.currentArenaIndex > arenaIndex });
 		}
 
+		// The game server's bot as a player: a user of its own, made with the trophies of the user it first meets.
+		private UserState Bot(Dictionary<string, string> fields, UserState user)
+		{
+			UserState bot = Users.FirstOrDefault(u => u.userId == fields["botId"]);
+			if (bot == null)
+			{
+				bot = NewUser();
+				bot.userId = fields["botId"];
+				bot.userName = fields["botName"];
+				bot.skinId = fields["skinId"];
+				bot.trophies = user.trophies;
+				bot.currentArenaIndex = user.currentArenaIndex;
+				bot.onboardingPhase = 4;
+				Users.Add(bot);
+			}
+			return bot;
+		}
+
 		// A tournament's end from the game server: its winner gets the coins and the cup of its prizes, and a message
 		// with the prizes for the home or tournament screen (whose chests the client claims when collecting them).
 		private JObject TournamentEnd(Dictionary<string, string> fields, UserState user)
@@ -402,6 +423,38 @@ namespace MetaServer
 				}
 			}
 			return Success(user, data);
+		}
+
+		// A paid purchase, credited once per transaction of its receipt (the game's server checks receipts with the store;
+		// this one trusts the billing stand-in's, which only a test's delivered purchase carries): an offer's products, or
+		// the pack's spins or coins.
+		private JObject Purchased(Dictionary<string, string> fields, UserState user)
+		{
+			string receipt = fields.GetValueOrDefault("receipt");
+			string transaction = string.IsNullOrEmpty(receipt) ? null : (string)JObject.Parse(receipt)["TransactionID"];
+			if (transaction == null)
+			{
+				return Failure("purchase_not_verified");
+			}
+			if (!transactions.Add(transaction))
+			{
+				return Failure("purchase_already_consumed");
+			}
+			if (user.specialOffers.Any(o => o.offerId == fields.GetValueOrDefault("offerId")))
+			{
+				return BuySpecialOfferForCoins(fields, user);
+			}
+			string productId = fields["appStoreProductId"];
+			StoreItemData item = general.store.GetAllItems().First(i => i.id == productId || i.androidId == productId || i.iosId == productId);
+			if (general.store.spinPacks.Contains(item))
+			{
+				user.spinBalance += item.value;
+			}
+			else
+			{
+				user.coinBalance += item.value;
+			}
+			return Success(user);
 		}
 
 		private JObject BuyChest(Dictionary<string, string> fields, UserState user)

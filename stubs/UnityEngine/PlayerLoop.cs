@@ -104,9 +104,11 @@ namespace UnityEngine
 		// Destroys every object, forgets loaded assets and the host's prefab hook, clears PlayerPrefs and sets the clock back to 0.
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToArray())
-				if (!go.destroyed && go.transform.parent == null)
-					DestroyNow(go);
+			// (again, while OnDestroy calls made new objects, such as DOTween's driver for a tween started then)
+			while (objects.Any(go => !go.destroyed && go.transform.parent == null))
+				foreach (GameObject go in objects.ToArray())
+					if (!go.destroyed && go.transform.parent == null)
+						DestroyNow(go);
 			objects.Clear();
 			behaviours.Clear();
 			pendingDestroy.Clear();

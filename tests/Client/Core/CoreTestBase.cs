@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using controls;
 using Match3Engine.Data;
 using Match3Engine.Models;
@@ -29,6 +30,8 @@ namespace Tests.Client.Core
 			PhotonNetworkManager.ClearEvents();
 			PhotonNetworkManager.Instance.Disconnect();
 			PhotonNetworkManager.Instance.Service();
+			// a new network client: the old one's tournament, matchmaking and reconnect fields stay with it
+			typeof(PhotonNetworkManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			PhotonNetworkManager.RelayEvents = true;
 			PhotonNetworkManager.ClearEventsBuffer();
 		}

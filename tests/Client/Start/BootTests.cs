@@ -14,8 +14,8 @@ namespace Tests.Client.Start
 			Tests.Client.Core.CoreTestBase.ForgetEarlierTests();
 		}
 
-		// Feeds the host one line at a time, so that the next line can depend on the log so far.
-		private class LineSource : TextReader
+		// Feeds the host one line at a time, so that the next line can depend on the log so far (also the onboarding's).
+		internal class LineSource : TextReader
 		{
 			private readonly IEnumerator<string> lines;
 

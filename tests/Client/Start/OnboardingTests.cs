@@ -20,22 +20,6 @@ namespace Tests.Client.Start
 			Tests.Client.Core.CoreTestBase.ForgetEarlierTests();
 		}
 
-		// The lines one at a time, so that the next can depend on the game so far
-		private class LineSource : TextReader
-		{
-			private readonly IEnumerator<string> lines;
-
-			public LineSource(IEnumerable<string> lines)
-			{
-				this.lines = lines.GetEnumerator();
-			}
-
-			public override string ReadLine()
-			{
-				return lines.MoveNext() ? lines.Current : null;
-			}
-		}
-
 		private static int drags;
 
 		// A drag into a match of a tile that the tutorial leaves free, as "drag C R DIR" (the next one each time, as the
@@ -77,7 +61,7 @@ namespace Tests.Client.Start
 		public void ANewGuestPlaysTheOpeningTutorialAndIsBackAtHomeForTheFirstGame()
 		{
 			var log = new StringWriter();
-			Player.Run(new LineSource(Play(log, "ONBOARDING FirstGame : WaitForMainMenuPlayClick")), log);
+			Player.Run(new BootTests.LineSource(Play(log, "ONBOARDING FirstGame : WaitForMainMenuPlayClick")), log);
 
 			string text = log.ToString();
 			Assert.Contains("ONBOARDING Opening : ExplainSpecialMatch", text);
@@ -102,7 +86,7 @@ namespace Tests.Client.Start
 					view.GameBuilder.SettingsPopup.LeaveGame();
 				}
 			};
-			Player.Run(new LineSource(Play(log, "MOVED from PopupMatchEnd to Home", leave)), log);
+			Player.Run(new BootTests.LineSource(Play(log, "MOVED from PopupMatchEnd to Home", leave)), log);
 
 			string text = log.ToString();
 			Assert.True(left);

@@ -1,6 +1,6 @@
 // Part of the Unity IAP stand-in: the store behind IStoreController. Nobody pays here: every purchase the game
 // starts fails (PaymentDeclined, next frame), restoring finds nothing; a purchase succeeds only when a test
-// delivers it (UnityPurchasing.DeliverTestPurchase).
+// delivers it (UnityPurchasing.DeliverTestPurchase), with a receipt whose payload is shaped as Google Play's (json, signature).
 using System;
 using System.Linq;
 using UnityEngine.Purchasing.Extension;
@@ -54,7 +54,7 @@ namespace UnityEngine.Purchasing
 		{
 			Product product = products.WithID(productId);
 			product.transactionID = Guid.NewGuid().ToString("N");
-			product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"\"}";
+			product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"{\\\"json\\\":\\\"{}\\\",\\\"signature\\\":\\\"\\\"}\"}";
 			return listener.ProcessPurchase(new PurchaseEventArgs(product));
 		}
 	}

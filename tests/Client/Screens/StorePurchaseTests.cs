@@ -45,6 +45,7 @@ namespace Tests.Client.Screens
 				Assert.True(RunUntil(() => MainUser.Instance.GetUserState().coinBalance == coins + value, 600));
 				Assert.Equal(coins + value, Server.Game.Users.Single().coinBalance);
 				Assert.Contains("Store: purchase of com.match3duel.coins_small confirmed", log);
+				Assert.True(RunUntil(() => log.Contains("StoreScreenView::OnPurchaseSuccess for com.match3duel.coins_small"), 60));
 			}
 			finally
 			{

@@ -38,13 +38,13 @@ namespace Tests.Client.Start
 			}
 		}
 
-		private static IEnumerable<string> BootAsGuest(StringWriter log)
+		private static IEnumerable<string> Boot(StringWriter log, string choice = "ProceedAsGuessButton")
 		{
 			foreach (string line in FramesUntil(log, "-> FBConnection"))
 			{
 				yield return line;
 			}
-			yield return "click " + Player.BootObjectName + "/BootUI/Connection/ProceedAsGuessButton";
+			yield return "click " + Player.BootObjectName + "/BootUI/Connection/" + choice;
 			foreach (string line in FramesUntil(log, "MOVED from Boot to Home"))
 			{
 				yield return line;
@@ -55,7 +55,7 @@ namespace Tests.Client.Start
 
 		private static IEnumerable<string> DragInTheTutorialMatch(StringWriter log, List<string> swaps)
 		{
-			foreach (string line in BootAsGuest(log).TakeWhile(line => line != "quit"))
+			foreach (string line in Boot(log).TakeWhile(line => line != "quit"))
 			{
 				yield return line;
 			}
@@ -88,7 +88,7 @@ namespace Tests.Client.Start
 		public void TheBootAuthenticatesWithTheMetaServerAndReachesTheHomePlaceAfterTheGuestChoice()
 		{
 			var log = new StringWriter();
-			Player.Run(new LineSource(BootAsGuest(log)), log);
+			Player.Run(new LineSource(Boot(log)), log);
 
 			string text = log.ToString();
 			Assert.Contains("Response received for user/authenticate", text);
@@ -99,6 +99,18 @@ namespace Tests.Client.Start
 			Assert.DoesNotContain("[Exception]", text);
 			Assert.DoesNotContain("no active button", text);
 			Assert.NotNull(controls.MainUser.Instance.GetUserState().userId);
+		}
+
+		[Fact]
+		public void TheFacebookChoiceAtBootConnectsTheUserThroughTheFacebookLogin()
+		{
+			var log = new StringWriter();
+			Player.Run(new LineSource(Boot(log, "ConnectButton")), log);
+
+			Assert.Contains("Response received for facebook/connect", log.ToString());
+			Assert.Contains("MOVED from Boot to Home", log.ToString());
+			Assert.True(controls.MainUser.IsFbConnected);
+			Facebook.Unity.FB.LogOut();
 		}
 	}
 }

@@ -114,7 +114,7 @@ namespace UnityEngine
 						return c;
 			// asked for inactive ones too, the prefab holds it on a child that may be hidden
 			if (placeholder && !destroyed && Wiring.CanAdd(type))
-				return (includeInactive ? CreatePlaceholder(Wiring.Concrete(type).Name, transformComponent) : this).AddComponent(Wiring.Concrete(type));
+				return includeInactive ? CreatePlaceholder(Wiring.Concrete(type).Name, transformComponent).AddComponent(Wiring.Concrete(type)) : GetComponent(type);
 			return null;
 		}
 

@@ -43,6 +43,8 @@ namespace UnityPlayer
 			SceneManager.sceneLoaded += OnSceneLoaded;
 			// the grey overlays, which the home screen clears away on return from a game, are none of the scene's objects
 			PlayerLoop.NotOnPlaceholders.Add(typeof(view.effects.GreyControl));
+			// the booster select adds the card's script to its card prefab itself
+			PlayerLoop.NotOnPlaceholders.Add(typeof(BoosterSelectCard));
 		}
 
 		// Prefabs whose script is named otherwise than the prefab.

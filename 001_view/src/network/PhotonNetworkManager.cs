@@ -242,6 +242,7 @@ namespace network
 			{
 				ConnectivityStatus = ConnectivityStatus.Connected;
 				lastEventIndex = 0;
+				eventsBuffer.Clear();
 				return;
 			}
 			if (state != (AutoJoinLobby ? ClientState.JoinedLobby : ClientState.ConnectedToMaster))

@@ -730,9 +730,10 @@ namespace MetaServer
 			return user.team.teamEntries.First(e => e.teamEntryId == fields["teamEntryId"]);
 		}
 
+		// A member may ask the team for up to three of the boosters they hold (the request popup's three card slots).
 		private void EnterTeam(UserState user, TeamModel team, int role)
 		{
-			user.teamEntry = new TeamEntryModel { teamEntryId = NewId(), userId = user.userId, teamId = team.teamId, role = role, userName = user.userName, trophies = user.trophies, fbUserId = user.fbUserId, itemsToRequest = new List<PrizeData>() };
+			user.teamEntry = new TeamEntryModel { teamEntryId = NewId(), userId = user.userId, teamId = team.teamId, role = role, userName = user.userName, trophies = user.trophies, fbUserId = user.fbUserId, itemsToRequest = user.abilityCharges.Keys.Take(3).Select(type => new PrizeData { prizeType = PrizeType.Booster, boosterType = type }).ToList() };
 			team.teamEntries.Add(user.teamEntry);
 			team.memberCount = team.teamEntries.Count;
 			team.trophies += user.trophies;
@@ -851,7 +852,7 @@ namespace MetaServer
 			TeamRequestModel request = user.teamEntry.teamRequest;
 			for (int i = 0; i < request.current; i++)
 			{
-				AddPrize(user, request.itemType == PrizeType.Booster
+				AddPrize(user, request.itemType == PrizeType.SpecialAbility
 					? new PrizeData { prizeType = PrizeType.Booster, boosterType = Enum.Parse<SpecialAbilityType>(request.itemName) }
 					: new PrizeData { prizeType = request.itemType, coinAmount = general.coinsPerHelp });
 			}

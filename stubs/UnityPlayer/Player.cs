@@ -197,10 +197,10 @@ namespace UnityPlayer
 					sequence.Find("Slot" + i).gameObject.AddComponent<CardSlot>().slotIndex = i;
 				}
 			}
-			else if (path == "Prefabs/UI/PopupCardRaffle")
+			else if (path == "Prefabs/UI/PopupCardRaffle" || path == "Prefabs/Teams/PopupPickItemToRequest")
 			{
-				// a three by three grid of card slots, each a button
-				for (int i = 0; i < 9; i++)
+				// a three by three grid of card slots (a row of three for the items to ask the team for), each a button
+				for (int i = 0; i < (path.EndsWith("Raffle") ? 9 : 3); i++)
 				{
 					Transform slot = prefab.transform.Find("Content/Cards/Slot" + i);
 					slot.gameObject.AddComponent<CardSlot>().slotIndex = i;

@@ -60,7 +60,7 @@ namespace Tests.Client.Screens
 		}
 
 		[Fact]
-		public void ChatMessageSentAndTeammatesRequestArriveInTheChat()
+		public void ChatMessageSentAndRequestsArriveInTheChat()
 		{
 			string teamId = FoundTeam(Me);
 			var teammate = SignUp("teammate-device");
@@ -72,12 +72,18 @@ namespace Tests.Client.Screens
 			chat.Find("Bottom/NewMessageButton").GetComponent<Button>().onClick.Invoke();
 			chat.Find("WriteMessage/Message").GetComponent<InputField>().text = "hello team";
 			chat.Find("WriteMessage/Message/SendButton").GetComponent<Button>().onClick.Invoke();
+			// the user asks for one of the boosters the popup offers; the teammate asks on the server
+			chat.Find("Bottom/TeamRequestButton").GetComponent<Button>().onClick.Invoke();
+			AppManager.Flow.Popup.transform.Find("Content/Cards/Slot1/Button").GetComponent<Button>().onClick.Invoke();
 			Server.Game.Handle("teams/request", new Dictionary<string, string>(teammate) { ["itemType"] = "Coins", ["itemName"] = "Coins" });
 
 			Transform messages = chat.Find("ScrollView/Viewport/Content");
-			Assert.True(RunUntil(() => messages.GetComponentsInChildren<TeamRequestMessage>().Length == 1, 600));
+			Assert.True(RunUntil(() => messages.GetComponentsInChildren<TeamRequestMessage>().Length == 2, 600));
 			Assert.Equal("hello team", messages.GetComponentInChildren<UserMessage>().transform.Find("My/Content").GetComponent<MMText>().text);
-			messages.GetComponentInChildren<TeamRequestMessage>().transform.Find("HelpButton").GetComponent<Button>().onClick.Invoke();
+			TeamRequestMessage[] requests = messages.GetComponentsInChildren<TeamRequestMessage>();
+			Assert.Equal(new[] { "Coins", "SmallBoom" }, requests.Select(m => m.transform.Find("ItemText").GetComponent<TMP_Text>().text).OrderBy(text => text));
+			// only the teammate's request takes help
+			requests.Select(m => m.transform.Find("HelpButton")).Single(help => help.gameObject.activeSelf).GetComponent<Button>().onClick.Invoke();
 			Assert.True(RunUntil(() => Server.Game.Teams.Single().teamEntries.Single(e => e.userId == teammate["userId"]).teamRequest.current == 1, 600));
 		}
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using controls;
+using Match3Engine;
 using Match3Engine.Data;
 using Match3Engine.Models;
 using network;
@@ -145,6 +146,39 @@ namespace Tests.Client.Screens
 			Assert.Equal(room, photon.CurrentRoom.Name);
 			Assert.Same(game, Game);
 			Assert.True(game.Logic.IsActive);
+		}
+
+		[Fact]
+		public void BackFromTheBackgroundInTheBotsTurnTheGameIsRebuiltAndPlaysOn()
+		{
+			BootPastOnboarding();
+			GameClientSide game = PlayFromHome("ButtonPlay");
+			// the user's moves, up to the bot's turn while its turn-switch animation plays
+			Assert.True(PlayerLoop.RunUntil(() =>
+			{
+				if (game.State == GameClientState.WaitingPlayerInput && game.CurrentPlayer == game.LocalPlayer)
+				{
+					PossibleMoveModel move = BoardAnalyzer.GetPossibleMoves(game.Logic.Board).First();
+					game.OnBoardPlayerSwapped(move.a, move.b);
+				}
+				return game.CurrentPlayer == game.RemotePlayer && game.State == GameClientState.StartTurnReady;
+			}, 3000), "no bot's turn");
+			var errors = new List<string>();
+			Application.LogCallback collect = (message, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(message); };
+			Application.logMessageReceived += collect;
+			try
+			{
+				UnityPlayer.Player.Background(3);
+				// not the user's turn: the client asks for the whole game and rebuilds it; the old game's animations end with it
+				Assert.True(RunUntil(() => Game != null && Game != game && Game.State == GameClientState.WaitingPlayerInput, 1200), "no rebuilt game");
+				PlayerLoop.RunFrames(300);
+				Assert.Empty(errors);
+				Assert.True(Game.Logic.IsActive);
+			}
+			finally
+			{
+				Application.logMessageReceived -= collect;
+			}
 		}
 	}
 }

@@ -158,8 +158,7 @@ namespace DG.Tweening
 			{
 				if (!t.active || t.parent != null || !t.isPlaying || t.updateType != updateType)
 					continue;
-				// as in DOTween's safe mode, a tween whose target object was destroyed is killed
-				if (t.target is UnityEngine.Object target && target == null)
+				if (t.TargetDestroyed)
 				{
 					t.Die(false);
 					continue;

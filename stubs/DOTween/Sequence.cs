@@ -48,6 +48,12 @@ namespace DG.Tweening
 			duration += interval;
 		}
 
+		// A sequence goes too when a tween of it that is under way has lost its object.
+		internal override bool TargetDestroyed
+		{
+			get { return base.TargetDestroyed || items.Exists(i => i.tween != null && i.tween.startedUp && !i.tween.isComplete && i.tween.TargetDestroyed); }
+		}
+
 		internal float SeqDuration { get { return duration; } }
 
 		internal float LastStart { get { return lastStart; } }

@@ -41,6 +41,9 @@ namespace DG.Tweening
 		// Sets the animated values for an eased progress (0..1, plus the loop index for incremental loops).
 		internal abstract void ApplyEased(float eased, int loopIndex, bool fire);
 
+		// As in DOTween's safe mode, a tween whose target object was destroyed is killed.
+		internal virtual bool TargetDestroyed { get { return target is UnityEngine.Object o && o == null; } }
+
 		internal float FullDuration { get { return loops < 0 ? float.PositiveInfinity : LoopDuration * loops; } }
 
 		public float fullPosition { get { return loop * LoopDuration + position; } }

@@ -264,7 +264,7 @@ namespace MetaServer
 		}
 
 		// A match's result from the game server: a win earns the coins and the arena's trophies, a loss loses its
-		// trophies; the stars fill the progress chest. The rewards answer.
+		// trophies; it counts in the user's stats; the stars fill the progress chest. The rewards answer.
 		private JObject MatchEnd(Dictionary<string, string> fields, UserState user)
 		{
 			ArenaTrophiesConfig arena = general.trophiesForArena[user.currentArenaIndex];
@@ -274,6 +274,14 @@ namespace MetaServer
 			int stars = int.Parse(fields["stars"]);
 			user.coinBalance += coins;
 			user.trophies += trophies;
+			if (won)
+			{
+				user.stats.gamesWon++;
+			}
+			else
+			{
+				user.stats.gamesLost++;
+			}
 			user.currentProgressChestCounter = Math.Min(user.currentProgressChestCounter + stars, user.progressChestTarget);
 			int arenaIndex = user.currentArenaIndex;
 			FollowTrophies(user);

@@ -41,12 +41,13 @@ namespace Tests.Client.Screens
 			}, 30000), "the match did not end");
 			Assert.True(botMoves >= 5);
 
-			// the result on the server (the first studio's trophies won or lost, the coins of a win) and in the client
+			// the result on the server (the first studio's trophies won or lost, the coins of a win, the game counted) and in the client
 			bool won = game.LocalPlayer.Score > game.RemotePlayer.Score;
 			Assert.Equal(won ? 150 : 100, user.trophies);
 			Assert.Equal(won ? 600 : 580, user.coinBalance);
 			Assert.Equal(user.trophies, MainUser.Instance.GetUserState().trophies);
 			Assert.Equal(user.coinBalance, MainUser.Instance.GetUserState().coinBalance);
+			Assert.Equal(1, MainUser.TotalGamesPlayed);
 
 			// closing the popup returns home, where the top bar shows the new coins
 			AppManager.Flow.Popup.transform.Find("ButtonCancel").GetComponent<Button>().onClick.Invoke();

@@ -264,14 +264,17 @@ namespace MetaServer
 		}
 
 		// A match's result from the game server: a win earns the coins and the arena's trophies, a loss loses its
-		// trophies; it counts in the user's stats; the stars fill the progress chest. The rewards answer.
+		// trophies (not in a challenge or a tournament's round: their match-end popup shows none, nor a challenge's
+		// stars); it counts in the user's stats; the stars fill the progress chest. The rewards answer.
 		private JObject MatchEnd(Dictionary<string, string> fields, UserState user)
 		{
 			ArenaTrophiesConfig arena = general.trophiesForArena[user.currentArenaIndex];
+			var matchType = Enum.Parse<MatchType>(fields["matchType"]);
+			bool ranked = matchType != MatchType.Challenge && matchType != MatchType.Tournament;
 			bool won = bool.Parse(fields["won"]);
-			int coins = won ? general.baseCoinsPerWin : 0;
-			int trophies = won ? arena.trophiesWon : -Math.Min(arena.trophiesLost, user.trophies);
-			int stars = int.Parse(fields["stars"]);
+			int coins = won && ranked ? general.baseCoinsPerWin : 0;
+			int trophies = !ranked ? 0 : won ? arena.trophiesWon : -Math.Min(arena.trophiesLost, user.trophies);
+			int stars = matchType == MatchType.Challenge ? 0 : int.Parse(fields["stars"]);
 			user.coinBalance += coins;
 			user.trophies += trophies;
 			if (won)

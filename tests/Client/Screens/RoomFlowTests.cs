@@ -114,9 +114,13 @@ namespace Tests.Client.Screens
 
 			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupBoosterSelect, 600), "challenge not accepted");
 			PickBooster();
-			Assert.True(RunUntil(() => Game?.Logic != null, 1200), "no challenge game");
+			Assert.True(RunUntil(() => Game?.Logic != null && Game.State == GameClientState.WaitingPlayerInput, 3000), "no challenge game");
 			Assert.Equal(MatchType.Challenge, Game.RoomGameData.MatchType);
 			Assert.Equal(rival["userId"], Game.RoomGameData.Players[1].UserState.userId);
+			// a challenge lost costs no trophies
+			int trophies = MainUser.Instance.GetUserState().trophies;
+			Concede();
+			Assert.Equal(trophies, MainUser.Instance.GetUserState().trophies);
 		}
 
 		[Fact]

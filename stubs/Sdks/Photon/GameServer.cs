@@ -39,7 +39,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 
 		internal static readonly ConfigurationsModel config = JsonConvert.DeserializeObject<ConfigurationsModel>(
 			File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "configurations.json")));
-		internal static readonly System.Random random = new System.Random(1);
+		internal static readonly System.Random random = new System.Random();
 
 		protected readonly LoadBalancingClient client;
 		protected readonly Room room;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using controls;
-using Match3Engine;
 using Match3Engine.Data;
 using Match3Engine.Models;
 using network;
@@ -32,11 +31,7 @@ namespace Tests.Client.Screens
 			PhotonNetworkManager.onBundle += bundle => botMoves++;
 			Assert.True(PlayerLoop.RunUntil(() =>
 			{
-				if (game.State == GameClientState.WaitingPlayerInput && game.CurrentPlayer == game.LocalPlayer)
-				{
-					PossibleMoveModel move = BoardAnalyzer.GetPossibleMoves(game.Logic.Board).First();
-					game.OnBoardPlayerSwapped(move.a, move.b);
-				}
+				SwapOnTheUsersTurn(game);
 				return AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd;
 			}, 30000), "the match did not end");
 			Assert.True(botMoves >= 5);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using controls;
-using Match3Engine;
 using Match3Engine.Data;
 using Match3Engine.Models;
 using network;
@@ -160,11 +159,7 @@ namespace Tests.Client.Screens
 			// the user's moves, up to the bot's turn while its turn-switch animation plays
 			Assert.True(PlayerLoop.RunUntil(() =>
 			{
-				if (game.State == GameClientState.WaitingPlayerInput && game.CurrentPlayer == game.LocalPlayer)
-				{
-					PossibleMoveModel move = BoardAnalyzer.GetPossibleMoves(game.Logic.Board).First();
-					game.OnBoardPlayerSwapped(move.a, move.b);
-				}
+				SwapOnTheUsersTurn(game);
 				return game.CurrentPlayer == game.RemotePlayer && game.State == GameClientState.StartTurnReady;
 			}, 3000), "no bot's turn");
 			var errors = new List<string>();

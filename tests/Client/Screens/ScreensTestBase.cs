@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using controls;
+using Match3Engine;
 using Match3Engine.Models;
 using MetaServer;
 using Newtonsoft.Json;
@@ -50,6 +51,16 @@ namespace Tests.Client.Screens
 		protected static bool RunUntil(Func<bool> done, int maxFrames)
 		{
 			return PlayerLoop.RunUntil(() => { Thread.Sleep(1); return done(); }, maxFrames);
+		}
+
+		// On the user's turn, the user swaps the first possible move on the board.
+		protected static void SwapOnTheUsersTurn(GameClientSide game)
+		{
+			if (game.State == GameClientState.WaitingPlayerInput && game.CurrentPlayer == game.LocalPlayer)
+			{
+				PossibleMoveModel move = BoardAnalyzer.GetPossibleMoves(game.Logic.Board).First();
+				game.OnBoardPlayerSwapped(move.a, move.b);
+			}
 		}
 
 		// A device's first start on the server: the fields that name its user in a request

@@ -95,8 +95,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		{
 			Player user = client.LocalPlayer;
 			UserState userState = Meta("game/match_start", new Dictionary<string, string> { ["userId"] = (string)user.CustomProperties["userId"] })["userState"].ToObject<UserState>();
-			SkinModel skin = config.general.skins[random.Next(config.general.skins.Count)];
-			SpecialAbilityModel[] boosters = config.logic.specialAbilities.abilities.Where(a => a.IsUsed).ToArray();
+			SkinModel skin = BotSkin();
 			modeId = modeId ?? config.general.trophiesForArena[userState.currentArenaIndex].gameModeId;
 			gameData.MatchType = matchType;
 			gameData.Seed = random.Next();
@@ -107,8 +106,20 @@ namespace ExitGames.Client.Photon.LoadBalancing
 			{
 				["userId"] = userState.userId, ["botId"] = "bot-" + skin.id, ["botName"] = skin.name, ["skinId"] = skin.id
 			})["userState"].ToObject<UserState>();
-			gameData.AddPlayer(opponent,
-				boosters[random.Next(boosters.Length)].ToType(), null);
+			gameData.AddPlayer(opponent, BotBooster(), null);
+		}
+
+		// A bot looks like one of the configuration's skins (and is named after it).
+		internal static SkinModel BotSkin()
+		{
+			return config.general.skins[random.Next(config.general.skins.Count)];
+		}
+
+		// A bot plays with one of the boosters in use.
+		internal static SpecialAbilityType BotBooster()
+		{
+			SpecialAbilityModel[] boosters = config.logic.specialAbilities.abilities.Where(a => a.IsUsed).ToArray();
+			return boosters[random.Next(boosters.Length)].ToType();
 		}
 
 		// Seats the bot and tells the client the room is ready (a challenge: that it is accepted; the room stays open

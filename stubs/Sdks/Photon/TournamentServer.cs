@@ -100,9 +100,7 @@ namespace ExitGames.Client.Photon.LoadBalancing
 		// A bot enrolls (and enters the room): a name and a booster of the configuration's.
 		void EnrollBot()
 		{
-			SkinModel skin = config.general.skins[random.Next(config.general.skins.Count)];
-			SpecialAbilityModel[] boosters = config.logic.specialAbilities.abilities.Where(a => a.IsUsed).ToArray();
-			var bot = new TournamentPlayerModel { UserId = "bot-" + instance + "-" + state.Players.Count, Name = skin.name, AbilityType = boosters[random.Next(boosters.Length)].ToType() };
+			var bot = new TournamentPlayerModel { UserId = "bot-" + instance + "-" + state.Players.Count, Name = BotSkin().name, AbilityType = BotBooster() };
 			room.AddPlayer(new Player(bot.Name, -1, false) { UserId = bot.UserId });
 			Enroll(bot);
 		}

@@ -71,16 +71,19 @@ namespace Tests.Client.Screens
 		}
 
 		[Fact]
-		public void FacebookConnectFromTheStoreRecordsTheUsersFacebookId()
+		public void FacebookConnectFromTheStoreRecordsTheUsersFacebookIdAndPaysTheReward()
 		{
 			BootToHome();
 			var store = AppManager.Flow.GoToPlace(AppPlace.Store);
 			PlayerLoop.RunFrames(30);
+			int coins = MainUser.Instance.GetUserState().coinBalance;
 
 			store.transform.Find("Scroll View/Viewport/Content/ButtonFB").GetComponent<Button>().onClick.Invoke();
 
 			Assert.True(RunUntil(() => MainUser.IsFbConnected, 300));
 			Assert.Equal(Facebook.Unity.FB.UserId, Server.Game.Users.Single().fbUserId);
+			Assert.True(RunUntil(() => MainUser.Instance.GetUserState().coinBalance > coins, 60), "no connect reward");
+			Assert.Equal(coins + Configurations.general.fbConnectCoinReward, MainUser.Instance.GetUserState().coinBalance);
 			Facebook.Unity.FB.LogOut();
 		}
 	}

@@ -40,6 +40,8 @@ namespace MetaServer
 		private readonly Dictionary<string, int> dailyTournamentWins = new Dictionary<string, int>();
 		// the store transactions already credited
 		private readonly HashSet<string> transactions = new HashSet<string>();
+		// by user id: when each one was last answered (the client pings every pingInterval seconds)
+		private readonly Dictionary<string, int> lastSeen = new Dictionary<string, int>();
 		private int dailyTournamentDay;
 
 		public MetaGame(JObject gameConfig)
@@ -149,6 +151,12 @@ namespace MetaServer
 
 		private JObject Success(UserState user, JObject data = null)
 		{
+			lastSeen[user.userId] = Now;
+			// the user's team counts as online its members seen within two pings
+			if (user.team != null)
+			{
+				user.team.onlineUsers = user.team.teamEntries.Count(e => Now - lastSeen.GetValueOrDefault(e.userId) <= 2 * general.pingInterval);
+			}
 			JObject state = JObject.FromObject(user, State);
 			// each pending message names its type, as the client reads it (PendingServerMessageConverter)
 			for (int i = 0; i < user.pendingServerMessages.Count; i++)

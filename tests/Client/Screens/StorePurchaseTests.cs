@@ -71,6 +71,30 @@ namespace Tests.Client.Screens
 		}
 
 		[Fact]
+		public void SpecialOfferBoughtAfterAChestIsOpenedShowsTheNewBalanceInTheTopBar()
+		{
+			BootToHome();
+			var store = AppManager.Flow.GoToPlace(AppPlace.Store);
+			PlayerLoop.RunFrames(30);
+			// a chest opened and closed back to the store, its coins flown to the top bar
+			view.chests.ChestOpenView chest = view.chests.ChestOpenView.ClaimChest(null, Match3Engine.Data.ChestTier.SmallBronze);
+			Button open = chest.transform.Find("Button").GetComponent<Button>(), exit = chest.transform.Find("Backdrop").GetComponent<Button>();
+			Assert.True(RunUntil(() => open.interactable, 600));
+			open.onClick.Invoke();
+			Assert.True(RunUntil(() => exit.interactable, 1000));
+			exit.onClick.Invoke();
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Store, 600));
+			PlayerLoop.RunFrames(200);
+			var template = store.GetComponentInChildren<ui.screens.SpecialOfferDynamicTemplate>();
+			int balance = MainUser.Instance.GetUserState().coinBalance - template.offer.coinPrice;
+
+			template.onClick.Invoke();
+
+			TMPro.TMP_Text bar = AppManager.Flow.topBar.transform.Find("Coins/Text").GetComponent<TMPro.TMP_Text>();
+			Assert.True(RunUntil(() => bar.text == balance.ToString(), 300), "the top bar shows " + bar.text);
+		}
+
+		[Fact]
 		public void FacebookConnectFromTheStoreRecordsTheUsersFacebookId()
 		{
 			BootToHome();

@@ -20,7 +20,6 @@ namespace services.flow
         public bool ignoreEnableAutoUpdate;
         public bool AutoUpdateCoins { get; set; } = true;
 
-        private bool autoUpdate = true;
         private int shownCoins;
         private RectTransform rectTransform;
         private CanvasGroup canvasGroup;
@@ -61,7 +60,7 @@ namespace services.flow
 
         private void OnUserStateUpdated(UserState oldState, UserState newState)
         {
-            if (autoUpdate && AutoUpdateCoins)
+            if (AutoUpdateCoins)
             {
                 UpdateInfo(true);
             }
@@ -155,7 +154,7 @@ namespace services.flow
 
         public void DisableAutoUpdate()
         {
-            autoUpdate = false;
+            AutoUpdateCoins = false;
         }
 
         public void EnableAutoUpdate()
@@ -164,9 +163,9 @@ namespace services.flow
             {
                 return;
             }
-            if (!autoUpdate)
+            if (!AutoUpdateCoins)
             {
-                autoUpdate = true;
+                AutoUpdateCoins = true;
                 UpdateInfo(true);
             }
         }

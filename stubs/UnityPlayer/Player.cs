@@ -186,6 +186,16 @@ namespace UnityPlayer
 					offer.Find(text).gameObject.AddComponent<TextMeshProUGUI>();
 				}
 			}
+			else if (path == "Prefabs/UI/PopupCoinShop")
+			{
+				// a coin pack per configured pack
+				Transform coins = prefab.transform.Find("Content/Coins");
+				coins.gameObject.AddComponent<view.store.CoinItemsSection>();
+				for (int i = 0; i < Configurations.general.store.coins.Length; i++)
+				{
+					coins.Find("CoinPack" + i).gameObject.AddComponent<view.store.StoreItem>();
+				}
+			}
 			else if (path == "Prefabs/Chest/PopupChestOpen")
 			{
 				// the opening sequence: the chest's shadow and a card slot per prize

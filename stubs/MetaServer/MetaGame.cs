@@ -364,15 +364,21 @@ namespace MetaServer
 			}
 		}
 
-		// A wheel slot of the configuration's wheelPrizes, picked at random; its prize goes to the user.
+		// A spin of the balance, or else the free one once its cooldown (wheelSpinCooldown hours) is over: a wheel slot of
+		// the configuration's wheelPrizes, picked at random; its prize goes to the user.
 		private JObject SpinWheel(Dictionary<string, string> fields, UserState user)
 		{
+			if (user.spinBalance == 0 && Now < user.nextFreeSpinTime)
+			{
+				return Failure("no_spins");
+			}
 			WheelSlotModel slot = general.wheelPrizes[random.Next(general.wheelPrizes.Length)];
 			if (user.spinBalance > 0)
 			{
 				user.spinBalance--;
 			}
 			user.lastSpinTime = Now;
+			user.nextFreeSpinTime = Now + (int)(general.wheelSpinCooldown * 3600);
 			AddPrize(user, slot.prizeData);
 			return Success(user, new JObject { ["wheelSlotModel"] = JObject.FromObject(slot), ["prizeIndex"] = slot.index, ["multiplier"] = 1 });
 		}

@@ -30,5 +30,30 @@ namespace Tests.Client.Screens
 			Assert.Equal(0, MainUser.Instance.GetUserState().spinBalance);
 			Assert.Equal(Server.Game.Users.Single().coinBalance, MainUser.Instance.GetUserState().coinBalance);
 		}
+
+		[Fact]
+		public void ASpinWithNoneLeftIsRefusedAndTheWheelShowsTheTimeToTheFreeOne()
+		{
+			BootToHome();
+			AppManager.Flow.GoToPlace(AppPlace.PopupFreeStuff).transform.Find("Content/Top/SpinButton").GetComponent<Button>().onClick.Invoke();
+			var popup = AppManager.Flow.Popup.GetComponent<WheelPopup>();
+			PlayerLoop.RunFrames(30);
+			var wheel = popup.GetComponentInChildren<Wheel>();
+			bool prizeShown = false;
+			wheel.SpinComplete += () => prizeShown = true;
+			wheel.transform.Find("SpinButton").GetComponent<Button>().onClick.Invoke();
+			Assert.True(RunUntil(() => prizeShown, 3000));
+			int coins = Server.Game.Users.Single().coinBalance;
+
+			// the wheel gives no spin back before the free one is due, and the server refuses one
+			PlayerLoop.RunFrames(30);
+			Assert.NotEqual(WheelState.Idle, wheel.State);
+			Assert.StartsWith("Next spin available in", popup.transform.Find("Content/NextSpinText").GetComponent<TMPro.TMP_Text>().text);
+			network.MetaGameNetworkResponse response = null;
+			network.MetaGameServerManager.Instance.SpinWheel(r => response = r);
+			Assert.True(RunUntil(() => response != null, 600));
+			Assert.False(response.isSuccessful);
+			Assert.Equal(coins, Server.Game.Users.Single().coinBalance);
+		}
 	}
 }

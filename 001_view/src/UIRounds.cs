@@ -24,12 +24,12 @@ public class UIRounds : MonoBehaviour
     {
         this.roundsCount = roundsCount;
         HideTieBreaker();
-        SetRound(true, 1);
+        SetRound(true, 0);
     }
 
     public void SetRound(bool isLeft, int round)
     {
-        roundText.text = string.Format("ROUND {0}/{1}", Mathf.Min(round, roundsCount), roundsCount);
+        roundText.text = string.Format("ROUND {0}/{1}", Mathf.Min(round + 1, roundsCount), roundsCount);
         SwitchPlayer(isLeft);
     }
 

@@ -38,6 +38,7 @@ namespace controls
 
         public void StartGame(Match3GameData data)
         {
+            StopCurrentGame(false);
             Build(data, null);
         }
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using controls;
 using Match3Engine.Data;
 using Match3Engine.Models;
@@ -14,7 +16,7 @@ namespace Tests.Client.Match
 		[Fact]
 		public void ABotMatchIsPlayedToItsEndThenTheMatchEndPopupLeadsHome()
 		{
-			GameClientSide game = BuildMatch(BotMatch(Arena(2, 2), 42));
+			GameClientSide game = BuildMatch(BotMatch(Arena(4, 2), 42));
 			GameResultModel result = null;
 			game.gameEnd += r => result = r;
 			var bot = (PlayerAIControl)game.RemotePlayer;
@@ -22,9 +24,20 @@ namespace Tests.Client.Match
 			Server.Game.Users[0].trophies = 52;
 
 			// the local player lets its turn time out; the bot plays its moves and wins: its colour takes the board
-			bool ended = RunUntil(() => result != null, 20000);
+			// the top panel counts the two rounds from one
+			var rounds = new List<string>();
+			TMP_Text round = GameUI.Elements.Rounds.transform.Find("Text").GetComponent<TMP_Text>();
+			bool ended = RunUntil(() =>
+			{
+				if (rounds.LastOrDefault() != round.text)
+				{
+					rounds.Add(round.text);
+				}
+				return result != null;
+			}, 20000);
 
 			Assert.True(ended, "the game did not end");
+			Assert.Equal(new[] { "ROUND 1/2", "ROUND 2/2" }, rounds);
 			Assert.True(game.Logic.actionList.Exists(a => a.playerIndex == bot.Index && a.type == Match3Engine.PlayerActionType.Swap));
 			Assert.True(bot.Score > game.LocalPlayer.Score);
 			Assert.Equal(bot.Score.ToString(), GameUI.PlayerRight.Score.transform.Find("Text").GetComponent<TMP_Text>().text);

@@ -132,6 +132,14 @@ namespace Tests.Client.Screens
 			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupBoosterSelect, 600), "no rematch answer");
 			PickBooster();
 			Assert.True(RunUntil(() => Game?.Logic != null && Game != first, 1200), "no rematch game");
+			// the finished game's board and UI are gone: the section holds the new game's only
+			Transform section = AppManager.Instance.activeGame.transform;
+			Assert.Single(section.Cast<Transform>(), t => t.name == "GameUI(Clone)");
+			Assert.Single(section.Cast<Transform>(), t => t.name == "GameBoard(Clone)");
+			Assert.True(RunUntil(() => Game.State == GameClientState.WaitingPlayerInput, 3000), "no user's turn");
+			Concede();
+			Click(AppManager.Flow.Popup.transform.Find("ButtonCancel"));
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Home, 600), "not back at Home");
 		}
 
 		[Fact]

@@ -285,6 +285,11 @@ namespace MetaServer
 			{
 				user.stats.gamesLost++;
 			}
+			// after the configuration's gamesToUnlockFreeChest games the star prize opens (its time is now: no cooldown to wait)
+			if (user.nextProgressChestTime == 0 && user.stats.gamesWon + user.stats.gamesLost >= general.gamesToUnlockFreeChest)
+			{
+				user.nextProgressChestTime = Now;
+			}
 			user.currentProgressChestCounter = Math.Min(user.currentProgressChestCounter + stars, user.progressChestTarget);
 			int arenaIndex = user.currentArenaIndex;
 			FollowTrophies(user);

@@ -67,6 +67,23 @@ namespace Tests.Client.Screens
 		}
 
 		[Fact]
+		public void TheGameThatCompletesTheGamesToUnlockTheStarPrizeShowsItsStars()
+		{
+			UserState user = Server.Game.Users.Single();
+			RequestMatch();
+			Transform chest = Object.FindObjectOfType<ArenaSelectView>().starChestContainer.transform;
+			Assert.False(chest.Find("Gauge").gameObject.activeSelf);
+			user.stats.gamesLost = Configurations.general.gamesToUnlockFreeChest - 1;
+			Assert.True(RunUntil(() => AppManager.Instance.activeGame?.game?.State == GameClientState.WaitingPlayerInput, 1500), "no local turn");
+			view.GameBuilder.SettingsPopup.LeaveGame();
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd, 1200), "no match end");
+			AppManager.Flow.Popup.transform.Find("ButtonCancel").GetComponent<Button>().onClick.Invoke();
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Home, 600), "not home");
+			Assert.True(chest.Find("Gauge").gameObject.activeSelf);
+			Assert.Equal("0/" + user.progressChestTarget, chest.Find("Gauge/TextCount").GetComponent<TMPro.TMP_Text>().text);
+		}
+
+		[Fact]
 		public void CancelingTheWaitReturnsHomeAndNoBotComes()
 		{
 			PhotonNetworkManager photon = RequestMatch();

@@ -101,24 +101,46 @@ namespace Tests.Client.Screens
 			Assert.Equal(Configurations.general.GetMatchRulesByGameModeId(mode).boardModelName, game.RoomGameData.ShowSettings.matchRules.boardModelName);
 		}
 
+		// The stats popup of a match's game-server bot: over the match, no challenge; from its leaderboard row, a challenge
+		// that the bot accepts and plays to its end, back home, and no trophies change.
 		[Fact]
-		public void AChallengedPlayerAcceptsAndTheirBotPlaysTheMatch()
+		public void ABotsStatsChallengeItFromTheLeaderboardNotOverAMatch()
 		{
-			var rival = SignUp("rival-device");
+			// home shows the leaderboards from their trophies on
+			Server.Game.Users.Single().trophies = new GeneralModel().showLeaderboardsTrophyThreshold;
 			BootPastOnboarding();
-			var stats = AppManager.Flow.GoToPlace(AppPlace.PopupStats).GetComponent<ui.profile.PopupStats>();
-			stats.LoadAndShowUserStats(rival["userId"]);
-			Assert.True(RunUntil(() => !stats.content.Find("Loading").gameObject.activeSelf, 600), "no rival's stats");
+			string bot = PlayFromHome("ButtonPlay").RoomGameData.Players[1].UserState.userId;
+			Click(GameUI.PlayerRight.Character.transform.Find("OpenStatsButton"));
+			var stats = AppManager.Flow.Popup.GetComponent<ui.profile.PopupStats>();
+			Assert.True(RunUntil(() => !stats.content.Find("Loading").gameObject.activeSelf, 600), "no bot's stats");
+			Assert.False(stats.content.Find("ChallengeButton").gameObject.activeSelf);
+			stats.buttonBack.onClick.Invoke();
+			Concede();
+			Click(AppManager.Flow.Popup.transform.Find("ButtonCancel"));
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Home, 600), "not home");
+
+			Transform leaderboards = Object.FindObjectOfType<ArenaSelectView>().transform.Find("ButtonLeaderboards");
+			Assert.True(leaderboards.gameObject.activeInHierarchy);
+			Click(leaderboards);
+			Transform rows = AppManager.Flow.Popup.GetComponentInChildren<LeaderboardScrollList>().ContainerTransform;
+			Assert.True(RunUntil(() => rows.GetComponentsInChildren<LeaderboardUserItem>(true).Any(r => r.itemConfig?.userId == bot), 600), "no bot's row");
+			Click(rows.GetComponentsInChildren<LeaderboardUserItem>(true).First(r => r.itemConfig.userId == bot).transform.Find("ShowStatsButton"));
+			stats = AppManager.Flow.Popup.GetComponent<ui.profile.PopupStats>();
+			Assert.True(RunUntil(() => !stats.content.Find("Loading").gameObject.activeSelf, 600), "no bot's stats");
+			int trophies = MainUser.Instance.GetUserState().trophies;
 			Click(stats.content.Find("ChallengeButton"));
 
 			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupBoosterSelect, 600), "challenge not accepted");
 			PickBooster();
-			Assert.True(RunUntil(() => Game?.Logic != null && Game.State == GameClientState.WaitingPlayerInput, 3000), "no challenge game");
-			Assert.Equal(MatchType.Challenge, Game.RoomGameData.MatchType);
-			Assert.Equal(rival["userId"], Game.RoomGameData.Players[1].UserState.userId);
-			// a challenge lost costs no trophies
-			int trophies = MainUser.Instance.GetUserState().trophies;
-			Concede();
+			Assert.True(RunUntil(() => Game?.Logic != null && Game.RoomGameData.MatchType == MatchType.Challenge, 3000), "no challenge game");
+			Assert.Equal(bot, Game.RoomGameData.Players[1].UserState.userId);
+			Assert.True(PlayerLoop.RunUntil(() =>
+			{
+				SwapOnTheUsersTurn(Game);
+				return AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd;
+			}, 30000), "the challenge did not end");
+			Click(AppManager.Flow.Popup.transform.Find("ButtonCancel"));
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Home, 600), "not home after the challenge");
 			Assert.Equal(trophies, MainUser.Instance.GetUserState().trophies);
 		}
 

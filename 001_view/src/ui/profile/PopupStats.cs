@@ -67,7 +67,7 @@ namespace ui.profile
         {
             shownUser = userState;
             loading.SetActive(false);
-            challengeButton.gameObject.SetActive(showChallengeButton);
+            challengeButton.gameObject.SetActive(showChallengeButton && !AppManager.Flow.IsInGame);
             challengeButton.interactable = true;
 
             content.Find("Name").GetComponent<MMText>().text = userState.userName;

@@ -54,24 +54,7 @@ namespace Tests.Client.Screens
 		}
 
 		[Fact]
-		public void SpecialOfferBoughtForCoinsTakesItsPriceAndGivesItsItems()
-		{
-			BootToHome();
-			var store = AppManager.Flow.GoToPlace(AppPlace.Store);
-			PlayerLoop.RunFrames(30);
-			var template = store.GetComponentInChildren<ui.screens.SpecialOfferDynamicTemplate>();
-			SpecialOfferProductData product = template.offer.products.Single();
-			int coins = MainUser.Instance.GetUserState().coinBalance;
-
-			template.onClick.Invoke();
-
-			Assert.True(RunUntil(() => MainUser.Instance.GetUserState().coinBalance == coins - template.offer.coinPrice, 300));
-			Assert.Equal(product.amount, MainUser.Instance.GetUserState().abilityCharges[product.boosterType]);
-			Assert.Empty(MainUser.Instance.CurrentStoreOffers);
-		}
-
-		[Fact]
-		public void SpecialOfferBoughtAfterAChestIsOpenedShowsTheNewBalanceInTheTopBar()
+		public void SpecialOfferBoughtForCoinsAfterAChestIsOpenedTakesItsPriceGivesItsItemsAndShowsTheNewBalance()
 		{
 			BootToHome();
 			var store = AppManager.Flow.GoToPlace(AppPlace.Store);
@@ -86,12 +69,16 @@ namespace Tests.Client.Screens
 			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Store, 600));
 			PlayerLoop.RunFrames(200);
 			var template = store.GetComponentInChildren<ui.screens.SpecialOfferDynamicTemplate>();
-			int balance = MainUser.Instance.GetUserState().coinBalance - template.offer.coinPrice;
+			SpecialOfferProductData product = template.offer.products.Single();
+			int coins = MainUser.Instance.GetUserState().coinBalance;
 
 			template.onClick.Invoke();
 
+			Assert.True(RunUntil(() => MainUser.Instance.GetUserState().coinBalance == coins - template.offer.coinPrice, 300));
+			Assert.Equal(product.amount, MainUser.Instance.GetUserState().abilityCharges[product.boosterType]);
+			Assert.Empty(MainUser.Instance.CurrentStoreOffers);
 			TMPro.TMP_Text bar = AppManager.Flow.topBar.transform.Find("Coins/Text").GetComponent<TMPro.TMP_Text>();
-			Assert.True(RunUntil(() => bar.text == balance.ToString(), 300), "the top bar shows " + bar.text);
+			Assert.True(RunUntil(() => bar.text == (coins - template.offer.coinPrice).ToString(), 300), "the top bar shows " + bar.text);
 		}
 
 		[Fact]

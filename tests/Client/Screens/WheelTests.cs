@@ -10,7 +10,7 @@ namespace Tests.Client.Screens
 	public class WheelTests : ScreensTestBase
 	{
 		[Fact]
-		public void SpinAsksTheServerAndStopsOnItsPrize()
+		public void SpinAsksTheServerAndStopsOnItsPrizeThenOneWithNoneLeftIsRefused()
 		{
 			BootToHome();
 			// the free stuff popup's wheel button opens the wheel
@@ -28,22 +28,8 @@ namespace Tests.Client.Screens
 
 			Assert.NotEqual(WheelState.Error, wheel.State);
 			Assert.Equal(0, MainUser.Instance.GetUserState().spinBalance);
-			Assert.Equal(Server.Game.Users.Single().coinBalance, MainUser.Instance.GetUserState().coinBalance);
-		}
-
-		[Fact]
-		public void ASpinWithNoneLeftIsRefusedAndTheWheelShowsTheTimeToTheFreeOne()
-		{
-			BootToHome();
-			AppManager.Flow.GoToPlace(AppPlace.PopupFreeStuff).transform.Find("Content/Top/SpinButton").GetComponent<Button>().onClick.Invoke();
-			var popup = AppManager.Flow.Popup.GetComponent<WheelPopup>();
-			PlayerLoop.RunFrames(30);
-			var wheel = popup.GetComponentInChildren<Wheel>();
-			bool prizeShown = false;
-			wheel.SpinComplete += () => prizeShown = true;
-			wheel.transform.Find("SpinButton").GetComponent<Button>().onClick.Invoke();
-			Assert.True(RunUntil(() => prizeShown, 3000));
 			int coins = Server.Game.Users.Single().coinBalance;
+			Assert.Equal(coins, MainUser.Instance.GetUserState().coinBalance);
 
 			// the wheel gives no spin back before the free one is due, and the server refuses one
 			PlayerLoop.RunFrames(30);

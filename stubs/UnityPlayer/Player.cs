@@ -170,10 +170,7 @@ namespace UnityPlayer
 			{
 				// a coin pack per configured pack and a chest per chest tier on sale
 				Transform content = prefab.transform.Find("Scroll View/Viewport/Content");
-				for (int i = 0; i < Configurations.general.store.coins.Length; i++)
-				{
-					content.Find("Coins/CoinPack" + i).gameObject.AddComponent<view.store.StoreItem>();
-				}
+				AddCoinPacks(content.Find("Coins"));
 				for (int i = 0; i < Configurations.general.chestTiers.Count(tier => tier.purchasableInStore); i++)
 				{
 					content.Find("Chests/Chest" + i).gameObject.AddComponent<view.store.StorePiggyItem>();
@@ -191,10 +188,7 @@ namespace UnityPlayer
 				// a coin pack per configured pack
 				Transform coins = prefab.transform.Find("Content/Coins");
 				coins.gameObject.AddComponent<view.store.CoinItemsSection>();
-				for (int i = 0; i < Configurations.general.store.coins.Length; i++)
-				{
-					coins.Find("CoinPack" + i).gameObject.AddComponent<view.store.StoreItem>();
-				}
+				AddCoinPacks(coins);
 			}
 			else if (path == "Prefabs/Chest/PopupChestOpen")
 			{
@@ -300,6 +294,15 @@ namespace UnityPlayer
 				{
 					prefab.transform.Find("EmotesPanel/EmoteButtons/ScrollView/Viewport/Content/" + emote).gameObject.AddComponent<Button>();
 				}
+			}
+		}
+
+		// a StoreItem on each configured coin pack under the store's or the coin shop's coins
+		private static void AddCoinPacks(Transform coins)
+		{
+			for (int i = 0; i < Configurations.general.store.coins.Length; i++)
+			{
+				coins.Find("CoinPack" + i).gameObject.AddComponent<view.store.StoreItem>();
 			}
 		}
 

@@ -254,14 +254,15 @@ namespace MetaServer
 			return Success(user, new JObject { ["coinsEarned"] = general.baseCoinsPerWin, ["trophiesEarned"] = general.baseTrophiesPerWin, ["starsCollected"] = 0 });
 		}
 
-		// The user's arena is the last of trophiesForArena whose trophies the user has. A higher one than before unlocks
-		// its studio (a message for the home screen); out of the academy, other players see the user's name: a user
-		// without one is asked for it.
+		// The user's arena is the last of trophiesForArena whose trophies the user has. One above the highest reached
+		// (maxArenaIndex) unlocks its studio (a message for the home screen); out of the academy, other players see the
+		// user's name: a user without one is asked for it.
 		private void FollowTrophies(UserState user)
 		{
 			int arenaIndex = Array.FindLastIndex(general.trophiesForArena, arena => arena.minTrophies <= user.trophies);
-			if (arenaIndex > user.currentArenaIndex)
+			if (arenaIndex > user.maxArenaIndex)
 			{
+				user.maxArenaIndex = arenaIndex;
 				user.pendingServerMessages.Add(new PendingStudioUnlockedMessage { id = NewId(), newStudioIndex = arenaIndex });
 				if (user.currentArenaIndex == 0 && !user.userNameChanged && user.fbUserId == null)
 				{

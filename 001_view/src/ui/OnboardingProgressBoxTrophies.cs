@@ -1,4 +1,5 @@
 using System;
+using controls;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
@@ -13,7 +14,6 @@ namespace ui
     {
         private const float FILL_DURATION = 0.6f;
 
-        public int targetTrophies = 30;
         public Action afterUpdatedOnboardingProgress;
         public Transform gauge;
 
@@ -31,6 +31,8 @@ namespace ui
 
         public void UpdateBar(int trophies, bool animate)
         {
+            // the academy is left at the next arena's trophies
+            int targetTrophies = Configurations.general.trophiesForArena[1].minTrophies;
             int shown = Mathf.Min(trophies, targetTrophies);
             text.text = string.Format("{0}/{1}", shown, targetTrophies);
             float amount = (float)shown / targetTrophies;

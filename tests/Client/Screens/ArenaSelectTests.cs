@@ -50,11 +50,14 @@ namespace Tests.Client.Screens
 			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Home && coins.text == user.coinBalance.ToString(), 600), "not home with the coins: " + coins.text);
 		}
 
+		// A loss at 100 trophies drops the user into the academy, whose gauge counts to the first studio's trophies; a
+		// win there climbs back out without unlocking that studio again.
 		[Fact]
 		public void LeavingTheMatchAgainstTheBotLosesItOnTheServer()
 		{
 			UserState user = Server.Game.Users.Single();
 			RequestMatch();
+			user.trophies = 100;
 			Assert.True(RunUntil(() => AppManager.Instance.activeGame?.game?.State == GameClientState.WaitingPlayerInput, 1500), "no local turn");
 			Transform settings = view.GameBuilder.SettingsPopup.transform;
 			settings.Find("Settings/ButtonLeave").GetComponent<Button>().onClick.Invoke();
@@ -62,8 +65,15 @@ namespace Tests.Client.Screens
 
 			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd, 1200), "no match end");
 			Assert.Equal("TECHNICAL LOSS", AppManager.Flow.Popup.transform.Find("ResultContainer/TextLose").GetComponent<TMPro.TMP_Text>().text);
-			Assert.Equal(100, user.trophies);
-			Assert.Equal(100, MainUser.Instance.GetUserState().trophies);
+			Assert.Equal(80, user.trophies);
+			Assert.Equal(80, MainUser.Instance.GetUserState().trophies);
+			AppManager.Flow.Popup.transform.Find("ButtonCancel").GetComponent<Button>().onClick.Invoke();
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Home, 600), "not home");
+			Assert.Equal("80/100", Object.FindObjectOfType<ArenaSelectView>().onboardingProgress.transform.Find("Gauge/Text").GetComponent<TMPro.TMP_Text>().text);
+
+			Server.Game.Handle("game/match_end", new Dictionary<string, string>(Me) { ["matchType"] = "Pve", ["won"] = "true", ["stars"] = "0" });
+			Assert.Equal(1, user.currentArenaIndex);
+			Assert.Empty(user.pendingServerMessages);
 		}
 
 		[Fact]
@@ -108,6 +118,7 @@ namespace Tests.Client.Screens
 			user.onboardingPhase = 3;
 			user.trophies = 90;
 			Server.Game.Handle("user/finish_onboarding_phase", new Dictionary<string, string>(Me));
+			Assert.Equal(1, user.maxArenaIndex);
 			BootToHome();
 			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupMultiplayerUnlocked, 600));
 			// the shown message is deleted on the server; the name prompt waits for the next visit home

@@ -1,6 +1,7 @@
 // Part of the meta server stand-in (the game's meta-game server): the users, teams and configuration it keeps in
 // memory, and one small handler per endpoint of network/MetaGameNetworkAPIEndpoints. Calls that change nothing the
-// client reads answer with the user state. Billing and promo codes cannot be verified here, so they fail.
+// client reads answer with the user state; reports (events, logs, offer stats) with none, as one sent beside a change
+// may be answered after it. Billing and promo codes cannot be verified here, so they fail.
 // What the state implies for the home screen (a studio unlocked, the name prompt, removed from a team) waits in the
 // user's pending server messages; team requests are posted to the team chat (the Firebase stand-in's database).
 using System;
@@ -50,6 +51,7 @@ namespace MetaServer
 			general = gameConfig["general"].ToObject<GeneralModel>();
 
 			Func<Dictionary<string, string>, UserState, JObject> userState = (f, u) => Success(u);
+			Func<Dictionary<string, string>, UserState, JObject> report = (f, u) => new JObject { ["success"] = true, ["serverTime"] = Now, ["data"] = new JObject() };
 			handlers = new Dictionary<string, Func<Dictionary<string, string>, UserState, JObject>>
 			{
 				["user/authenticate"] = Authenticate,
@@ -95,7 +97,7 @@ namespace MetaServer
 				["teams/claim_request"] = ClaimTeamRequest,
 				["teams/user_message_sent"] = userState,
 				["user/refresh"] = (f, u) => Success(u, new JObject { ["firebaseToken"] = "firebase-" + u.userId }),
-				["user/event"] = userState,
+				["user/event"] = report,
 				["user/ping"] = userState,
 				["user/reduce_stars"] = userState,
 				["rewarded_video_watched"] = RewardedVideoWatched,
@@ -110,9 +112,9 @@ namespace MetaServer
 				["claim_daily_outfit"] = ClaimDailyOutfit,
 				["buy_booster_refill_now"] = BuyBoosterRefillNow,
 				["start_unlock_counter"] = userState,
-				["stats/offer_impression"] = userState,
-				["stats/offer_conversion"] = userState,
-				["custom_log"] = userState,
+				["stats/offer_impression"] = report,
+				["stats/offer_conversion"] = report,
+				["custom_log"] = report,
 				["set_favorites"] = (f, u) => { favorites[u.userId] = f["favoriteUserIds"].Split(',', StringSplitOptions.RemoveEmptyEntries).ToList(); return Success(u); },
 				// the game server's (stubs/Sdks/Photon/GameServer): the user of a match, its result, a tournament's end
 				["game/match_start"] = userState,
@@ -378,8 +380,8 @@ namespace MetaServer
 			}
 		}
 
-		// A spin of the balance, or else the free one once its cooldown (wheelSpinCooldown hours) is over: a wheel slot of
-		// the configuration's wheelPrizes, picked at random; its prize goes to the user.
+		// A spin of the balance, or else the free one once its cooldown (wheelSpinCooldown hours) is over (which starts
+		// it again): a wheel slot of the configuration's wheelPrizes, picked at random; its prize goes to the user.
 		private JObject SpinWheel(Dictionary<string, string> fields, UserState user)
 		{
 			if (user.spinBalance == 0 && Now < user.nextFreeSpinTime)
@@ -391,8 +393,11 @@ namespace MetaServer
 			{
 				user.spinBalance--;
 			}
-			user.lastSpinTime = Now;
-			user.nextFreeSpinTime = Now + (int)(general.wheelSpinCooldown * 3600);
+			else
+			{
+				user.lastSpinTime = Now;
+				user.nextFreeSpinTime = Now + (int)(general.wheelSpinCooldown * 3600);
+			}
 			AddPrize(user, slot.prizeData);
 			return Success(user, new JObject { ["wheelSlotModel"] = JObject.FromObject(slot), ["prizeIndex"] = slot.index, ["multiplier"] = 1 });
 		}

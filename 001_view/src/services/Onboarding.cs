@@ -35,9 +35,12 @@ namespace services
             get { return Phase < OnboardingPhase.ShowSelect; }
         }
 
+        /// <summary>
+        /// The academy (the first arena) from the onboarding's booster phase on; the tutorial's first matches are not in it
+        /// </summary>
         public static bool IsInAcademy
         {
-            get { return Phase == OnboardingPhase.OnboardingArena; }
+            get { return Phase >= OnboardingPhase.OnboardingArena && MainUser.Instance.GetUserState().currentArenaIndex == 0; }
         }
 
         /// <summary>

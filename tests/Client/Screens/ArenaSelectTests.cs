@@ -50,14 +50,14 @@ namespace Tests.Client.Screens
 			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Home && coins.text == user.coinBalance.ToString(), 600), "not home with the coins: " + coins.text);
 		}
 
-		// A loss at 100 trophies drops the user into the academy, whose gauge counts to the first studio's trophies; a
-		// win there climbs back out without unlocking that studio again.
+		// A loss under 100 trophies drops the user into the academy, whose gauge counts to the first studio's trophies and
+		// moves with a win there; a win to 100 climbs back out without unlocking that studio again.
 		[Fact]
 		public void LeavingTheMatchAgainstTheBotLosesItOnTheServer()
 		{
 			UserState user = Server.Game.Users.Single();
 			RequestMatch();
-			user.trophies = 100;
+			user.trophies = 60;
 			Assert.True(RunUntil(() => AppManager.Instance.activeGame?.game?.State == GameClientState.WaitingPlayerInput, 1500), "no local turn");
 			Transform settings = view.GameBuilder.SettingsPopup.transform;
 			settings.Find("Settings/ButtonLeave").GetComponent<Button>().onClick.Invoke();
@@ -65,11 +65,20 @@ namespace Tests.Client.Screens
 
 			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd, 1200), "no match end");
 			Assert.Equal("TECHNICAL LOSS", AppManager.Flow.Popup.transform.Find("ResultContainer/TextLose").GetComponent<TMPro.TMP_Text>().text);
-			Assert.Equal(80, user.trophies);
-			Assert.Equal(80, MainUser.Instance.GetUserState().trophies);
+			Assert.Equal(40, user.trophies);
+			Assert.Equal(40, MainUser.Instance.GetUserState().trophies);
 			AppManager.Flow.Popup.transform.Find("ButtonCancel").GetComponent<Button>().onClick.Invoke();
 			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Home, 600), "not home");
-			Assert.Equal("80/100", Object.FindObjectOfType<ArenaSelectView>().onboardingProgress.transform.Find("Gauge/Text").GetComponent<TMPro.TMP_Text>().text);
+			ArenaSelectView home = Object.FindObjectOfType<ArenaSelectView>();
+			TMPro.TMP_Text gauge = home.onboardingProgress.transform.Find("Gauge/Text").GetComponent<TMPro.TMP_Text>();
+			Assert.Equal("40/100", gauge.text);
+
+			// the match-end popup hands a won match's result home
+			Server.Game.Handle("game/match_end", new Dictionary<string, string>(Me) { ["matchType"] = "Pve", ["won"] = "true", ["stars"] = "0" });
+			MetaGameServerManager.Instance.RefreshUserState();
+			Assert.True(RunUntil(() => MainUser.Instance.GetUserState().trophies == 70, 600), "no new state");
+			home.ReturnFromGame(new models.MatchEndModel { didUserWon = true, gameResultModel = new GameResultModel { trophiesEarned = 30 } }, Vector3.zero, new List<Vector3>(), new List<Vector3>());
+			Assert.True(RunUntil(() => gauge.text == "70/100", 600), "gauge " + gauge.text);
 
 			Server.Game.Handle("game/match_end", new Dictionary<string, string>(Me) { ["matchType"] = "Pve", ["won"] = "true", ["stars"] = "0" });
 			Assert.Equal(1, user.currentArenaIndex);

@@ -10,26 +10,30 @@ namespace Tests.Client.Screens
 	public class WheelTests : ScreensTestBase
 	{
 		[Fact]
-		public void SpinAsksTheServerAndStopsOnItsPrizeThenOneWithNoneLeftIsRefused()
+		public void SpinAsksTheServerAndStopsOnItsPrizeAsManyTimesAsTheBadgeSaysThenOneIsRefused()
 		{
 			BootToHome();
-			// the free stuff popup's wheel button opens the wheel
-			AppManager.Flow.GoToPlace(AppPlace.PopupFreeStuff).transform.Find("Content/Top/SpinButton").GetComponent<Button>().onClick.Invoke();
+			// the free stuff popup's wheel button, its badge the spins there are, opens the wheel
+			Transform spinButton = AppManager.Flow.GoToPlace(AppPlace.PopupFreeStuff).transform.Find("Content/Top/SpinButton");
+			int spins = spinButton.Find("ImageNotification").GetComponent<NotificationBadge>().NotificationCount;
+			Assert.Equal(2, spins);
+			spinButton.GetComponent<Button>().onClick.Invoke();
 			var popup = AppManager.Flow.Popup.GetComponent<WheelPopup>();
-			PlayerLoop.RunFrames(30);
 			var wheel = popup.GetComponentInChildren<Wheel>();
-			Assert.Equal(WheelState.Idle, wheel.State);
+			int coins = 0;
+			for (int i = 0; i < spins; i++)
+			{
+				Assert.True(RunUntil(() => wheel.State == WheelState.Idle, 60), "no spin " + i);
+				bool prizeShown = false;
+				wheel.SpinComplete += () => prizeShown = true;
+				wheel.transform.Find("SpinButton").GetComponent<Button>().onClick.Invoke();
+				Assert.Equal(WheelState.Spinning, wheel.State);
+				Assert.True(RunUntil(() => prizeShown, 3000));
 
-			bool prizeShown = false;
-			wheel.SpinComplete += () => prizeShown = true;
-			wheel.transform.Find("SpinButton").GetComponent<Button>().onClick.Invoke();
-			Assert.Equal(WheelState.Spinning, wheel.State);
-			Assert.True(RunUntil(() => prizeShown, 3000));
-
-			Assert.NotEqual(WheelState.Error, wheel.State);
-			Assert.Equal(0, MainUser.Instance.GetUserState().spinBalance);
-			int coins = Server.Game.Users.Single().coinBalance;
-			Assert.Equal(coins, MainUser.Instance.GetUserState().coinBalance);
+				Assert.NotEqual(WheelState.Error, wheel.State);
+				coins = Server.Game.Users.Single().coinBalance;
+				Assert.Equal(coins, MainUser.Instance.GetUserState().coinBalance);
+			}
 
 			// the wheel gives no spin back before the free one is due, and the server refuses one
 			PlayerLoop.RunFrames(30);

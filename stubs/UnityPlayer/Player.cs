@@ -235,6 +235,11 @@ namespace UnityPlayer
 				// the wheel's button
 				prefab.transform.Find("Content/Top/SpinButton").gameObject.AddComponent<ui.arenaSelect.SpinButton>();
 			}
+			else if (path == "Prefabs/UI/PopupInviteFriends")
+			{
+				// the reward of a friend that joins (the popup puts the configured coins in place of XXX)
+				prefab.transform.Find("Content/Text").gameObject.AddComponent<TextMeshProUGUI>().text = "XXX coins for every friend that joins!";
+			}
 			else if (path == "Prefabs/UI/ScreenTeams")
 			{
 				// the team chat's message templates, one per message type that this version posts

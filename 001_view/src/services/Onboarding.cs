@@ -35,12 +35,9 @@ namespace services
             get { return Phase < OnboardingPhase.ShowSelect; }
         }
 
-        /// <summary>
-        /// The academy (the first arena) from the onboarding's booster phase on; the tutorial's first matches are not in it
-        /// </summary>
         public static bool IsInAcademy
         {
-            get { return Phase >= OnboardingPhase.OnboardingArena && MainUser.Instance.GetUserState().currentArenaIndex == 0; }
+            get { return Phase == OnboardingPhase.OnboardingArena; }
         }
 
         /// <summary>

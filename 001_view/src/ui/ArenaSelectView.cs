@@ -661,7 +661,7 @@ namespace ui
 
             string layout = "Normal";
 
-            if (Onboarding.IsInAcademy)
+            if (MainUser.Instance.GetUserState().currentArenaIndex == 0)
             {
                 layout = "Academy";
             }
@@ -684,7 +684,7 @@ namespace ui
             Debug.Log("[ReturnFromGame] in academy? " + Onboarding.IsInAcademy);
             Debug.Log("[ReturnFromGame] studio is " + studioItem.name);
 
-            bool isInNormalArena = !Onboarding.IsInAcademy;
+            bool isInNormalArena = MainUser.Instance.GetUserState().currentArenaIndex != 0;
 
             UserState currentUserState = MainUser.Instance.GetUserState();
             int newTrophyCount = currentUserState.trophies;

@@ -34,6 +34,7 @@ namespace Tests.Client.Screens
 				coins = Server.Game.Users.Single().coinBalance;
 				Assert.Equal(coins, MainUser.Instance.GetUserState().coinBalance);
 			}
+			Assert.Equal(0, MainUser.Instance.GetUserState().spinBalance);
 
 			// the wheel gives no spin back before the free one is due, and the server refuses one
 			PlayerLoop.RunFrames(30);

@@ -85,6 +85,11 @@ namespace controls
                 // no room: a local game starts at once
                 game.StartNewGame();
             }
+            else if (game.requestLeave)
+            {
+                // left during the opening: the game server's end of the match comes through
+                PhotonNetworkManager.RelayEvents = true;
+            }
             else
             {
                 // tell the game server this client is ready; it answers with the game-ready event

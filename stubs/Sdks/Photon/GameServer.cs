@@ -4,9 +4,9 @@
 // events, JSON content) and, when the client asks to sync, that the game is ready. It keeps its own game on the room's
 // seed: the client's moves arrive as events and are played on it; the bot's turns are chosen by the engine's AIAnalyzer
 // and sent as the remote player's moves, each with the game state before it; the human's turn times up on its clock.
-// At the game's end (or when the client leaves mid-game) the result goes to the meta server stand-in (the
-// "serverAddress" setting, game/match_end) and its rewards to the client. The configuration is the shipped
-// data/configurations.json; the user's state comes from the meta server (game/match_start).
+// At the game's end (or when the client leaves mid-game or during the match's opening) the result goes to the meta
+// server stand-in (the "serverAddress" setting, game/match_end) and its rewards to the client. The configuration is
+// the shipped data/configurations.json; the user's state comes from the meta server (game/match_start).
 // A challenge (a hidden room of the challenges lobby) is answered as the challenged player would: accepted a moment
 // later, and the bot plays in their stead once the challenger is back in the room. After a game the bot agrees to a
 // rematch: the booster the client then picks starts a new game in the room. A client back in the room mid-game (after
@@ -206,6 +206,12 @@ namespace ExitGames.Client.Photon.LoadBalancing
 				gameData.Players[0].AbilityType = JsonConvert.DeserializeObject<NetworkActionRematch>(content).abilityType;
 				Send(EV_ROOM_READY, gameData);
 				return;
+			}
+			else if (eventCode == EV_CLOSE_ROOM && logic == null && bot != null)
+			{
+				// the client closes the room before its game started (during the match's opening): given up all the same
+				StartGame();
+				GiveUp();
 			}
 			else if (logic == null || !logic.IsActive)
 			{

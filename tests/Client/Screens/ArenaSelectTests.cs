@@ -85,6 +85,21 @@ namespace Tests.Client.Screens
 			Assert.Empty(user.pendingServerMessages);
 		}
 
+		// leaving during the match's opening, before the game server's game is ready, gives the match up all the same
+		[Fact]
+		public void LeavingTheMatchDuringItsOpeningLosesIt()
+		{
+			UserState user = Server.Game.Users.Single();
+			RequestMatch();
+			Assert.True(RunUntil(() => AppManager.Instance.activeGame?.game != null, 1200), "no game");
+			Assert.Equal(GameClientState.Init, AppManager.Instance.activeGame.game.State);
+			view.GameBuilder.SettingsPopup.LeaveGame();
+
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.PopupMatchEnd, 1200), "no match end");
+			Assert.Equal("TECHNICAL LOSS", AppManager.Flow.Popup.transform.Find("ResultContainer/TextLose").GetComponent<TMPro.TMP_Text>().text);
+			Assert.Equal(100, user.trophies);
+		}
+
 		[Fact]
 		public void TheGameThatCompletesTheGamesToUnlockTheStarPrizeShowsItsStars()
 		{

@@ -266,6 +266,7 @@ public class DefaultUIController : UIController
                 }
             });
 
+        GameUI.Elements.RoundStart.MoveRefilled -= StartRoundMoveRefilledHandler;
         GameUI.Elements.RoundStart.MoveRefilled += StartRoundMoveRefilledHandler;
 
         currSequence = sequence;

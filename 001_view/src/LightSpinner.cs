@@ -65,7 +65,7 @@ public class LightSpinner : MonoBehaviour
     public Tween TurnOn(SpriteRenderer renderer, float alpha)
     {
         renderer.gameObject.SetActive(true);
-        return renderer.DOFade(alpha, duration / 4);
+        return renderer.DOFade(alpha, duration / 4).OnStart(() => renderer.gameObject.SetActive(true));
     }
 
     public Tween TurnOff(SpriteRenderer renderer)

@@ -139,18 +139,21 @@ public class MobilePurchaseHandler : PurchaseHandler
                     product.metadata.isoCurrencyCode
                 );
 
-                GameAnalyticsReceipt productReceipt = JsonUtility.FromJson<GameAnalyticsReceipt>(receipt);
-                var payload = JsonUtility.FromJson<GameAnalyticsPayloadAndroid>(productReceipt.Payload);
+                if (!isIOS)
+                {
+                    GameAnalyticsReceipt productReceipt = JsonUtility.FromJson<GameAnalyticsReceipt>(receipt);
+                    var payload = JsonUtility.FromJson<GameAnalyticsPayloadAndroid>(productReceipt.Payload);
 
-                GameAnalyticsSDK.GameAnalytics.NewBusinessEventGooglePlay(
-                    currencyCode,
-                    iapPrice,
-                    "iap_item",
-                    productID,
-                    "my_cart",
-                    payload.json,
-                    payload.signature
-                );
+                    GameAnalyticsSDK.GameAnalytics.NewBusinessEventGooglePlay(
+                        currencyCode,
+                        iapPrice,
+                        "iap_item",
+                        productID,
+                        "my_cart",
+                        payload.json,
+                        payload.signature
+                    );
+                }
             }
                                                 
             if (onSuccess != null)

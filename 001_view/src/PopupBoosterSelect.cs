@@ -212,7 +212,7 @@ public class PopupBoosterSelect : PopupItem
                 if (currentLastSelected == aType)
                 {
                     SelectBoosterCard(aType);
-                    if (Onboarding.IsInAcademy)
+                    if (Onboarding.IsInAcademy && selectedAbilityCard != null)
                         selectedAbilityCard.BouncePlayButton();
                 }
 
@@ -577,6 +577,8 @@ public class PopupBoosterSelect : PopupItem
         {
             Destroy(card.gameObject);
         }
+        boosterCards.Clear();
+        selectedAbilityCard = null;
     }
 
     public static int GetDiamondPurchaseExpiration(SpecialAbilityType boosterType)

@@ -277,6 +277,7 @@ public class SlotView : MonoBehaviour
 					RemoveEffect(SlotEffects.MagicHatSpecial);
 				}
 
+				RemoveEffects();
 				UnityEngine.Object.Destroy(image.gameObject);
 			}
 

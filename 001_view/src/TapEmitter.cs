@@ -17,6 +17,8 @@ public class TapEmitter : MonoBehaviour {
 				touchData[touch.fingerId] = new TouchData {
 					beganTime = Time.time,
 				};
+			} else if (!touchData.ContainsKey(touch.fingerId)) {
+				continue;
 			}
 			touchData[touch.fingerId].accumulatedDistance += touch.deltaPosition.magnitude;
 

@@ -195,7 +195,7 @@ public class TournamentPlayer : MonoBehaviour
             profilePicture.gameObject.SetActive(true);
             unknownImage.gameObject.SetActive(false);
             guestImage.gameObject.SetActive(true);
-            userName.gameObject.SetActive(true);
+            userName.gameObject.SetActive(!userNameWinner.gameObject.activeSelf);
 
             string names = playerModel.Name.Split()[0];
             

@@ -343,6 +343,7 @@ public class TournamentTree : MonoBehaviour
             network.PhotonNetworkManager.onTournamentEvent -= OnTournamentEvent;
             controls.AppManager.Flow.PlaceChanged -= OnPlaceChanged;
             this.isPopulated = false;
+            this.matches.Clear();
             if (this.rewardsPanel != null) {
                 Destroy(this.rewardsPanel.gameObject);
             }
@@ -476,7 +477,7 @@ public class TournamentTree : MonoBehaviour
                     break;
                 case TournamentMatchStatus.WAITING_OPPONENT1:
                 case TournamentMatchStatus.WAITING_OPPONENT2:
-                   if (matchPlayer1.IsDisconnected || matchPlayer2.IsDisconnected)
+                   if ((matchPlayer1 != null && matchPlayer1.IsDisconnected) || (matchPlayer2 != null && matchPlayer2.IsDisconnected))
                    {
                        SetTreeState(TreeState.InfoOpponentDisconnected);
                    }
@@ -667,7 +668,7 @@ public class TournamentTree : MonoBehaviour
 
         // Switch to the tournament start state
         if (this.realState != null && this.realState.Status == TournamentStatus.STARTING &&
-            this.treeState != TreeState.TournamentReadyToStart)
+            this.treeState != TreeState.TournamentReadyToStart && this.treeState != TreeState.InfoTournamentStarting)
         {
             this.SetTreeState(TreeState.TournamentReadyToStart);
         }

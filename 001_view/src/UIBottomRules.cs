@@ -11,6 +11,6 @@ public class UIBottomRules : MonoBehaviour
     {
         string rules = gameData.ShowSettings.infoTextPostUnlock;
         gameObject.SetActive(!string.IsNullOrEmpty(rules));
-        GetComponentInChildren<TMP_Text>().text = rules;
+        GetComponentInChildren<TMP_Text>(true).text = rules;
     }
 }

@@ -67,6 +67,7 @@ public class UIOverlay : MonoBehaviour
             top.gameObject.SetActive((mode & Mode.Top) != 0);
             bottom.gameObject.SetActive((mode & Mode.Bottom) != 0);
             board.gameObject.SetActive((mode & Mode.Board) != 0);
+            all.gameObject.SetActive(false);
         }
 
         if (highlightedObject != null)

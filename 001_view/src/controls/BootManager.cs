@@ -774,7 +774,7 @@ namespace controls
       if (FBManager.WaitingForUserPermissions)
       {
         Debug.Log("waiting for facebook user permission, extending timer...");
-        StartCoroutine(ServerTimer());
+        serverTimer = StartCoroutine(ServerTimer());
       }
       else
       {

@@ -93,13 +93,16 @@ namespace controls
 
             onboarding.logic.spawnEngine.isFixFill = false;
 
-            logic = normalLogic = serverConfig.logic;
-            general = serverConfig.general;
-            ai = serverConfig.ai;
-            checksum = configChecksum;
+            if (serverConfig != null)
+            {
+                logic = normalLogic = serverConfig.logic;
+                general = serverConfig.general;
+                ai = serverConfig.ai;
+                checksum = configChecksum;
 
-            GameLogic.Init(serverConfig.logic);
-            AIAnalyzer.Init(serverConfig.ai);
+                GameLogic.Init(serverConfig.logic);
+                AIAnalyzer.Init(serverConfig.ai);
+            }
 
         }
 

@@ -958,6 +958,10 @@ namespace network
 			} else {
 
 				MetaGameNetworkRequestInfo requestInfo = (MetaGameNetworkRequestInfo)request.Tag;
+				if (requestInfo == pendingRequest)
+				{
+					pendingRequest = null;
+				}
 				Debug.LogError("Null response from server " + requestInfo.endPoint);
 				MetaGameNetworkResponse errorResp = new MetaGameNetworkResponse();
 				errorResp.isSuccessful = false;

@@ -317,12 +317,19 @@ namespace network
 		public void StartMatchmaking(SpecialAbilityType ability, MatchType matchType, string modeId)
 		{
 			matchmaking = new MatchmakingRequest { ability = ability, matchType = matchType, modeId = modeId };
-			OnMaster(() => OpJoinRandomRoom(new OpJoinRandomRoomParams
+			OnMaster(() =>
 			{
-				ExpectedCustomRoomProperties = RoomProperties(matchmaking),
-				ExpectedMaxPlayers = 2,
-				TypedLobby = TypedLobby.MatchMakingLobby
-			}));
+				if (matchmaking == null)
+				{
+					return;
+				}
+				OpJoinRandomRoom(new OpJoinRandomRoomParams
+				{
+					ExpectedCustomRoomProperties = RoomProperties(matchmaking),
+					ExpectedMaxPlayers = 2,
+					TypedLobby = TypedLobby.MatchMakingLobby
+				});
+			});
 		}
 
 		public void CancelMatchmaking()

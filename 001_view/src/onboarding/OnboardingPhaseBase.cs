@@ -287,7 +287,7 @@ namespace onboarding
                         SetParent(arenaSelector.onboardingProgress.transform, arenaSelector.transform);
                     }
                     DOTween.Kill("PlayButton");
-                    if (step.functionParams["supressPlayClick"] == null || (bool)step.functionParams["supressPlayClick"])
+                    if (step.functionParams["supressPlayClick"] == null || !(bool)step.functionParams["supressPlayClick"])
                     {
                         arenaSelector.OnPlayClicked();
                     }
@@ -450,8 +450,9 @@ namespace onboarding
             targetTurn = (int)step.functionParams["turn"];
             targetTurn--;
             game.Logic.onTurnStart += CheckIfReachedTargetTurn;
+            bool reachedAtStart = game.Logic.gameRules.turnsPerGame - game.Logic.Turns == targetTurn;
             CheckIfReachedTargetTurn(default(StartTurnResponse));
-            if (step.functionParams["postponedWait"] != null && (bool)step.functionParams["postponedWait"])
+            if (!reachedAtStart && step.functionParams["postponedWait"] != null && (bool)step.functionParams["postponedWait"])
             {
                 step.onComplete();
             }

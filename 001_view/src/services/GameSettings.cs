@@ -27,8 +27,6 @@ namespace services
 
 			allowNotifyFriends = settings.allowNotifyFriends;
 			allowChallengesFromNonFriends = settings.allowChallengesFromNonFriends;
-
-            Set(this, true);
 		}
 
 		static GameSettings()
@@ -59,7 +57,7 @@ namespace services
 				SoundsManager.ToggleMusic (settings.music);
 			}
 
-			Instance = settings;
+			Instance = new GameSettings(settings);
 			SaveSettings();
 		}
 

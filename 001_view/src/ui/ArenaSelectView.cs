@@ -888,7 +888,7 @@ namespace ui
             else
             {
                 MatchmakingInProgressPopup matchmakingInProgressPopup = AppManager.Instance.flow.GoToPlace(AppPlace.PopupMatchMaking).GetComponent<MatchmakingInProgressPopup>();
-                matchmakingInProgressPopup.StartArena(Onboarding.trainingSpecialAbility, trophiesForArenaConfig, MatchType.Pve, gameModeId);
+                matchmakingInProgressPopup.StartArena(Onboarding.trainingSpecialAbility, trophiesForArenaConfig, matchType, gameModeId);
             }
         }
 

@@ -936,10 +936,11 @@ namespace ui
                 rematchTimer.StartCounting(15);
             }
 
+            bool opponentAcceptedBeforeClick = player2Indicator.IsYes;
             DOVirtual.DelayedCall(0.5f, () =>
             {
                 PhotonNetworkManager.Instance.SendRematchDecision(true);
-                if (player1Indicator.IsYes && player2Indicator.IsYes)
+                if (opponentAcceptedBeforeClick && player1Indicator.IsYes)
                 {
                     OpenBoosterSelectForRematch();
                 }

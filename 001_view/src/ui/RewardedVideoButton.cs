@@ -160,6 +160,10 @@ namespace ui
 		private void OnRvRewardClaimed(MetaGameNetworkResponse r)
 		{
 			Debug.Log("OnRvRewardClaimed");
+			if (isDestroyed || !r.isSuccessful)
+			{
+				AppManager.Flow.topBar.AutoUpdateCoins = true;
+			}
 			if (isDestroyed)
 			{
 				return;
@@ -178,6 +182,10 @@ namespace ui
 		private void OnVideoFinished(bool finished)
 		{
 			RecheckState();
+			if (!finished || rvType != VideoRewardType.Coins)
+			{
+				AppManager.Flow.topBar.AutoUpdateCoins = true;
+			}
 			if (finished)
 			{
 				if (rvType == VideoRewardType.Coins ||

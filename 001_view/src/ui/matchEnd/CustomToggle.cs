@@ -46,7 +46,7 @@ namespace ui.matchEnd
 
         void Awake()
         {
-            onChange = new ValueChangeEvent();
+            if (onChange == null) onChange = new ValueChangeEvent();
             GetComponent<Button>().onClick.AddListener(ToggleValue);
         }
 

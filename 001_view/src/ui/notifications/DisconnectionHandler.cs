@@ -278,7 +278,7 @@ namespace ui.notifications
 			Debug.Log("==============================================");
 			Debug.Log("Getting back to context after");
 			Debug.Log("==============================================");
-			TimeSpan timeSpentOut = DateTime.UtcNow.Subtract(this.contextOutTime);
+			TimeSpan timeSpentOut = this.contextOutTime == default(DateTime) ? TimeSpan.Zero : DateTime.UtcNow.Subtract(this.contextOutTime);
 			bool isNewSession = false ||
 			                    timeSpentOut.TotalMinutes > 2;
                                 

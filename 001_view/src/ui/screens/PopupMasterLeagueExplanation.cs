@@ -72,7 +72,7 @@ namespace ui.screens {
 
         public void Init() {
             HorizontalLayoutGroup group = scrollRect.content.GetComponent<HorizontalLayoutGroup>();
-            group.spacing = (Screen.width - (Screen.height / 1920 * 1080)) * 0.5f;
+            group.spacing = (Screen.width - (Screen.height / 1920f * 1080f)) * 0.5f;
             group.padding.right = group.padding.left = (int)group.spacing;
             Canvas.ForceUpdateCanvases();
 

@@ -55,7 +55,7 @@ namespace ui.screens
             Debug.Log("OnRateClicked");
             string url = string.Empty;
          
-            url = ANDROID_URL;
+            url = Application.platform == RuntimePlatform.IPhonePlayer ? IOS_URL : ANDROID_URL;
 
             Debug.LogError(url);
 

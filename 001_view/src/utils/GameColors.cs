@@ -35,11 +35,11 @@ namespace utils
             replacements[opponentColor] = SlotColor.Red;
             if (localPlayerColor != SlotColor.Red && opponentColor != SlotColor.Red)
             {
-                replacements[SlotColor.Red] = localPlayerColor;
+                replacements[SlotColor.Red] = localPlayerColor != SlotColor.Blue ? localPlayerColor : opponentColor;
             }
             if (localPlayerColor != SlotColor.Blue && opponentColor != SlotColor.Blue)
             {
-                replacements[SlotColor.Blue] = opponentColor;
+                replacements[SlotColor.Blue] = opponentColor != SlotColor.Red ? opponentColor : localPlayerColor;
             }
         }
 

@@ -42,6 +42,7 @@ namespace utils
             if (showDefaultWhileLoading)
             {
                 SetToDefault();
+                currentUrl = url;
             }
 
             new HTTPRequest(new Uri(url), HTTPMethods.Get, (request, response) =>

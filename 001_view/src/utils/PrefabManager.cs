@@ -15,6 +15,7 @@ namespace utils
         private const string PREFABS_FOLDER = "Prefabs";
 
         private static readonly Dictionary<object, Stack<GameObject>> pools = new Dictionary<object, Stack<GameObject>>();
+        private static readonly Dictionary<GameObject, Tween> releaseTimers = new Dictionary<GameObject, Tween>();
         private static Transform poolRoot;
 
         public static string GetPath(object type)
@@ -66,9 +67,19 @@ namespace utils
             instance.SetActive(true);
             managed.Get();
 
+            Tween oldTimer;
+            if (releaseTimers.TryGetValue(instance, out oldTimer))
+            {
+                oldTimer.Kill();
+                releaseTimers.Remove(instance);
+            }
             if (releaseAfter > 0f)
             {
-                DOVirtual.DelayedCall(releaseAfter, () => ReleasePrefab(type, instance));
+                releaseTimers[instance] = DOVirtual.DelayedCall(releaseAfter, () =>
+                {
+                    releaseTimers.Remove(instance);
+                    ReleasePrefab(type, instance);
+                });
             }
             return instance;
         }

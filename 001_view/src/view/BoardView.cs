@@ -523,7 +523,9 @@ namespace view {
 			});
 
 			sequence.AppendCallback(() => {
-				callback(p1, p2);
+				if (callback != null) {
+					callback(p1, p2);
+				}
 			});
 			
 			return sequence;
@@ -745,7 +747,9 @@ namespace view {
 
 		    foreach (var combo in combosThatCreateSpecials) {
 		        SlotView originSlot = GetSlotView(combo.origin);
-                originSlot.specialValueCreated = combo.specialValueCreated;
+                if (originSlot != null) {
+                    originSlot.specialValueCreated = combo.specialValueCreated;
+                }
             }
         }
 
@@ -782,14 +786,22 @@ namespace view {
                 if (originSlot != null && originSlot.isExtraMove) {
 					originSlot.isExtraMoveOrigin = true;
 					foreach (var value in combo.positions) {
-						GetSlotView(value).isExtraMove = true; 
+						slot = GetSlotView(value);
+						if (slot != null) {
+							slot.isExtraMove = true;
+						}
 					}
 				}
-				originSlot.scoreMarkOnExplode += combo.positions.Sum(p => {
-							SlotView targetSlot = GetSlotView(p);
-							CellView cellView = GetCellView(p);
-							return (int)(targetSlot != null && cellView.cellModel.cellType != CellType.Double ? targetSlot.Slot.score : targetSlot.Slot.score*2);
-					});
+				if (originSlot != null) {
+					originSlot.scoreMarkOnExplode += combo.positions.Sum(p => {
+								SlotView targetSlot = GetSlotView(p);
+								CellView cellView = GetCellView(p);
+								if (targetSlot == null) {
+									return 0;
+								}
+								return (int)(cellView.cellModel.cellType != CellType.Double ? targetSlot.Slot.score : targetSlot.Slot.score*2);
+						});
+				}
 
                 
 

@@ -60,6 +60,7 @@ namespace view.board.CellsEffects
 
                 if (funkyCombo == null)
                 {
+                    isExploding = false;
                     return null;
                 }
 

@@ -110,6 +110,10 @@ namespace view.chests
 			MetaGameServerManager.Instance.ClaimChest(chestId, chestTier, reclaim, (MetaGameNetworkResponse res) =>
 			{
 				DOTween.Kill("ChestTimeout");
+				if (chestOpenView == null)
+				{
+					return;
+				}
 				
 				if (res.isSuccessful)
 				{

@@ -29,8 +29,8 @@ namespace view.effects {
 					camera.orthographicSize = va;
 				}));
 				Vector3 position = camera.transform.localPosition;
-				position.x = delta * factorB;
-				position.y = delta * factorB;
+				position.x = delta * axises[i + 1];
+				position.y = delta * axises[i + 1];
 				shakeOnce.Insert(i * fragmentDuration, camera.transform.DOLocalMove(position, fragmentDuration, false));
 			}
 		}

@@ -24,6 +24,7 @@ namespace view.effects {
     }
 
     public Sequence ShowOnBoardCenter(bool isLeft, string text) {
+      Stop();
       isShake = false;
       Color targetColor = isLeft ? userColor : opponentColor;
       this.isLeft = isLeft;

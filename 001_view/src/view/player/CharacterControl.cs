@@ -165,7 +165,7 @@ namespace view.player
                     Character.state.SetAnimation(0, ANIMATION_BLINK, false);
                 }
             }
-            else
+            else if (emoteToAnimationNameMap.ContainsValue(trackEntry.Animation.Name))
             {
                 isEmoteShowingRightNow = false;
                 ShowCurrentEmote();
@@ -233,6 +233,13 @@ namespace view.player
 
         public void PlayMessageAnimation(string emoteId)
         {
+            if (messageTransform == null)
+            {
+                isEmoteShowingRightNow = false;
+                ShowCurrentEmote();
+                return;
+            }
+
             if (messageText != null)
             {
                 var emoteConfig = controls.Configurations.general.emotes.FirstOrDefault(

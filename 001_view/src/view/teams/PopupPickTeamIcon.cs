@@ -26,6 +26,11 @@ namespace view.teams
 
             content.Find("PickButton").GetComponent<Button>().onClick.AddListener(() =>
             {
+                if (selectedIcon == null)
+                {
+                    return;
+                }
+
                 onPick?.Invoke(selectedIcon.iconName);
 
                 BackClicked();

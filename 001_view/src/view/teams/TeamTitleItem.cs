@@ -329,7 +329,9 @@ namespace view.teams
             if (chestTooltip != null)
             {
                 ChestTierModel chestTierModel =
-                    Configurations.GetChestTierModel(Configurations.general.teamChestTierPrizes[Math.Max(0,chestLevel -1)]);
+                    Configurations.GetChestTierModel(Configurations.general.teamChestTierPrizes.Count > chestLevel
+                        ? Configurations.general.teamChestTierPrizes[chestLevel]
+                        : Configurations.general.teamChestTierPrizes.Last());
                 if (chestTierModel != null)
                 {
                     chestTooltip.ShowTooltip(chestTierModel);

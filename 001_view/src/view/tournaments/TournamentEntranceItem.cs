@@ -68,7 +68,10 @@ namespace view.tournaments
             entryButton.onClick.RemoveAllListeners();
             entryButton.onClick.AddListener(OnEnterClicked);
             entryButton.gameObject.SetActive(tournamentModel.minTrophies <= MainUser.Instance.GetUserState().trophies);
-            trophyLock.gameObject.SetActive(tournamentModel.minTrophies > MainUser.Instance.GetUserState().trophies);
+            if (trophyLock != null)
+            {
+                trophyLock.gameObject.SetActive(tournamentModel.minTrophies > MainUser.Instance.GetUserState().trophies);
+            }
 
             var freeEntry = HasFreeTicket();
             var enterButtonFreeEntry = entryButton.transform.Find("FreeEntry");

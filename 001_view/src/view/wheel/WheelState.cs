@@ -91,12 +91,17 @@ namespace view.wheel
 
     class WheelSpinning : WheelState
     {
+        private float lastWheelAngle;
+
         public WheelSpinning(WheelEngine engine) : base(engine)
         {
+            lastWheelAngle = Engine.WheelAngle;
         }
 
         public override void Update()
         {
+            float previousWheelAngle = lastWheelAngle;
+            lastWheelAngle = Engine.WheelAngle;
             if (Engine.prizeTileIndex == -1) return;
 
             float prizeDeccelarationAnglePos = (Engine.GetAngleFromTile(Engine.prizeTileIndex) -
@@ -111,7 +116,7 @@ namespace view.wheel
             float diff = prizeDeccelarationAnglePos - wheelAngle;
             if (diff < 0) diff += 360f;
 
-            float tileAngleRange = 8.0f;
+            float tileAngleRange = Mathf.Max(8.0f, 2f * Mathf.Abs(Mathf.DeltaAngle(previousWheelAngle, Engine.WheelAngle)));
             if (diff < tileAngleRange / 2f || diff > 360 - (tileAngleRange / 2f))
             {
                 Debug.Log("Starting slow down at " + wheelAngle + "," + diff + "," + prizeDeccelarationAnglePos);

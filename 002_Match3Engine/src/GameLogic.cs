@@ -192,7 +192,7 @@ namespace Match3Engine
 				turns = Turns,
 				passiveAbility = passiveAbility,
 				moves = Moves,
-				timeDelta = turnTimer.RemainingTime(),
+				timeDelta = turnTimer?.RemainingTime() ?? 0,
 				specialComboChance = spawningEngine.SpecialComboPercent,
 				currentGameState = CurrentGameState,
 				arenaConfig = Board.arenaConfig,
@@ -288,7 +288,7 @@ namespace Match3Engine
 			}
 			SlotColor[,] boardSettings = LogicModel.GetMatrixFromJson<SlotColor>(slotsColor);
 			SlotValueType[,] valueSettings = LogicModel.GetMatrixFromJson<SlotValueType>(slotValue);
-			board = new BoardModel(boardSettings, valueSettings, board.arenaConfig, null);
+			board = CreateBoard(board.arenaConfig, boardSettings, valueSettings);
 			onBoardExternalUpdate?.Invoke();
 		}
 

@@ -17,6 +17,10 @@ namespace Match3Engine
 		{
 			InitPlayerStatsObjects();
 			gameLogic = logic;
+			if (gameLogic == null)
+			{
+				return;
+			}
 			gameLogic.onDestroyed += OnDestoryed;
 			gameLogic.onPlayerSwappedValid += OnPlayerValidSwap;
 			gameLogic.onPlayerAbilityUse += OnPlayerAbilityUsed;

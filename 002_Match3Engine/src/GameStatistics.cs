@@ -99,8 +99,11 @@ namespace Match3Engine
 			model.result = gameLogic.CurrentGameState;
 			ProcessTurns (model.turnsData);
 
-			watch.Stop ();
-			model.gameStatistics.elapsedTime = watch.ElapsedMilliseconds;
+			if (watch != null)
+			{
+				watch.Stop ();
+				model.gameStatistics.elapsedTime = watch.ElapsedMilliseconds;
+			}
 
 
 			if (dataFinishedCollecting != null)

@@ -21,6 +21,8 @@ namespace Match3Engine.Models
             this.name = copy.name;
             this.description = copy.description;
             this.title = copy.title;
+            this.timeAdditionOnActivate = copy.timeAdditionOnActivate;
+            this.timeAdditionOnUse = copy.timeAdditionOnUse;
         }
 
         public BoardAbilityType ToType()

@@ -540,9 +540,9 @@ namespace Match3Engine.Models
         {
             StringBuilder stringRepresantion = new StringBuilder();
             stringRepresantion.Append("[");
-            for (int i = 0; i < Columns; i++)
+            for (int i = 0; i < Rows; i++)
             {
-                for (int j = 0; j < Rows; j++)
+                for (int j = 0; j < Columns; j++)
                 {
                     stringRepresantion.Append(this[j, i].ToString()[0].ToString() + this[j, i].ToString()[1].ToString() + ", ");
                 }
@@ -559,8 +559,8 @@ namespace Match3Engine.Models
         /// </summary>
         public static SurfaceType[,] GeneratePlayerOccupation(SurfaceType[][] occupationSettings, bool tzurMode)
         {
-            int width = occupationSettings[0].Length;
-            int height = occupationSettings.Length;
+            int width = occupationSettings.Length;
+            int height = occupationSettings[0].Length;
 
             SurfaceType[,] playerOccupation = new SurfaceType[width, height];
 
@@ -716,7 +716,7 @@ namespace Match3Engine.Models
 
         public List<Point> GetFireworks(int amount, Point position, List<Point> ignore, RandomWrapper random)
         {
-            return GetSlotPrioritize(random, amount, (x, y) => true, (x, y) => ignore.Contains(new Point(x, y)));
+            return GetSlotPrioritize(random, amount, (x, y) => false, (x, y) => ignore.Contains(new Point(x, y)));
         }
 
         public List<Point> GetPlus(Point position, bool isInclude = true, bool destructibleOnly = true)
@@ -780,7 +780,7 @@ namespace Match3Engine.Models
         public List<Point> GetAll()
         {
             List<Point> ans = new List<Point>();
-            for (int i = 0; i < Rows; i++)
+            for (int i = 0; i < Columns; i++)
             {
                 for (int j = 0; j < Rows; j++)
                 {

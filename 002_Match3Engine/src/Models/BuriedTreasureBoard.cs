@@ -151,6 +151,7 @@ namespace Match3Engine.Models
     if (availvablePositions.Count > 0)
     {
      var point = availvablePositions.Sample(logic.Random);
+     availvablePositions.Remove(point);
      var newCellType = logic.Random.Chance(ChanceForScore)
       ? CellType.BuriedTreasure
       : CellType.BuriedTreasureNoLuck;

@@ -152,7 +152,11 @@ namespace Match3Engine.Models
                 Positions = Positions,
                 destroyedPositionsHistory = new List<List<Point>>(destroyedPositionsHistory),
                 collected = new List<int>(Collected),
-                spawnBonus = spawnBonus
+                spawnBonus = spawnBonus,
+                surfaceType = surfaceType,
+                isPassiveAbility = isPassiveAbility,
+                currentSwapFilled = currentSwapFilled,
+                Swaps = Swaps
             };
         }
     }

@@ -29,7 +29,7 @@ namespace Match3Engine.Models
         {
             get
             {
-                return products.Count == 1 && SpecialAbility.GetConfigModel (boosters [0].boosterType).rarity == 3;
+                return products.Count == 1 && boosters.Count == 1 && SpecialAbility.GetConfigModel (boosters [0].boosterType).rarity == 3;
             }
         }
 

@@ -36,6 +36,7 @@ namespace Match3Engine.Models
 			isParticipatingInTeamChest = tem.isParticipatingInTeamChest;
 			role = tem.role;
 			totalHelpsGiven = tem.totalHelpsGiven;
+			totalStarsEarned = tem.totalStarsEarned;
 			helpsGivenToday = tem.helpsGivenToday;
 			nextHelpsGivenResetTime = tem.nextHelpsGivenResetTime;
 			userName = tem.userName;

@@ -46,11 +46,13 @@ namespace Match3Engine.Models
 			currentChestCounter = tm.currentChestCounter;
 			currentChestEndTime = tm.currentChestEndTime;
 			messagesChannel = tm.messagesChannel;
+			wonLastSeason = tm.wonLastSeason;
 			memberCount = tm.memberCount;
 			onlineUsers = tm.onlineUsers;
 			helpsThisWeek = tm.helpsThisWeek;
 			chestStarsPerLevel = new List<int>(tm.chestStarsPerLevel);
 			currentChestActivated = tm.currentChestActivated;
+			activityMeasure = tm.activityMeasure;
 
 			if (tm.teamEntries != null)
 			{

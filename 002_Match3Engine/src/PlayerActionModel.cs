@@ -90,6 +90,7 @@ namespace Match3Engine
 			cloneObj.boardAbilityType = boardAbilityType;
 			cloneObj.a = a;
 			cloneObj.b = b;
+			cloneObj.time = time;
 			return cloneObj;
 		}
 		

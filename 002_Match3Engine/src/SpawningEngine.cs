@@ -219,8 +219,8 @@ namespace Match3Engine
                 }
             }
             //Check on left and right side:
-            Point leftNeighbour = new Point(special_origin.x, special_origin.y - 2);
-            Point rightNeighbour = new Point(special_origin.x, special_origin.y + 2);
+            Point leftNeighbour = new Point(special_origin.x - 2, special_origin.y);
+            Point rightNeighbour = new Point(special_origin.x + 2, special_origin.y);
             Point upTop = new Point(special_origin.x, special_origin.y - 2);
             Point upBottom = new Point(special_origin.x, special_origin.y + 2);
             var leftRightUpDown = new List<Point>(){leftNeighbour, rightNeighbour,upTop, upBottom};
@@ -251,6 +251,10 @@ namespace Match3Engine
                             break;
                         }
                         allColors.Remove(colorSelected);
+                    }
+                    if (allColors.Count == 0)
+                    {
+                        board[candidate] = previousColor;
                     }
                 }
             }
@@ -541,7 +545,7 @@ namespace Match3Engine
 
                         }
                         //Oops, roll back. Can't deal with this one…
-                        if (newColor == SlotColor.Empty)
+                        if (allColors.Count == 0)
                         {
                             board[candidate] = oldColor;
                         }
@@ -637,6 +641,8 @@ namespace Match3Engine
                                 if(allColors.Contains(color))
                                     allColors.Remove(color);
                             }
+                            if (allColors.Count == 0)
+                                continue;
                             var selectedColor = allColors.Sample(this.parentGame.Random);
                             this.colorCountDictionary[board[currentCheck].color]--;
                             this.colorCountDictionary[selectedColor]++;

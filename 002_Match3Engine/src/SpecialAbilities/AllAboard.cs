@@ -26,7 +26,7 @@ namespace Match3Engine.SpecialAbilities
 			base.Use(logic);
 
 			var allowedDirections = new List<SlotStatusType> { SlotStatusType.Right, SlotStatusType.Left };
-			var allowUpAndDownParam = Config.additionalParams.FirstOrDefault(param => param.key == "allowUpAndDown");
+			var allowUpAndDownParam = Config.additionalParams != null ? Config.additionalParams.FirstOrDefault(param => param.key == "allowUpAndDown") : null;
 			var allowUpAndDown = allowUpAndDownParam != null ? Convert.ToBoolean(allowUpAndDownParam.value) : false;
 
 			if (allowUpAndDown)

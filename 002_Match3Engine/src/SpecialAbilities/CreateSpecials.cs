@@ -27,7 +27,7 @@ namespace Match3Engine.SpecialAbilities
                 {SlotValueType.Row, SlotValueType.Column, SlotValueType.Bomb, SlotValueType.Fireworks};
             var specials = new List<SlotValueType>();
 
-            while (target.Count < 3)
+            while (target.Count < 3 && normalTiles.Count > 0)
             {
                 var pointToAdd = normalTiles.Sample(logic.Random);
 
@@ -46,7 +46,10 @@ namespace Match3Engine.SpecialAbilities
                 }
 
                 if (sumOfSquares)
+                {
+                    normalTiles.Remove(pointToAdd);
                     continue;
+                }
 
                 target.Add(pointToAdd);
                 normalTiles.Remove(pointToAdd);

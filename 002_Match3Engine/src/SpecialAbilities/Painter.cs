@@ -14,7 +14,7 @@ namespace Match3Engine.SpecialAbilities
         public Painter(PlayerControl player) : base(player, 0)
         {
             var additionallPaintingTilesParam =
-                Config.additionalParams.FirstOrDefault(param => param.key == "maxNumberOfTilesToPaint");
+                Config.additionalParams?.FirstOrDefault(param => param.key == "maxNumberOfTilesToPaint");
             maxNumberOfTilesToPaint = additionallPaintingTilesParam != null
                 ? System.Convert.ToInt32(additionallPaintingTilesParam.value)
                 : 7;

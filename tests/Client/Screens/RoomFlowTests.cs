@@ -67,7 +67,8 @@ namespace Tests.Client.Screens
 			PhotonNetworkManager.onTournamentEvent += (type, tournament) => state = tournament;
 			Transform events = AppManager.Flow.GoToPlace(AppPlace.Events).transform;
 			Assert.True(RunUntil(() => PhotonNetworkManager.Instance.CurrentLobby == ExitGames.Client.Photon.LoadBalancing.TypedLobby.TournamentsLobby, 600));
-			Click(events.GetComponentInChildren<view.tournaments.TournamentEntranceItem>().transform.Find("Button"));
+			var item = events.GetComponentInChildren<view.tournaments.TournamentEntranceItem>();
+			Click(item.transform.Find("Button"));
 			PickBooster();
 
 			// enrolled with the bots, the round starts: the user's match is a game against its bot
@@ -75,13 +76,13 @@ namespace Tests.Client.Screens
 			Assert.Equal(MatchType.Tournament, AppManager.Instance.activeGame.gameData.MatchType);
 			string userId = MainUser.Instance.GetUserState().userId;
 			TournamentMatchModel match = state.Matches.Single(m => m.UserIds.Contains(userId));
-			Assert.Equal(8, state.Players.Count);
+			Assert.Equal(item.tournamentModel.size, state.Players.Count);
 
 			// the user concedes; back in the tournament the bracket shows the round's results
 			Assert.True(RunUntil(() => Game.State == GameClientState.WaitingPlayerInput, 3000), "no user's turn");
 			Concede();
 			Click(AppManager.Flow.Popup.transform.Find("ButtonCancel"));
-			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Events && state.Matches.Count(m => m.IsLeaf && m.Status == TournamentMatchStatus.Finished) == 4, 1200), "no round's results");
+			Assert.True(RunUntil(() => AppManager.Flow.CurrentPlace == AppPlace.Events && state.Matches.Count(m => m.IsLeaf && m.Status == TournamentMatchStatus.Finished) == item.tournamentModel.size / 2, 1200), "no round's results");
 			Assert.NotEqual(userId, state.Matches.Single(m => m.Id == match.Id).WinnerUserId);
 
 			// out of it, the user leaves the tournament

@@ -56,7 +56,7 @@ namespace Match3Engine.SpecialAbilities
 							sourceCellToInfected[position].Add(pos);
 						}
 
-						var reductionParam = Config.additionalParams.FirstOrDefault(param => param.key == "nextInfectionReductionFactor");
+						var reductionParam = Config.additionalParams?.FirstOrDefault(param => param.key == "nextInfectionReductionFactor");
 						var nextInfectionReductionFactor = reductionParam != null ? Convert.ToInt32(reductionParam.value) : 4;
 						chance = chance - Math.Max(chance / nextInfectionReductionFactor, 5);
 					}

@@ -105,6 +105,7 @@ namespace Match3Engine.Models {
             {
                 if(eligiblePoints.Count > 0) {
                     Point point = eligiblePoints.Sample(random);
+                    eligiblePoints.Remove(point);
                     SetCell(point, new CellModel(GetCell(point)){cellType = CellType.Vegas});
                     conversions.Add(new ConvertCellModel(GetCell(point), point));
                 }

@@ -59,7 +59,10 @@ namespace view.tournaments
             entryButton.onClick.AddListener(OnEnterClicked);
 
             entryButton.gameObject.SetActive(tournamentModel.minTrophies <= MainUser.Instance.GetUserState().trophies);
-            trophyLock.gameObject.SetActive(tournamentModel.minTrophies > MainUser.Instance.GetUserState().trophies);
+            if (trophyLock != null)
+            {
+                trophyLock.gameObject.SetActive(tournamentModel.minTrophies > MainUser.Instance.GetUserState().trophies);
+            }
 
             StartCountdownToNextOpenOrClose();
 

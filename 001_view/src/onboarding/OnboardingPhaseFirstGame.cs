@@ -36,7 +36,7 @@ namespace onboarding
 			{
 				arenaSelector.overridePlayButtonClick = null;
 				DOTween.Kill("PlayButton");
-				if (step.functionParams["supressPlayClick"] == null || (bool)step.functionParams["supressPlayClick"])
+				if (step.functionParams["supressPlayClick"] == null || !(bool)step.functionParams["supressPlayClick"])
 				{
 					arenaSelector.OnPlayClicked();
 				}

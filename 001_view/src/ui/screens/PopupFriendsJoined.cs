@@ -119,6 +119,11 @@ namespace ui.screens
 
 				OnScreenEffects.EmitParticlesCluster(utils.PrefabTypes.Effects.CoinParticle, content.Find("CollectButton").position, AppManager.Flow.topBar.GetCoinIconTransform().position, emitterParams);
 			}
+			else
+			{
+				AppManager.Flow.topBar.AutoUpdateCoins = true;
+				AppManager.Flow.topBar.ignoreEnableAutoUpdate = false;
+			}
 
 			BackClicked();
 		}

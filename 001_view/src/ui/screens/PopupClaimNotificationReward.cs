@@ -139,6 +139,12 @@ namespace ui.screens
 		{
 			collectButton.interactable = true;
 
+			if (!response.isSuccessful)
+			{
+				AppManager.Flow.topBar.AutoUpdateCoins = true;
+				AppManager.Flow.topBar.ignoreEnableAutoUpdate = false;
+			}
+
 			if (response.isSuccessful)
 			{
 				if (message.prizeType == PrizeType.Chest)

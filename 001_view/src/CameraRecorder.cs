@@ -42,13 +42,13 @@ public class CameraRecorder : MonoBehaviour
 		recording = true;
 	}
 	
-	private bool p = false;
+	private bool paused = false;
 	private void Update()
 	{
 		if (Input.GetKeyDown(KeyCode.Q))
 		{
-			p = !p;
-			OnApplicationPause(p);
+			paused = !paused;
+			OnApplicationPause(paused);
 		}
 	}
 	

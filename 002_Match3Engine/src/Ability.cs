@@ -148,11 +148,11 @@ namespace Match3Engine
 
 		public virtual bool FillSwap(GameLogic logic, Point a, Point b)
 		{
-			Point[][] value = Swaps;
-			for (int i = 0; i < value.Length; i++)
+			Point[][] swaps = Swaps;
+			for (int i = 0; i < swaps.Length; i++)
 			{
-				Point[] array = value[i];
-				if (array != null && ((array[0] == a && array[1] == b) || (array[0] == b && array[1] == a)))
+				Point[] swap = swaps[i];
+				if (swap != null && ((swap[0] == a && swap[1] == b) || (swap[0] == b && swap[1] == a)))
 				{
 					return false;
 				}

@@ -49,9 +49,9 @@ namespace Match3Engine
 		private void OnDestoryed(DestructionResponse obj)
 		{
 			MatchPlayStats matchPlayStats = matchStats[gameLogic.CurrentPlayer.Index];
-			foreach (ComboModel combosToDestroy in obj.combosToDestroy)
+			foreach (ComboModel combo in obj.combosToDestroy)
 			{
-				int count = combosToDestroy.positions.Count;
+				int count = combo.positions.Count;
 				if (count != 3)
 				{
 					switch (count)
@@ -60,7 +60,7 @@ namespace Match3Engine
 						matchPlayStats.matchesFours++;
 						break;
 					case 5:
-						if (combosToDestroy.CheckRShape())
+						if (combo.CheckRShape())
 						{
 							matchPlayStats.matchesRShapes++;
 						}
@@ -81,55 +81,55 @@ namespace Match3Engine
 				Data.SlotValueType slotValueType = obj.specialsDestroyed[i];
 				if (slotValueType >= Data.SlotValueType.Cross)
 				{
-					Data.SlotValueType slotValueType2 = Data.SlotValueType.Bomb;
-					Data.SlotValueType slotValueType3 = Data.SlotValueType.Bomb;
+					Data.SlotValueType firstPart = Data.SlotValueType.Bomb;
+					Data.SlotValueType secondPart = Data.SlotValueType.Bomb;
 					switch (slotValueType)
 					{
 					case Data.SlotValueType.Cross:
-						slotValueType2 = (slotValueType3 = Data.SlotValueType.Row);
+						firstPart = (secondPart = Data.SlotValueType.Row);
 						break;
 					case Data.SlotValueType.FireworksRow:
-						slotValueType2 = Data.SlotValueType.Fireworks;
-						slotValueType3 = Data.SlotValueType.Row;
+						firstPart = Data.SlotValueType.Fireworks;
+						secondPart = Data.SlotValueType.Row;
 						break;
 					case Data.SlotValueType.FireworksColumn:
-						slotValueType2 = Data.SlotValueType.Fireworks;
-						slotValueType3 = Data.SlotValueType.Column;
+						firstPart = Data.SlotValueType.Fireworks;
+						secondPart = Data.SlotValueType.Column;
 						break;
 					case Data.SlotValueType.FireworksBomb:
-						slotValueType2 = Data.SlotValueType.Fireworks;
-						slotValueType3 = Data.SlotValueType.Bomb;
+						firstPart = Data.SlotValueType.Fireworks;
+						secondPart = Data.SlotValueType.Bomb;
 						break;
 					case Data.SlotValueType.FourthOfJuly:
-						slotValueType2 = Data.SlotValueType.Fireworks;
-						slotValueType3 = Data.SlotValueType.Fireworks;
+						firstPart = Data.SlotValueType.Fireworks;
+						secondPart = Data.SlotValueType.Fireworks;
 						break;
 					case Data.SlotValueType.BombColumn:
-						slotValueType2 = Data.SlotValueType.Bomb;
-						slotValueType3 = Data.SlotValueType.Column;
+						firstPart = Data.SlotValueType.Bomb;
+						secondPart = Data.SlotValueType.Column;
 						break;
 					case Data.SlotValueType.BombRow:
-						slotValueType2 = Data.SlotValueType.Bomb;
-						slotValueType3 = Data.SlotValueType.Row;
+						firstPart = Data.SlotValueType.Bomb;
+						secondPart = Data.SlotValueType.Row;
 						break;
 					case Data.SlotValueType.Star:
-						slotValueType2 = (slotValueType3 = Data.SlotValueType.Bomb);
+						firstPart = (secondPart = Data.SlotValueType.Bomb);
 						break;
 					}
-					string key = slotValueType2.ToString();
+					string key = firstPart.ToString();
 					if (!matchPlayStats.specialsDestroyed.ContainsKey(key))
 					{
 						matchPlayStats.specialsDestroyed.Add(key, 0);
 					}
 					matchPlayStats.specialsDestroyed[key]++;
-					key = slotValueType3.ToString();
+					key = secondPart.ToString();
 					if (!matchPlayStats.specialsDestroyed.ContainsKey(key))
 					{
 						matchPlayStats.specialsDestroyed.Add(key, 0);
 					}
 					if (log != null)
 					{
-						log(string.Format("Adding {0} ,{1}", slotValueType2, slotValueType3));
+						log(string.Format("Adding {0} ,{1}", firstPart, secondPart));
 					}
 					matchPlayStats.specialsDestroyed[key]++;
 				}

@@ -19,10 +19,10 @@ namespace Match3Engine
 				return 0f;
 			}
 			DateTime now = DateTime.Now;
-			float num = (float)targetTime.Subtract(now).TotalSeconds;
-			if (num > 0f)
+			float secondsLeft = (float)targetTime.Subtract(now).TotalSeconds;
+			if (secondsLeft > 0f)
 			{
-				return num;
+				return secondsLeft;
 			}
 			return 0f;
 		}

@@ -319,23 +319,23 @@ namespace Match3Engine
 
 		public static float DestroyTime(List<Models.ComboModel> combosToDestroy, Data.SpecialAbilityType abilityType)
 		{
-			float num = times[Data.ComboType.Normal];
-			Models.ComboModel comboModel = combosToDestroy.Find((Models.ComboModel combo) => combo.type == Data.ComboType.SpecialSwap);
-			if (comboModel != null)
+			float time = times[Data.ComboType.Normal];
+			Models.ComboModel specialSwapCombo = combosToDestroy.Find((Models.ComboModel combo) => combo.type == Data.ComboType.SpecialSwap);
+			if (specialSwapCombo != null)
 			{
-				num = times[Data.ComboType.SpecialSwap];
+				time = times[Data.ComboType.SpecialSwap];
 			}
-			Models.ComboModel comboModel2 = combosToDestroy.Find((Models.ComboModel combo) => combo.type == Data.ComboType.Manual);
-			if (comboModel2 != null)
+			Models.ComboModel manualCombo = combosToDestroy.Find((Models.ComboModel combo) => combo.type == Data.ComboType.Manual);
+			if (manualCombo != null)
 			{
-				num = times[Data.ComboType.Manual];
+				time = times[Data.ComboType.Manual];
 			}
-			Models.ComboModel comboModel3 = combosToDestroy.Find((Models.ComboModel combo) => combo.type == Data.ComboType.Special);
-			if (comboModel3 != null)
+			Models.ComboModel specialCombo = combosToDestroy.Find((Models.ComboModel combo) => combo.type == Data.ComboType.Special);
+			if (specialCombo != null)
 			{
-				num += times[Data.ComboType.Special];
+				time += times[Data.ComboType.Special];
 			}
-			return num;
+			return time;
 		}
 	}
 }

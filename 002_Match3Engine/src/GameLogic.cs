@@ -1296,7 +1296,7 @@ namespace Match3Engine
 
 			score = positionsToDestroy.Sum(position => 
 				Board[position].hitPoints > 0 
-					? (int)(board.cells[position.x, position.y].cellType == CellType.Double ? Board[position].score * 2 : Board[position].score) 
+					? (board.cells[position.x, position.y].cellType == CellType.Double ? Board[position].score * 2 : Board[position].score) 
 					: 0);
 			if(passiveAbility != SpecialAbilityType.None && passiveAbility == SpecialAbilityType.DoubleScore) {
 				score = score * 2;

@@ -186,12 +186,12 @@ namespace Match3Engine
 				}
 			}
 
-			abDataPoint.scorePerSwapAvg = (abDataPoint.p1Score + abDataPoint.p2Score) / (float)abDataPoint.swapCount;
+			abDataPoint.scorePerSwapAvg = (abDataPoint.p1Score + abDataPoint.p2Score) / abDataPoint.swapCount;
 			abDataPoint.p1PossibleSpecialMatchesAvg /= abDataPoint.swapCount;
 			abDataPoint.p2PossibleSpecialMatchesAvg /= abDataPoint.swapCount;
 			abDataPoint.possibleMatchesAvg /= abDataPoint.swapCount;
 			
-			abDataPoint.combosPerSwapAvg = (float)abDataPoint.comboCountTotal / (float)abDataPoint.swapCount;
+			abDataPoint.combosPerSwapAvg = abDataPoint.comboCountTotal / abDataPoint.swapCount;
 
 			abDataPoint.scoreDifference = Math.Abs (abDataPoint.p1Score - abDataPoint.p2Score);
 

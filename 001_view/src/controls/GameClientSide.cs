@@ -1325,7 +1325,7 @@ namespace controls
 					{
 						conversionSequence.InsertCallback(0.05f, () => 
 						{
-							boardView.GetSlotView(point).AddColorGlow((SlotColor)(boardView.isLeft ? SlotColor.Blue : SlotColor.Red), 1);
+							boardView.GetSlotView(point).AddColorGlow(boardView.isLeft ? SlotColor.Blue : SlotColor.Red, 1);
 						});
 					}
 				}

@@ -799,7 +799,7 @@ namespace view {
 								if (targetSlot == null) {
 									return 0;
 								}
-								return (int)(cellView.cellModel.cellType != CellType.Double ? targetSlot.Slot.score : targetSlot.Slot.score*2);
+								return cellView.cellModel.cellType != CellType.Double ? targetSlot.Slot.score : targetSlot.Slot.score*2;
 						});
 				}
 

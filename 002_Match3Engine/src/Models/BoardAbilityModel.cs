@@ -43,7 +43,7 @@ namespace Match3Engine.Models
             {
                 if (ability.type == typeStr)
                 {
-                    return (BoardAbilityModel)ability;
+                    return ability;
                 }
             }
             throw new Exception("Could not get the config of the board ability " + abilityType);

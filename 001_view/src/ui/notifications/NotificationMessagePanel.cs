@@ -133,7 +133,7 @@ namespace ui.notifications
             else if (notificationData.notificationMessageType == eNotificationMessageType.INFO)
             {
                 this.infoMessagePanel.gameObject.SetActive(true);
-                InfoMessageNotificationData newInfoMessageData = (InfoMessageNotificationData)notificationData.Details<InfoMessageNotificationData>();
+                InfoMessageNotificationData newInfoMessageData = notificationData.Details<InfoMessageNotificationData>();
 
 
                 TMP_Text title = this.infoMessagePanel.Find("Info/TitleText").GetComponent<TMP_Text>();

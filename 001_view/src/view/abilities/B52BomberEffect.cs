@@ -51,7 +51,7 @@ namespace view.abilities
                 Destroy(gameObject, 3f);
             });
 
-            time = (float)1 * enterDuration;
+            time = enterDuration;
             shinySequence.InsertCallback(time, () =>
             {
                 Transform explosion = PrefabManager.InstantiatePrefab<Transform>(PrefabTypes.Effects.HammerExplosion);

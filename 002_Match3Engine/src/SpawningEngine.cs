@@ -396,7 +396,7 @@ namespace Match3Engine
                 }
                 if (moves.Count < currentMatchesCount)
                 {
-                    Log(string.Format("After {0} tries Reduced match count from {1} to {2}", (30 - tries), currentMatchesCount, moves.Count),true);
+                    Log(string.Format("After {0} tries Reduced match count from {1} to {2}", (NORMALIZE_TRIES_COUNT - tries), currentMatchesCount, moves.Count),true);
                 }
             }
             else if (moves.Count < userMinMoves) //Add good combo

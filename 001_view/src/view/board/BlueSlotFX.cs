@@ -53,7 +53,7 @@ namespace view.board
 			{
 				StartGlowing();
 			});
-			particleLoop = DOVirtual.DelayedCall(UnityEngine.Random.Range(3f, 8f), delegate
+			particleLoop = DOVirtual.DelayedCall(UnityEngine.Random.Range(MIN_DURATION_BETWEEN_PARTICLES, MAX_DURATION_BETWEEN_PARTICLES), delegate
 			{
 				EmitParticles();
 			});
@@ -71,7 +71,7 @@ namespace view.board
 
 		private void EmitParticles()
 		{
-			particleLoop = DOVirtual.DelayedCall(UnityEngine.Random.Range(3f, 8f), delegate
+			particleLoop = DOVirtual.DelayedCall(UnityEngine.Random.Range(MIN_DURATION_BETWEEN_PARTICLES, MAX_DURATION_BETWEEN_PARTICLES), delegate
 			{
 				EmitParticles();
 			});
@@ -83,7 +83,7 @@ namespace view.board
 		{
 			ResetMaterials();
 			glow.color = new Color(1f, 1f, 1f, 0f);
-			glowLoop = glow.DOFade(0.6f, 1.5f).SetLoops(-1, LoopType.Yoyo);
+			glowLoop = glow.DOFade(GLOW_INTENSITY, GLOW_LOOP_DURATION).SetLoops(-1, LoopType.Yoyo);
 		}
 
 		private void ResetMaterials()

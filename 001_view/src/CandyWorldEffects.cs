@@ -27,7 +27,6 @@ public class CandyWorldEffects : BaseSlotEffects
 
     public override Sequence Explode(view.DestroyViewModel destroyModel, Action afterEffectAction)
     {
-        Sequence seq = base.Explode(destroyModel, afterEffectAction);
-        return seq;
+        return base.Explode(destroyModel, afterEffectAction);
     }
 }

@@ -462,9 +462,7 @@ public class PopupBoosterSelect : PopupItem
             return SpecialAbilityType.DIG;
         }
         
-        var lastSelectedAbility = (SpecialAbilityType) Enum.Parse(typeof(SpecialAbilityType), lastSelectedAbilityString);
-
-        return lastSelectedAbility;
+        return (SpecialAbilityType) Enum.Parse(typeof(SpecialAbilityType), lastSelectedAbilityString);
     }
 
     public static void SetLastSelected(SpecialAbilityType lastSelected)

@@ -236,9 +236,7 @@ public class SlotView : MonoBehaviour
 		slotModel.hitPoints = (byte)(Slot.hitPoints - 1);
 		Slot = slotModel;
 
-		var sequence = slotEffects.Hit(destroyModel);
-
-		return sequence;
+		return slotEffects.Hit(destroyModel);
 	}
 
 	public void PostDestroyEffect()

@@ -42,8 +42,7 @@ public class SpecialSlotIdleControl : MonoBehaviour
 
 	private float GetNextRandomDelayForNextAnimation()
 	{
-		float result = Random.Range(MIN_DELAY, MAX_DELAY);
-		return result;
+		return Random.Range(MIN_DELAY, MAX_DELAY);
 	}
 
 	public void Bounce()

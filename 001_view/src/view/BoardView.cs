@@ -2006,8 +2006,7 @@ namespace view {
 				foreach (ConvertSlotModel conversion in conversionModel.conversions) {
 					convertEffectModels.Add(new ConvertEffectModel(conversion.target, GetBoardCellWorldPosition(conversion.position)));
 				}
-                Sequence effect = conversionEffect.GetEffect(convertEffectModels.ToArray(), isLeft, out time);
-                return effect;
+                return conversionEffect.GetEffect(convertEffectModels.ToArray(), isLeft, out time);
             }
 
             return null;

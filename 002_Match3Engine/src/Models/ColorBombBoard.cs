@@ -117,8 +117,7 @@ namespace Match3Engine.Models
 
   public override List <Point> GetAreaOfBoardSpecialEffect (GameLogic logic, Point position, List <Point> positionsToDestroy)
   {
-   List <Point> result = Where(s => s.color == this [position].color);
-   return result;
+   return Where(s => s.color == this [position].color);
   }
 
   public override BoardModel Clone ()

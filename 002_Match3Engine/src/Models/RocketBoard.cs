@@ -139,8 +139,7 @@ namespace Match3Engine.Models
 
             Dictionary<string, object> newExtraData = new Dictionary<string, object>(extraData);
 
-            RocketBoard clonedBoard = new RocketBoard(clonedSlots, clonedCells, arenaConfig, newExtraData);
-            return clonedBoard;
+            return new RocketBoard(clonedSlots, clonedCells, arenaConfig, newExtraData);
         }
     }
 }

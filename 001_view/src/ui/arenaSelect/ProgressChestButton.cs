@@ -210,21 +210,19 @@ namespace ui.arenaSelect
             if (userState.currentProgressChestCounter >= userState.progressChestTarget)
             {
                 button.enabled = false;
-                
-                var userState2 = MainUser.Instance.GetUserState();
                 var popup = AppManager.Flow.GoToPlace(AppPlace.PopupCardRaffle).GetComponent<PopupCardRaffle>();
 
-                var cardInfos = userState2.progressChestPrizeItems.Select(prizeData => new CardInfo(prizeData)
+                var cardInfos = userState.progressChestPrizeItems.Select(prizeData => new CardInfo(prizeData)
                 {
                     backCardColor = CardColor.Blue
                 }).ToList();
 
-                var boostersRaffleShuffles = userState2.stats.starPrizesClaimed == 0
+                var boostersRaffleShuffles = userState.stats.starPrizesClaimed == 0
                     ? 0
                     : Configurations.general.maxBoosterRaffleReshuffles;
                 
-                popup.Init(cardInfos, boostersRaffleShuffles, "ProgressChestPrize_"+userState2.nextProgressChestTime,
-                    userState2.progressChestPrizeCumFreq, true);
+                popup.Init(cardInfos, boostersRaffleShuffles, "ProgressChestPrize_"+userState.nextProgressChestTime,
+                    userState.progressChestPrizeCumFreq, true);
 
                 popup.onClaim = cardInfo =>
                 {

@@ -19,10 +19,10 @@ public class AbilityCard : ItemCard
         string color;
         switch (config.rarity)
         {
-            case 1:
+            case SpecialAbilityModel.Rarity.Rare:
                 color = "silver";
                 break;
-            case 2:
+            case SpecialAbilityModel.Rarity.Epic:
                 color = "gold";
                 break;
             default:

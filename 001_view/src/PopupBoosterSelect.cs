@@ -405,7 +405,7 @@ public class PopupBoosterSelect : PopupItem
             selectedAbilityCard.Deselect();    
         }
 
-        if (card.abilityModel.rarity == 3)
+        if (card.abilityModel.rarity == SpecialAbilityModel.Rarity.Legendary)
         {
             SetDiamondGridSpacing(145);
             

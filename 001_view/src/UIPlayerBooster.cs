@@ -94,7 +94,7 @@ public class UIPlayerBooster: MonoBehaviour
     public void InitTour()
     {
         isLeft = this.name == "BoosterLeft";
-        SpecialAbilityModel fakeInfo = new SpecialAbilityModel { rarity = isLeft ? 2 : 1, title = isLeft ? "Magic Wand" : "Crazy Rocket", type = isLeft ? "Magic" : "SpecialDelivery", description = string.Empty };
+        SpecialAbilityModel fakeInfo = new SpecialAbilityModel { rarity = isLeft ? SpecialAbilityModel.Rarity.Epic : SpecialAbilityModel.Rarity.Rare, title = isLeft ? "Magic Wand" : "Crazy Rocket", type = isLeft ? "Magic" : "SpecialDelivery", description = string.Empty };
         InitInternal(isLeft, fakeInfo);
         hidden = false;
 

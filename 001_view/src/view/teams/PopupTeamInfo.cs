@@ -180,7 +180,7 @@ namespace view.teams
             else if (myTeamEntry != null && myTeam != null && myTeam.teamId == team.teamId)
             {
                 joinButton.gameObject.SetActive(false);
-                if (myTeamEntry.role == 2)
+                if (myTeamEntry.role == EntryRoles.Owner)
                 {
                     editButton.gameObject.SetActive(true);
                     leaveButton.gameObject.SetActive(true);
@@ -222,7 +222,7 @@ namespace view.teams
 
         private void Join()
         {
-            if(MainUser.Instance.GetUserState().team != null && MainUser.Instance.GetUserState().teamEntry.role > 1)
+            if(MainUser.Instance.GetUserState().team != null && MainUser.Instance.GetUserState().teamEntry.role > EntryRoles.Admin)
             {
                 NotificationsManager.Instance.EnqueueInfoMessage("You are a team owner", "Give your team ownership before joining another");
                 return;
@@ -298,7 +298,7 @@ namespace view.teams
 
         private void Leave()
         {
-            if (MainUser.Instance.GetUserState().teamEntry.role == 2 && team.memberCount > 1)
+            if (MainUser.Instance.GetUserState().teamEntry.role == EntryRoles.Owner && team.memberCount > 1)
             {
                 NotificationsManager.Instance.EnqueueInfoMessage("Can't leave team", "Transfer your team ownership before leaving");
                 return;

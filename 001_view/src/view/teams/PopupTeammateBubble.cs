@@ -69,10 +69,10 @@ namespace view.teams
 
             kickButton.interactable = myUserState.teamEntry.role > teamEntry.role;
 
-            if (myUserState.teamEntry.role == 2 && teamEntry.role < 2)
+            if (myUserState.teamEntry.role == EntryRoles.Owner && teamEntry.role < EntryRoles.Owner)
             {
                 promoteButton.interactable = true;
-                promoteButton.GetComponentInChildren<TMP_Text>().text = teamEntry.role < 1 ? "Promote to admin" : "Give ownership";
+                promoteButton.GetComponentInChildren<TMP_Text>().text = teamEntry.role < EntryRoles.Admin ? "Promote to admin" : "Give ownership";
             }
             else promoteButton.interactable = false;
         }
@@ -82,11 +82,11 @@ namespace view.teams
             promoteButton.interactable = false;
             PopupConfirmation confirmation = controls.AppManager.Instance.flow.GoToPlace(AppPlace.PopupConfirmation).GetComponent<PopupConfirmation>();
 
-            confirmation.SetText(string.Format(teamEntry.role < 1 ? "Are you sure you want to promote {0} to admin?" : "Are you sure you want give your ownership to {0}?", teamEntry.userName), null, null);
+            confirmation.SetText(string.Format(teamEntry.role < EntryRoles.Admin ? "Are you sure you want to promote {0} to admin?" : "Are you sure you want give your ownership to {0}?", teamEntry.userName), null, null);
 
             confirmation.onYes = () =>
             {
-                if (teamEntry.role < 1)
+                if (teamEntry.role < EntryRoles.Admin)
                 {
                     MetaGameServerManager.Instance.PromoteTeamMember(teamEntry.teamEntryId, (r) =>
                     {

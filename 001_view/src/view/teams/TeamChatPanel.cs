@@ -487,7 +487,7 @@ namespace view.teams
                         continue;
                     }
                         
-                    if(tmt == TeamMessageType.TeamCreatedMessage && currentTeam.isOpen == false && MainUser.Instance.GetUserState().teamEntry.role < 1)
+                    if(tmt == TeamMessageType.TeamCreatedMessage && currentTeam.isOpen == false && MainUser.Instance.GetUserState().teamEntry.role < EntryRoles.Admin)
                     {
                         continue;
                     }

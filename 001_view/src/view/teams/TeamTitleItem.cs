@@ -92,7 +92,7 @@ namespace view.teams
             onlineText.text = $"ONLINE {team.onlineUsers}/{Mathf.Max(team.onlineUsers, team.memberCount)}";
 
             // Only show Invite when I am the leader or when the team is open
-            inviteButton.gameObject.SetActive(team.isOpen || MainUser.Instance.GetUserState().teamEntry.role > 0);
+            inviteButton.gameObject.SetActive(team.isOpen || MainUser.Instance.GetUserState().teamEntry.role > EntryRoles.Member);
 
             if (this.ShouldShowChestSection())
             {

@@ -598,9 +598,7 @@ namespace ui
             DisconnectionHandler.onReturnToContext -= OnReturnFromContextSwitch;
 
             Debug.Log("exit arena select");
-            Sequence exitSequence = DOTween.Sequence();
-
-            return exitSequence;
+            return DOTween.Sequence();
         }
 
         void Update()

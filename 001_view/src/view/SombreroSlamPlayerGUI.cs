@@ -122,8 +122,7 @@ namespace view
 
         public override Sequence ToggleFocus(bool isOn, bool isGameEnd = false)
         {
-            Sequence sequence = base.ToggleFocus(isOn, isGameEnd);
-            return sequence;
+            return base.ToggleFocus(isOn, isGameEnd);
         }
     }
 }

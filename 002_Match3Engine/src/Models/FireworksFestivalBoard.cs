@@ -90,8 +90,7 @@ namespace Match3Engine.Models {
                     direction = new Point(-1, 0);
                     break;
             }
-            List<Point> affectedPositions = GetAreaOfEffectForDirections(position, new Point[] { direction }, true, true);
-            return affectedPositions;
+            return GetAreaOfEffectForDirections(position, new Point[] { direction }, true, true);
         }
 
         public override BoardModel Clone()

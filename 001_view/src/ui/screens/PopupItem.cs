@@ -172,9 +172,7 @@ namespace ui.screens
 
 		protected virtual Transform GetBackButton()
 		{
-			var buttonBackTransform = content.transform.Find("ButtonBack");
-
-			return buttonBackTransform;
+			return content.transform.Find("ButtonBack");
 		}
 	}
 }

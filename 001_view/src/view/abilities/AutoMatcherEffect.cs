@@ -46,8 +46,7 @@ namespace view.abilities
         public override Tween Hide()
         {
             HideCalled = true;
-            Sequence hideSequence = DOTween.Sequence();
-            return hideSequence;
+            return DOTween.Sequence();
         }
     }
 }

@@ -65,9 +65,7 @@ namespace view.abilities
         {
 			HideCalled = true;
 
-			var seq = DOTween.Sequence();
-
-            return seq;
+			return DOTween.Sequence();
         }
     }
 }

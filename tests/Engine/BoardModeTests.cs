@@ -38,6 +38,14 @@ namespace Tests.Engine
 		}
 
 		[Fact]
+		public void BuriedTreasureStartsWithFiveTreasureCells()
+		{
+			Start("BuriedTreasureBoard", seed: 4);
+			Assert.Equal(5, logic.Board.Where((x, y) => logic.Board.GetCell(x, y).cellType == CellType.BuriedTreasure
+				|| logic.Board.GetCell(x, y).cellType == CellType.BuriedTreasureNoLuck).Count);
+		}
+
+		[Fact]
 		public void BottomRowDisappearEndsTheLastMoveOnce()
 		{
 			Start("BottomRowDisappearBoard");

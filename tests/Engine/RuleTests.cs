@@ -58,6 +58,19 @@ namespace Tests.Engine
 		}
 
 		[Fact]
+		public void FireworksFlyToTilesNotAlreadyDestroyed()
+		{
+			Start();
+			SetBoard("RR.", "..R");
+			logic.Board[0, 0] = logic.Board[0, 0].ToSpecial(SlotValueType.Fireworks);
+			Current.swapped(new Point(2, 1), new Point(2, 0));
+
+			ComboModel fireworks = destructions[0].combosToDestroy.Single(combo => combo.fireworksPositions != null);
+			Assert.Equal(12, fireworks.fireworksPositions.Count);
+			Assert.DoesNotContain(fireworks.fireworksPositions, p => p.y == 0 && p.x < 3);
+		}
+
+		[Fact]
 		public void DoubleScorePassiveDoublesTheNextMove()
 		{
 			Start(ability: SpecialAbilityType.DoubleScore);

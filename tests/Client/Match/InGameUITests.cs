@@ -1,4 +1,5 @@
 using controls;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.UI;
 using view;
@@ -35,6 +36,18 @@ namespace Tests.Client.Match
 
 			Assert.False(settings.gameObject.activeSelf);
 			Assert.True(RunUntil(() => game.State == GameClientState.ConcedeGame, 60));
+		}
+
+		[Fact]
+		public void TheInGameSettingsTurnTheMusicOffAndOn()
+		{
+			MatchAtLocalTurn();
+			Transform settings = GameBuilder.SettingsPopup.transform;
+			Click(GameUI.Elements.TopPanel.transform.Find("ButtonSettings"));
+			Click(settings.Find("Settings/Music/Button"));
+			Assert.Equal(0f, MasterAudio.PlaylistMasterVolume);
+			Click(settings.Find("Settings/Music/ButtonOff"));
+			Assert.Equal(1f, MasterAudio.PlaylistMasterVolume);
 		}
 
 		[Fact]

@@ -62,5 +62,17 @@ namespace Tests.Client.Network
 			Assert.Equal("unknown_user", response.failureReason);
 			Assert.Null(response.userState);
 		}
+
+		[Fact]
+		public void AQueuedRequestAfterOneWithNoAnswerIsStillSent()
+		{
+			PlayerPrefs.SetString("serverAddress", "http://127.0.0.1:9/");   // nothing listens: no response
+			MetaGameNetworkResponse first = null, second = null;
+			MetaGameServerManager.Instance.SetAdvertisingId("ad-1", r => first = r);
+			MetaGameServerManager.Instance.SetAdvertisingId("ad-2", r => second = r);
+			PlayerLoop.RunUntil(() => { Thread.Sleep(1); return second != null; }, 5000);
+			Assert.Equal("connection_failure", first.failureReason);
+			Assert.Equal("connection_failure", second?.failureReason);
+		}
 	}
 }

@@ -61,12 +61,24 @@ namespace Tests.Client.Start
 		public void ANewGuestPlaysTheOpeningTutorialAndIsBackAtHomeForTheFirstGame()
 		{
 			var log = new StringWriter();
-			Player.Run(new BootTests.LineSource(Play(log, "ONBOARDING FirstGame : WaitForMainMenuPlayClick")), log);
+			bool played = false;
+			// Home's Play, once the tutorial waits for it
+			Action play = () =>
+			{
+				if (!played && log.ToString().Contains("ONBOARDING FirstGame : WaitForMainMenuPlayClick"))
+				{
+					played = true;
+					AppManager.Flow.GetSection(services.AppPlace.Home).transform.Find("ButtonPlay").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+				}
+			};
+			Player.Run(new BootTests.LineSource(Play(log, "ONBOARDING FirstGame : InitializeGame", play)), log);
 
 			string text = log.ToString();
 			Assert.Contains("ONBOARDING Opening : ExplainSpecialMatch", text);
 			Assert.Contains("MOVED from PopupMatchEnd to Home", text);
 			Assert.Contains("ONBOARDING FirstGame : WaitForMainMenuPlayClick", text);
+			Assert.Contains("MOVED from Home to Game", text);
+			Assert.DoesNotContain("MOVED from Home to PopupBoosterSelect", text);
 			Assert.Equal(1, MainUser.Instance.GetUserState().onboardingPhase);
 			Assert.DoesNotContain("[Exception]", text);
 			Assert.DoesNotContain("[Error]", text);

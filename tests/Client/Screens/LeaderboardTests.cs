@@ -7,6 +7,7 @@ using services;
 using TMPro;
 using ui;
 using ui.screens;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -35,6 +36,28 @@ namespace Tests.Client.Screens
 			// the server has no team: the teams board replaces the players' rows with none
 			popup.transform.Find("Content/Background/Tabs/ButtonTeams").GetComponent<Button>().onClick.Invoke();
 			Assert.True(RunUntil(() => list.ContainerTransform.childCount == 0, 600));
+		}
+
+		[Fact]
+		public void ALeaderboardThatFailedToLoadStopsItsSpinnerAndATabLoadsAgain()
+		{
+			SignUp("ann-device");
+			BootToHome();
+			PlayerPrefs.SetString("serverAddress", "http://127.0.0.1:9/");   // nothing listens: the requests fail
+
+			var popup = AppManager.Flow.GoToPlace(AppPlace.PopupLeaderboard);
+			var spinner = popup.transform.Find("Content/Background/Panels/Spinner").gameObject;
+			Assert.True(RunUntil(() => !spinner.activeSelf, 5000));
+			PlayerPrefs.SetString("serverAddress", Server.Address);
+			popup.transform.Find("Content/Background/Tabs/ButtonCountry").GetComponent<Button>().onClick.Invoke();
+			var list = popup.GetComponentInChildren<LeaderboardScrollList>();
+			Assert.True(RunUntil(() => list.ContainerTransform.childCount == 2, 600));
+
+			PlayerPrefs.SetString("serverAddress", "http://127.0.0.1:9/");
+			var daily = AppManager.Flow.GoToPlace(AppPlace.PopupDailyTournamentLeaderboard);
+			var dailySpinner = daily.transform.Find("Content/Background/Panels/Spinner").gameObject;
+			Assert.True(dailySpinner.activeSelf);
+			Assert.True(RunUntil(() => !dailySpinner.activeSelf, 5000));
 		}
 
 		[Fact]

@@ -189,6 +189,10 @@ namespace ui.screens
 					});
 				}
 			}
+			else
+			{
+				HideSpinner();
+			}
 		}
 	}
 }

@@ -298,6 +298,10 @@ namespace ui.screens
                 leaderboardEntriesList.AutoDeactivateOffScreenItems = false; //Makes the list think its coming inside the screen from out of bounds, so it will activate all the needed rows
                 leaderboardEntriesList.UpdateList(entriesCache[currentTab], currentTab);
             }
+            else
+            {
+                HideSpinner();
+            }
         }
 
         private void InitDictionaries()

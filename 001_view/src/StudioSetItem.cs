@@ -32,7 +32,7 @@ public class StudioSetItem : StudioSetItemBase
         if (transform.Find("MainImage") != null) mainImage = transform.Find("MainImage")
             .GetComponent<Image>();
 
-        if (transform.Find("SeasonRewardsButton") != null)
+        if (seasonRewardsButton == null && transform.Find("SeasonRewardsButton") != null)
         {
             this.seasonRewardsButton = transform.Find("SeasonRewardsButton").GetComponent<Button>();
             seasonRewardsButton.gameObject.SetActive(false);

@@ -64,6 +64,7 @@ namespace ui.abilities
             backdrop = transform.Find("Mask/Backdrop").GetComponent<Image>();
 
             popupAbilitySelect = GetComponentInParent<PopupAbilitySelect>();
+            targetItem = popupAbilitySelect.GetComponentInChildren<PopupAbilityItem>();
 
             DOTween.Kill(ANIMATION_ID);
             DOTween.Kill(hand);
